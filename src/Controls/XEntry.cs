@@ -1,0 +1,6 @@
+namespace RenraZo.Controls
+{
+    public class XEntry : Xamarin.Forms.Entry
+    {
+    }
+}

@@ -1,0 +1,392 @@
+namespace RenraZo.Satis.PlansizSatis
+{
+[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+public partial class PlansizSatis3 : global::Xamarin.Forms.ContentPage
+{
+public global::System.Double top_tutar;
+
+public global::System.Nullable<global::System.Decimal> gnlToplam;
+
+public global::System.Boolean irsaliyemii;
+
+public global::System.Collections.ArrayList _veriler;
+
+public global::System.String terminal_serisi;
+
+public PlansizSatis3 (global::System.Collections.ArrayList list)
+	{
+		{
+			{
+				global::System.Decimal sifir = default (global::System.Decimal);
+				gnlToplam = new global::System.Nullable<global::System.Decimal>(sifir);
+			}
+			irsaliyemii = PlansizSatis1.irsaliyemi;
+			_veriler = new global::System.Collections.ArrayList();
+			terminal_serisi = "";
+			InitializeComponent ();
+			Kontrol();
+			_veriler = list;
+			Hesaplama_Plansiz();
+			BtnOnay.Clicked += BtnOnay_Clicked;
+			BtnCikiss.Clicked += BtnCikiss_Clicked;
+			BtnIptal.Clicked += BtnIptal_Clicked;
+		}
+	}
+	private async void Kontrol()
+	{
+		global::System.Collections.Generic.List<global::RenraZo.Modull.Ayar2> dataAyar = await App.Database.VerileriGetirAsync();
+		global::System.Net.Http.HttpClient client = new global::System.Net.Http.HttpClient();
+		client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+		string link = "http://api.vendor.example/api/DoraFonksiyon/YetkiKisimVeritabani2/?kul_adi=" + 
+			global::System.Linq.Enumerable.First(dataAyar).login_kul_adi + 
+			"&kul_sifre=" + 
+			Sifrele.DBTencrypt(global::System.Linq.Enumerable.First(dataAyar).login_sifre) + 
+			"&veriTabaniYolu=" + 
+			Sifrele.DBTencrypt("203.0.113.10") + 
+			"&databaseAdi=panel_db" + 
+			"&user=panel_user" + 
+			"&sifre=" + 
+			Sifrele.DBTencrypt("<PANEL_DB_PASSWORD>");
+		string veri_panel = await client.GetStringAsync(link);
+		global::System.Collections.Generic.List<global::RenraZo.Modull.YonetimPanel> veriler = global::Newtonsoft.Json.JsonConvert.DeserializeObject<global::System.Collections.Generic.List<global::RenraZo.Modull.YonetimPanel>>(veri_panel);
+		foreach (var item in veriler)
+		{
+			if (item.OnlineKod != global::System.Linq.Enumerable.First(dataAyar).OnlineKod)
+			{
+				await DisplayAlert("UYARI", "Bu hesabınıza başka bir cihaz tarafından giriş yapıldı! Uygulamadan Çıkılacak...", "TAMAM");
+				global::System.Diagnostics.Process.GetCurrentProcess().Kill();
+			}
+		}
+	}
+	private async void BtnIptal_Clicked(global::System.Object sender, global::System.EventArgs e)
+	{
+		await Navigation.PushAsync(new PlansizSatis2(""));
+	}
+	private async void BtnCikiss_Clicked(global::System.Object sender, global::System.EventArgs e)
+	{
+		await BackButtonPressed();
+	}
+	private async void BtnOnay_Clicked(global::System.Object sender, global::System.EventArgs e)
+	{
+		BtnOnay.IsEnabled = false;
+		global::Acr.UserDialogs.UserDialogs.Instance.ShowLoading("İşlem kaydediliyor...", global::Acr.UserDialogs.MaskType.Clear);
+		global::System.Collections.Generic.List<global::RenraZo.Modull.Ayar2> dataAyar = await App.Database.VerileriGetirAsync();
+		terminal_serisi = global::System.Linq.Enumerable.First(dataAyar).TerminalSeri == null ? "" : global::System.Linq.Enumerable.First(dataAyar).TerminalSeri;
+		string webservicess = global::System.Linq.Enumerable.First(dataAyar).WebService;
+		string sonevrakserino = "";
+		string soncarievrak = "";
+		double cha_vergi1 = 0;
+		double cha_vergi2 = 0;
+		double cha_vergi3 = 0;
+		double cha_vergi4 = 0;
+		string fat_uuid = "";
+		global::System.Net.Http.HttpClient client = new global::System.Net.Http.HttpClient();
+		client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+		foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+		{
+			if (global::System.Linq.Enumerable.First(await App.Database.VerileriGetirAsync()).Irsaliyemi == "false")
+			{
+				string link_evrak_plansiz_son_evraknumarası = "http://api.vendor.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=1&cins=0&evrakTip=4&evraknoSeri=" + 
+					i.EvrakSeri + 
+					"&evraknoSira=" + 
+					i.EvrakSira + 
+					"&veriTabaniYolu=" + 
+					global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+					"&databaseAdi=" + 
+					MainPage.veritabaniAdi + 
+					"&user=" + 
+					global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+					"&sifre=" + 
+					global::System.Linq.Enumerable.First(dataAyar).Sifre;
+				sonevrakserino = await client.GetStringAsync(link_evrak_plansiz_son_evraknumarası);
+			}
+			else
+			{
+				string link_evrak_plansiz_son_evraknumarası = "http://api.vendor.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=1&cins=0&evrakTip=1&evraknoSeri=" + 
+					i.EvrakSeri + 
+					"&evraknoSira=" + 
+					i.EvrakSira + 
+					"&veriTabaniYolu=" + 
+					global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+					"&databaseAdi=" + 
+					MainPage.veritabaniAdi + 
+					"&user=" + 
+					global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+					"&sifre=" + 
+					global::System.Linq.Enumerable.First(dataAyar).Sifre;
+				sonevrakserino = await client.GetStringAsync(link_evrak_plansiz_son_evraknumarası);
+				string link_son_evraknumarası_carihareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?" + 
+					"evrakTip=63" + 
+					"&evraknoSeri=" + 
+					i.EvrakSeri + 
+					"&veriTabaniYolu=" + 
+					global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+					"&databaseAdi=" + 
+					MainPage.veritabaniAdi + 
+					"&user=" + 
+					global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+					"&sifre=" + 
+					global::System.Linq.Enumerable.First(dataAyar).Sifre;
+				soncarievrak = await client.GetStringAsync(link_son_evraknumarası_carihareket);
+			}
+		}
+		sonevrakserino = sonevrakserino.Replace('"', ' ').Trim();
+		soncarievrak = soncarievrak.Replace('"', ' ').Trim();
+		var evraktip = "";
+		try
+		{
+			if (global::System.Linq.Enumerable.First(await App.Database.VerileriGetirAsync()).Irsaliyemi == "false")
+			{
+				foreach (global::RenraZo.Modull.Siparis_Model item in _veriler)
+				{
+					string vergi_kontor;
+					vergi_kontor = await new global::System.Net.Http.HttpClient { DefaultRequestHeaders = { { "User-Agent", "Mozilla" }, } }.GetStringAsync("http://api.vendor.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.StokKodu + "&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + "&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre);
+					vergi_kontor = vergi_kontor.Replace("\\", " ");
+					vergi_kontor = vergi_kontor.Replace('"', ' ').Trim();
+					if (vergi_kontor == "1")
+						cha_vergi1 += (item.Tutar * 0) / 100;
+					else if (vergi_kontor == "2")
+						cha_vergi2 += (item.Tutar * 1) / 100;
+					else if (vergi_kontor == "3")
+						cha_vergi3 += (item.Tutar * 8) / 100;
+					else if (vergi_kontor == "4")
+						cha_vergi4 += (item.Tutar * 18) / 100;
+				}
+				foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+				{
+					evraktip = "63";
+					{
+						global::System.Net.Http.HttpClient client_plans_2 = new global::System.Net.Http.HttpClient();
+						client_plans_2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+						string evrakno_carihareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?" + 
+							"evrakTip=63" + 
+							"&evraknoSeri=" + 
+							i.EvrakSeri + 
+							"&veriTabaniYolu=" + 
+							global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+							"&databaseAdi=" + 
+							MainPage.veritabaniAdi + 
+							"&user=" + 
+							global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+							"&sifre=" + 
+							global::System.Linq.Enumerable.First(dataAyar).Sifre;
+						string evrakno_carihareket_2 = await client_plans_2.GetStringAsync(evrakno_carihareket);
+						int evrakno_carihareket_3 = global::System.Convert.ToInt32(evrakno_carihareket_2.ToString().Replace('"', ' '));
+						string cari_hareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + 
+							global::System.Linq.Enumerable.First(dataAyar).CariKodu + 
+							"&Tarih=" + 
+							i.Tarih.ToString() + 
+							"&Evraktip=" + 
+							evraktip + 
+							"&Meblag=" + 
+							Entry_Ara_Toplam.Text + 
+							"&DovizKur=1" + 
+							"&Aciklama=" + 
+							"&EvrakNoSeri=" + 
+							i.EvrakSeri + 
+							"&EvrakNoSira=" + 
+							evrakno_carihareket_3.ToString() + 
+							"&CariCinsi=6" + 
+							"&CariTip=0" + 
+							"&BelgeTarihi=" + 
+							i.Tarih + 
+							"&ChaDCins=0" + 
+							"&ChaKarsiDCinsi=0" + 
+							"&Cha_Vergi1=" + 
+							cha_vergi1.ToString() + 
+							"&Cha_Vergi2=" + 
+							cha_vergi2.ToString() + 
+							"&Cha_Vergi3=" + 
+							cha_vergi3.ToString() + 
+							"&Cha_Vergi4=" + 
+							cha_vergi4.ToString() + 
+							"&NormalIade=0" + 
+							"&HareketGuid=" + 
+							"&veriTabaniYolu=" + 
+							global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+							"&databaseAdi=" + 
+							MainPage.veritabaniAdi + 
+							"&user=" + 
+							global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+							"&sifre=" + 
+							global::System.Linq.Enumerable.First(dataAyar).Sifre;
+						fat_uuid = await client.GetStringAsync(cari_hareket);
+					}
+					break;
+				}
+			}
+			else
+			{
+				foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+				{
+					string link_ırsaliyecheader_kaydet = "http://api.vendor.example/api/DoraFonksiyon/EIrsaliyeDetayEkle/?" + 
+						"&evrakTip=1" + 
+						"&evrakNoSeri=" + 
+						i.EvrakSeri + 
+						"&evrakNoSira=" + 
+						sonevrakserino + 
+						"&veriTabaniYolu=" + 
+						global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+						"&databaseAdi=" + 
+						MainPage.veritabaniAdi + 
+						"&user=" + 
+						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+						"&sifre=" + 
+						global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					string header = await client.GetStringAsync(link_ırsaliyecheader_kaydet);
+					break;
+				}
+			}
+			foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+			{
+				evraktip = i.EvrakSira.ToString();
+				foreach (global::RenraZo.Modull.Siparis_Model item in _veriler)
+				{
+					string depono = global::System.Linq.Enumerable.FirstOrDefault(dataAyar).depoID.ToString() == null ? "" : global::System.Linq.Enumerable.FirstOrDefault(dataAyar).depoID.ToString();
+					string link_evrak_irsaliyeli_detay_kaydet;
+					string plans_kontrol = "";
+					link_evrak_irsaliyeli_detay_kaydet = "http://api.vendor.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0" + 
+					"&Tarih=" + i.Tarih.ToString() + 
+					"&DBCno=0" + 
+					"&StokKod=" + item.StokKodu + 
+					"&Evraktip=" + 
+					(global::System.Linq.Enumerable.First(dataAyar).Irsaliyemi == "true" ? 1 : 4) + 
+					"&Miktar=" + item.Miktar.ToString() + 
+					"&NormalIade=0" + 
+					"&EvrakNoSeri=" + i.EvrakSeri + 
+					"&EvrakNoSira=" + sonevrakserino + 
+					"&Cins=0" + 
+					"&Tip=1" + 
+					"&CariKodu=" + global::System.Linq.Enumerable.First(dataAyar).CariKodu + 
+					"&BelgeNo=" + i.BelgeNo + 
+					"&OdemeOP=" + i.OdemePlani + 
+					"&DepoNo=" + depono + 
+					"&SrmMerkezi=" + i.SorumluMerkezi + 
+					"&GirisDepoId=" + depono + 
+					"&CikisDepoId=" + depono + 
+					"&Tutar=" + item.Tutar.ToString() + 
+					"&siparistipi=plansiz" + 
+					"&HareketGuid=" + plans_kontrol + 
+					"&sth_evraknoSira=" + evraktip + 
+					"&fat_uuid=" + fat_uuid + 
+					"&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+					"&databaseAdi=" + MainPage.veritabaniAdi + 
+					"&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+					"&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					plans_kontrol = await client.GetStringAsync(link_evrak_irsaliyeli_detay_kaydet);
+				}
+				try
+				{
+					global::System.Net.Http.HttpClient client2 = new global::System.Net.Http.HttpClient();
+					client2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+					string aciklama1 = "";
+					string aciklama2 = "";
+					string aciklama3 = "";
+					aciklama1 = EntryAciklama1.Text == null ? "" : EntryAciklama1.Text;
+					aciklama2 = EntryAciklama2.Text == null ? "" : EntryAciklama2.Text;
+					aciklama3 = EntryAciklama3.Text == null ? "" : EntryAciklama3.Text;
+					string acklm_link = "http://api.vendor.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + i.EvrakSeri + "&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + "&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					string acklm_link2 = await client2.GetStringAsync(acklm_link);
+					string aciklama_kaydet = "http://api.vendor.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?" + 
+					"evraktip=" + (global::System.Linq.Enumerable.First(dataAyar).Irsaliyemi == "true" ? 1 : 4) + 
+					"&evrakseri=" + i.EvrakSeri + 
+					"&evraksira=" + acklm_link2 + 
+					"&acik1=" + aciklama1 + 
+					"&acik2=" + aciklama2 + 
+					"&acik3=" + aciklama3 + 
+					"&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+					"&databaseAdi=" + MainPage.veritabaniAdi + 
+					"&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+					"&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					string aciklama_kaydet2 = await client2.GetStringAsync(aciklama_kaydet);
+				}
+				catch
+				{
+					break;
+				}
+				break;
+			}
+		}
+		catch (global::System.Exception exc)
+		{
+			BtnOnay.IsEnabled = true;
+			global::Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+			await DisplayAlert("Uyarı", exc.Message, "TAMAM");
+			return;
+		}
+		await DisplayAlert("Uyarı", "Kaydedildi", "TAMAM");
+		_veriler.Clear();
+		PlansizSatis2.stok_bilgileri.Clear();
+		PlansizSatis2.toplamvergi = new global::System.Nullable<global::System.Decimal>(default(global::System.Decimal));
+		PlansizSatis2.liste_satir_vergi = new global::System.Nullable<global::System.Decimal>(default(global::System.Decimal));
+		VeritabaniTemizle();
+		BtnOnay.IsEnabled = true;
+		global::Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+		await Navigation.PopToRootAsync();
+	}
+	private void Hesaplama_Plansiz()
+	{
+		global::System.Nullable<decimal> araToplam = new global::System.Nullable<global::System.Decimal>(default(global::System.Decimal));
+		foreach (global::RenraZo.Modull.Siparis_Model item in PlansizSatis2.stok_bilgileri)
+		{
+			string total = item.StokAdi;
+			araToplam = araToplam + new global::System.Nullable<global::System.Decimal>(global::System.Decimal.Parse(item.listedeki_satir_sayisi_toplam_tutar));
+		}
+		Entry_Ara_Toplam.Text = string.Format("{0:N}", araToplam);
+		Entry_KDV.Text = string.Format("{0:N}", PlansizSatis2.toplamvergi);
+		Entry_Genel_Toplam.Text = string.Format("{0:N}", (araToplam + PlansizSatis2.toplamvergi));
+		gnlToplam = (araToplam + PlansizSatis2.toplamvergi);
+	}
+	public async global::System.Threading.Tasks.Task BackButtonPressed()
+	{
+		if (await DisplayAlert("UYARI", "Çıkış Yapmak İstiyor musunuz!", "EVET", "HAYIR"))
+		{
+			_veriler.Clear();
+			VeritabaniTemizle();
+			await Navigation.PopToRootAsync();
+		}
+	}
+	private async void VeritabaniTemizle()
+	{
+		global::System.Collections.Generic.List<global::RenraZo.Modull.Ayar2> dataAyar = await App.Database.VerileriGetirAsync();
+		global::RenraZo.Modull.Ayar2 veri = await App.Database.IDileGetirAsync(global::System.Linq.Enumerable.First(dataAyar).ID);
+		veri.CariAdi = "";
+		veri.CariKodu = "";
+		veri.CariBakiye = "";
+		veri.CariTelefon = "";
+		veri.StokAdi = "";
+		veri.StokKodu = "";
+		veri.Birim = "";
+		veri.BirimFiyati = "";
+		veri.SorM_Adi = "";
+		veri.SorM_Kodu = "";
+		veri.Personel_Adi = "";
+		veri.Personel_Kodu = "";
+		veri.Barkodu = "";
+		veri.Vergi = 0;
+		veri.depoID = 1;
+		veri.depoAdi = "";
+		veri.Irsaliyemi = "";
+		await App.Database.KaydetAsync(veri);
+	}
+	private void Entry_Iskonto_TextChanged(object sender, global::Xamarin.Forms.TextChangedEventArgs e)
+	{
+		try
+		{
+			if (Entry_Iskonto.Text != "0" && Entry_Iskonto.Text != "")
+			{
+				decimal iskonto = global::System.Convert.ToDecimal(Entry_Iskonto.Text) / 100;
+				decimal _toplam = (global::System.Decimal.Parse(Entry_Ara_Toplam.Text) + global::System.Decimal.Parse(Entry_KDV.Text)) * iskonto;
+				Entry_Genel_Toplam.Text = string.Format("{0:N}", (gnlToplam - _toplam));
+			}
+			else
+			{
+				Entry_Genel_Toplam.Text = string.Format("{0:N}", gnlToplam);
+			}
+		}
+		catch
+		{
+		}
+	}
+}
+}

@@ -1,0 +1,504 @@
+using System;
+using System.Net.Http.Headers;
+using System.Net.NetworkInformation;
+using System.Threading.Tasks;
+using Xamarin.Forms;
+using System.Collections;
+using System.Net.Http;
+using System.Linq;
+using System.Collections.Generic;
+using Xamarin.Forms.Xaml;
+using Newtonsoft.Json;
+using RenraZo.QRServis;
+using RenraZo.Depolar;
+using RenraZo.Modull;
+using RenraZo.Ortak;
+using Acr.UserDialogs;
+using RenraZo.StokEkleme;
+using RenraZo.Sayim.SayimFis;
+using Rg.Plugins.Popup.Extensions;
+using System.Diagnostics;
+using RenraZo.Sayim.SayimaDevam;
+
+namespace RenraZo.Sayim.Sayim
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class StokSayim : ContentPage
+    {
+        bool guncelle;
+        
+        int _yeniSatirNo;
+        public static int yeniEvrakSiraNo = 0;
+        public static bool ilkKayitMi = true;
+        int satirNo;
+        List<Urunler> datagrideEkle = new List<Urunler>();
+        public ArrayList urunler_bilgisi = new ArrayList();
+        public string sayfa_adi = "";
+        public string gelen_sayfa_adi = "";
+        public static string text_arama="";
+        public string tarihh="";
+        public string SecilenID = "";
+        public string sayimsonuclariGuid = "";
+        public string guidd = "";
+        Urunler ekle_sayim = new Urunler();
+
+        public StokSayim()
+        {
+            InitializeComponent();
+            VeritabaniTemizle();
+            EntryBarkod.Focus();
+            EntryBarkod.Text = "";
+            EntryMiktar.Text = "";
+            EntryStokAdi.Text = "";
+            LblBirim.Text = "";
+            Liste_urunekle.ItemsSource = null;
+            urunler_bilgisi.Clear();
+            ilkKayitMi = true;
+
+            EntryEvrakSiraNo.Text = "001";
+
+            Btndepo.Clicked += Btndepo_Clicked;
+            BtnKaydet.Clicked += BtnKaydet_Clicked;
+            BtnEkle.Clicked += BtnEkle_Clicked;
+            BtnListe.Clicked += BtnListe_Clicked;
+            BtnTemizle.Clicked += BtnTemizle_Clicked;
+        }
+
+        async void Kontrol()
+        {
+            var liste = await App.Database.VerileriGetirAsync();
+            HttpClient httpClient12 = new HttpClient();
+            httpClient12.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            var sorgula12 = "http://mobile-api.example/api/DoraFonksiyon/YetkiKisimVeritabani2/?kul_adi=" + liste.First().login_kul_adi 
+                + "&kul_sifre=" + Sifrele.DBTencrypt(liste.First().login_sifre)+"" + "&veriTabaniYolu="+ Sifrele.DBTencrypt("203.0.113.10") + 
+                "&databaseAdi=panel_db" + "&user=panel_user" + 
+                "&sifre=" + Sifrele.DBTencrypt("<WEB_SERVICE_PASSWORD>") + "";
+            var icerikk12 = await httpClient12.GetStringAsync(sorgula12);
+            var Sor12 = JsonConvert.DeserializeObject<List<YonetimPanel>>(icerikk12);
+            foreach (var item in Sor12)
+            {
+                if (item.OnlineKod != liste.First().OnlineKod)
+                {
+                    await DisplayAlert("UYARI", "Bu hesabınıza başka bir cihaz tarafından giriş yapıldı! Uygulamadan Çıkılacak...", "TAMAM");
+                    Process.GetCurrentProcess().Kill();
+                }
+            }
+        }
+        protected override async void OnAppearing()
+        {
+            base.OnAppearing();
+            Kontrol();
+            EntryBarkod.Focus();
+            var liste = await App.Database.VerileriGetirAsync();
+            EntryEvrakSiraNo.Text = liste.First().TerminalSeri?? "";
+            Tarih1();
+            if (SayimaDevam.SayimaDevam.urunler != null && SayimaDevam.SayimaDevam.urunler.Count != 0)
+            {
+                doldur();
+            }
+            try
+            {
+                EntryBarkod.Text = liste.First().StokKodu;
+                EntryDepo.Text = liste.First().depoAdi;
+                stok_list();
+                
+            }
+            catch
+            {
+
+            }
+            
+        }
+        void doldur()
+        {
+
+            Liste_urunekle.ItemsSource = null;
+            EntryDepo.Text = SayimaDevam.SayimaDevam.depo_ad??"";
+            urunler_bilgisi = SayimaDevam.SayimaDevam.urunler;
+            Liste_urunekle.ItemsSource = SayimaDevam.SayimaDevam.urunler;
+
+          
+
+
+        }
+        void BtnTemizle_Clicked(object sender, EventArgs e)
+        {
+            EntryBarkod.Text = "";
+            EntryMiktar.Text = "";
+            EntryStokAdi.Text = "";
+            LblBirim.Text = "";
+            VeritabaniTemizle();
+        }
+        void BtnListe_Clicked(object sender, EventArgs e)
+        {
+            Navigation.PushAsync(new Stoklar(EntryBarkod.Text));
+        }
+        void PckrStokSay_DateSelected(object sender, DateChangedEventArgs e)
+        {
+            var xxx = e.NewDate.ToString().Replace(".", "-");
+            var yyy = xxx.Substring(0, xxx.Length - 9);
+            string[] zzz = yyy.Split('-');
+            tarihh = zzz[2] + "-" + zzz[1] + "-" + zzz[0];
+        }
+        void BtnEkle_Clicked(object sender, EventArgs e)
+        {
+            BtnEkle.IsEnabled = false;
+            
+            if (EntryDepo.Text == "Depo Seçiniz" || EntryDepo.Text == null)
+            {
+                DisplayAlert("UYARI", "Depo Seçiniz", "OK");
+                BtnEkle.IsEnabled = true;
+                return;
+                
+            }
+            if (EntryMiktar.Text == "" || EntryMiktar.Text == null)
+            {
+                DisplayAlert("UYARI", "Miktar giriniz", "OK");
+                BtnEkle.IsEnabled = true;
+                return;
+
+            }
+            UrunEkle();
+          
+            BtnEkle.IsEnabled = true;
+            EntryBarkod.Focus();
+
+        }
+
+        async void BtnKaydet_Clicked(object sender, EventArgs e)
+        {
+            BtnKaydet.IsEnabled = false;
+            try
+            {
+                if (urunler_bilgisi.Count == 0)
+                {
+                    await DisplayAlert("UYARI", "Ürün Ekleyiniz!", "OK");
+                    BtnKaydet.IsEnabled = true;
+                    return;
+                }
+
+                Liste_urunekle.ItemsSource = null;
+                urunler_bilgisi.Clear();
+                ilkKayitMi = true;
+                await DisplayAlert("UYARI", "Kaydedildi", "OK");
+                EntryBarkod.Focus();
+                BtnKaydet.IsEnabled = true;
+            }
+            catch (Exception es)
+            {
+                BtnKaydet.IsEnabled = true;
+                await DisplayAlert("UYARI", es.Message, "OK");
+            }
+        }
+        
+        public async void Stok_Sorgulama(string gelen)
+        {
+            UserDialogs.Instance.ShowLoading("Stok Bilgisi Getiriliyor...",MaskType.Gradient);
+            var liste = await App.Database.VerileriGetirAsync();
+            string webser = liste.First().WebService;
+            try
+            {
+                HttpClient httpClien = new HttpClient();
+                httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var sorgula = "http://mobile-api.example/api/DoraFonksiyon/Getir/?code=" + gelen + "&veriTabaniYolu=" + 
+                    liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                var icerikk = await httpClien.GetStringAsync(sorgula);
+                var Sor = JsonConvert.DeserializeObject<VeriModel>(icerikk);
+                if (Sor != null)
+                {
+                    EntryBarkod.Text = Sor.STOKBARKODNO;
+                    EntryStokAdi.Text = Sor.STOKISMI;
+                    LblBirim.Text = Sor.STOKBIRIM1AD;
+                    UserDialogs.Instance.HideLoading();
+                }
+                else
+                {
+                    EntryBarkod.Text = gelen;
+                    UserDialogs.Instance.HideLoading();
+                    await StokEklemeKisim();
+                }
+            }
+            catch (Exception ex)
+            {
+                EntryBarkod.Text = gelen;
+                UserDialogs.Instance.HideLoading();
+                await StokEklemeKisim();
+            }
+        }
+        public async Task StokEklemeKisim()
+        {
+            if (await DisplayAlert("UYARI", "Stok Bulunamadı!Yeni Stok Eklemek İstiyor musunuz!", "EVET", "HAYIR"))
+            {
+                await Navigation.PushAsync(new StokEkle1(EntryBarkod.Text));
+            }
+        }
+        async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
+        {
+            try
+            {
+                VeritabaniTemizle();
+                EntryBarkod.Text = "";
+                EntryMiktar.Text = "";
+                EntryStokAdi.Text = "";
+                LblBirim.Text = "";
+                var liste = await App.Database.VerileriGetirAsync();
+                var gelenBarkod = await DependencyService.Get<IQrScanningService>().ScanAsync();
+
+                if (gelenBarkod != null)
+                {
+                    Stok_Sorgulama(gelenBarkod);
+                }
+            }
+            catch (Exception ex)
+            {
+               await DisplayAlert("Barkod", "Okunmadı", "TAMAM");
+            }
+        }
+        async void stok_list()
+        {
+            try
+            {
+                var liste = await App.Database.VerileriGetirAsync();
+                if (EntryBarkod.Text != "" && EntryBarkod.Text != null)
+                {
+                    HttpClient httpClien = new HttpClient();
+                    httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    var sorgula = "http://mobile-api.example/api/DoraFonksiyon/DoraSayimStokListesi/?code=" + EntryBarkod.Text + "&veriTabaniYolu=" 
+                        + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                    var icerikk = await httpClien.GetStringAsync(sorgula);
+                    var Sor = JsonConvert.DeserializeObject<SprModell>(icerikk);
+                    EntryStokAdi.Text = Sor.ISIM;
+                    LblBirim.Text = Sor.BIRIMAD;
+                }
+            }
+            catch (Exception dk)
+            {
+                await DisplayAlert("UYARI", "Ürün Bulunamadı", "TAMAM");
+                EntryBarkod.Focus();
+            }
+        }
+        async void Liste_urunekle_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+           var sec2020 = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme","Sil");
+            if (sec2020 == "Sil")
+            {
+
+                try
+                {
+                    var liste2 = await App.Database.VerileriGetirAsync();
+                    var position = Liste_urunekle.TemplatedItems.GetGlobalIndexOfItem(e.Item);
+                    HttpClient httpClien = new HttpClient();
+                    httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    var sorgula = "http://mobile-api.example/api/DoraFonksiyon/SayimSatirSil/?guid=" + sayimsonuclariGuid.Replace('"', ' ').Trim() +
+                        "&veriTabaniYolu=" + liste2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste2.First().KullanicAdi + "&sifre=" + liste2.First().Sifre + "";
+                    var icerikk = await httpClien.GetStringAsync(sorgula);
+                    urunler_bilgisi.RemoveAt(position);
+                    Liste_urunekle.ItemsSource = null;
+                    Liste_urunekle.ItemsSource = urunler_bilgisi;
+                }
+                catch
+                {
+
+                }
+            }
+        }
+        async void EntryBarkod_Completed(object sender, EventArgs e)
+        {
+            try
+            {
+                stok_list();
+            }
+            catch (Exception dk)
+            {
+                await DisplayAlert("UYARI", "Ürün Bulunamadı", "TAMAM");
+            }
+        }
+        void Btndepo_Clicked(object sender, EventArgs e)
+        {
+            Navigation.PushAsync(new Depos());
+        }
+        async void UrunEkle()
+        {
+            BtnEkle.IsEnabled = false;
+            try
+            {
+                UserDialogs.Instance.ShowLoading("Ekleniyor...", MaskType.Gradient);
+                Liste_urunekle.ItemsSource = null;
+                if (EntryBarkod.Text != "")
+                {
+                    var liste = await App.Database.VerileriGetirAsync();
+                    int? depo_numarasi = 1;
+                    string webser = liste.First().WebService;
+                    depo_numarasi = liste.First().depoID;
+                    try
+                    {
+                        _yeniSatirNo += 1;
+                        if (EntryMiktar.Text == "")
+                        {
+                            await DisplayAlert("UYARI", "Lütfen Miktar Giriniz", "TAMAM");
+                            return;
+                        }
+
+                        HttpClient httpClien2 = new HttpClient();
+                        httpClien2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                        var sorgula2 = "http://mobile-api.example/api/DoraFonksiyon/DoraSayimStokListesi/?code=" + EntryBarkod.Text + "&veriTabaniYolu=" + 
+                            liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                        var icerikk2 = await httpClien2.GetStringAsync(sorgula2);
+                        var depo_adlari = JsonConvert.DeserializeObject<SprModell>(icerikk2);
+                        Urunler ekleUrun = new Urunler();
+                        if (depo_adlari != null)
+                        {
+                            
+                            EntryStokAdi.Text = depo_adlari.ISIM;
+
+                            double stokmiktar = Convert.ToDouble(EntryMiktar.Text);
+
+                            var sorgula2019 = "http://mobile-api.example/api/DoraFonksiyon/BarBirim/?code=" + EntryBarkod.Text + "&veriTabaniYolu=" + 
+                                liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                            var icerikk2019 = await httpClien2.GetStringAsync(sorgula2019);
+                            var birim2019 = JsonConvert.DeserializeObject<string>(icerikk2019);
+
+                            int birimpntr = Convert.ToByte(birim2019);
+                            if (birimpntr == 1)
+                            {
+                                double katsayi1 = depo_adlari.BIRIM1;
+                                stokmiktar = stokmiktar * katsayi1;
+                            }
+                            else if (birimpntr == 2)
+                            {
+                                double katsayi1 = depo_adlari.BIRIM2;
+                                stokmiktar = stokmiktar * katsayi1 * -1;
+                            }
+                            else if (birimpntr == 3)
+                            {
+                                double katsayi1 = depo_adlari.BIRIM3;
+                                stokmiktar = stokmiktar * katsayi1 * -1;
+                            }
+                            else if (birimpntr == 4)
+                            {
+                                double katsayi1 = depo_adlari.BIRIM4;
+                                stokmiktar = stokmiktar * katsayi1 * -1;
+                            }
+                            if (ilkKayitMi == true)
+                            {
+                                var sorgula20 = "http://mobile-api.example/api/DoraFonksiyon/SonEvrakNoGetir/?veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                                var icerikk20 = await httpClien2.GetStringAsync(sorgula20);
+                                var sonEvrakNo = JsonConvert.DeserializeObject<string>(icerikk20);
+                                var yeniEvrakNo = int.Parse(sonEvrakNo) + 1;
+                                yeniEvrakSiraNo = yeniEvrakNo;
+                                ilkKayitMi = false;
+                            }
+                                string webadresi;
+                            guidd = sayimsonuclariGuid.Replace('"', ' ');
+                            guidd = guidd.Trim();
+                            
+                                webadresi = "http://mobile-api.example/api/DoraFonksiyon/UrunEkle/?&Barkod=" + EntryBarkod.Text + "&Birim=" + birimpntr + "&DepoAdi=" + EntryDepo.Text + "&EvrakSeriNo=" + EntryEvrakSiraNo.Text.Trim() + "&Miktar=" + stokmiktar + "&Tarih=" + tarihh + "&UrunAdi=" + EntryStokAdi.Text.Trim() + "&ID=" + depo_numarasi + "&EvrakSiraNo=" + yeniEvrakSiraNo + "&SayimGuid=" + guidd +"&BedenNo=&RenkNo=&RafKodu=&KoridorKodu=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                            
+                            var sorgula1 = webadresi;
+                            var icerikk1 = await httpClien2.GetStringAsync(sorgula1);
+                            sayimsonuclariGuid = icerikk1;                            
+                            ekleUrun.UrunAdi = EntryStokAdi.Text;
+                            ekleUrun.Barkod = EntryBarkod.Text;
+                            ekleUrun.Miktar = stokmiktar;
+                            ekleUrun.Birim = depo_adlari.BIRIMAD;
+                            ekleUrun.VtSymId = sayimsonuclariGuid;
+                            if (datagrideEkle.FirstOrDefault() != null)
+                            {
+                                ekleUrun.ID = datagrideEkle.OrderByDescending(x => x.ID).FirstOrDefault().ID + 1;
+                            }
+                            else
+                            {
+                                ekleUrun.ID = 1;
+                            }
+                            
+                            urunler_bilgisi.Add(ekleUrun);
+                            var veri = new ArrayList();
+                            for (int i = urunler_bilgisi.Count - 1; i >= 0; i--)
+                            {
+                                veri.Add(urunler_bilgisi[i]);
+                            }
+                            Liste_urunekle.ItemsSource = veri;
+                            EntryMiktar.Text = "";
+                            EntryBarkod.Text = "";
+                            EntryStokAdi.Text = "";
+                            LblBirim.Text = "";
+                        }
+                        else
+                        {
+                            await DisplayAlert("UYARI", "Barkod Kaydı Bulunamadı! Farklı Bir Barkod Giriniz.", "TAMAM");
+                        }
+                        
+                        BtnEkle.IsEnabled = true;
+                        UserDialogs.Instance.HideLoading();
+                    }
+                    catch (Exception dk)
+                    {
+                        BtnEkle.IsEnabled = true;
+                        await DisplayAlert("UYARI", "Servera Ulaşamadı!Lütfen Tekrar Ekleyin", "TAMAM");
+                        UserDialogs.Instance.HideLoading();
+                    }
+                }
+                else
+                {
+                    await DisplayAlert("UYARI", "Barkod No Giriniz!", "TAMAM");
+                }
+                UserDialogs.Instance.HideLoading();
+            }
+            catch (Exception ert)
+            {
+                await DisplayAlert("UYARI", "Servera Ulaşamadı!Lütfen Ekleyin", "TAMAM");
+                UserDialogs.Instance.HideLoading();
+            }
+            
+            
+        }
+        void Tarih1()
+        {
+            DateTime dt = DateTime.Now.AddDays(200);
+            PckrStokSay.MinimumDate = Convert.ToDateTime("2017-01-01");
+            PckrStokSay.MaximumDate = Convert.ToDateTime(dt);
+            PckrStokSay.Date = DateTime.Now;
+            PckrStokSay.Format = "dd/MM/yyyy";
+            string vvv = DateTime.Now.ToShortDateString().ToString().Split(' ')[0] ;
+            string ttt = "";
+            if (vvv.Contains("/"))
+                {
+                ttt = vvv.ToString().Replace("/", "-");
+                string[] zzz1 = ttt.Split('-');
+                tarihh = "17-09-2019";
+
+            }
+            else
+            {
+                ttt = vvv.ToString().Replace(".", "-");
+                string[] zzz = ttt.Split('-');
+                tarihh = zzz[2] + "-" + zzz[1] + "-" + zzz[0];
+            }
+            
+           
+            
+        }
+
+        async void SonsatirNo()
+        {
+            var liste = await App.Database.VerileriGetirAsync();
+            HttpClient httpClien = new HttpClient();
+            httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            var sorgula = "http://mobile-api.example/api/DoraFonksiyon/SonEvrakNoGetir/?veriTabaniYolu=" +liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+            var icerikk = await httpClien.GetStringAsync(sorgula);
+            
+        }
+        async void VeritabaniTemizle()
+        {
+            var liste = await App.Database.VerileriGetirAsync();
+            Ayar2 users = await App.Database.IDileGetirAsync(liste.First().ID);
+            users.StokAdi = "";
+            users.StokKodu = "";
+            users.Birim = "";
+            users.BirimFiyati = "";
+            users.Barkodu = "";
+            users.Vergi = 0;
+            await App.Database.KaydetAsync(users);
+        }
+    }
+}

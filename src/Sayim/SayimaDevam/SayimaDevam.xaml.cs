@@ -1,0 +1,280 @@
+using System;
+using System.Collections;
+using RenraZo.Depolar;
+using RenraZo.Modull;
+using RenraZo.Sayim.Sayim;
+using Rg.Plugins.Popup.Extensions;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Net.Http;
+using Newtonsoft.Json;
+
+namespace RenraZo.Sayim.SayimaDevam
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class SayimaDevam : ContentPage
+    {
+        List<Urunler> datagrideEkle = new List<Urunler>();
+        
+        public string sayfa_adi = "";
+        public string gelen_sayfa_adi = "";
+        public string SecilenID = "";
+        public string sayimsonuclariGuid = "";
+
+        public string tarihbaslangic = "";
+        public string tarihbitis = "";
+        public SayimaDevam()
+        {
+            InitializeComponent();
+            BtnDepoDevam.Clicked += BtnDepoDevam_Clicked;
+            BtnYenileDevam.Clicked += BtnYenileDevam_Clicked;
+        }
+       
+        private async void Kontrol()
+        {
+            var ayar = await App.Database.VerileriGetirAsync();
+
+            HttpClient monitor = new HttpClient();
+            monitor.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            string IdAdress = "http://mobil.example/api/DoraFonksiyon/YetkiKisimVeritabani2/?kul_adi="+ayar.First().login_kul_adi+"&kul_sifre="+Sifrele.DBTencrypt(ayar.First().login_sifre)+ "&veriTabaniYolu=" + Sifrele.DBTencrypt("203.0.113.10") + "&databaseAdi=sample_patrondb&user=sample_user&sifre=" + Sifrele.DBTencrypt("DB_PASSWORD_PLACEHOLDER");
+            var gelenMonitor = await monitor.GetStringAsync(IdAdress);
+            List<YonetimPanel> onlinekod = JsonConvert.DeserializeObject<List<YonetimPanel>>(gelenMonitor.ToString());
+
+            foreach (YonetimPanel liste in onlinekod)
+            {
+                if (liste.OnlineKod != ayar.First().OnlineKod)
+                {
+                    await DisplayAlert("UYARI", "Bu hesabınıza başka bir cihaz tarafından giriş yapıldı! Uygulamadan Çıkılacak...", "TAMAM");
+                    var process = System.Diagnostics.Process.GetCurrentProcess();
+                    process.Kill();
+                }
+            }
+
+        }
+        protected async override void OnAppearing()
+        {
+            base.OnAppearing();
+
+            Kontrol();
+            TarihDevamBaslangic();
+            TarihDevamBitis();
+            
+            urunler.Clear();
+            SayimaDevamListeYenile.ItemsSource = null;
+            var e = await App.Database.VerileriGetirAsync();
+            EntryDepoDevam.Text = e.First().depoAdi;
+        }
+        private async void BtnYenileDevam_Clicked(object sender, EventArgs e)
+        {
+            var ayar = await App.Database.VerileriGetirAsync();
+            var webresource = ayar.First().WebService;
+            if (EntryDepoDevam.Text == "" || EntryDepoDevam.Text == null)
+            {
+                await DisplayAlert("UYARI", "Depo Seçiniz!", "Tamam");
+                return;
+            }
+            else
+            {
+                try
+                {
+                    SayimaDevamListeYenile.ItemsSource = null;
+                    HttpClient monitor = new HttpClient();
+                    monitor.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    string IdAdress = "http://mobil.example/api/DoraFonksiyon/UrunListesi/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                    var gelenMonitor = await monitor.GetStringAsync(IdAdress);
+                    List<VeriModel> onlinekod = JsonConvert.DeserializeObject<List<VeriModel>>(gelenMonitor.ToString());
+                    foreach (VeriModel item in onlinekod)
+                    {
+                        item.Tarihi = item.Tarihi.Split('T')[0];
+                    }
+
+                    List<VeriModel> listedeki = onlinekod.Where(gelen => (gelen.DepoAdi == EntryDepoDevam.Text) && (TarihKontrolBuyuk(gelen.Tarihi, tarihbaslangic))
+                    && (TarihKontrolBuyuk(tarihbitis, gelen.Tarihi))).ToList().GroupBy(gelen => new { gelen.Tarihi, gelen.DepoAdi, gelen.EvrakSiraNo, gelen.EvrakSeriNo })
+                .Select(tablo => new VeriModel
+                {
+                    Tarihi = tablo.Key.Tarihi,
+                    DepoAd = tablo.Key.DepoAdi,
+                    EvrakSiraNo = tablo.Key.EvrakSiraNo,
+                    EvrakSeriNo = tablo.Key.EvrakSeriNo.ToString().Split('-')[0],
+                })
+                .Distinct()
+                .OrderBy(x => x.EvrakSiraNo)
+                .ToList();
+
+                    SayimaDevamListeYenile.ItemsSource = listedeki;
+                }
+                catch (Exception err)
+                {
+                    await DisplayAlert("UYARI", err.Message, "Tamam");
+                }
+            }
+        }
+
+        //Depoyu seçiyoruz
+        public static ArrayList urunler = new ArrayList();
+        public static string depo_ad = "";
+
+        private  void BtnDepoDevam_Clicked(object sender, EventArgs e)
+        {
+            this.Navigation.PushAsync(new Depos());
+        }
+        private async void SayimaDevamListeYenile_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+            var ayar = await App.Database.VerileriGetirAsync();
+            var webresource = ayar.First().WebService;
+            VeriModel urun = e.Item as VeriModel;
+            depo_ad = urun.DepoAd;
+            var evrak_no = urun.EvrakSiraNo.ToString();
+            HttpClient monitor = new HttpClient();
+            monitor.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+
+
+            string IdAdress = "http://mobil.example/api/DoraFonksiyon/UrunGetirID/?evrakno=" + evrak_no + "&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+            var gelenMonitor = await monitor.GetStringAsync(IdAdress);
+            List<Urunler> onlinekod = JsonConvert.DeserializeObject<List<Urunler>>(gelenMonitor.ToString());
+            foreach (Urunler liste in onlinekod)
+            {
+                var urun2 = new Urunler();
+                urun2.UrunAdi = liste.ISIM;
+                urun2.Barkod = liste.Barkod;
+                urun2.Miktar = Convert.ToDouble(liste.Miktar);
+                urunler.Add(urun2);
+                StokSayim.ilkKayitMi = false;
+                StokSayim.yeniEvrakSiraNo = Convert.ToInt32(evrak_no);
+            }
+            VeritabaniTemizle();
+            (this.Parent as TabbedPage).CurrentPage = (this.Parent as TabbedPage).Children[0];
+        }
+
+        private void TarihDevamBaslangic()
+        {
+            DateTime ekle = DateTime.Now.AddDays(200);
+
+
+            PckrIlkDevam.MinimumDate = Convert.ToDateTime("2017-01-01");
+            PckrIlkDevam.MaximumDate = Convert.ToDateTime(ekle);
+
+
+            PckrIlkDevam.Date = DateTime.Now;
+            PckrIlkDevam.Format = "dd/MM/yyyy";
+            var date_as_string = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string bilgi = "";
+            if (date_as_string.Contains("/"))
+            {
+                bilgi = date_as_string.ToString().Replace("/", "-");
+                var tarih = bilgi.Split('-');
+                tarihbaslangic = "17-06-2019";
+                return;
+            }
+            else
+            {
+                bilgi = date_as_string.ToString().Replace(".", "-");
+                var tarih = bilgi.Split('-');
+                tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2]; ;
+                return;
+            }
+
+        }
+        private void TarihDevamBitis()
+        {
+            DateTime ekle = DateTime.Now.AddDays(200);
+
+
+            PckrSonDevam.MinimumDate = Convert.ToDateTime("2017-01-01");
+            PckrSonDevam.MaximumDate = Convert.ToDateTime(ekle);
+
+
+            PckrSonDevam.Date = DateTime.Now;
+            PckrSonDevam.Format = "dd/MM/yyyy";
+            var date_as_string = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string bilgi = "";
+            if (date_as_string.Contains("/"))
+            {
+                bilgi = date_as_string.ToString().Replace("/", "-");
+                var tarih = bilgi.Split('-');
+                tarihbitis = "17-06-2019";
+                return;
+            }
+            else
+            {
+                bilgi = date_as_string.ToString().Replace(".", "-");
+                var tarih = bilgi.Split('-');
+                tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2]; ;
+                return;
+            }
+        }
+
+        private void PckrSonDevam_DateSelected(object sender, DateChangedEventArgs e)
+        {
+            var tarih = e.NewDate.ToString().ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
+            tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
+        }
+
+        private void PckrIlkDevam_DateSelected(object sender, DateChangedEventArgs e)
+        {
+            var tarih = e.NewDate.ToString().ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
+            tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
+        }
+
+        private async void VeritabaniTemizle()
+        {
+            var ayar = await App.Database.VerileriGetirAsync();
+
+            Ayar2 ayar2 = await App.Database.IDileGetirAsync(ayar.First().ID);
+            ayar2.CariAdi = "";
+            ayar2.CariKodu = "";
+            ayar2.CariBakiye = "";
+            ayar2.CariTelefon = "";
+
+            ayar2.StokAdi = "";
+            ayar2.StokKodu = "";
+            ayar2.Birim = "";
+            ayar2.BirimFiyati = "";
+            ayar2.SorM_Adi = "";
+            ayar2.SorM_Kodu = "";
+            ayar2.Personel_Adi = "";
+            ayar2.Personel_Kodu = "";
+            ayar2.Barkodu = "";
+            ayar2.Vergi = 0;
+            await App.Database.KaydetAsync(ayar2);
+        }
+        bool TarihKontrolBuyuk(string dt, string dt2)
+        {
+            string[] parcala = dt.Split('-', '/', '.');
+            string[] parcala2 = dt2.Split('-', '/', '.');
+            if (int.Parse(parcala[2]) > int.Parse(parcala2[2]))
+            {
+                return true;
+            }
+            else if (int.Parse(parcala[2]) == int.Parse(parcala2[2])) 
+            {
+                if (int.Parse(parcala[1]) > int.Parse(parcala2[1]))
+                {
+                    return true;
+                }
+                else if (int.Parse(parcala[1]) == int.Parse(parcala2[1])) 
+                {
+                    if ((int.Parse(parcala[0])) >= int.Parse(parcala2[0]))
+                    {
+                        return true;
+                    }
+                    else
+                    {
+                        return false;
+                    }  
+                }
+                else
+                {
+                    return false;
+                }
+            }
+            else
+            {
+                return false;
+            }
+
+        }
+    }
+}

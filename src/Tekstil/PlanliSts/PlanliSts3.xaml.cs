@@ -1,0 +1,389 @@
+using Acr.UserDialogs;
+using RenraZo.Depolar;
+using RenraZo.Modull;
+using RenraZo.Satis.PlanliSatis;
+using System;
+using System.Net.Http;
+using RenraZo.Satis;
+using System.Collections.Generic;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Collections;
+using Newtonsoft.Json;
+using System.Linq;
+
+namespace RenraZo.Tekstil.PlanliSts
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class PlanliSts3 : ContentPage
+    {
+        public string vergi = "";
+        public static string gelen_birim_degeri = "";
+        public string satir_toplami = "";
+
+        public static string sayfa_adiii = "PlanliSts3";
+        public static ArrayList stok_bilgileri = new ArrayList();
+        public ArrayList onceki_Sayfa_bilgileri = new ArrayList();
+        string gelenStokKodu = "";
+        string gelenMiktar = "";
+        public string barkod_kod = "";
+        string p_stokKodu = "";
+        public object gelenBirimFiyat = "";
+        string p_stokBarkod = "";
+        public string trh = "";
+        public static double liste_adet_tutar = 0;
+        public double listedeki_satir_sayisi_toplam_tutar = 0;
+        public static decimal? toplamvergi = 0;
+        public static decimal? liste_satir_vergi = 0;
+        public bool irsaliyemi;
+        string barkodd = "";
+        public double stokMiktari;
+
+        public string gelenEvrakNo = "";
+        public string gelenEvrakSeri = "";
+
+        public List<Modull.Stoklar> stokList = new List<Modull.Stoklar>();
+
+        public PlanliSts3()
+        {
+            InitializeComponent();
+            Temizle();
+            Liste_stoklar.ItemsSource = null;
+            stok_bilgileri.Clear();
+            Secilen_Stoklar();
+
+            Btn_Temizle.Clicked += Btn_Temizle_Clicked;
+            Btn_Stok_Sec.Clicked += Btn_Stok_Sec_Clicked;
+            Btn_Ekle.Clicked += Btn_Ekle_Clicked;
+            Btn_Tamamla.Clicked += Btn_Tamamla_Clicked;
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            Tarih();
+            Entry_kodu.Text = (Depolar.Sevk_StokListesi.stok_kodu ?? "").ToString();
+            EntryStokAdi.Text = (Depolar.Sevk_StokListesi.stok_adi ?? "").ToString();
+
+            Stok_Listesi();
+
+            Combobox_Doldur();
+
+        }
+
+        private async void Combobox_Doldur()
+        {
+
+
+
+            var liste = await App.Database.VerileriGetirAsync();
+            var webser = liste.First().WebService;
+
+
+
+            try
+            {
+
+
+                var token2 = new HttpClient();
+                token2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var url3 =
+                    $"http://service.example/api/PritevioFonksiyon/RenkIsimleri/?veriTabaniYolu=" +
+                    liste.First().VeriTabaniYolu + "&databaseAdi=" +
+                    "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+
+                var response3 = await token2.GetStringAsync(url3);
+
+                var sonuc3 = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response3);
+
+                foreach (var yaz in sonuc3)
+                {
+
+                    if (yaz.Adi.Trim() != "")
+                    {
+                        PickerRenk.Items.Add(yaz.Adi);
+                    }
+                }
+                PickerRenk.SelectedIndex = 0;
+           
+                var url4 =
+                   $"http://service.example/api/PritevioFonksiyon/BedenIsimleri/?veriTabaniYolu=" +
+                    liste.First().VeriTabaniYolu + "&databaseAdi=" +
+                    "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+
+                var response4 = await token2.GetStringAsync(url4);
+
+                var sonuc4 = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response4);
+                foreach (var yaz2 in sonuc4)
+                {
+                    if (yaz2.Adi.Trim() != "")
+                    {
+                        PickerBeden.Items.Add(yaz2.Adi);
+                    }
+                }
+                PickerBeden.SelectedIndex = 0;
+
+
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", "Tanımlı renk veya beden bulunamamıştır.", "TAMAM");
+            }
+
+        }
+
+
+
+        private async void Btn_Tamamla_Clicked(object sender, EventArgs e)
+        {
+
+            await Navigation.PushAsync(new PlanliSatis4(this.stokList));
+
+        }
+
+        private async void Btn_Ekle_Clicked(object sender, EventArgs e)
+        {
+
+            var liste = await App.Database.VerileriGetirAsync();
+            var webser = liste.First().WebService;
+
+
+            if (Entry_Miktar.Text.Trim() == "" || Entry_Miktar.Text.Trim() == "0")
+            {
+                await DisplayAlert("UYARI", "Miktar giriniz.", "TAMAM");
+                return;
+            }
+       
+            try
+            {
+
+                   var token2 = new HttpClient();
+                token2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var url3 =
+                    $"http://service.example/api/PritevioFonksiyon/BarkodRenkNoGetir/?barkod="+barkodd +"&veriTabaniYolu=" +
+                    liste.First().VeriTabaniYolu + "&databaseAdi=" +
+                    "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+
+                var response3 = await token2.GetStringAsync(url3);
+
+
+
+               var renkno = response3;
+                renkno =   renkno.Replace('"', ' ');
+              
+
+                var url4 =
+                   $"http://service.example/api/PritevioFonksiyon/BarkodBedenNoGetir/?barkod=" + barkodd + "&veriTabaniYolu=" +
+                    liste.First().VeriTabaniYolu + "&databaseAdi=" +
+                    "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+
+                var response4 = await token2.GetStringAsync(url4);
+
+                var bedenosr = response4;
+                bedenosr = bedenosr.Replace('"', ' ');
+
+                PickerRenk.SelectedIndex = int.Parse(renkno) - 1;
+               PickerBeden.SelectedIndex = int.Parse(bedenosr) - 1;
+
+            }
+            catch { }
+
+
+
+            var token = new HttpClient();
+
+            token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+
+            var url =
+                $"http://service.example/api/PritevioFonksiyon/BedenNoGetir/?renk=" + (PickerRenk.SelectedIndex + 1) + "&beden=" + (PickerBeden.SelectedIndex + 1) + "&veriTabaniYolu=" +
+                liste.First().VeriTabaniYolu + "&databaseAdi=" +
+                "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+
+            var response = await token.GetStringAsync(url);
+
+
+
+
+            var bedenosrg =response;
+            bedenosrg = bedenosrg.Replace('"', ' ');
+
+
+
+            var bedenno = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && x.Barkod==barkodd);
+
+            if (bedenno == null)
+            {
+                await DisplayAlert("UYARI", "Stok listesinde olmayan bir ürün eklenemez.", "TAMAM");
+                return;
+            }
+            if (bedenno.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
+                {
+                    await DisplayAlert("UYARI", "Miktar kalan miktardan fazla olamaz.", "TAMAM");
+                    return;
+                }
+            bedenno.birimfiyat =  (double.Parse(Entry_Brm_Fiyat.Text.Trim()));
+            bedenno.tamamlananmiktar = bedenno.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
+            bedenno.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (bedenno.tamamlananmiktar);
+            bedenno.planlananmiktar = bedenno.planlananmiktar;
+            bedenno.kalanmiktar = bedenno.planlananmiktar - bedenno.tamamlananmiktar;
+            
+            Liste_stoklar.ItemsSource = null;
+            Liste_stoklar.ItemsSource = stokList.ToList();
+
+            Temizle();
+
+        }
+
+        private async void Btn_Stok_Sec_Clicked(object sender, EventArgs e)
+        {
+            await Navigation.PushAsync(new SevkStok_Renk(Entry_kodu.Text));
+
+        }
+
+        private void Btn_Temizle_Clicked(object sender, EventArgs e)
+        {
+            Temizle();
+        }
+        private async void Liste_stoklar_ItemTapped(object sender, ItemTappedEventArgs e)
+        {
+         
+        }
+       
+        private void Tarih()
+        {
+            string[] x1 = DateTime.Now.ToShortDateString().ToString().Split(' ').First().ToString().Replace(".", "-").Split('-');
+
+            trh = x1[2] + "-" + x1[1] + "-" + x1[0];
+        }
+        
+
+        private void Vergi_Top()
+        {
+
+            liste_satir_vergi = ((decimal.Parse(Entry_Brm_Fiyat.Text)) * decimal.Parse((vergi.ToString())) / 100);
+
+            toplamvergi = toplamvergi + liste_satir_vergi;
+        }
+
+        private void Tutar_toplam()
+        {
+
+            liste_adet_tutar = (double.Parse(Entry_Brm_Fiyat.Text.Trim())) * (double.Parse(Entry_Miktar.Text.Trim())) * (double.Parse(gelen_birim_degeri));
+
+            listedeki_satir_sayisi_toplam_tutar = liste_adet_tutar;
+
+            satir_toplami = string.Format("{0:N}", listedeki_satir_sayisi_toplam_tutar);
+
+
+        }
+        private void yenile()
+        {
+            Liste_stoklar.ItemsSource = null;
+            Liste_stoklar.ItemsSource = stok_bilgileri;
+        }
+        private void PickerRenk_SelectedIndexChanged(object sender, EventArgs e)
+        {
+
+        }
+
+        private void PickerBeden_SelectedIndexChanged(object sender, EventArgs e)
+        {
+            
+        }
+
+        private void Temizle()
+        {
+            Entry_kodu.Text = "";
+            Entry_Brm_Fiyat.Text = "";
+            Entry_Miktar.Text = "";
+            EntryStokAdi.Text = "";
+
+        }
+
+        private async void Secilen_Stoklar()
+        {
+            var liste = await App.Database.VerileriGetirAsync();
+            var webser = liste.First().WebService;
+            string tipp = "0";
+            string cinss = "0";
+
+            gelenEvrakNo = PlanliSts1.evrakNo;
+            gelenEvrakSeri = PlanliSts1.evrakSeri;
+
+            try
+            {
+
+                var token = new HttpClient();
+
+                token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var url =
+                    $"http://service.example/api/PritevioFonksiyon/SK_StokListesiRenkBeden/?tip=" + tipp + "&cins=" + cinss + "&evrakseri=" + gelenEvrakSeri + "&evraksira=" + gelenEvrakNo + "&veriTabaniYolu=" +
+                    liste.First().VeriTabaniYolu + "&databaseAdi=" +
+                    "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+
+          
+
+                var response = await token.GetStringAsync(url);
+
+                var sonuc = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response);
+                foreach (var yaz2 in sonuc)
+                {
+                    Modull.Stoklar stokBilgileri = new Modull.Stoklar();
+                    stokBilgileri.ad = yaz2.STOKADI;
+                    stokBilgileri.kod = yaz2.STOKKOD;
+                   
+               
+                    stokBilgileri.birimfiyat =Convert.ToDouble((yaz2.BIRIMFIYAT.Replace('.', ',')));
+                    stokBilgileri.planlananmiktar = (double.Parse(yaz2.MIKTAR.ToString()));
+                    stokBilgileri.tamamlananmiktar = (double.Parse(0.ToString()));
+                    stokBilgileri.kalanmiktar = (stokBilgileri.planlananmiktar - stokBilgileri.tamamlananmiktar);
+                    stokBilgileri.Tutar = stokBilgileri.birimfiyat * stokBilgileri.tamamlananmiktar;
+                    stokBilgileri.Guid = yaz2.SIPARISGUID.ToString();
+                    stokBilgileri.Renk = yaz2.Renk;
+                    stokBilgileri.Beden = yaz2.Beden;
+                    stokBilgileri.Barkod = yaz2.BedenBarkod;
+                    stokBilgileri.BedenNumarasi = yaz2.BedenNumarasi;
+                    stokList.Add(stokBilgileri);
+                }
+
+
+
+                Liste_stoklar.ItemsSource = null;
+                foreach (var d in stokList)
+                {
+
+                    barkodd = d.Barkod;
+
+                }
+                Liste_stoklar.ItemsSource = stokList.OrderBy(x=>x.kod).ToList();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", "HATA", "TAMAM");
+            }
+
+          
+        }
+
+        private async void Stok_Listesi()
+        {
+            try
+            {
+
+
+                EntryStokAdi.Text = (Depolar.SevkStok_Renk.stok_adi ?? "").ToString();
+                Entry_kodu.Text = (Depolar.SevkStok_Renk.stok_kodu ?? "").ToString();
+                gelenBirimFiyat = (Depolar.SevkStok_Renk.birim_fiyat ?? "");
+                Entry_Miktar.Text = "";
+                Entry_Brm_Fiyat.Text = string.Format("{0:N}", gelenBirimFiyat.ToString());
+
+                p_stokKodu = (Depolar.SevkStok_Renk.stok_kodu ?? "").ToString();
+                gelenMiktar = stokMiktari.ToString();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
+        }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace RenraZo
+{
+    public class XPicker : Picker
+    {
+    }
+}
