@@ -1,11 +1,6 @@
 using RenraZo.Ayarlar;
-using RenraZo.Dialog;
 using RenraZo.MasterPage;
-using RenraZo.Menu;
-using RenraZo.Model;
 using RenraZo.Modull;
-using RenraZo.Siparis;
-using RenraZo.StokKart;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -13,8 +8,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
 using System.Net.Http.Headers;
-using RenraZo.Islem;
-using RenraZo.Filter;
 
 namespace RenraZo
 {

@@ -1,5 +1,4 @@
 using RenraZo.DataBase;
-using RenraZo.Etiket.Barkod.Entegre;
 using RenraZo.Modull;
 using RenraZo.Ortak;
 using Rg.Plugins.Popup.Extensions;

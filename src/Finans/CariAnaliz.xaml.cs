@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using RenraZo.Modull;
 using RenraZo.Ortak;
-using RenraZo.Satislar;
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;

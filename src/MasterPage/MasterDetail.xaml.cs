@@ -1,6 +1,5 @@
 using RenraZo.FiyatGor;
 using RenraZo.Modull;
-using RenraZo.PickList;
 using Newtonsoft.Json;
 using System.Collections.Generic;
 using Xamarin.Forms;

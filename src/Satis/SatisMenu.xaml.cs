@@ -10,7 +10,6 @@ using RenraZo.Satis.PlanliSatis;
 using RenraZo.Satis.PlansizSatis;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using RenraZo.Hizmetler;
 using System.Diagnostics;
 
 namespace RenraZo.Satis

@@ -1,6 +1,5 @@
 using System.Linq;
 
-using RenraZo.Modeller;
 using Syncfusion.XForms.Border;
 using Syncfusion.XForms.Buttons;
 using Syncfusion.XForms.Core;

@@ -1,4 +1,3 @@
-using RenraZo.LoginCs.Lisanslama;
 using RenraZo.Modull;
 using System;
 using System.Collections;

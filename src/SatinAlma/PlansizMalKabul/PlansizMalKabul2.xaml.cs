@@ -4,7 +4,6 @@ using System.Net.Http;
 using Xamarin.Forms;
 using System.Collections;
 using Xamarin.Forms.Xaml;
-using RenraZo.Services;
 using System.Collections.Generic;
 using RenraZo.Modull;
 using Newtonsoft.Json;

@@ -11,10 +11,7 @@ using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using static RenraZo.Ortak.Sifrele;
-using static RenraZo.Ortak.Webservisi2;
-using static RenraZo.Ortak.Webservisi;
-using static RenraZo.Ortak.Webservisi3;
+using static RenraZo.Sifrele;
 using System.Threading.Tasks;
 
 namespace RenraZo.Satis.Iade

@@ -1,7 +1,6 @@
 using Acr.UserDialogs;
 using RenraZo.Modull;
 using Newtonsoft.Json;
-using Syncfusion.Licensing;
 using System;
 using System.Collections.Generic;
 using System.Linq;

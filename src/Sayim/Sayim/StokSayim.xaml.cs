@@ -15,7 +15,6 @@ using RenraZo.Modull;
 using RenraZo.Ortak;
 using Acr.UserDialogs;
 using RenraZo.StokEkleme;
-using RenraZo.Sayim.SayimFis;
 using Rg.Plugins.Popup.Extensions;
 using System.Diagnostics;
 using RenraZo.Sayim.SayimaDevam;

@@ -6,7 +6,6 @@ using System.Net.Http;
 using RenraZo.Depolar;
 using RenraZo.Ortak;
 using RenraZo.Modull;
-using RenraZo.servis;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -10,7 +10,6 @@ using Acr.UserDialogs;
 using Rg.Plugins.Popup.Extensions;
 using System.Net.Http;
 using Newtonsoft.Json;
-using Syncfusion.Licensing;
 using Xamarin.Forms.Internals;
 
 namespace RenraZo.Tekstil.Stoktekstil

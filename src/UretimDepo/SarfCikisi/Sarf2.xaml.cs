@@ -14,7 +14,6 @@ using Newtonsoft.Json;
 using RenraZo.Ortak;
 using SQLite;
 using System.Net.Http;
-using RenraZo.Kullanici;
 
 namespace RenraZo.UretimDepo.SarfCikisi
 {
