@@ -187,6 +187,7 @@ namespace RenraZo
 
         private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
         {
+            await Navigation.PushModalAsync(new AyarPlayStore());
         }
     }
 }

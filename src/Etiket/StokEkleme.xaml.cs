@@ -103,7 +103,7 @@ namespace RenraZo.Etiket
 
         private void Btn_Stok_Sec_Clicked(object sender, EventArgs e)
         {
-            Navigation.PushAsync(new Stoklar(""));
+            Navigation.PushAsync(new Ortak.Stoklar(""));
         }
 
         private async void Btn_Ekle_Clicked(object sender, EventArgs e)

@@ -17,5 +17,7 @@ namespace RenraZo.Modull
         public string KullaniciAdi { get; set; }
         public string listedeki_satir_sayisi_toplam_tutar { get; set; }
         public double Tutar { get; set; }
+        public string Renk { get; set; }
+        public string Beden { get; set; }
     }
 }

@@ -34,12 +34,14 @@ namespace RenraZo.Modull
         public int Vergi { get; set; }
         public string Tarihi { get; set; }
 
+        public int dep_no { get; set; }
         public string dep_adi { get; set; }
         public double miktar { get; set; }
 
         public string Tarih { get; set; }
         public string CariAdi { get; set; }
         public string EvrakTip { get; set; }
+        public string EvrakSeri { get; set; }
         public string EvrakSira { get; set; }
         public double Miktar { get; set; }
         public double TamamlananMiktar { get; set; }

@@ -12,6 +12,13 @@ namespace RenraZo.Siparisler
 {
     public partial class Siparis1 : ContentPage
     {
+        private Image BgImage;
+        private SfButton BtnCari, BtnStok, BtnTemizle, BtnGetir;
+        private Entry EntryCari, EntryStok;
+        private DatePicker PickerTarihilk, PickerTarihSon;
+        private SfBorder border4, border9;
+        private ListView liste_stokayrintisi;
+        private Label LblKalan;
 
         /// <summary>
         /// Builds the page in code; the named fields it sets must be assigned before any handler or
@@ -380,10 +387,7 @@ namespace RenraZo.Siparisler
                 SeparatorColor = Color.Black,
                 BackgroundColor = Color.White
             };
-            var sablonYukleyici = new StokAyrintisiSablonu { root = this };
-            var listeSablonu = new DataTemplate(sablonYukleyici.LoadDataTemplate);
-            sablonYukleyici.parentValues = new object[] { listeSablonu, liste_stokayrintisi, border9, tabloGrid, listeKaydirma, listeGrid, formGrid, icYigin, disYigin, anaGrid, arkaPlan, this };
-            liste_stokayrintisi.ItemTemplate = listeSablonu;
+            liste_stokayrintisi.ItemTemplate = new DataTemplate(LoadDataTemplate);
             border9.Content = liste_stokayrintisi;
             tabloGrid.Children.Add(border9);
 

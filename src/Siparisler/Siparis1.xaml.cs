@@ -33,7 +33,7 @@ namespace RenraZo.Siparisler
         }
         private void BtnStok_Clicked(object sender, EventArgs e)
         {
-            Navigation.PushAsync(new Stoklar(""));
+            Navigation.PushAsync(new Ortak.Stoklar(""));
         }
 
         private void BtnGetir_Clicked(object sender, EventArgs e)

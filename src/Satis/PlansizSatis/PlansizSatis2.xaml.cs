@@ -140,7 +140,7 @@ namespace RenraZo.Satis.PlansizSatis
         private void Btn_Stok_Sec_Clicked(object sender, EventArgs e)
         {
             gelen_sayfa_adi = "";
-            Navigation.PushAsync(new Stoklar(Entry_kodu.Text));
+            Navigation.PushAsync(new Ortak.Stoklar(Entry_kodu.Text));
         }
 
         private void Btn_Temizle_Clicked(object sender, EventArgs e)

@@ -89,7 +89,7 @@ namespace RenraZo.Sayim.FiyatGor
         {
             VeritabaniTemizle();
             gelen_sayfa_adi = "";
-            Navigation.PushAsync(new Stoklar(EntryStokKodu.Text));
+            Navigation.PushAsync(new Ortak.Stoklar(EntryStokKodu.Text));
         }
 
         private async void BtnSorgula_Clicked(object sender, EventArgs e)

@@ -130,7 +130,7 @@ namespace RenraZo.Sayim.Sayim
         }
         void BtnListe_Clicked(object sender, EventArgs e)
         {
-            Navigation.PushAsync(new Stoklar(EntryBarkod.Text));
+            Navigation.PushAsync(new Ortak.Stoklar(EntryBarkod.Text));
         }
         void PckrStokSay_DateSelected(object sender, DateChangedEventArgs e)
         {

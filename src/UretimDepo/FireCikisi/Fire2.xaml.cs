@@ -200,7 +200,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 		private void Btn_Stok_Sec_Clicked(object sender, EventArgs e)
 		{
 			gelen_sayfa_adi = "";
-			Navigation.PushAsync(new Stoklar(Entry_kodu.Text));
+			Navigation.PushAsync(new Ortak.Stoklar(Entry_kodu.Text));
 		}
 
 		private async void Liste_stoklar_ItemTapped(object sender, ItemTappedEventArgs e)

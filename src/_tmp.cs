@@ -1,1 +1,0 @@
-namespace RenraZo.Ayarlar { class _T{} } namespace RenraZo.UretimDepo.SatisFisi { class _T{} }
