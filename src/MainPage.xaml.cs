@@ -28,6 +28,7 @@ namespace RenraZo
             InitializeComponent();
 
             BtnGiris.Clicked += BtnGiris_Clicked;
+            CheckSifre.StateChanged += CheckSifre_StateChanged;
 
         }
 
@@ -130,10 +131,9 @@ namespace RenraZo
 
 
         /// <summary>
-        /// Runs on every check or uncheck of CheckSifre, and the XAML sets IsChecked="True", so it
-        /// can also fire while the page loads. Checked copies the current entry texts into the
-        /// stored row; unchecked blanks them. With no stored row, a new Ayar2 is saved instead of
-        /// updated.
+        /// Runs on every check or uncheck of CheckSifre once the page is loaded. Checked copies the
+        /// current entry texts into the stored row; unchecked blanks them. With no stored row, a new
+        /// Ayar2 is saved instead of updated.
         /// </summary>
         private async void CheckSifre_StateChanged(object sender, Syncfusion.XForms.Buttons.StateChangedEventArgs e)
         {

@@ -105,6 +105,7 @@ namespace RenraZo.CariEkle
             httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
             var apiLink = "http://app-server.example/api/DoraFonksiyon/CariPersoneller/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
             var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
+            PckrPlasiyer.Items.Clear();
             PersonelDegerleri.Clear();
             foreach (var urun in listele)
             {
@@ -175,6 +176,7 @@ namespace RenraZo.CariEkle
             httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
             var apiLink = "http://app-server.example/api/DoraFonksiyon/CariGruplar/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
             var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
+            PckrGrup.Items.Clear();
             GrupDegerleri.Clear();
             foreach (var urun in listele)
             {
@@ -189,6 +191,7 @@ namespace RenraZo.CariEkle
             httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
             var apiLink = "http://app-server.example/api/DoraFonksiyon/CariBolgeler/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
             var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
+            PckrBolge.Items.Clear();
             BolgeDegerleri.Clear();
             foreach (var urun in listele)
             {

@@ -101,7 +101,7 @@ namespace RenraZo.FiyatGor
 
         private async void BtnSorgula_Clicked(object sender, EventArgs e)
         {
-            if (EntryBarkod.Text == "")
+            if (EntryBarkod.Text == "" || EntryBarkod.Text == null)
             {
                 await DisplayAlert("Uyarı", "Lütfen Barkod Numarası Girin!", "ÇIKIŞ");
                 return;

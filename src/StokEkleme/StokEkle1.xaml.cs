@@ -78,7 +78,7 @@ namespace RenraZo.StokEkleme
                 var DbBilgi = await App.Database.VerileriGetirAsync();
                 HttpClient hc = new HttpClient();
                 hc.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                string eskiYonetimUrl = "http://service.example/api/DoraFonksiyon/StokEklemePro/?StokAdi=" + Uri.EscapeDataString(EntryStokAdi.Text) + "&StokKodu=" + Uri.EscapeDataString(EntryStokKodu.Text) + "&Barkodu=" + Uri.EscapeDataString(EntryBarkodu.Text) + "&birimAdi=" + brim_adi + "&Vergi=" + VergiTip + "&fiyat=" + EntryFiyat.Text.Replace(',', '.') + "&veriTabaniYolu=" + DbBilgi.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + DbBilgi.First().KullanicAdi + "&sifre=" + DbBilgi.First().Sifre + "";
+                string eskiYonetimUrl = "http://service.example/api/DoraFonksiyon/StokEklemePro/?StokAdi=" + Uri.EscapeDataString(EntryStokAdi.Text) + "&StokKodu=" + Uri.EscapeDataString(EntryStokKodu.Text) + "&Barkodu=" + Uri.EscapeDataString(EntryBarkodu.Text) + "&birimAdi=" + brim_adi + "&Vergi=" + VergiTip + "&fiyat=" + (EntryFiyat.Text ?? "").Replace(',', '.') + "&veriTabaniYolu=" + DbBilgi.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + DbBilgi.First().KullanicAdi + "&sifre=" + DbBilgi.First().Sifre + "";
                 await hc.GetStringAsync(eskiYonetimUrl);
 
                 await DisplayAlert("UYARI", "Stok Eklendi", "TAMAM");

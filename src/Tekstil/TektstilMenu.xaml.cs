@@ -12,8 +12,8 @@ namespace RenraZo.Tekstil
             InitializeComponent();
         }
         /// <summary>
-        /// Static, so the value outlives this page and is shared across screens; only the
-        /// given-orders tap writes it.
+        /// Static, so the value outlives this page and is shared across screens; both order
+        /// tiles write it.
         /// </summary>
         public static string verilen_siparis = "";
         private async void TapGestureRecognizer_Tapped_Verilen(object sender, EventArgs e)
@@ -38,7 +38,7 @@ namespace RenraZo.Tekstil
         }
         private async void TapGestureRecognizer_Tapped_Alinan_Siparis(object sender, EventArgs e)
         {
-
+            verilen_siparis = "";
 
 
             await Navigation.PushAsync(new AlinanSiparisTekstil.TekstilCari());

@@ -61,7 +61,7 @@ namespace RenraZo.VerileriGuncelle
                     carii.CARIKODU = item.CARIKODU ?? "";
                     carii.CARITELEFON = item.CARITELEFON ?? "";
                     carii.BAKIYE = item.BAKIYE ?? "";
-                    carii.CARISATISFIYATKODU = carii.CARISATISFIYATKODU;
+                    carii.CARISATISFIYATKODU = item.CARISATISFIYATKODU ?? "";
                     carii.Tarih = suanki_tarih;
                     carii.sk_kullanilanlar = 0;
                     await App.Database.KaydetCariAsync(carii);
@@ -136,7 +136,7 @@ namespace RenraZo.VerileriGuncelle
                 
                 foreach (var item in enyenistk)
                 {
-                    if (!yenistok.Select(x => x.StokAdi).Contains(item.StokAdi))
+                    if (!yenistok.Select(x => x.StokKodu).Contains(item.StokKodu))
                     {
                         StokVT2 stoklar = new StokVT2();
                         stoklar.StokAdi = item.StokAdi ?? "";

@@ -59,7 +59,7 @@ public class Hata : Exception
     public Hata(int kod, string mesaj) : base(mesaj) { Kod = kod; }
 }
 
-/// <summary>One call: the query (keys trimmed, case-insensitive, first value of a repeated key) and the store.</summary>
+/// <summary>One call: the query (keys as sent, case-insensitive, values trimmed, first value of a repeated key) and the store.</summary>
 public class Istek
 {
     readonly Dictionary<string, string> q = new(StringComparer.OrdinalIgnoreCase);
@@ -69,7 +69,7 @@ public class Istek
         V = v;
         foreach (var kv in c)
         {
-            var k = kv.Key.Trim();
+            var k = kv.Key;
             if (k != "" && !q.ContainsKey(k)) q[k] = (kv.Value.FirstOrDefault() ?? "").Trim();
         }
     }

@@ -74,14 +74,9 @@ public static partial class Uclar
                 STOKKODU = s.Kod, STOKBIRIM1AD = s.Birimler[0], STOKBIRIM2AD = s.Birimler[1], STOKBIRIM3AD = s.Birimler[2], STOKBIRIM4AD = s.Birimler[3],
                 STOKBIRIM2KATSAYI = s.Katsayilar[1], STOKBIRIM3KATSAYI = s.Katsayilar[2], STOKBIRIM4KATSAYI = s.Katsayilar[3] } });
         };
-        // Sale price of one of the asked unit (base price × |factor|), as a tr-TR JSON string; "0,00" when there is no such stock.
-        u["BirimFiyatidnz"] = q =>
-        {
-            var s = q.V.Stok(q["code"]);
-            if (s == null) return Json(Para(0));
-            int i = Array.FindIndex(s.Birimler, b => b != "" && b.Equals(q["birim"], OIC));
-            return Json(Para(s.SatisFiyat * (i > 0 ? Math.Abs(s.Katsayilar[i]) : 1)));
-        };
+        // Sale price of one base unit, whichever unit is asked (the line pages multiply it by the quantity already
+        // converted to base units), as a tr-TR JSON string; "0,00" when there is no such stock.
+        u["BirimFiyatidnz"] = q => Json(Para(q.V.Stok(q["code"])?.SatisFiyat ?? 0));
         u["DoraSayimStokListesi"] = q =>
         {
             var s = q.V.Stok(q["code"]);

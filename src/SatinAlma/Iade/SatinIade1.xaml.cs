@@ -186,6 +186,8 @@ namespace RenraZo.SatinAlma.Iade
             spr.BelgeNo = EntryBelge.Text;
             spr.Tarih = tarihh;
 
+            // SatinIade3 posts with the first header of the list: keep only this document's header.
+            sayfa_bilgileri.Clear();
             sayfa_bilgileri.Add(spr);
 
             if (EntryCariKodu.Text == "")

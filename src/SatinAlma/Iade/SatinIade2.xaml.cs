@@ -320,7 +320,9 @@ namespace RenraZo.SatinAlma.Iade
         }
         private void Vergi_Top()
         {
-            liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * decimal.Parse(vergi.ToString()) / 100;
+            // vergi is the stock's VAT code (1-4): its rate applies to the line total.
+            vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : vergi;
+            liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * (decimal)birim_miktar * decimal.Parse(vergi.ToString()) / 100;
             toplamvergi = toplamvergi + liste_satir_vergi;
         }
         void Tutar_toplam()
@@ -365,6 +367,7 @@ namespace RenraZo.SatinAlma.Iade
             try
             {
                 PckrBirim.Items.Clear();
+                birimDegerleri.Clear();
                 List<Ayar2> bilgiler = await App.Database.VerileriGetirAsync();
                 string fiyat = bilgiler.FirstOrDefault().BirimFiyati ?? "";
                 Entry_kodu.Text = (bilgiler.FirstOrDefault().StokKodu ?? "").ToString();
@@ -405,7 +408,7 @@ namespace RenraZo.SatinAlma.Iade
                 }
                 vergi = bilgiler.First().Vergi.ToString();
                 Entry_Miktar.Text = "";
-                Liste_stoklar.ItemsSource = stok_bilgileri;
+                Liste_stoklar.ItemsSource = SatinIade2.stok_bilgileri;
                 if (EntryStokAdi.Text == "")
                 {
                     stok_ad = (bilgiler.FirstOrDefault().StokAdi ?? "").ToString();

@@ -147,7 +147,8 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                 {
                     Liste_Cariler.ItemsSource = null;
 
-                    eklenen.Clear();
+                    // Each listing fills its own list: the two entries' TextChanged start several listings at once.
+                    ArrayList eklenen = new ArrayList();
                     int sayac = 1;
                     var client = new HttpClient();
                     client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");

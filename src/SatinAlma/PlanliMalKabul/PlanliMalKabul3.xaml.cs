@@ -105,7 +105,9 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
             Tarih();
             Entry_kodu.Focus();
 
-            Secilen_Stoklar();
+            // The order lines are loaded once: reloading them on a return would drop the received quantities.
+            if (stokList.Count == 0)
+                Secilen_Stoklar();
             Stok_Listesi();
         }
         async void Kontrol()
@@ -291,7 +293,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     Entry_kodu.Text = ayar.First().StokKodu.ToString();
                     gelenMiktar = stokMiktari.ToString();
                     var s = stokList.FirstOrDefault(u => u.kod == gelenStokKodu);
-                    if (s==null)
+                    if (s==null && gelenStokKodu != "")
                     {
                         await DisplayAlert("UYARI", "Listede olan ürünleri ekleyebilirsiniz!", "TAMAM");
                         Temizle();

@@ -400,9 +400,11 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
         private void Vergi_Top()
         {
+            // vergi is the stock's VAT code (1-4): its rate applies to the line total.
+            vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : vergi;
             decimal _birimfiy = (decimal.Parse(Entry_Brm_Fiyat.Text));
             decimal _vergi = (decimal.Parse(vergi));
-            liste_satir_vergi = ((_birimfiy) * _vergi) / 100;
+            liste_satir_vergi = ((_birimfiy) * (decimal)birim_miktar * _vergi) / 100;
             toplamvergi = toplamvergi + liste_satir_vergi;
         }
 
@@ -457,6 +459,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
             try
             {
                 PckrBirim.Items.Clear();
+                birimDegerleri.Clear();
                 var veriler = await App.Database.VerileriGetirAsync();
 
 

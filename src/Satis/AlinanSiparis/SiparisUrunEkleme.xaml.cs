@@ -322,12 +322,12 @@ namespace RenraZo.Satis.AlinanSiparis
             toplamvergi += liste_satir_vergi;
         }
 
-        // The price shown is that of the chosen unit; the line carries the main unit's price.
+        // The price shown is that of one main unit (BirimFiyatidnz), as the quantity is in main units.
         void Tutar_toplam()
         {
             double fiyat = Convert.ToDouble(Entry_Brm_Fiyat.Text.Trim());
-            birim_fiyati = string.Format("{0:N2}", fiyat / katsayi);
-            liste_adet_tutar = fiyat / katsayi * birim_miktar;
+            birim_fiyati = string.Format("{0:N2}", fiyat);
+            liste_adet_tutar = fiyat * birim_miktar;
             satir_toplami = string.Format("{0:N}", liste_adet_tutar);
         }
 

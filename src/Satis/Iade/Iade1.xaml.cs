@@ -31,6 +31,7 @@ namespace RenraZo.Satis.Iade
         {
             InitializeComponent();
             gelen_sayfa_adi = ad;
+            Tarih1();
             PckrPlansizsatis.SelectedIndex = 0;
             EntryDepo.Text = "Merkez Depo";
             BtnListele.Clicked += BtnListele_Clicked;
@@ -98,7 +99,6 @@ namespace RenraZo.Satis.Iade
         {
             base.OnAppearing();
             Kontrol();
-            Tarih1();
             Gelen_Degerler();
         }
         async private void Gelen_Degerler()
@@ -214,6 +214,7 @@ namespace RenraZo.Satis.Iade
             sprmodell.BelgeNo = EntryBelge.Text;
             sprmodell.OdemePlani = EntryOP.Text;
             sprmodell.Tarih = tarihh;
+            sayfa_bilgileri.Clear();
             sayfa_bilgileri.Add(sprmodell);
 
 

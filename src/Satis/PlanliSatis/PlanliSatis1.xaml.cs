@@ -72,7 +72,7 @@ namespace RenraZo.Satis.PlanliSatis
                 {
 
                     Liste_Cariler.ItemsSource = null;
-                    eklenen.Clear();
+                    var eklenen = new System.Collections.ArrayList();
                     HttpClient client2 = new HttpClient();
                     client2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                     var apiadresii = "http://api.example/api/DoraFonksiyon/AlinanSiparisListesiSayisi/?veriTabaniYolu=" + mevcut.First().VeriTabaniYolu +
@@ -264,6 +264,8 @@ namespace RenraZo.Satis.PlanliSatis
             var kaydedileck = await App.Database.IDileGetirAsync(liste.First().ID);
             kaydedileck.CariKodu = secilen_cari_kod;
             kaydedileck.CariAdi = secilen_cari;
+            kaydedileck.depoID = int.Parse(seciliItem.DepoId);
+            kaydedileck.depoAdi = seciliItem.DepoAdi;
             await App.Database.KaydetAsync(kaydedileck);
             VeritabaniTemizle();
             await Navigation.PushAsync(new PlanliSatis2(sayfa_adi));

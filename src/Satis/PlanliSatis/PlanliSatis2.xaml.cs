@@ -31,6 +31,7 @@ namespace RenraZo.Satis.PlanliSatis
             InitializeComponent();
 
             gelen_sayfa_adi = ad;
+            Tarih1();
             PckrPlansizsatis.SelectedIndex = 0;
             BtnTemizle.Clicked += BtnTemizle_Clicked;
             Btnileri.Clicked += Btnileri_Clicked;
@@ -59,7 +60,6 @@ namespace RenraZo.Satis.PlanliSatis
         {
             Kontrol();
             Gelen_Degerler();
-            Tarih1();
         }
         async void Gelen_Degerler()
         {
@@ -98,7 +98,7 @@ namespace RenraZo.Satis.PlanliSatis
                     EntryNo.Text = enyeniyitendir;
                     EntryCariKodu.Text = PlanliSatis1.secilen_cari_kod == null ? "" : PlanliSatis1.secilen_cari_kod;
                     EntryCariAdi.Text = PlanliSatis1.secilen_cari == null ? "" : PlanliSatis1.secilen_cari;
-                    EntryDepo.Text = PlanliSatis1.depoo == null || PlanliSatis1.depoo == "" ? "Merkez Depo" : PlanliSatis1.depoo;
+                    EntryDepo.Text = liste.First().depoAdi == null || liste.First().depoAdi == "" ? "Merkez Depo" : liste.First().depoAdi;
                     EntrySorM.Text = liste.First().SorM_Adi;
                     EntryPersonel.Text = liste.First().Personel_Adi;
                     Plasiyer_kod = liste.First().Personel_Kodu;
@@ -187,6 +187,7 @@ namespace RenraZo.Satis.PlanliSatis
             {
                 irsaliyemi = true;
             }
+            sayfa_bilgileri.Clear();
             sayfa_bilgileri.Add(ekle);
 
 

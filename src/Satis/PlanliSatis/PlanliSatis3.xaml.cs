@@ -354,7 +354,7 @@ namespace RenraZo.Satis.PlanliSatis
                 var HttpResponse = await client.GetStringAsync(url);
 
                 var gelenveri = JsonConvert.DeserializeObject<List<SprModell>>(HttpResponse);
-                stokList.Clear();
+                if (stokList.Count == 0)
                 foreach (SprModell dto in gelenveri)
                 {
                     Stoklar itbl = new Stoklar();

@@ -190,7 +190,7 @@ namespace RenraZo.Satis.PlanliSatis
                                     "&EvrakNoSira=" + gelenVeriler1.EvrakSira + "&Cins=0" + "&Tip=1" + "&CariKodu=" + gelenVeriler1.CariKod +
                                     "&BelgeNo=" + Belge_No + "&OdemeOP=0" + "&DepoNo=" + Depo + "&SrmMerkezi=" + Dir_Id + "&GirisDepoId=" + Depo + "&CikisDepoId=" + Depo +
                                     "&Tutar=" + item.Tutar + "&siparistipi=planli" + "&Iskonto=" + Iskontor + "&HareketGuid=" + result + "" + "&sth_evraknoSira=" + evraktip + "&fat_uuid=" + fat_uuid +
-                                    "&SiparisGuid=" + item.Guid + "&PlasiyerKodu = " + Plisyer_Kodu +
+                                    "&SiparisGuid=" + item.Guid + "&PlasiyerKodu=" + Plisyer_Kodu +
                                     "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
                                 result = await client3.GetStringAsync(url);
                             }
@@ -272,7 +272,7 @@ namespace RenraZo.Satis.PlanliSatis
                                     "&EvrakNoSira=" + gelenVeriler.EvrakSira + "&Cins=0" + "&Tip=1" + "&CariKodu=" + gelenVeriler.CariKod +
                                     "&BelgeNo=" + Belge_No + "&OdemeOP=0" + "&DepoNo=" + Depo + "&SrmMerkezi=" + Dir_Id + "&GirisDepoId=" + Depo + "&CikisDepoId=" + Depo +
                                     "&Tutar=" + item.Tutar + "&siparistipi=planli" + "&Iskonto=" + Iskontor + "&HareketGuid=" + result + "" + "&sth_evraknoSira=" + evraktip + "&fat_uuid=" + fat_uuid +
-                                    "&SiparisGuid=" + item.Guid + "&PlasiyerKodu = " + Plisyer_Kodu +
+                                    "&SiparisGuid=" + item.Guid + "&PlasiyerKodu=" + Plisyer_Kodu +
                                     "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
                                 result = await client3.GetStringAsync(url);
                             }

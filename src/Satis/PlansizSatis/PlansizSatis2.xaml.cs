@@ -360,7 +360,9 @@ namespace RenraZo.Satis.PlansizSatis
 
         void Vergi_Top()
         {
-            liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * decimal.Parse(vergi.ToString()) / 100;
+            // vergi is the stock's VAT code (1-4): its rate applies to the line total.
+            vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : vergi;
+            liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * (decimal)birim_miktar * decimal.Parse(vergi.ToString()) / 100;
             toplamvergi += liste_satir_vergi;
         }
 

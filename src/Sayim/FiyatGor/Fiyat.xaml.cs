@@ -77,7 +77,8 @@ namespace RenraZo.Sayim.FiyatGor
             EntryBarkodTur.Text = "";
             Entrymiktr.Text = "";
             EntryStokAd.Text = "";
-            EntryadetFiyat.Text = "";
+            EntryStokKodu.Text = "";
+            Liste_stoklar.ItemsSource = null;
             EntryBarkod.Focus();
 
 
@@ -95,7 +96,7 @@ namespace RenraZo.Sayim.FiyatGor
         private async void BtnSorgula_Clicked(object sender, EventArgs e)
         {
 
-            if (EntryBarkod.Text == "")
+            if (string.IsNullOrEmpty(EntryBarkod.Text))
             {
                 await DisplayAlert("Uyarı", "Lütfen Barkod Numarası Girin!", "ÇIKIŞ");
                 return;

@@ -143,7 +143,7 @@ namespace RenraZo.Sayim.Sayim
         {
             BtnEkle.IsEnabled = false;
             
-            if (EntryDepo.Text == "Depo Seçiniz" || EntryDepo.Text == null)
+            if (EntryDepo.Text == "Depo Seçiniz" || string.IsNullOrEmpty(EntryDepo.Text))
             {
                 DisplayAlert("UYARI", "Depo Seçiniz", "OK");
                 BtnEkle.IsEnabled = true;
@@ -285,13 +285,12 @@ namespace RenraZo.Sayim.Sayim
                 try
                 {
                     var liste2 = await App.Database.VerileriGetirAsync();
-                    var position = Liste_urunekle.TemplatedItems.GetGlobalIndexOfItem(e.Item);
                     HttpClient httpClien = new HttpClient();
                     httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    var sorgula = "http://mobile-api.example/api/DoraFonksiyon/SayimSatirSil/?guid=" + sayimsonuclariGuid.Replace('"', ' ').Trim() +
+                    var sorgula = "http://mobile-api.example/api/DoraFonksiyon/SayimSatirSil/?guid=" + ((Urunler)e.Item).VtSymId.Replace('"', ' ').Trim() +
                         "&veriTabaniYolu=" + liste2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste2.First().KullanicAdi + "&sifre=" + liste2.First().Sifre + "";
                     var icerikk = await httpClien.GetStringAsync(sorgula);
-                    urunler_bilgisi.RemoveAt(position);
+                    urunler_bilgisi.Remove(e.Item);
                     Liste_urunekle.ItemsSource = null;
                     Liste_urunekle.ItemsSource = urunler_bilgisi;
                 }

@@ -140,6 +140,7 @@ namespace RenraZo.Sayim.SayimaDevam
                 urun2.UrunAdi = liste.ISIM;
                 urun2.Barkod = liste.Barkod;
                 urun2.Miktar = Convert.ToDouble(liste.Miktar);
+                urun2.VtSymId = liste.VtSymId;
                 urunler.Add(urun2);
                 StokSayim.ilkKayitMi = false;
                 StokSayim.yeniEvrakSiraNo = Convert.ToInt32(evrak_no);

@@ -7,6 +7,7 @@ using Newtonsoft.Json.Linq;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http.Headers;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -41,14 +42,19 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
 
         /// <summary>
         /// OnAppearing runs again when a pushed picker page is popped, so the selections made on
-        /// SorM and Personeller are read back here from their static fields.
+        /// Cariler, SorM and Personeller are read back here (Cariler's and SorM's from Ayar2,
+        /// Personeller's from its static field).
         /// </summary>
-        protected override void OnAppearing()
+        protected override async void OnAppearing()
         {
             base.OnAppearing();
             try
             {
-                EntrySrm.Text = SorM.SorM_adi ?? "";
+                var ayar = (await App.Database.VerileriGetirAsync()).First();
+                EntrySrm.Text = ayar.SorM_Adi ?? "";
+                Entry_adi.Text = ayar.CariAdi;
+                Entry_bakiye.Text = ayar.CariBakiye;
+                Entry_telefon.Text = ayar.CariTelefon;
                 EntryPlasiyer.Text = Personeller.personel_adi ?? "";
                 // plasiyer_kodu takes the same personnel name shown in the entry; null becomes an
                 // empty string.

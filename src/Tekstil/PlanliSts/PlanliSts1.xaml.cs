@@ -74,7 +74,7 @@ namespace RenraZo.Tekstil.PlanliSts
 
 		            Liste_Cariler.ItemsSource = null;
 
-		            eklenen.Clear();
+		            var eklenen = new ArrayList();
 		          
 		            HttpClient client = new HttpClient();
 		            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
@@ -87,10 +87,10 @@ namespace RenraZo.Tekstil.PlanliSts
 		            int yeniliste_sayisi = int.Parse(sayi.ToString().Replace('"',' '));
 		            int yenisira = 0;
 		            int sayac = 1;
-		            for (int i = 0; i < 10; i = i + 10)
+		            for (int i = 0; i < yeniliste_sayisi; i = i + 10)
 		            {
 		                
-		                var json = await client.GetStringAsync("http://mobil.sirket.example/api/DoraFonksiyon/AlinanSiparisListesiGetir/?yenisira=309&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK" +
+		                var json = await client.GetStringAsync("http://mobil.sirket.example/api/DoraFonksiyon/AlinanSiparisListesiGetir/?yenisira=" + yenisira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK" +
 		                                   "&user=" +
 		                                   liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
 		                var contents = JsonConvert.DeserializeObject<List<PlanliClass>>(json);
@@ -231,10 +231,11 @@ namespace RenraZo.Tekstil.PlanliSts
 
 		}
 
-		protected override void OnAppearing()
+		protected override async void OnAppearing()
 		{
 			base.OnAppearing();
-			EntryCari.Text = (Cariler.cari_adi != null ? Cariler.cari_adi : "").ToString();
+			var ayar = (await App.Database.VerileriGetirAsync()).First();
+			EntryCari.Text = (ayar.CariAdi != null ? ayar.CariAdi : "").ToString();
 			EntryDepo.Text = (Depos.depo_adi != null ? Depos.depo_adi : "").ToString();
 		}
 
@@ -252,9 +253,15 @@ namespace RenraZo.Tekstil.PlanliSts
 			Listele();
 		}
 
-		void Liste_Cariler_ItemTapped (object sender, Xamarin.Forms.ItemTappedEventArgs e)
+		async void Liste_Cariler_ItemTapped (object sender, Xamarin.Forms.ItemTappedEventArgs e)
 		{
 			SprModell y = e.Item as SprModell;
+			var liste = await App.Database.VerileriGetirAsync();
+			var ayar = await App.Database.IDileGetirAsync(liste.First().ID);
+			ayar.CariKodu = y.CariKod;
+			ayar.depoID = int.Parse(y.DepoId);
+			ayar.depoAdi = y.DepoAdi;
+			await App.Database.KaydetAsync(ayar);
 
 			secilen_cari = y.CariUnvan;
 			secilen_cari_kod = y.CariKod;

@@ -14,7 +14,7 @@ namespace RenraZo.Tekstil.PlanliSts
     public partial class PlanliSts2 : ContentPage
     {
         public static Int32 depoNo = -1;
-        public static ArrayList sayfa_bilgileri = new ArrayList();
+        public static ArrayList sayfa_bilgileri = Satis.PlanliSatis.PlanliSatis2.sayfa_bilgileri;
         public static bool irsaliyemi;
         public string tarihh = "";
         public string depoID = "";
@@ -71,7 +71,7 @@ namespace RenraZo.Tekstil.PlanliSts
                 EntryCariKodu.Text = PlanliSts1.secilen_cari_kod == null ? "" : PlanliSts1.secilen_cari_kod;
                 EntryCariAdi.Text = PlanliSts1.secilen_cari == null ? "" : PlanliSts1.secilen_cari;
                 EntryDepo.Text = PlanliSts1.depoo == null || PlanliSts1.depoo == "" ? "Merkez Depo" : PlanliSts1.depoo;
-                EntrySorM.Text = SorM.SorM_adi == null || SorM.SorM_adi == "" ? "" : SorM.SorM_adi;
+                EntrySorM.Text = config.First().SorM_Adi == null || config.First().SorM_Adi == "" ? "" : config.First().SorM_Adi;
                 EntryPersonel.Text = Personeller.personel_adi == null || Personeller.personel_adi == "" ? "" : Personeller.personel_adi;
                 EntryOP.Text = "0";
             }
@@ -155,6 +155,10 @@ namespace RenraZo.Tekstil.PlanliSts
             {
                 irsaliyemi = false;
             }
+            var ayar = await App.Database.IDileGetirAsync(config.First().ID);
+            ayar.Irsaliyemi = irsaliyemi ? "true" : "false";
+            await App.Database.KaydetAsync(ayar);
+            sayfa_bilgileri.Clear();
             sayfa_bilgileri.Add(sayfa);
             if (EntryDepo.Text == "")
             {

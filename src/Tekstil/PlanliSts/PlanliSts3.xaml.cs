@@ -95,7 +95,7 @@ namespace RenraZo.Tekstil.PlanliSts
                 var response3 = await token2.GetStringAsync(url3);
 
                 var sonuc3 = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response3);
-
+                PickerRenk.Items.Clear();
                 foreach (var yaz in sonuc3)
                 {
 
@@ -114,6 +114,7 @@ namespace RenraZo.Tekstil.PlanliSts
                 var response4 = await token2.GetStringAsync(url4);
 
                 var sonuc4 = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response4);
+                PickerBeden.Items.Clear();
                 foreach (var yaz2 in sonuc4)
                 {
                     if (yaz2.Adi.Trim() != "")
@@ -154,6 +155,7 @@ namespace RenraZo.Tekstil.PlanliSts
                 return;
             }
        
+            barkodd = (Entry_kodu.Text ?? "").Trim();
             try
             {
 
@@ -209,7 +211,7 @@ namespace RenraZo.Tekstil.PlanliSts
 
 
 
-            var bedenno = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && x.Barkod==barkodd);
+            var bedenno = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && (x.Barkod==barkodd || x.kod==barkodd));
 
             if (bedenno == null)
             {

@@ -103,8 +103,9 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
                 var liste = await App.Database.VerileriGetirAsync();
                 var depo_ary = liste.First().WebService;
 
-                if (stok_bilgileri.Count == 0)
+                if (eklenenler.Count == 0)
                 {
+                    Btn_Tamamla.IsEnabled = true;
                     await DisplayAlert("Uyarı", "Ürün Ekleyiniz.", "TAMAM");
                     return;
                 }
@@ -167,7 +168,7 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
             yeni.StokAdi = EntryStokAdi.Text;
             yeni.StokKodu = Entry_kodu.Text;
             yeni.BirimFiyati = Entry_Brm_Fiyat.Text;
-            yeni.Miktar = donenKatsayi.Replace('-', ' ').TrimStart(new char[] { });
+            yeni.Miktar = birim_miktar.ToString();
             yeni.Tutar = liste_adet_tutar;
             yeni.VergiOrani = vergi;
             yeni.BirimAdi = brim_adi;
@@ -444,6 +445,7 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
             {
 
                 PckrBirim.Items.Clear();
+                birimDegerleri.Clear();
                 var liste = await App.Database.VerileriGetirAsync();
                 var keyvalue2 = liste.FirstOrDefault().BirimFiyati ?? "";
                 var keyvalue3 = liste.FirstOrDefault().StokKodu ?? "";

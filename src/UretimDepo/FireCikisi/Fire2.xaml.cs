@@ -111,7 +111,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 				Btn_Tamamla.IsEnabled = false;
 				var liste = await App.Database.VerileriGetirAsync();
 				var baglanti = liste.First().WebService;
-				if (stok_bilgileri.Count == 0)
+				if (eklenenler.Count == 0)
 				{
 					Btn_Tamamla.IsEnabled = true;
 					await DisplayAlert("Uyarı", "Ürün Ekleyiniz.", "TAMAM");
@@ -185,7 +185,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 				Mdl.StokAdi = EntryStokAdi.Text;
 				Mdl.StokKodu = Entry_kodu.Text;
 				Mdl.BirimFiyati = Entry_Brm_Fiyat.Text;
-				Mdl.Miktar = donenKatsayi.Replace('-', ' ').TrimStart();
+				Mdl.Miktar = birim_miktar.ToString();
 				Mdl.Tutar = liste_adet_tutar;
 				Mdl.VergiOrani = vergi;
 				Mdl.BirimAdi = brim_adi;
@@ -459,6 +459,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 			try
 			{
 				PckrBirim.Items.Clear();
+				birimDegerleri.Clear();
 				var liste = await App.Database.VerileriGetirAsync();
 
 				string gelenbirimfiyat = liste.FirstOrDefault().BirimFiyati ?? "";

@@ -112,7 +112,7 @@ namespace RenraZo.UretimDepo.SarfCikisi
                 List<Ayar2> liste = await App.Database.VerileriGetirAsync();
                 var wservis = liste.First().WebService;
 
-                if (stok_bilgileri.Count == 0)
+                if (eklenenler.Count == 0)
                 {
                     await this.DisplayAlert("Uyarı", "Ürün Ekleyiniz.", "TAMAM");
                     Btn_Tamamla.IsEnabled = true;
@@ -190,7 +190,7 @@ namespace RenraZo.UretimDepo.SarfCikisi
             model.StokAdi = EntryStokAdi.Text;
             model.StokKodu = Entry_kodu.Text;
             model.BirimFiyati = Entry_Brm_Fiyat.Text;
-            model.Miktar = donenKatsayi.Replace('-', ' ').TrimStart();
+            model.Miktar = birim_miktar.ToString();
             model.Tutar = liste_adet_tutar;
             model.VergiOrani = vergi;
             model.BirimAdi = brim_adi;
@@ -470,6 +470,7 @@ namespace RenraZo.UretimDepo.SarfCikisi
             try
             {
                 PckrBirim.Items.Clear();
+                birimDegerleri.Clear();
                 List<Ayar2> liste = await App.Database.VerileriGetirAsync();
                 var gelenBirimFiyati = liste.FirstOrDefault().BirimFiyati ?? "";
 

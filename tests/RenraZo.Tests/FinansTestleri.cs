@@ -1,0 +1,137 @@
+// Finance, reports and the Eko menu (issue 12): customer analysis, collection and payment, stock report,
+// customer report with its document popup, order detail, the Eko tiles.
+using System;
+using System.Linq;
+using ErpServer;
+using Xamarin.Forms;
+using Xunit;
+
+namespace RenraZo.Tests
+{
+    public class FinansTestleri
+    {
+        static void Indir(Oturum o) => o.Komut("pick ListMenu 6", "click cariguncelle", "click stokguncelle");
+
+        /// <summary>FinansMenu → Cari Analiz, customer row N of the picker.</summary>
+        static void Analiz(Oturum o, int satir) => o.Komut("pick ListMenu 3", "click CariAnaliz", "click BtnListele", $"pick liste_bilgi {satir}");
+
+        static string Metin(Oturum o, string ad) => o.Gorunum<Entry>(ad).Text;
+
+        [Fact]
+        public void CariAnalizSatisSonrasiBakiyeSiparisVeLimitleriGosterir()
+        {
+            using var o = new Oturum();
+            o.Giris();
+            Indir(o);
+            var veri = Sunucu.Veri(o.Sunucu);
+            // A sale invoice posted earlier for YILDIZ GIDA (balance 5.000,00 before).
+            veri.CariHareketleri.Add(new CariHareketi
+            {
+                Guid = Guid.NewGuid().ToString(), No = veri.Sonraki(), CariKodu = "120.002", Tarih = DateTime.Today,
+                EvrakTip = 63, Seri = "DBTW9", Sira = 9, Cinsi = 6, Tip = 0, Meblag = 1000,
+            });
+
+            Analiz(o, 1);
+
+            Assert.Equal("YILDIZ GIDA A.Ş.", Metin(o, "EntryCariAdi"));
+            Assert.StartsWith("6.000,00", Metin(o, "EntryBakiye"));
+            Assert.StartsWith("4.930,00", Metin(o, "EntryBekleyenSiparis"));
+            Assert.StartsWith("820,00", Metin(o, "EntryFaturasizIrsaliye"));
+            Assert.StartsWith("100.000,00", Metin(o, "EntryKrediLimiti"));
+            Assert.StartsWith("88.250,00", Metin(o, "EntryKalanLimit"));
+            Assert.StartsWith("2.500,00", Metin(o, "EntryCek"));
+            Assert.StartsWith("0,00", Metin(o, "EntrySenet"));
+        }
+
+        [Theory]
+        [InlineData("ths", 1, "1500", 1, 1, "3.500,00")]
+        [InlineData("Odeme", 5, "200,5", 64, 0, "-3.999,50")]
+        public void TahsilatVeOdemeCariBakiyesiniDegistirir(string kutucuk, int satir, string tutar, int evrakTip, int cariTip, string bakiye)
+        {
+            using var o = new Oturum();
+            o.Giris();
+            Indir(o);
+            o.Komut("pick ListMenu 3", $"click {kutucuk}");
+            Assert.Contains("Lütfen Bilgileri Eksiksiz Giriniz", o.Komut("click BtnKaydet"));
+
+            var cikti = o.Komut("click BtnListele", $"pick liste_bilgi {satir}", $"type EntryTutar {tutar}", "click BtnKaydet");
+
+            Assert.Contains("ALERT UYARI: Kaydedildi!", cikti);
+            var h = Sunucu.Veri(o.Sunucu).CariHareketleri.Last();
+            Assert.Equal((evrakTip, cariTip, "DBTW9"), (h.EvrakTip, h.Tip, h.Seri));
+            Assert.Equal(decimal.Parse(tutar, new System.Globalization.CultureInfo("tr-TR")), h.Meblag);
+            o.Komut("back");
+            Analiz(o, satir);
+            Assert.StartsWith(bakiye, Metin(o, "EntryBakiye"));
+        }
+
+        [Fact]
+        public void StokRaporuSecilenStokVeTarihlerinHareketleriniGosterir()
+        {
+            using var o = new Oturum();
+            o.Giris();
+            Indir(o);
+            o.Komut("pick ListMenu 7", "click stok3");
+            Assert.Contains("Lütfen Stok Seçiniz!", o.Komut("click BtnGetir"));
+
+            var rapor = o.Komut("click BtnStok", "pick Listeye_gelen_Stok 0", "date PickerTarihilk 2026-11-15", "click BtnGetir", "show");
+
+            Assert.Contains("liste_stokayrintisi ListView: 2 rows", rapor);
+            Assert.Contains("[0] 20.11.2026 | ANADOLU TOPTAN GIDA A.Ş. | Giriş Faturası | 1 | 768", rapor);
+            Assert.Contains("[1] 01.12.2026 | ABC MARKET LTD. ŞTİ. | Çıkış Faturası | 2 | 120", rapor);
+            Assert.Contains("LblKalan Label: 744", rapor);
+        }
+
+        [Fact]
+        public void CariRaporuEvraklariListelerDokununcaSatirlariniGosterir()
+        {
+            using var o = new Oturum();
+            o.Giris();
+            Indir(o);
+            o.Komut("pick ListMenu 7", "click cari3");
+            Assert.Contains("Lütfen Cari Seçiniz!", o.Komut("click BtnGetir"));
+
+            var evraklar = o.Komut("click BtnCari", "pick liste_bilgi 0", "click BtnGetir", "show");
+            Assert.Contains("liste_evraklar ListView: 2 rows", evraklar);
+
+            var popup = o.Komut("pick liste_evraklar 0", "show");
+            Assert.Contains("PAGE PopupCari", popup);
+            Assert.Contains("[0] DOĞAL KAYNAK SUYU 0,5 LT | 24 | 5,00 | 120", popup);
+            Assert.Contains("[1] SIVI DETERJAN 4 LT | 4 | 249,00 | 996", popup);
+            Assert.Contains("LblKalan Label: 1.304,88", popup);
+
+            o.Komut("click BtnKapat");
+            Assert.Equal("Cari1", o.Sayfa.GetType().Name);
+        }
+
+        [Fact]
+        public void SiparisAyrintisiCariVeStokSiparisleriniMiktarlariylaGosterir()
+        {
+            using var o = new Oturum();
+            o.Giris();
+            Indir(o);
+
+            var rapor = o.Komut("pick ListMenu 7", "click siparis3", "click BtnCari", "pick liste_bilgi 1", "click BtnStok",
+                "pick Listeye_gelen_Stok 2", "date PickerTarihilk 2026-11-01", "click BtnGetir", "show");
+
+            Assert.Contains("liste_stokayrintisi ListView: 1 rows", rapor);
+            Assert.Contains("[0] 28.11.2026 | YILDIZ GIDA A.Ş. | TOZ ŞEKER 1 KG | 2 | 50 | 20 | 30 | 41,00", rapor);
+        }
+
+        [Theory]
+        [InlineData("alinan_uzun2", "SatisCariBilgi")]
+        [InlineData("fiyat_uzun", "FiyatGor")]
+        [InlineData("cari_uzun", "CariAnaliz")]
+        [InlineData("tah_uzun", "Tahsilat")]
+        public void EkoKutucuguSayfasiniAcar(string kutucuk, string sayfa)
+        {
+            using var o = new Oturum();
+            o.Giris();
+
+            var cikti = o.Komut("click ImgEko", $"click {kutucuk}");
+
+            Assert.Equal(sayfa, o.Sayfa.GetType().Name);
+            Assert.DoesNotContain("CRASH", cikti);
+        }
+    }
+}

@@ -1,0 +1,111 @@
+// Purchasing (issue 8): planned goods receipt against a given order, unplanned goods receipt, purchase return.
+using System.Globalization;
+using System.Linq;
+using ErpServer;
+using Xamarin.Forms;
+using Xunit;
+
+namespace RenraZo.Tests
+{
+    public class SatinAlmaTestleri
+    {
+        static readonly CultureInfo tr = new CultureInfo("tr-TR");
+
+        /// <summary>Logs in, downloads the customers and stocks the pickers list, and opens the purchasing menu.</summary>
+        static string SatinAlma(Oturum o, bool indir = true)
+        {
+            o.Giris();
+            var c = indir ? o.Komut("pick ListMenu 6", "click cariguncelle.png", "click stokguncelle.png") : "";
+            return c + o.Komut("pick ListMenu 2");
+        }
+
+        [Fact]
+        public void PlanliMalKabulSiparisSatirlariniDepoyaAlir()
+        {
+            using var o = new Oturum();
+            SatinAlma(o, indir: false);
+            var v = Sunucu.Veri(o.Sunucu);
+            decimal merkez = v.Kalan("ST001", 1);
+
+            var liste = o.Komut("click planlimal.png", "show");
+            // One row per open given order (SV-1, SV-2), not one per concurrent listing.
+            Assert.Contains("Liste_Cariler ListView: 2 rows", liste);
+
+            var cikti = o.Komut("pick Liste_Cariler 0", "click Btnileri");
+            Assert.DoesNotContain("Listede olan ürünleri", cikti);
+            cikti = o.Komut("type Entry_kodu 8690000000011", "enter Entry_kodu", "click Btn_Ekle");
+            Assert.Contains("ALERT UYARI: Miktar giriniz. [TAMAM]", cikti);
+            o.Komut("type Entry_Miktar 10", "click Btn_Ekle");
+            // The stock picker's return must keep the quantity received above.
+            o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "type Entry_Miktar 5", "click Btn_Ekle");
+            cikti = o.Komut("click Btn_Tamamla", "click BtnOnay");
+
+            Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
+            var satirlar = v.SiparisSatirlari(1, "SV", 1);
+            Assert.Equal(new[] { 250m, 15m }, satirlar.Select(s => s.Teslim));
+            var h = v.StokHareketleri.Last(x => x.StokKodu == "ST001");
+            Assert.Equal((13, 0, "320.001", 10m, 1), (h.EvrakTip, h.Tip, h.CariKodu, h.Miktar, h.GirisDepo));
+            Assert.Equal(merkez + 10, v.Kalan("ST001", 1));
+        }
+
+        [Fact]
+        public void PlansizMalKabulFaturasiStokVeCariHareketiYazarNumarayiIlerletir()
+        {
+            using var o = new Oturum();
+            SatinAlma(o);
+            var v = Sunucu.Veri(o.Sunucu);
+            int no = v.SonrakiNo("DBTW9");
+
+            var cikti = o.Komut("click plnszmal.png", "click Btnileri");
+            Assert.Contains("ALERT UYARI: Cari Bilgisi Boş Geçilemez! [TAMAM]", cikti);
+            o.Komut("click BtnListele", "pick liste_bilgi 4", "pick PckrPlansizsatis 1", "click Btnileri");
+            // 1 KOLİ of ST001 (24) and 2 KOLİ of ST002 (4 each): each stock with its own unit factors.
+            o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0", "pick PckrBirim 2", "type Entry_Miktar 1", "click Btn_Ekle");
+            o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "pick PckrBirim 1", "type Entry_Miktar 2", "click Btn_Ekle");
+            o.Komut("click Btn_Tamamla");
+            // VAT codes 3 (8 %) and 2 (1 %) on the line totals 120 and 1.519,20.
+            Assert.Equal(24.792m, decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr));
+            cikti = o.Komut("click BtnOnay");
+
+            Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
+            var yeni = v.StokHareketleri.Where(h => h.Seri == "DBTW9" && h.Sira == no).ToList();
+            Assert.Equal(new[] { ("ST001", 24m), ("ST002", 8m) }, yeni.Select(h => (h.StokKodu, h.Miktar)));
+            Assert.All(yeni, h => Assert.Equal((3, 0, 1), (h.EvrakTip, h.Tip, h.GirisDepo)));
+            var c = v.CariHareketleri.Single(h => h.Seri == "DBTW9" && h.Sira == no);
+            Assert.Equal(("320.001", 1639.2m, 1), (c.CariKodu, c.Meblag, c.Tip));
+            Assert.All(yeni, h => Assert.Equal(c.Guid, h.FatUuid));
+            o.Komut("click plnszmal.png");
+            Assert.Equal((no + 1).ToString(), o.Gorunum<Entry>("EntryNo").Text);
+        }
+
+        [Fact]
+        public void SatinIadeTedarikciyeCikisYazarDepoBakiyesiDuser()
+        {
+            using var o = new Oturum();
+            SatinAlma(o);
+            var v = Sunucu.Veri(o.Sunucu);
+            decimal merkez = v.Kalan("ST002", 1);
+
+            // A first İleri without a supplier, then one without a depot: neither header may reach the posting.
+            var cikti = o.Komut("click Iade.png", "click Btnileri", "click BtnListele", "pick liste_bilgi 4", "click Btnileri");
+            Assert.Contains("ALERT UYARI: Cari Bilgisi Boş Geçilemez! [TAMAM]", cikti);
+            Assert.Contains("ALERT UYARI: Depo Seçiniz [TAMAM]", cikti);
+            o.Komut("click BtnDepo", "pick Liste_Depolar 0", "type EntryBelge IAD-7", "click Btnileri");
+            // 1 PAKET of ST001 (6), then 1 KOLİ of ST002 (4): each stock with its own unit factors.
+            o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle");
+            // Back from the stock picker the list still shows the lines, not the characters of a JSON answer.
+            var ekran = o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "show");
+            Assert.Contains("Liste_stoklar ListView: 1 rows", ekran);
+            o.Komut("pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla");
+            // VAT codes 3 (8 %) and 2 (1 %) on the line totals 30 and 759,60.
+            Assert.Equal(9.996m, decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr));
+            cikti = o.Komut("click BtnOnay");
+
+            Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
+            var yeni = v.StokHareketleri.TakeLast(2).ToList();
+            Assert.Equal(new[] { ("ST001", 6m), ("ST002", 4m) }, yeni.Select(h => (h.StokKodu, h.Miktar)));
+            Assert.All(yeni, h => Assert.Equal(("320.001", "IAD-7", 1, true), (h.CariKodu, h.BelgeNo, h.CikisDepo, h.Iade)));
+            Assert.Equal(merkez - 4, v.Kalan("ST002", 1));
+        }
+    }
+}

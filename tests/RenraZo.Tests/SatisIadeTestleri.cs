@@ -1,0 +1,109 @@
+// Sales II (issue 7): unplanned sale and sales return.
+using System.Globalization;
+using System.Linq;
+using ErpServer;
+using Xamarin.Forms;
+using Xunit;
+
+namespace RenraZo.Tests
+{
+    public class SatisIadeTestleri
+    {
+        static readonly CultureInfo tr = new CultureInfo("tr-TR");
+
+        /// <summary>Logs in, downloads the customers and stocks the pickers list, and opens the sales menu.</summary>
+        static VeriDeposu Satis(Oturum o)
+        {
+            o.Giris();
+            o.Komut("pick ListMenu 6", "click cariguncelle.png", "click stokguncelle.png", "pick ListMenu 1");
+            return Sunucu.Veri(o.Sunucu);
+        }
+
+        static decimal Kdv(Oturum o) => decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr);
+
+        [Fact]
+        public void PlansizSatisFaturasiSecilenDepodanCikarCariyiBorclandirir()
+        {
+            using var o = new Oturum();
+            var v = Satis(o);
+            decimal seker = v.Kalan("ST003", 2), bakiye = v.Bakiye("120.003");
+
+            o.Komut("click plnszsts.png", "pick PckrPlansizsatis 1", "click BtnListele", "pick liste_bilgi 2",
+                "click BtnDepo", "pick Liste_Depolar 1", "click Btnileri");
+            // By typed barcode, by the stock picker (2 KOLİ of 20 PAKET), by scan (then deleted).
+            o.Komut("type Entry_kodu 8690000000011", "enter Entry_kodu", "type Entry_Miktar 10", "click Btn_Ekle");
+            o.Komut("click Btn_Stok_Sec", "type Stok_search ŞEKER", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 2", "click Btn_Ekle");
+            o.Komut("scan 8690000000073", "click barkod2", "type Entry_Miktar 1", "click Btn_Ekle", "pick Liste_stoklar 2", "answer Sil");
+            o.Komut("click Btn_Tamamla");
+            // VAT codes 3 (8 % of 50) and 2 (1 % of 1.700).
+            Assert.Equal(21m, Kdv(o));
+            var cikti = o.Komut("type EntryAciklama1 kapida", "click BtnOnay");
+
+            Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
+            var h = v.StokHareketleri.Where(x => x.Seri == "DBTW9" && x.Sira == 4).ToList();
+            Assert.Equal(new[] { ("ST001", 10m), ("ST003", 40m) }, h.Select(x => (x.StokKodu, x.Miktar)));
+            Assert.All(h, x => Assert.Equal((4, 1, 2, "120.003"), (x.EvrakTip, x.Tip, x.CikisDepo, x.CariKodu)));
+            Assert.Equal(seker - 40, v.Kalan("ST003", 2));
+            var c = v.CariHareketleri.Last();
+            Assert.Equal(("120.003", 4, 1750m, 17m, 4m), (c.CariKodu, c.Sira, c.Meblag, c.Vergi[1], c.Vergi[2]));
+            Assert.Equal(bakiye + 1771m, v.Bakiye("120.003"));
+            Assert.Equal("kapida", v.EvrakAciklamalari.Single(a => a.EvrakTip == 4 && a.Sira == 4).Acik1);
+            o.Komut("pick ListMenu 1", "click plnszsts.png");
+            Assert.Equal("5", o.Gorunum<Entry>("EntryNo").Text);
+        }
+
+        [Fact]
+        public void PlansizSatisEksikBilgiyiSayfaninMesajiylaUyarir()
+        {
+            using var o = new Oturum();
+            var v = Satis(o);
+            int hareket = v.StokHareketleri.Count;
+
+            Assert.Contains("ALERT UYARI: Cari Bilgisi Boş Geçilemez! [TAMAM]", o.Komut("click plnszsts.png", "click Btnileri"));
+            o.Komut("click BtnListele", "pick liste_bilgi 0", "click Btnileri");
+            Assert.Contains("ALERT UYARI: Lütfen Stok Seçiniz [TAMAM]", o.Komut("click Btn_Ekle"));
+            Assert.Contains("ALERT UYARI: Lütfen Miktar Giriniz [TAMAM]", o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "click Btn_Ekle"));
+
+            Assert.Equal(hareket, v.StokHareketleri.Count);
+        }
+
+        [Fact]
+        public void SatisIadeFaturasiDepoyaAlirCariyiAlacaklandirir()
+        {
+            using var o = new Oturum();
+            var v = Satis(o);
+            decimal yag = v.Kalan("ST002", 1), bakiye = v.Bakiye("120.001");
+            var gun = System.DateTime.Today.AddDays(-3);
+
+            // The date chosen first stays when the pickers return.
+            o.Komut("click Iade.png", "pick PckrPlansizsatis 1", $"date PckrTarih {gun:yyyy-MM-dd}", "click BtnListele", "pick liste_bilgi 0",
+                "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri");
+            // 1 KOLİ of ST003 (20 PAKET), then 1 KOLİ of ST002 with its own factor (4 ADET).
+            o.Komut("click Btn_Stok_Sec", "type Stok_search ŞEKER", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle");
+            o.Komut("click Btn_Stok_Sec", "type Stok_search AYÇİÇEK", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle");
+            o.Komut("click Btn_Tamamla");
+            Assert.Equal(16.096m, Kdv(o));
+            var cikti = o.Komut("click BtnOnay");
+
+            Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
+            var h = v.StokHareketleri.Where(x => x.Seri == "DBTW9" && x.Sira == 4).ToList();
+            Assert.Equal(new[] { ("ST003", 20m), ("ST002", 4m) }, h.Select(x => (x.StokKodu, x.Miktar)));
+            Assert.All(h, x => Assert.Equal((4, true, 0, 1, gun), (x.EvrakTip, x.Iade, x.Yon, x.GirisDepo, x.Tarih)));
+            Assert.Equal(yag + 4, v.Kalan("ST002", 1));
+            Assert.Equal(bakiye - 1625.696m, v.Bakiye("120.001"));
+        }
+
+        [Fact]
+        public void IkinciIadeIrsaliyesiKendiBasligiIleYazilir()
+        {
+            using var o = new Oturum();
+            var v = Satis(o);
+            foreach (var cari in new[] { 0, 1 })
+                o.Komut("pick ListMenu 1", "click Iade.png", "click BtnListele", $"pick liste_bilgi {cari}", "click BtnDepo", "pick Liste_Depolar 0",
+                    "click Btnileri", "type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 3", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
+
+            var h = v.StokHareketleri.Last();
+            Assert.Equal(("ST001", "120.002", 13, 0, 5, 3m), (h.StokKodu, h.CariKodu, h.EvrakTip, h.Tip, h.Sira, h.Miktar));
+        }
+    }
+}
