@@ -15,6 +15,9 @@ namespace RenraZo.Finans
     {
         public string sayfa_adi = "Tahsilat";
 
+        // Tahsilat makbuzu (evrak tipi 1) alacaklandırır (CariTip=1); Odeme bunları değiştirir.
+        protected string islem = "Tahsilat", evrakTip = "1", cariTip = "1";
+
         public string gelen_paket_adi = "";
 
         public Tahsilat(string paket)
@@ -103,7 +106,7 @@ namespace RenraZo.Finans
 
             try
             {
-                UserDialogs.Instance.ShowLoading("Tahsilat Kaydediliyor...", MaskType.Black);
+                UserDialogs.Instance.ShowLoading(islem + " Kaydediliyor...", MaskType.Black);
 
                 string meblag = string.Format("{0:N}", decimal.Parse(EntryTutar.Text));
                 string tarih = PickerTarih.Date.ToString("yyyy-MM-dd");
@@ -113,11 +116,10 @@ namespace RenraZo.Finans
                 HttpClient hc = new HttpClient();
                 hc.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-                string v = "http://panel.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=1&evraknoSeri=" + seri + baglanti;
+                string v = "http://panel.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=" + evrakTip + "&evraknoSeri=" + seri + baglanti;
                 int evrakno = Convert.ToInt32((await hc.GetStringAsync(v)).Replace('"', ' '));
 
-                // Tahsilat makbuzu (evrak tipi 1): cari alacaklandırılır (CariTip=1).
-                string v2 = "http://panel.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + Uri.EscapeDataString(dbayarlar.First().CariKodu) + "&Tarih=" + tarih + "&Evraktip=1&Meblag=" + Uri.EscapeDataString(meblag) + "&DovizKur=1&Aciklama=" + Uri.EscapeDataString(EntryAciklama.Text ?? "") + "&EvrakNoSeri=" + seri + "&EvrakNoSira=" + evrakno + "&CariCinsi=0&CariTip=1&BelgeTarihi=" + tarih + "&ChaDCins=0&ChaKarsiDCinsi=0&Cha_Vergi1=0&Cha_Vergi2=0&Cha_Vergi3=0&Cha_Vergi4=0&NormalIade=0&HareketGuid=" + baglanti;
+                string v2 = "http://panel.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + Uri.EscapeDataString(dbayarlar.First().CariKodu) + "&Tarih=" + tarih + "&Evraktip=" + evrakTip + "&Meblag=" + Uri.EscapeDataString(meblag) + "&DovizKur=1&Aciklama=" + Uri.EscapeDataString(EntryAciklama.Text ?? "") + "&EvrakNoSeri=" + seri + "&EvrakNoSira=" + evrakno + "&CariCinsi=0&CariTip=" + cariTip + "&BelgeTarihi=" + tarih + "&ChaDCins=0&ChaKarsiDCinsi=0&Cha_Vergi1=0&Cha_Vergi2=0&Cha_Vergi3=0&Cha_Vergi4=0&NormalIade=0&HareketGuid=" + baglanti;
                 await hc.GetStringAsync(v2);
 
                 UserDialogs.Instance.HideLoading();
