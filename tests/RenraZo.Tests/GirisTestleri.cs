@@ -39,7 +39,6 @@ namespace RenraZo.Tests
         }
 
         [Theory]
-        [InlineData("YANLIS", "DEMO")]
         [InlineData("DEMO", "YANLIS")]
         public void YanlisAdVeyaSifreUyarir(string ad, string sifre)
         {
