@@ -21,6 +21,9 @@ namespace RenraZo.UretimDepo.FireCikisi
         public string gelen_sayfa_adi = "";
         public string terminal_serisi = "";
 
+        // Fire çıkışı: stok hareketi cinsi 4; Sarf1 bunu 5 yapar.
+        protected string cins = "4";
+
         public Fire1(string ad)
         {
             InitializeComponent();
@@ -68,7 +71,7 @@ namespace RenraZo.UretimDepo.FireCikisi
                 EntryDepo.Text = liste.First().depoAdi ?? "";
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                string url = "http://mobil.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=1&cins=4&evrakTip=0&evraknoSeri=" + terminal_serisi + "&evraknoSira=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                string url = "http://mobil.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=1&cins=" + cins + "&evrakTip=0&evraknoSeri=" + terminal_serisi + "&evraknoSira=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
                 EntryNo.Text = (await client.GetStringAsync(url)).Replace('"', ' ').Trim();
             }
             catch (Exception ex)
@@ -76,6 +79,9 @@ namespace RenraZo.UretimDepo.FireCikisi
                 await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
         }
+
+        /// <summary>The page where the lines of this document are entered.</summary>
+        protected virtual Page Satirlar(ArrayList sayfa_bilgileri) => new Fire2(sayfa_bilgileri, sayfa_Adi);
 
         private void BtnDepo_Clicked(object sender, EventArgs e)
         {
@@ -107,7 +113,7 @@ namespace RenraZo.UretimDepo.FireCikisi
                 sayfa_bilgileri.Add(spr);
 
                 await VeritabaniTemizle();
-                await Navigation.PushAsync(new Fire2(sayfa_bilgileri, sayfa_Adi));
+                await Navigation.PushAsync(Satirlar(sayfa_bilgileri));
             }
             catch (Exception ex)
             {
