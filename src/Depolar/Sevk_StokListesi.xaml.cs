@@ -113,6 +113,11 @@ namespace RenraZo.Depolar
             guncellenecek.StokKodu = secilen.STOKKOD ?? "";
             guncellenecek.StokAdi = secilen.STOKADI ?? "";
             guncellenecek.BirimFiyati = string.Format("{0:N}", fiyat);
+            // The stock's VAT code, for the VAT that the line page sums.
+            HttpClient client = new HttpClient();
+            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            string vergi = await client.GetStringAsync("http://mobil.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + secilen.STOKKOD + "&veriTabaniYolu=" + getir.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + getir.First().KullanicAdi + "&sifre=" + getir.First().Sifre);
+            guncellenecek.Vergi = int.Parse(vergi.Replace('"', ' ').Trim());
             await App.Database.KaydetAsync(guncellenecek);
 
             stok_kodu = secilen.STOKKOD ?? "";

@@ -66,15 +66,16 @@ namespace RenraZo.FiyatGor
                 UserDialogs.Instance.ShowLoading("Stok Hareketleri Getiriliyor...", MaskType.Gradient);
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                string link = "http://mobil.stockreports.example/api/DoraFonksiyon/StokHareketleriListesi/?stokkodu=" + Uri.EscapeDataString(gelen_stok_kodu ?? "") +
-                    "&tip=" + gelen_tip +
+                string link = "http://mobil.stockreports.example/api/DoraFonksiyon/StoklarRaporu/?tarih1=&tarih2=" +
+                    "&code=" + Uri.EscapeDataString(gelen_stok_kodu ?? "") +
                     "&veriTabaniYolu=" + liste.First().VeriTabaniYolu +
                     "&databaseAdi=" + MainPage.veritabaniAdi +
                     "&user=" + liste.First().KullanicAdi +
                     "&sifre=" + liste.First().Sifre;
 
                 string veriJson = await client.GetStringAsync(link);
-                List<VeriModel> veriler = JsonConvert.DeserializeObject<List<VeriModel>>(veriJson);
+                // The report answers every movement of the stock: a transfer (Tip 2) is both an entry and an exit.
+                List<VeriModel> veriler = JsonConvert.DeserializeObject<List<VeriModel>>(veriJson).Where(x => x.Tip.ToString() == gelen_tip || x.Tip == 2).ToList();
 
                 UserDialogs.Instance.HideLoading();
                 liste_hareketler.ItemsSource = veriler;

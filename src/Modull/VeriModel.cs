@@ -41,6 +41,7 @@ namespace RenraZo.Modull
         public string Tarih { get; set; }
         public string CariAdi { get; set; }
         public string EvrakTip { get; set; }
+        public int Tip { get; set; }
         public string EvrakSeri { get; set; }
         public string EvrakSira { get; set; }
         public double Miktar { get; set; }

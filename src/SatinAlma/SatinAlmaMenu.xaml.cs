@@ -27,33 +27,33 @@ namespace RenraZo.SatinAlma
         {
 
             // Clears leftover selections before the next page opens.
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             await Navigation.PushAsync(new SatinAlma.PlanliMalKabul.PlanliMalKabul1(sayfa_adi));
         }
 
        
         async void TapGestureRecognizer_Tapped_Ana_Menu(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             await Navigation.PushAsync(new AnaMenuu());
 
         }
         async void TapGestureRecognizer_Tapped_PlansizMalKabul(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             // This literal equals sayfa_adi, so keep the two in step if the page name changes.
             await Navigation.PushAsync(new SatinAlma.PlansizMalKabul.PlansizMalKabul1("SatinAlmaMenu"));
 
         }
         async void TapGestureRecognizer_Tapped_VerilenSiparis(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             await Navigation.PushAsync(new Satis.AlinanSiparis.SatisCariBilgi("v", sayfa_adi));
 
         }
         async void TapGestureRecognizer_Tapped_Iade(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             // Same literal as sayfa_adi.
             await Navigation.PushAsync(new SatinAlma.Iade.SatinIade1("SatinAlmaMenu"));
             
@@ -64,7 +64,7 @@ namespace RenraZo.SatinAlma
         /// Resets the customer, stock, staff and depot selections on the first stored Ayar2 record
         /// and saves it back. At least one row must exist, because First throws on an empty table.
         /// </summary>
-        async void VeritabaniTemizle()
+        async System.Threading.Tasks.Task VeritabaniTemizle()
         {
             List<Modull.Ayar2> Bilgi = await App.Database.VerileriGetirAsync();
             Modull.Ayar2 x = await App.Database.IDileGetirAsync(Bilgi.First().ID);

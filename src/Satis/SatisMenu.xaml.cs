@@ -28,36 +28,36 @@ namespace RenraZo.Satis
 
         private async void TapGestureRecognizer_Tapped_Planli_Satis(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             await Navigation.PushAsync(new PlanliSatis1("SatisMenu"));
         }
 
         private async void TapGestureRecognizer_Tapped_Ana_Menu(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             await Navigation.PushAsync(new AnaMenuu());
         }
 
         private async void TapGestureRecognizer_Tapped_Plansiz_Satis(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             await Navigation.PushAsync(new PlansizSatis1("SatisMenu"));
         }
 
         private async void TapGestureRecognizer_Tapped_Alinan_Siparis(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             Fatura = "a";
             await Navigation.PushAsync(new SatisCariBilgi("a", sayfa_adi));
         }
 
         private async void TapGestureRecognizer_Tapped_Iade(object sender, EventArgs e)
         {
-            VeritabaniTemizle();
+            await VeritabaniTemizle();
             await Navigation.PushAsync(new Iade1("SatisMenu")); 
         }
 
-        private async void VeritabaniTemizle()
+        private async System.Threading.Tasks.Task VeritabaniTemizle()
         {
             var sontrd = await App.Database.VerileriGetirAsync();
             var trs = await App.Database.IDileGetirAsync(sontrd.First().ID);

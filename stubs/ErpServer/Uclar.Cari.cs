@@ -69,7 +69,6 @@ public static partial class Uclar
         };
 
         u["CariPersoneller"] = q => Json(q.V.Personeller.Select(p => new { PersonelAdi = p.Adi, PersonelSoyadi = p.Soyadi, TemsilciKodu = p.Kod }));
-        u["PersonelListesi"] = u["CariPersoneller"];
         u["CariGruplar"] = q => Json(q.V.Gruplar.Select(g => new { GrupKodu = g.Kod, GrupAdi = g.Adi }));
         u["CariBolgeler"] = q => Json(q.V.Bolgeler.Select(b => new { BolgeKodu = b.Kod, BolgeAdi = b.Adi }));
         u["SmListesi"] = q =>

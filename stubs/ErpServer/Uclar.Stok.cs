@@ -118,16 +118,6 @@ public static partial class Uclar
             return Json(q.V.StokHareketleri.Where(h => (s == null || h.StokKodu == s.Kod) && h.Tarih.Date >= t1 && h.Tarih.Date <= t2)
                 .OrderBy(h => h.Tarih).ThenBy(h => h.No).Select(h => HareketSatiri(q.V, h, h.Yon)));
         };
-        // Incoming (tip 0) or outgoing (tip 1) movements of a stock; a transfer is both.
-        u["StokHareketleriListesi"] = q =>
-        {
-            int t = q.Tam("tip", -1);
-            if (t != 0 && t != 1) throw Red("tip 0 (giriş) ya da 1 (çıkış) olmalı");
-            var s = q.V.Stok(q["stokkodu"]);
-            return Json(s == null ? Bos : q.V.StokHareketleri.Where(h => h.StokKodu == s.Kod && (h.Yon == t || h.Yon == 2))
-                .OrderBy(h => h.Tarih).ThenBy(h => h.No).Select(h => HareketSatiri(q.V, h, t)));
-        };
-
         // A label goes to a printer (a device): the job is recorded with the printer's address.
         u["Etiketyazdirma"] = q =>
         {

@@ -38,7 +38,10 @@ namespace RenraZo.Tests
             o.Komut("type Entry_Miktar 10", "click Btn_Ekle");
             // The stock picker's return must keep the quantity received above.
             o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "type Entry_Miktar 5", "click Btn_Ekle");
-            cikti = o.Komut("click Btn_Tamamla", "click BtnOnay");
+            o.Komut("click Btn_Tamamla");
+            // VAT 8 % of 50 (code 3) and 1 % of 750 (code 2), on the lines' amounts as they are posted.
+            Assert.StartsWith("11,50", o.Gorunum<Entry>("Entry_KDV").Text);
+            cikti = o.Komut("click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
             var satirlar = v.SiparisSatirlari(1, "SV", 1);

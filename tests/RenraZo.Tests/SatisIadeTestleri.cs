@@ -58,6 +58,8 @@ namespace RenraZo.Tests
             using var o = new Oturum();
             var v = Satis(o);
             int hareket = v.StokHareketleri.Count;
+            // A customer picked in Cari Analiz is cleared by the sales menu before the sale opens.
+            o.Komut("pick ListMenu 3", "click CariAnaliz", "click BtnListele", "pick liste_bilgi 1", "pick ListMenu 1");
 
             Assert.Contains("ALERT UYARI: Cari Bilgisi Boş Geçilemez! [TAMAM]", o.Komut("click plnszsts.png", "click Btnileri"));
             o.Komut("click BtnListele", "pick liste_bilgi 0", "click Btnileri");

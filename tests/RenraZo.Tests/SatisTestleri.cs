@@ -36,7 +36,11 @@ namespace RenraZo.Tests
             o.Komut("click Btnileri", "type Entry_kodu 8690000000011", "enter Entry_kodu", "type Entry_Miktar 5", "click Btn_Ekle");
             // The order-line picker's return keeps the quantity delivered above.
             o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "type Entry_Miktar 2", "click Btn_Ekle");
-            var cikti = o.Komut("click Btn_Tamamla", "type EntryAciklama1 teslim", "click BtnOnay");
+            o.Komut("click Btn_Tamamla");
+            // The VAT shown is the VAT posted below.
+            Assert.StartsWith("91,64", o.Gorunum<Entry>("Entry_KDV").Text);
+            Assert.StartsWith("614,64", o.Gorunum<Entry>("Entry_Genel_Toplam").Text);
+            var cikti = o.Komut("type EntryAciklama1 teslim", "click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
             Assert.Equal(new[] { 29m, 6m }, v.SiparisSatirlari(0, "SA", 1).Select(s => s.Teslim));

@@ -40,6 +40,8 @@ namespace RenraZo.Tests
             Assert.Contains("Liste_Cariler ListView: 3 rows", PlanliSatis(o));
             o.Komut("pick Liste_Cariler 2", "click BtnSorM", "pick Liste_SorM 2");
             Assert.Equal("SATIŞ", o.Gorunum<Entry>("EntrySorM").Text);
+            o.Komut("click BtnDepo", "pick Liste_Depolar 1");
+            Assert.Equal("ÜRETİM DEPO", o.Gorunum<Entry>("EntryDepo").Text);
             o.Komut("click Btnileri",
                 // With the pickers: the stock, then colour BEYAZ and size M.
                 "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0", "pick PickerRenk 1", "pick PickerBeden 1", "type Entry_Miktar 2", "click Btn_Ekle",
@@ -51,12 +53,15 @@ namespace RenraZo.Tests
             Assert.Contains("[3] TK001 | BASIC TİŞÖRT | 4 | 2 | 2", satirlar);
             Assert.Contains("[7] TK002 | KOT PANTOLON | 2 | 0 | 2", satirlar);
 
-            Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", o.Komut("click Btn_Tamamla", "click BtnOnay"));
+            o.Komut("click Btn_Tamamla");
+            // VAT 8 % (code 3) of 7 × 149,90.
+            Assert.StartsWith("83,94", o.Gorunum<Entry>("Entry_KDV").Text);
+            Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", o.Komut("click BtnOnay"));
 
-            // A delivery note (evrak tip 1) of the header's series and number, out of the order's depot.
+            // A delivery note (evrak tip 1) of the header's series and number, out of the depot shown.
             var h = v.StokHareketleri.Where(x => x.Seri == "DBTW" && x.Sira == 1).ToList();
             Assert.Equal(new[] { 5m, 2m }, h.Select(x => x.Miktar).OrderByDescending(m => m));
-            Assert.All(h, x => Assert.Equal((1, 1, "TK001", "120.004", 1, Tisort), (x.EvrakTip, x.Tip, x.StokKodu, x.CariKodu, x.CikisDepo, x.SiparisGuid)));
+            Assert.All(h, x => Assert.Equal((1, 1, "TK001", "120.004", 2, Tisort), (x.EvrakTip, x.Tip, x.StokKodu, x.CariKodu, x.CikisDepo, x.SiparisGuid)));
             Assert.Equal(7m, v.Siparisler.Single(s => s.Guid == Tisort).Teslim);
         }
 

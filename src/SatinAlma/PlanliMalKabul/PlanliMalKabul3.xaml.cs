@@ -39,6 +39,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
 		public PlanliMalKabul3()
 		{	
 			InitializeComponent();
+			toplamvergi = 0;
 			Entry_kodu.Focus();
 			Btn_Temizle.Clicked += Btn_Temizle_Clicked;
             Btn_Stok_Sec.Clicked += Btn_Stok_Sec_Clicked;
@@ -74,7 +75,10 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     s.Tutar = double.Parse(Entry_Brm_Fiyat.Text )* s.tamamlananmiktar;
                     s.planlananmiktar = s.planlananmiktar;
                     s.kalanmiktar = s.planlananmiktar - s.tamamlananmiktar;
-                   
+                    // vergi is the stock's VAT code (1-4): its rate applies to the line total, as PlanliMalKabul4 posts it.
+                    string oran = vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "0";
+                    liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * decimal.Parse(Entry_Miktar.Text) * decimal.Parse(oran) / 100;
+                    toplamvergi += liste_satir_vergi;
                 }
             }
            else
@@ -291,6 +295,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     Entry_Brm_Fiyat.Text = string.Format("{0:N}", gelenBirimFiyat.ToString());
                     p_stokKodu = EntryStokAdi.Text;
                     Entry_kodu.Text = ayar.First().StokKodu.ToString();
+                    vergi = ayar.First().Vergi.ToString();
                     gelenMiktar = stokMiktari.ToString();
                     var s = stokList.FirstOrDefault(u => u.kod == gelenStokKodu);
                     if (s==null && gelenStokKodu != "")

@@ -77,6 +77,7 @@ namespace RenraZo.Satis.PlanliSatis
 
             Liste_stoklar.ItemsSource = null;
             stok_bilgileri.Clear();
+            toplamvergi = 0;
             Btn_Temizle.Clicked += Btn_Temizle_Clicked;
             Btn_Stok_Sec.Clicked += Btn_Stok_Sec_Clicked;
             Btn_Ekle.Clicked += Btn_Ekle_Clicked;
@@ -155,6 +156,7 @@ namespace RenraZo.Satis.PlanliSatis
             itbl.tamamlananmiktar += double.Parse(Entry_Miktar.Text.Trim());
             itbl.Tutar = double.Parse(Entry_Brm_Fiyat.Text) * itbl.tamamlananmiktar;
             itbl.kalanmiktar = itbl.planlananmiktar - itbl.tamamlananmiktar;
+            Vergi_Top();
 
             Liste_stoklar.ItemsSource = null;
             Liste_stoklar.ItemsSource = stokList.ToList();
@@ -199,7 +201,9 @@ namespace RenraZo.Satis.PlanliSatis
 
         private void Vergi_Top()
         {
-            liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * decimal.Parse(vergi.ToString()) / 100;
+            // vergi is the stock's VAT code (1-4): its rate applies to the line total, as PlanliSatis4 posts it.
+            string oran = vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "0";
+            liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * decimal.Parse(Entry_Miktar.Text) * decimal.Parse(oran) / 100;
 
             toplamvergi += liste_satir_vergi;
         }
@@ -396,6 +400,7 @@ namespace RenraZo.Satis.PlanliSatis
 
                     p_stokKodu = EntryStokAdi.Text;
                     Entry_kodu.Text = DataBilgileri.First().StokKodu.ToString();
+                    vergi = DataBilgileri.First().Vergi.ToString();
 
                     gelenMiktar = stokMiktari.ToString();
 

@@ -70,7 +70,7 @@ namespace RenraZo.Tekstil.PlanliSts
 
                 EntryCariKodu.Text = PlanliSts1.secilen_cari_kod == null ? "" : PlanliSts1.secilen_cari_kod;
                 EntryCariAdi.Text = PlanliSts1.secilen_cari == null ? "" : PlanliSts1.secilen_cari;
-                EntryDepo.Text = PlanliSts1.depoo == null || PlanliSts1.depoo == "" ? "Merkez Depo" : PlanliSts1.depoo;
+                EntryDepo.Text = config.First().depoAdi == null || config.First().depoAdi == "" ? "Merkez Depo" : config.First().depoAdi;
                 EntrySorM.Text = config.First().SorM_Adi == null || config.First().SorM_Adi == "" ? "" : config.First().SorM_Adi;
                 EntryPersonel.Text = Personeller.personel_adi == null || Personeller.personel_adi == "" ? "" : Personeller.personel_adi;
                 EntryOP.Text = "0";

@@ -50,6 +50,7 @@ namespace RenraZo.Tekstil.PlanliSts
             Temizle();
             Liste_stoklar.ItemsSource = null;
             stok_bilgileri.Clear();
+            PlanliSatis3.toplamvergi = 0;
             Secilen_Stoklar();
 
             Btn_Temizle.Clicked += Btn_Temizle_Clicked;
@@ -228,6 +229,8 @@ namespace RenraZo.Tekstil.PlanliSts
             bedenno.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (bedenno.tamamlananmiktar);
             bedenno.planlananmiktar = bedenno.planlananmiktar;
             bedenno.kalanmiktar = bedenno.planlananmiktar - bedenno.tamamlananmiktar;
+            vergi = (await token.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + bedenno.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
+            Vergi_Top();
             
             Liste_stoklar.ItemsSource = null;
             Liste_stoklar.ItemsSource = stokList.ToList();
@@ -262,9 +265,11 @@ namespace RenraZo.Tekstil.PlanliSts
         private void Vergi_Top()
         {
 
-            liste_satir_vergi = ((decimal.Parse(Entry_Brm_Fiyat.Text)) * decimal.Parse((vergi.ToString())) / 100);
+            // vergi is the stock's VAT code (1-4): its rate applies to the line total; PlanliSatis4 shows and posts it.
+            string oran = vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "0";
+            liste_satir_vergi = ((decimal.Parse(Entry_Brm_Fiyat.Text)) * decimal.Parse(Entry_Miktar.Text) * decimal.Parse(oran) / 100);
 
-            toplamvergi = toplamvergi + liste_satir_vergi;
+            PlanliSatis3.toplamvergi = PlanliSatis3.toplamvergi + liste_satir_vergi;
         }
 
         private void Tutar_toplam()
