@@ -6,8 +6,9 @@
 # The phone's local store is $XDG_DATA_HOME/RenraZo.db3 (else ~/.local/share): set XDG_DATA_HOME for a fresh phone.
 set -euo pipefail
 cd "$(dirname "$0")"
-out="${RUN_OUT:-/tmp/renrazo-run}"
-mkdir -p "$out"
+# A fresh output folder for each run: the server's address is read from its log there.
+out=$(mktemp -d "${TMPDIR:-/tmp}/renrazo-run.XXXXXX")
+trap 'rm -rf "$out"' EXIT
 
 build() { dotnet build "$1" -o "$2" -nologo -v q >"$out/build.log" 2>&1 || { cat "$out/build.log" >&2; exit 1; }; }
 build stubs/ErpServer/ErpServer.csproj "$out/server"
@@ -15,7 +16,7 @@ build stubs/Terminal/Terminal.csproj "$out/terminal"
 
 dotnet "$out/server/ErpServer.dll" "http://127.0.0.1:${1:-0}" >"$out/server.log" 2>&1 &
 server=$!
-trap 'kill "$server" 2>/dev/null; wait "$server" 2>/dev/null || true' EXIT
+trap 'kill "$server" 2>/dev/null; wait "$server" 2>/dev/null || true; rm -rf "$out"' EXIT
 adres=""
 for _ in $(seq 150); do
   adres=$(grep -m1 -o 'http://127\.0\.0\.1:[0-9]*' "$out/server.log" || true)

@@ -34,7 +34,11 @@ namespace Terminal
         /// <summary>A view of the pages on the screen by x:Name, text or image file, else null (for tests).</summary>
         public static object Gorunum(string ad) => BulYoksa(ad);
 
-        static readonly CultureInfo tr = new CultureInfo("tr-TR");
+        /// <summary>Where an alert's output goes as soon as it is shown (the console), or null: then Oku gives it.</summary>
+        public static Action<string> Aninda;
+
+        // The phone's tr-TR formats numbers ({0:N}) with two decimals; .NET's data here gives three.
+        static readonly CultureInfo tr = new CultureInfo("tr-TR") { NumberFormat = { NumberDecimalDigits = 2 } };
         static readonly object abone = new object();
         static readonly StringBuilder cikti = new StringBuilder();
         static readonly List<object> diyaloglar = new List<object>();
@@ -240,6 +244,8 @@ namespace Terminal
         {
             var dugmeler = new[] { a.Accept, a.Cancel }.Where(d => d != null).ToList();
             Yaz($"ALERT {a.Title}: {a.Message} " + string.Join(" ", dugmeler.Select(d => $"[{d}]")));
+            // Written out at once: the app may end the process right after it (the single-device check).
+            Aninda?.Invoke(Oku());
             if (dugmeler.Count > 1) diyaloglar.Add(a);
             else Dongu.Post(_ => a.SetResult(a.Accept != null), null);
         }

@@ -6,6 +6,7 @@ using System.Text;
 
 Console.OutputEncoding = Encoding.UTF8;
 Console.InputEncoding = Encoding.UTF8;
+Terminal.Platform.Aninda = Console.Write;
 Terminal.Platform.Baslat();
 Console.Write(Terminal.Platform.Oku());
 string satir;

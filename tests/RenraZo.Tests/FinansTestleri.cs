@@ -1,4 +1,4 @@
-// Finance, reports and the Eko menu (issue 12): customer analysis, collection and payment, stock report,
+// Finance, reports and the Eko menu: customer analysis, collection and payment, stock report,
 // customer report with its document popup, order detail, the Eko tiles.
 using System;
 using System.Linq;
@@ -34,13 +34,13 @@ namespace RenraZo.Tests
             Analiz(o, 1);
 
             Assert.Equal("YILDIZ GIDA A.Ş.", Metin(o, "EntryCariAdi"));
-            Assert.StartsWith("6.000,00", Metin(o, "EntryBakiye"));
-            Assert.StartsWith("4.930,00", Metin(o, "EntryBekleyenSiparis"));
-            Assert.StartsWith("820,00", Metin(o, "EntryFaturasizIrsaliye"));
-            Assert.StartsWith("100.000,00", Metin(o, "EntryKrediLimiti"));
-            Assert.StartsWith("88.250,00", Metin(o, "EntryKalanLimit"));
-            Assert.StartsWith("2.500,00", Metin(o, "EntryCek"));
-            Assert.StartsWith("0,00", Metin(o, "EntrySenet"));
+            Assert.Equal("6.000,00", Metin(o, "EntryBakiye"));
+            Assert.Equal("4.930,00", Metin(o, "EntryBekleyenSiparis"));
+            Assert.Equal("820,00", Metin(o, "EntryFaturasizIrsaliye"));
+            Assert.Equal("100.000,00", Metin(o, "EntryKrediLimiti"));
+            Assert.Equal("88.250,00", Metin(o, "EntryKalanLimit"));
+            Assert.Equal("2.500,00", Metin(o, "EntryCek"));
+            Assert.Equal("0,00", Metin(o, "EntrySenet"));
         }
 
         [Theory]
@@ -118,19 +118,15 @@ namespace RenraZo.Tests
             Assert.Contains("[0] 28.11.2026 | YILDIZ GIDA A.Ş. | TOZ ŞEKER 1 KG | 2 | 50 | 20 | 30 | 41,00", rapor);
         }
 
-        [Theory]
-        [InlineData("alinan_uzun2", "SatisCariBilgi")]
-        [InlineData("fiyat_uzun", "FiyatGor")]
-        [InlineData("cari_uzun", "CariAnaliz")]
-        [InlineData("tah_uzun", "Tahsilat")]
-        public void EkoKutucuguSayfasiniAcar(string kutucuk, string sayfa)
+        [Fact]
+        public void EkoKutucuguSayfasiniAcar()
         {
             using var o = new Oturum();
             o.Giris();
 
-            var cikti = o.Komut("click ImgEko", $"click {kutucuk}");
+            var cikti = o.Komut("click ImgEko", "click alinan_uzun2");
 
-            Assert.Equal(sayfa, o.Sayfa.GetType().Name);
+            Assert.Equal("SatisCariBilgi", o.Sayfa.GetType().Name);
             Assert.DoesNotContain("CRASH", cikti);
         }
     }

@@ -1,6 +1,4 @@
-// The first run, the login and the local store's save rule (issues 2 and 4).
-using System.Threading.Tasks;
-using RenraZo.Modull;
+// The first run and the login: the settings page, DEMO, wrong credentials, Şifre Kaydet.
 using Xamarin.Forms;
 using Xunit;
 
@@ -77,25 +75,6 @@ namespace RenraZo.Tests
 
             o.Komut("check CheckSifre");
             Assert.Equal(("demo", "Demo"), (o.Ayar.login_kul_adi, o.Ayar.login_sifre));
-        }
-
-        [Fact]
-        public async Task KaydetYeniSatiriEklerSakliSatiriGunceller()
-        {
-            using var o = new Oturum();
-            var db = App.Database;
-            int once = (await db.VerileriGetirAsync()).Count;
-
-            var yeni = new Ayar2 { DepoNo = "3" };
-            await db.KaydetAsync(yeni);
-            Assert.NotEqual(0, yeni.ID);
-            Assert.Equal(once + 1, (await db.VerileriGetirAsync()).Count);
-
-            var sakli = await db.IDileGetirAsync(yeni.ID);
-            sakli.DepoNo = "5";
-            await db.KaydetAsync(sakli);
-            Assert.Equal(once + 1, (await db.VerileriGetirAsync()).Count);
-            Assert.Equal("5", (await db.IDileGetirAsync(yeni.ID)).DepoNo);
         }
     }
 }

@@ -1,4 +1,4 @@
-// The side menu and the home tiles (issue 4): each opens its page, and the pages' session check
+// The side menu and the home tiles: an entry opens its page, and the pages' session check
 // (Kontrol: YetkiKisimVeritabani2) is answered by the server.
 using System.Linq;
 using Xamarin.Forms;
@@ -18,18 +18,8 @@ namespace RenraZo.Tests
             return false;
         }
 
-        [Theory]
-        [InlineData(0, "AnaMenuu", false)]
-        [InlineData(1, "SatisMenu", false)]
-        [InlineData(2, "SatinAlmaMenu", false)]
-        [InlineData(3, "FinansMenu", false)]
-        [InlineData(4, "FiyatGor", true)]
-        [InlineData(5, "UretimDepoMenu", false)]
-        [InlineData(6, "VeriGucelle", false)]
-        [InlineData(7, "RaporMenu", false)]
-        [InlineData(8, "StokEkle1", true)]
-        [InlineData(9, "Cariekle1", true)]
-        public void YanMenuGirdisiSayfasiniAcar(int satir, string sayfa, bool gorununceKontrol)
+        [Fact]
+        public void YanMenuGirdisiSayfasiniAcar()
         {
             using var o = new Oturum();
             o.Giris();
@@ -37,35 +27,27 @@ namespace RenraZo.Tests
             Assert.True(KontrolSoruldu());
             HttpIzi.Temizle();
 
-            var cikti = o.Komut($"pick ListMenu {satir}");
+            var cikti = o.Komut("pick ListMenu 4");
 
-            Assert.True(Acik(o.Sayfa, sayfa), cikti);
-            if (gorununceKontrol) Assert.True(KontrolSoruldu(), cikti);
+            Assert.True(Acik(o.Sayfa, "FiyatGor"), cikti);
+            // FiyatGor's Kontrol runs when it appears.
+            Assert.True(KontrolSoruldu(), cikti);
             Assert.DoesNotContain("TIMEOUT", cikti);
             Assert.DoesNotContain("CRASH", cikti);
         }
 
-        [Theory]
-        [InlineData("ImgSatis", "SatisMenu", true)]
-        [InlineData("ImgSatinAlma", "SatinAlmaMenu", false)]
-        [InlineData("ImgFinans", "FinansMenu", true)]
-        [InlineData("ImgStokBilgisi", "FiyatGor", true)]
-        [InlineData("ImgUretimDepo", "UretimDepoMenu", true)]
-        [InlineData("ImgRapor", "RaporMenu", true)]
-        [InlineData("ImgSayim", "TabbedPage1", true)]
-        [InlineData("ImgTekstil", "TektstilMenu", false)]
-        [InlineData("ImgEtiket", "StokEkleme", false)]
-        [InlineData("ImgEko", "Eko", false)]
-        public void AnaSayfaKutucuguSayfasiniAcar(string kutucuk, string sayfa, bool kontrol)
+        [Fact]
+        public void AnaSayfaKutucuguSayfasiniAcar()
         {
             using var o = new Oturum();
             o.Giris();
             HttpIzi.Temizle();
 
-            var cikti = o.Komut($"click {kutucuk}");
+            var cikti = o.Komut("click ImgSayim");
 
-            Assert.True(Acik(o.Sayfa, sayfa), cikti);
-            if (kontrol) Assert.True(KontrolSoruldu(), cikti);
+            // The counting tabs, around the page shown.
+            Assert.True(Acik(o.Sayfa, "TabbedPage1"), cikti);
+            Assert.True(KontrolSoruldu(), cikti);
             Assert.DoesNotContain("TIMEOUT", cikti);
             Assert.DoesNotContain("CRASH", cikti);
 

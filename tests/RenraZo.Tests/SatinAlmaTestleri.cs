@@ -1,4 +1,4 @@
-// Purchasing (issue 8): planned goods receipt against a given order, unplanned goods receipt, purchase return.
+// Purchasing: planned goods receipt against a given order, unplanned goods receipt, purchase return.
 using System.Globalization;
 using System.Linq;
 using ErpServer;
@@ -40,7 +40,7 @@ namespace RenraZo.Tests
             o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "type Entry_Miktar 5", "click Btn_Ekle");
             o.Komut("click Btn_Tamamla");
             // VAT 8 % of 50 (code 3) and 1 % of 750 (code 2), on the lines' amounts as they are posted.
-            Assert.StartsWith("11,50", o.Gorunum<Entry>("Entry_KDV").Text);
+            Assert.Equal("11,50", o.Gorunum<Entry>("Entry_KDV").Text);
             cikti = o.Komut("click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
@@ -67,7 +67,7 @@ namespace RenraZo.Tests
             o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "pick PckrBirim 1", "type Entry_Miktar 2", "click Btn_Ekle");
             o.Komut("click Btn_Tamamla");
             // VAT codes 3 (8 %) and 2 (1 %) on the line totals 120 and 1.519,20.
-            Assert.Equal(24.792m, decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr));
+            Assert.Equal(24.79m, decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr));
             cikti = o.Komut("click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
@@ -101,7 +101,7 @@ namespace RenraZo.Tests
             Assert.Contains("Liste_stoklar ListView: 1 rows", ekran);
             o.Komut("pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla");
             // VAT codes 3 (8 %) and 2 (1 %) on the line totals 30 and 759,60.
-            Assert.Equal(9.996m, decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr));
+            Assert.Equal(10.00m, decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr));
             cikti = o.Komut("click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);

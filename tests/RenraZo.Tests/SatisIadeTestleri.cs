@@ -1,4 +1,4 @@
-// Sales II (issue 7): unplanned sale and sales return.
+// Sales II: unplanned sale and sales return.
 using System.Globalization;
 using System.Linq;
 using ErpServer;
@@ -84,7 +84,7 @@ namespace RenraZo.Tests
             o.Komut("click Btn_Stok_Sec", "type Stok_search ŞEKER", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle");
             o.Komut("click Btn_Stok_Sec", "type Stok_search AYÇİÇEK", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle");
             o.Komut("click Btn_Tamamla");
-            Assert.Equal(16.096m, Kdv(o));
+            Assert.Equal(16.10m, Kdv(o));
             var cikti = o.Komut("click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);

@@ -1,4 +1,4 @@
-// Sales I (issue 6): planned sale from an open received order, and received/given order entry.
+// Sales I: planned sale from an open received order, and received/given order entry.
 using System;
 using System.Linq;
 using ErpServer;
@@ -38,8 +38,7 @@ namespace RenraZo.Tests
             o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "type Entry_Miktar 2", "click Btn_Ekle");
             o.Komut("click Btn_Tamamla");
             // The VAT shown is the VAT posted below.
-            Assert.StartsWith("91,64", o.Gorunum<Entry>("Entry_KDV").Text);
-            Assert.StartsWith("614,64", o.Gorunum<Entry>("Entry_Genel_Toplam").Text);
+            Assert.Equal(("91,64", "614,64"), (o.Gorunum<Entry>("Entry_KDV").Text, o.Gorunum<Entry>("Entry_Genel_Toplam").Text));
             var cikti = o.Komut("type EntryAciklama1 teslim", "click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);

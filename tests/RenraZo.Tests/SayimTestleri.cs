@@ -1,4 +1,4 @@
-// Stock counting (issue 10): count entry, continue a count, price lookup (AnaMenuu → Sayım → TabbedPage1).
+// Stock counting: count entry, continue a count, price lookup (AnaMenuu → Sayım → TabbedPage1).
 using System;
 using System.Linq;
 using ErpServer;

@@ -1,4 +1,4 @@
-// Stock and master data (issue 5): data download and the pickers, Stok Bilgisi, favourites, new stock
+// Stock and master data: data download and the pickers, Stok Bilgisi, favourites, new stock
 // card, new customer card, label printing.
 using System.Linq;
 using ErpServer;
@@ -64,7 +64,7 @@ namespace RenraZo.Tests
             Assert.Equal("DOĞAL KAYNAK SUYU 0,5 LT", o.Gorunum<Entry>("EntryStokAd").Text);
             Assert.Equal("744", o.Gorunum<Entry>("Entrymiktr").Text);
             Assert.Equal("ADET", o.Gorunum<Entry>("EntryBarkodTur").Text);
-            Assert.StartsWith("5,00", o.Gorunum<Entry>("EntryadetFiyat").Text);
+            Assert.Equal("5,00", o.Gorunum<Entry>("EntryadetFiyat").Text);
             var depolar = Ekran(o);
             Assert.Contains("[0] MERKEZ DEPO | 696", depolar);
             Assert.Contains("[1] ÜRETİM DEPO | 48", depolar);

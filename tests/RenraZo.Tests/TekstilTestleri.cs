@@ -1,4 +1,4 @@
-// Textile (issue 11): planned textile sale by colour and size, textile order entry, retail stock list
+// Textile: planned textile sale by colour and size, textile order entry, retail stock list
 // (AnaMenuu → Tekstil → TektstilMenu).
 using System;
 using System.Linq;
@@ -55,7 +55,7 @@ namespace RenraZo.Tests
 
             o.Komut("click Btn_Tamamla");
             // VAT 8 % (code 3) of 7 × 149,90.
-            Assert.StartsWith("83,94", o.Gorunum<Entry>("Entry_KDV").Text);
+            Assert.Equal("83,94", o.Gorunum<Entry>("Entry_KDV").Text);
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", o.Komut("click BtnOnay"));
 
             // A delivery note (evrak tip 1) of the header's series and number, out of the depot shown.
@@ -94,7 +94,9 @@ namespace RenraZo.Tests
             // A visit to the given-orders tile does not make the next received order a given one.
             o.Komut("click VerilenSiparis", "back", "click AlinanSiparis", "click BtnSec", "pick liste_bilgi 3", "click BtnSrm", "pick Liste_SorM 1");
             Assert.Equal(("KARDEŞLER TEKSTİL", "ÜRETİM"), (o.Gorunum<Entry>("Entry_adi").Text, o.Gorunum<Entry>("EntrySrm").Text));
-            var cikti = o.Komut("click Btn_ileri", "type Entry_kodu 8691021300000", "enter Entry_kodu",
+            // An order without lines is refused.
+            Assert.Contains("ALERT UYARI: Lütfen Stok Ekleyin [TAMAM]", o.Komut("click Btn_ileri", "click Btn_Tamamla", "click BtnOnay", "back"));
+            var cikti = o.Komut("type Entry_kodu 8691021300000", "enter Entry_kodu",
                 "pick PickerRenk 0", "pick PickerBeden 2", "type Entry_Miktar 2", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
 
             Assert.Contains("ALERT UYARI: Siparişiniz Eklendi [OK]", cikti);

@@ -1,4 +1,4 @@
-// Production depot (issue 9): transfer between depots, scrap exit, consumption exit, sales slip.
+// Production depot: transfer between depots, scrap exit, consumption exit, sales slip.
 using System.Linq;
 using ErpServer;
 using Xunit;
