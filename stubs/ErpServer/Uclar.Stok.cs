@@ -46,12 +46,12 @@ public static partial class Uclar
         Vergi = s.Vergi, Tarihi = s.Tarih.ToString("yyyy-MM-dd"),
     };
 
-    /// <summary>A stock movement seen from one side: yon 0 in (depot = giriş), 1 out (depot = çıkış), 2 both.</summary>
-    static object HareketSatiri(VeriDeposu v, StokHareketi h, int yon) => new
+    /// <summary>A stock movement with its direction: Tip 0 in (depot = giriş), 1 out (depot = çıkış), 2 both (a transfer).</summary>
+    static object HareketSatiri(VeriDeposu v, StokHareketi h) => new
     {
         Tarih = Gun(h.Tarih), EvrakTip = h.EvrakTip.ToString(), EvrakSeri = h.Seri, EvrakSira = h.Sira,
         StokKodu = h.StokKodu, StokAdi = v.StokAdi(h.StokKodu), CariKodu = h.CariKodu, CariAdi = v.CariAdi(h.CariKodu),
-        Tip = yon, dep_adi = yon == 2 ? v.DepoAdi(h.CikisDepo) + " > " + v.DepoAdi(h.GirisDepo) : v.DepoAdi(yon == 0 ? h.GirisDepo : h.CikisDepo),
+        Tip = h.Yon, dep_adi = h.Yon == 2 ? v.DepoAdi(h.CikisDepo) + " > " + v.DepoAdi(h.GirisDepo) : v.DepoAdi(h.Yon == 0 ? h.GirisDepo : h.CikisDepo),
         Miktar = h.Miktar, Tutar = h.Tutar, BelgeNo = h.BelgeNo,
     };
 
@@ -116,7 +116,7 @@ public static partial class Uclar
             DateTime t1 = TarihVeya(q, "tarih1", DateTime.MinValue), t2 = TarihVeya(q, "tarih2", DateTime.MaxValue);
             var s = q["code"] == "" ? null : StokVar(q, "code");
             return Json(q.V.StokHareketleri.Where(h => (s == null || h.StokKodu == s.Kod) && h.Tarih.Date >= t1 && h.Tarih.Date <= t2)
-                .OrderBy(h => h.Tarih).ThenBy(h => h.No).Select(h => HareketSatiri(q.V, h, h.Yon)));
+                .OrderBy(h => h.Tarih).ThenBy(h => h.No).Select(h => HareketSatiri(q.V, h)));
         };
         // A label goes to a printer (a device): the job is recorded with the printer's address.
         u["Etiketyazdirma"] = q =>
