@@ -39,6 +39,8 @@ namespace Terminal
 
         // The phone's tr-TR formats numbers ({0:N}) with two decimals; .NET's data here gives three.
         static readonly CultureInfo tr = new CultureInfo("tr-TR") { NumberFormat = { NumberDecimalDigits = 2 } };
+        /// <summary>The phone's language and region: tr-TR at each start; a test may set another (a device with slashed dates).</summary>
+        public static CultureInfo Kultur = tr;
         static readonly object abone = new object();
         static readonly StringBuilder cikti = new StringBuilder();
         static readonly List<object> diyaloglar = new List<object>();
@@ -70,7 +72,7 @@ namespace Terminal
             Dongu = new AnaDongu();
             modallar.Clear(); gosterilen.Clear(); diyaloglar.Clear(); Cokmeler.Clear();
             Kamera.Sifirla();
-            sonSayfa = null; takilan = 0; CikisIstendi = false; Uygulama = null;
+            sonSayfa = null; takilan = 0; CikisIstendi = false; Uygulama = null; Kultur = tr;
             Calistir(() =>
             {
                 while (PopupNavigation.Instance.PopupStack.Count > 0) PopupNavigation.Instance.PopAsync();
@@ -151,7 +153,7 @@ namespace Terminal
             var eski = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(Dongu);
             Dongu.Iplik = Environment.CurrentManagedThreadId;
-            CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = tr;
+            CultureInfo.DefaultThreadCurrentCulture = CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentCulture = CultureInfo.CurrentUICulture = Kultur;
             try
             {
                 Guvenli(is_);
