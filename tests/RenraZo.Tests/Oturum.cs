@@ -83,7 +83,8 @@ namespace RenraZo.Tests
         public void OnNext(KeyValuePair<string, object> e)
         {
             if (e.Key != "System.Net.Http.Response") return;
-            var cevap = (HttpResponseMessage)e.Value.GetType().GetProperty("Response").GetValue(e.Value);
+            // A request that got no answer (the server stopped) has no response.
+            if (!(e.Value.GetType().GetProperty("Response").GetValue(e.Value) is HttpResponseMessage cevap)) return;
             lock (istekler) istekler.Add($"{(int)cevap.StatusCode} {cevap.RequestMessage.RequestUri}");
         }
 
