@@ -32,15 +32,17 @@ namespace RenraZo.Tests
             cikti = o.Komut("click Btn_Tamamla");
             Assert.Contains("ALERT Uyarı: Ürün Ekleyiniz. [TAMAM]", cikti);
             Assert.Equal(once.Item1, v.Kalan("ST001", 1));
-            // 2 KOLİ of ST001 (24 each), then 1 KOLİ of ST003 (20): each stock with its own factors.
+            // 2 KOLİ of ST001 (24 each), then 1 KOLİ of ST003 (20): each stock with its own factors; then a typed barcode of ST003.
             Ekle(o, 0, 2, "2");
             Ekle(o, 2, 1, "1");
+            Assert.Contains("Entry_kodu Entry: \"ST003\"", o.Komut("type Entry_kodu 8690000000066", "enter Entry_kodu", "show"));
+            o.Komut("type Entry_Miktar 3", "click Btn_Ekle");
             cikti = o.Komut("click Btn_Tamamla");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
-            Assert.Equal((once.Item1 - 48, once.Item2 + 48, once.Item3 - 20, once.Item4 + 20),
+            Assert.Equal((once.Item1 - 48, once.Item2 + 48, once.Item3 - 23, once.Item4 + 23),
                 (v.Kalan("ST001", 1), v.Kalan("ST001", 2), v.Kalan("ST003", 1), v.Kalan("ST003", 2)));
-            Assert.All(v.StokHareketleri.TakeLast(2), h => Assert.Equal((2, 2, 6), (h.EvrakTip, h.Tip, h.Cins)));
+            Assert.All(v.StokHareketleri.TakeLast(3), h => Assert.Equal((2, 2, 6), (h.EvrakTip, h.Tip, h.Cins)));
         }
 
         [Fact]
@@ -60,7 +62,8 @@ namespace RenraZo.Tests
             // 2 PAKET of ST001 (6 each), 1 KOLİ of ST003 (20), and a typed barcode of ST003.
             Ekle(o, 0, 1, "2");
             Ekle(o, 2, 1, "1");
-            o.Komut("type Entry_kodu 8690000000066", "enter Entry_kodu", "type Entry_Miktar 2,5", "click Btn_Ekle");
+            Assert.Contains("Entry_kodu Entry: \"ST003\"", o.Komut("type Entry_kodu 8690000000066", "enter Entry_kodu", "show"));
+            o.Komut("type Entry_Miktar 2,5", "click Btn_Ekle");
             cikti = o.Komut("click Btn_Tamamla");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
@@ -81,16 +84,36 @@ namespace RenraZo.Tests
             o.Komut("click sarson.png", "click BtnDepo", "pick Liste_Depolar 1", "click Btnileri");
             var cikti = o.Komut("click Btn_Tamamla");
             Assert.Contains("ALERT Uyarı: Ürün Ekleyiniz. [TAMAM]", cikti);
-            // 1 KOLİ of ST001 (the third unit, 24), then 1 KOLİ of ST003 (20).
+            // 1 KOLİ of ST001 (the third unit, 24), then 1 KOLİ of ST003 (20), then a typed barcode of ST003.
             Ekle(o, 0, 2, "1");
             Ekle(o, 2, 1, "1");
+            Assert.Contains("Entry_kodu Entry: \"ST003\"", o.Komut("type Entry_kodu 8690000000066", "enter Entry_kodu", "show"));
+            o.Komut("type Entry_Miktar 2", "click Btn_Ekle");
             cikti = o.Komut("click Btn_Tamamla");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
-            var yeni = v.StokHareketleri.TakeLast(2).ToList();
-            Assert.Equal(new[] { ("ST001", 24m), ("ST003", 20m) }, yeni.Select(h => (h.StokKodu, h.Miktar)));
+            var yeni = v.StokHareketleri.TakeLast(3).ToList();
+            Assert.Equal(new[] { ("ST001", 24m), ("ST003", 20m), ("ST003", 2m) }, yeni.Select(h => (h.StokKodu, h.Miktar)));
             Assert.All(yeni, h => Assert.Equal((5, 1, 2), (h.Cins, h.Tip, h.CikisDepo)));
             Assert.Equal(once - 24, v.Kalan("ST001", 2));
+        }
+
+        /// <summary>The line pages of the transfer, scrap and consumption exits: a unit picked while the server is down is an alert.</summary>
+        [Theory]
+        [InlineData("click depolararasison.png|click BtnCikisDepo|pick Liste_Depolar 0|click BtnGirisDepo|pick Liste_Depolar 1")]
+        [InlineData("click fireson|click BtnDepo|pick Liste_Depolar 1")]
+        [InlineData("click sarson.png|click BtnDepo|pick Liste_Depolar 1")]
+        public void BirimSecilirkenSunucuYoksaUyarir(string baslik)
+        {
+            using var o = new Oturum();
+            UretimDepo(o);
+            o.Komut(baslik.Split('|'));
+            o.Komut("click Btnileri", "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("pick PckrBirim 1");
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Contains("ALERT UYARI: ", cikti);
         }
 
         [Fact]

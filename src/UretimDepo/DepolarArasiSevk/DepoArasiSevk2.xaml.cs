@@ -296,13 +296,13 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
             if (index == 2)
             {
                 birim_miktar = (double.Parse(Entry_Miktar.Text) * -birimDegerleri.First().STOKBIRIM3KATSAYI);
-                donenKatsayi = birimDegerleri.First().STOKBIRIM2KATSAYI.ToString();
+                donenKatsayi = birimDegerleri.First().STOKBIRIM3KATSAYI.ToString();
                 brim_adi = PckrBirim.Items[0];
             }
             if (index == 3)
             {
                 birim_miktar = (double.Parse(Entry_Miktar.Text) * -birimDegerleri.First().STOKBIRIM4KATSAYI);
-                donenKatsayi = birimDegerleri.First().STOKBIRIM2KATSAYI.ToString();
+                donenKatsayi = birimDegerleri.First().STOKBIRIM4KATSAYI.ToString();
                 brim_adi = PckrBirim.Items[0];
             }
         }
@@ -329,13 +329,20 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
 
         private async void BirimFiyati()
         {
-            var liste = await App.Database.VerileriGetirAsync();
-            var http = new HttpClient();
+            try
+            {
+                var liste = await App.Database.VerileriGetirAsync();
+                var http = new HttpClient();
 
-            http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            var url = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim=" + brim_adi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-            var product = JsonConvert.DeserializeObject<string>(await http.GetStringAsync(url));
-            Entry_Brm_Fiyat.Text = product.ToString();
+                http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var url = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim=" + brim_adi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                var product = JsonConvert.DeserializeObject<string>(await http.GetStringAsync(url));
+                Entry_Brm_Fiyat.Text = product.ToString();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
         }
         private async void Entry_kodu_Completed(object sender, EventArgs e)
         {
@@ -353,7 +360,7 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
                     if (product != null)
                     {
                         Entry_Miktar.Text = "";
-                        Entry_kodu.Text = product.STOKBARKODNO;
+                        Entry_kodu.Text = product.STOKKODU;
                         EntryStokAdi.Text = product.STOKISMI;
                         Entry_Brm_Fiyat.Text = string.Format("{0:N}", product.FIYAT);
                         stok_ad = product.STOKISMI;

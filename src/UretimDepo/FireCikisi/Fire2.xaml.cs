@@ -346,13 +346,20 @@ namespace RenraZo.UretimDepo.FireCikisi
 
 		private async void BirimFiyati()
 		{
-			var liste = await App.Database.VerileriGetirAsync();
-			HttpClient http = new HttpClient();
-			http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-			var url = "http://mobil-api.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim=" + brim_adi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu +
-					   "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-			var birimfiyati = JsonConvert.DeserializeObject<string>(await http.GetStringAsync(url));
-			Entry_Brm_Fiyat.Text = birimfiyati.ToString();
+			try
+			{
+				var liste = await App.Database.VerileriGetirAsync();
+				HttpClient http = new HttpClient();
+				http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+				var url = "http://mobil-api.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim=" + brim_adi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu +
+						   "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+				var birimfiyati = JsonConvert.DeserializeObject<string>(await http.GetStringAsync(url));
+				Entry_Brm_Fiyat.Text = birimfiyati.ToString();
+			}
+			catch (Exception ex)
+			{
+				await DisplayAlert("UYARI", ex.Message, "TAMAM");
+			}
 		}
 
 		private async void Entry_kodu_Completed(object sender, EventArgs e)
@@ -372,7 +379,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 					if (list != null)
 					{
 						Entry_Miktar.Text = "";
-						Entry_kodu.Text = list.STOKBARKODNO;
+						Entry_kodu.Text = list.STOKKODU;
 						EntryStokAdi.Text = list.STOKISMI;
 						Entry_Brm_Fiyat.Text = string.Format("{0:N}", list.FIYAT);
 						stok_ad = list.STOKISMI;

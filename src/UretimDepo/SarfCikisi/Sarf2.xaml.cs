@@ -323,14 +323,14 @@ namespace RenraZo.UretimDepo.SarfCikisi
             if (secilen_index == 2)
             {
                 birim_miktar = double.Parse(Entry_Miktar.Text) * -birimDegerleri.First().STOKBIRIM3KATSAYI;
-                donenKatsayi = birimDegerleri.First().STOKBIRIM2KATSAYI.ToString();
+                donenKatsayi = birimDegerleri.First().STOKBIRIM3KATSAYI.ToString();
                 brim_adi = PckrBirim.Items[0];
             }
 
             if (secilen_index == 3)
             {
                 birim_miktar = double.Parse(Entry_Miktar.Text) * -birimDegerleri.First().STOKBIRIM4KATSAYI;
-                donenKatsayi = birimDegerleri.First().STOKBIRIM2KATSAYI.ToString();
+                donenKatsayi = birimDegerleri.First().STOKBIRIM4KATSAYI.ToString();
                 brim_adi = PckrBirim.Items[0];
             }
 
@@ -357,15 +357,22 @@ namespace RenraZo.UretimDepo.SarfCikisi
         //***********************************************Birim Changed vs Bunda Fiyat Kısmı*************************//
         private async void BirimFiyati()
         {
-            List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-            HttpClient request = new HttpClient();
-            request.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            try
+            {
+                List<Ayar2> liste = await App.Database.VerileriGetirAsync();
+                HttpClient request = new HttpClient();
+                request.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-            var uri = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim="
-            + brim_adi+"&veriTabaniYolu="+liste.First().VeriTabaniYolu+"&databaseAdi="+MainPage.veritabaniAdi+"&user="+liste.First().KullanicAdi+"&sifre="+liste.First().Sifre;
-            var content = await request.GetStringAsync(uri);
-            var b = JsonConvert.DeserializeObject<string>(content);
-            Entry_Brm_Fiyat.Text = b.ToString();
+                var uri = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim="
+                + brim_adi+"&veriTabaniYolu="+liste.First().VeriTabaniYolu+"&databaseAdi="+MainPage.veritabaniAdi+"&user="+liste.First().KullanicAdi+"&sifre="+liste.First().Sifre;
+                var content = await request.GetStringAsync(uri);
+                var b = JsonConvert.DeserializeObject<string>(content);
+                Entry_Brm_Fiyat.Text = b.ToString();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
         }
 
         private async void Entry_kodu_Completed(object sender, EventArgs e)
@@ -386,7 +393,7 @@ namespace RenraZo.UretimDepo.SarfCikisi
                     if (model != null)
                     {
                         Entry_Miktar.Text = "";
-                        Entry_kodu.Text = (model.STOKBARKODNO);
+                        Entry_kodu.Text = (model.STOKKODU);
                         EntryStokAdi.Text = (model.STOKISMI);
                         Entry_Brm_Fiyat.Text = string.Format("{0:N}", (model.FIYAT));
                         stok_ad = model.STOKISMI;
