@@ -187,7 +187,7 @@ public static partial class Uclar
         u["SayimSatirSil"] = q => { var g = q.Yalin("guid"); return Duz(q.V.SayimSatirlari.RemoveAll(s => s.Guid == g)); };
         u["UrunListesi"] = q => Json(q.V.SayimSatirlari.OrderBy(s => s.No).Select(s => new
         {
-            Tarihi = Gun(s.Tarih), DepoAdi = s.DepoAdi, EvrakSiraNo = s.Sira, EvrakSeriNo = s.Seri, ISIM = s.UrunAdi, Barkod = s.Barkod, Miktar = s.Miktar, VtSymId = s.Guid,
+            Tarihi = Iso(s.Tarih), DepoAdi = s.DepoAdi, EvrakSiraNo = s.Sira, EvrakSeriNo = s.Seri, ISIM = s.UrunAdi, Barkod = s.Barkod, Miktar = s.Miktar, VtSymId = s.Guid,
         }));
         u["UrunGetirID"] = q => Json(q.V.SayimSatirlari.Where(s => s.Sira == q.Tam("evrakno")).OrderBy(s => s.No).Select(s => new
         {

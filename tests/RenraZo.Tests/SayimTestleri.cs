@@ -1,5 +1,6 @@
 // Stock counting: count entry, continue a count, price lookup (AnaMenuu → Sayım → TabbedPage1).
 using System;
+using System.Globalization;
 using System.Linq;
 using ErpServer;
 using Xamarin.Forms;
@@ -21,6 +22,7 @@ namespace RenraZo.Tests
         {
             using var o = new Oturum();
             var v = Sayim(o);
+            v.Stoklar.Add(new Stok { Kod = "ST100", Ad = "ÇAY & ŞEKER SETİ" });
 
             // A depot field left empty (not the placeholder text) is missing input too.
             Assert.Contains("ALERT UYARI: Depo Seçiniz [OK]", o.Komut("type EntryMiktar 2", "click BtnEkle"));
@@ -37,6 +39,65 @@ namespace RenraZo.Tests
             // The box barcode (unit 2, factor -6) is stored in base units.
             Assert.Equal(new[] { ("ST001", 12m), ("ST004", 3m) }, satirlar.Select(s => (s.StokKodu, s.Miktar)));
             Assert.All(satirlar, s => Assert.Equal((1, "DBTW9", new DateTime(2026, 12, 12)), (s.DepoNo, s.Seri, s.Tarih)));
+
+            // A name with '&' reaches the server whole.
+            o.Komut("type EntryBarkod ST100", "enter EntryBarkod", "type EntryMiktar 1", "click BtnEkle");
+            Assert.Equal("ÇAY & ŞEKER SETİ", v.SayimSatirlari.Single(s => s.StokKodu == "ST100").UrunAdi);
+        }
+
+        [Fact]
+        public void AbdBolgeAyarliCihazdaSayimTarihleriVeFiyatDogru()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            var v = Sayim(o);
+            var bugun = DateTime.Today;
+
+            var cikti = o.Komut("click Btndepo", "pick Liste_Depolar 0", "type EntryBarkod ST003", "enter EntryBarkod", "type EntryMiktar 5", "click BtnEkle",
+                "date PckrStokSay 2026-12-12", "type EntryBarkod ST004", "enter EntryBarkod", "type EntryMiktar 2", "click BtnEkle");
+            Assert.Equal(new[] { bugun, new DateTime(2026, 12, 12) }, v.SayimSatirlari.Where(s => s.Sira == 2).Select(s => s.Tarih));
+
+            // Sayıma Devam: today by default, then a start date picked.
+            var liste = o.Komut("pick TabbedPage1 1", "click BtnYenileDevam", "show");
+            Assert.Contains(bugun.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture) + " | MERKEZ DEPO | DBTW9 | 2", liste);
+            cikti += liste;
+            liste = o.Komut("date PckrIlkDevam 2026-12-01", "click BtnYenileDevam", "show");
+            Assert.Contains("10.12.2026 | MERKEZ DEPO | DBTW9 | 1", liste);
+            Assert.Contains("12.12.2026 | MERKEZ DEPO | DBTW9 | 2", liste);
+
+            // The server's price text "5,00" is read as five.
+            cikti += liste + o.Komut("pick TabbedPage1 2", "type EntryBarkod 8690000000028", "enter EntryBarkod");
+            Assert.Equal(5m, decimal.Parse(o.Gorunum<Entry>("EntryadetFiyat").Text));
+            Assert.DoesNotContain("CRASH", cikti);
+        }
+
+        [Fact]
+        public void SunucuKapaliykenStokAramasiYeniStokSormaz()
+        {
+            using var o = new Oturum();
+            Sayim(o);
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("scan 8690000000028", "click barkod2", "pick TabbedPage1 2", "type EntryBarkod 8690000000028", "enter EntryBarkod");
+
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.DoesNotContain("Stok Bulunamadı", cikti);
+            Assert.Equal(2, cikti.Split("ALERT UYARI:").Length - 1);
+        }
+
+        [Fact]
+        public void SunucuKapaliykenSayimaDevamSatiriCokmez()
+        {
+            using var o = new Oturum();
+            Sayim(o);
+            o.Komut("pick TabbedPage1 1", "click BtnDepoDevam", "pick Liste_Depolar 0", "date PckrIlkDevam 2026-12-01", "click BtnYenileDevam");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("pick SayimaDevamListeYenile 0", "show");
+
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Contains("ALERT UYARI:", cikti);
+            Assert.Contains("PAGE Sayıma Devam", cikti);
         }
 
         [Fact]

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -160,7 +161,7 @@ namespace RenraZo.Sayim.FiyatGor
                     String doz = data1.Replace('"', ' ');
                     String doz2 = doz.Replace('"', ' ');
 
-                    EntryadetFiyat.Text = string.Format("{0:N}",decimal.Parse(doz2.ToString()));
+                    EntryadetFiyat.Text = string.Format("{0:N}",decimal.Parse(doz2.ToString(), new CultureInfo("tr-TR")));
                     KalanStokGetirmeDepo();
                     UserDialogs.Instance.HideLoading();
                 }
@@ -171,11 +172,11 @@ namespace RenraZo.Sayim.FiyatGor
                     await StokEklemeKisim();
                 }
             }
-            catch (Exception)
+            catch (Exception ex)
             {
                 EntryBarkod.Text = gelen;
                 UserDialogs.Instance.HideLoading();
-                await StokEklemeKisim();
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
 
         }

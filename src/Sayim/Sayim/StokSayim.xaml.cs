@@ -17,6 +17,7 @@ using Acr.UserDialogs;
 using RenraZo.StokEkleme;
 using Rg.Plugins.Popup.Extensions;
 using System.Diagnostics;
+using System.Globalization;
 using RenraZo.Sayim.SayimaDevam;
 
 namespace RenraZo.Sayim.Sayim
@@ -134,7 +135,7 @@ namespace RenraZo.Sayim.Sayim
         }
         void PckrStokSay_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var xxx = e.NewDate.ToString().Replace(".", "-");
+            var xxx = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
             var yyy = xxx.Substring(0, xxx.Length - 9);
             string[] zzz = yyy.Split('-');
             tarihh = zzz[2] + "-" + zzz[1] + "-" + zzz[0];
@@ -199,7 +200,7 @@ namespace RenraZo.Sayim.Sayim
             {
                 HttpClient httpClien = new HttpClient();
                 httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var sorgula = "http://mobile-api.example/api/DoraFonksiyon/Getir/?code=" + gelen + "&veriTabaniYolu=" + 
+                var sorgula = "http://mobile-api.example/api/DoraFonksiyon/Getir/?code=" + Uri.EscapeDataString(gelen) + "&veriTabaniYolu=" + 
                     liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                 var icerikk = await httpClien.GetStringAsync(sorgula);
                 var Sor = JsonConvert.DeserializeObject<VeriModel>(icerikk);
@@ -221,7 +222,7 @@ namespace RenraZo.Sayim.Sayim
             {
                 EntryBarkod.Text = gelen;
                 UserDialogs.Instance.HideLoading();
-                await StokEklemeKisim();
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
         }
         public async Task StokEklemeKisim()
@@ -262,7 +263,7 @@ namespace RenraZo.Sayim.Sayim
                 {
                     HttpClient httpClien = new HttpClient();
                     httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    var sorgula = "http://mobile-api.example/api/DoraFonksiyon/DoraSayimStokListesi/?code=" + EntryBarkod.Text + "&veriTabaniYolu=" 
+                    var sorgula = "http://mobile-api.example/api/DoraFonksiyon/DoraSayimStokListesi/?code=" + Uri.EscapeDataString(EntryBarkod.Text) + "&veriTabaniYolu=" 
                         + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                     var icerikk = await httpClien.GetStringAsync(sorgula);
                     var Sor = JsonConvert.DeserializeObject<SprModell>(icerikk);
@@ -339,7 +340,7 @@ namespace RenraZo.Sayim.Sayim
 
                         HttpClient httpClien2 = new HttpClient();
                         httpClien2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                        var sorgula2 = "http://mobile-api.example/api/DoraFonksiyon/DoraSayimStokListesi/?code=" + EntryBarkod.Text + "&veriTabaniYolu=" + 
+                        var sorgula2 = "http://mobile-api.example/api/DoraFonksiyon/DoraSayimStokListesi/?code=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&veriTabaniYolu=" + 
                             liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                         var icerikk2 = await httpClien2.GetStringAsync(sorgula2);
                         var depo_adlari = JsonConvert.DeserializeObject<SprModell>(icerikk2);
@@ -351,7 +352,7 @@ namespace RenraZo.Sayim.Sayim
 
                             double stokmiktar = Convert.ToDouble(EntryMiktar.Text);
 
-                            var sorgula2019 = "http://mobile-api.example/api/DoraFonksiyon/BarBirim/?code=" + EntryBarkod.Text + "&veriTabaniYolu=" + 
+                            var sorgula2019 = "http://mobile-api.example/api/DoraFonksiyon/BarBirim/?code=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&veriTabaniYolu=" + 
                                 liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                             var icerikk2019 = await httpClien2.GetStringAsync(sorgula2019);
                             var birim2019 = JsonConvert.DeserializeObject<string>(icerikk2019);
@@ -390,7 +391,7 @@ namespace RenraZo.Sayim.Sayim
                             guidd = sayimsonuclariGuid.Replace('"', ' ');
                             guidd = guidd.Trim();
                             
-                                webadresi = "http://mobile-api.example/api/DoraFonksiyon/UrunEkle/?&Barkod=" + EntryBarkod.Text + "&Birim=" + birimpntr + "&DepoAdi=" + EntryDepo.Text + "&EvrakSeriNo=" + EntryEvrakSiraNo.Text.Trim() + "&Miktar=" + stokmiktar + "&Tarih=" + tarihh + "&UrunAdi=" + EntryStokAdi.Text.Trim() + "&ID=" + depo_numarasi + "&EvrakSiraNo=" + yeniEvrakSiraNo + "&SayimGuid=" + guidd +"&BedenNo=&RenkNo=&RafKodu=&KoridorKodu=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                                webadresi = "http://mobile-api.example/api/DoraFonksiyon/UrunEkle/?&Barkod=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&Birim=" + birimpntr + "&DepoAdi=" + Uri.EscapeDataString(EntryDepo.Text) + "&EvrakSeriNo=" + Uri.EscapeDataString(EntryEvrakSiraNo.Text.Trim()) + "&Miktar=" + stokmiktar + "&Tarih=" + tarihh + "&UrunAdi=" + Uri.EscapeDataString(EntryStokAdi.Text.Trim()) + "&ID=" + depo_numarasi + "&EvrakSiraNo=" + yeniEvrakSiraNo + "&SayimGuid=" + guidd +"&BedenNo=&RenkNo=&RafKodu=&KoridorKodu=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                             
                             var sorgula1 = webadresi;
                             var icerikk1 = await httpClien2.GetStringAsync(sorgula1);
@@ -463,7 +464,7 @@ namespace RenraZo.Sayim.Sayim
                 {
                 ttt = vvv.ToString().Replace("/", "-");
                 string[] zzz1 = ttt.Split('-');
-                tarihh = "17-09-2019";
+                tarihh = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 
             }
             else

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using RenraZo.Depolar;
 using RenraZo.Modull;
 using RenraZo.Sayim.Sayim;
@@ -87,7 +88,7 @@ namespace RenraZo.Sayim.SayimaDevam
                     List<VeriModel> onlinekod = JsonConvert.DeserializeObject<List<VeriModel>>(gelenMonitor.ToString());
                     foreach (VeriModel item in onlinekod)
                     {
-                        item.Tarihi = item.Tarihi.Split('T')[0];
+                        item.Tarihi = DateTime.Parse(item.Tarihi.Split('T')[0], CultureInfo.InvariantCulture).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
                     }
 
                     List<VeriModel> listedeki = onlinekod.Where(gelen => (gelen.DepoAdi == EntryDepoDevam.Text) && (TarihKontrolBuyuk(gelen.Tarihi, tarihbaslangic))
@@ -132,21 +133,28 @@ namespace RenraZo.Sayim.SayimaDevam
 
 
             string IdAdress = "http://mobil.example/api/DoraFonksiyon/UrunGetirID/?evrakno=" + evrak_no + "&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
-            var gelenMonitor = await monitor.GetStringAsync(IdAdress);
-            List<Urunler> onlinekod = JsonConvert.DeserializeObject<List<Urunler>>(gelenMonitor.ToString());
-            foreach (Urunler liste in onlinekod)
+            try
             {
-                var urun2 = new Urunler();
-                urun2.UrunAdi = liste.ISIM;
-                urun2.Barkod = liste.Barkod;
-                urun2.Miktar = Convert.ToDouble(liste.Miktar);
-                urun2.VtSymId = liste.VtSymId;
-                urunler.Add(urun2);
-                StokSayim.ilkKayitMi = false;
-                StokSayim.yeniEvrakSiraNo = Convert.ToInt32(evrak_no);
+                var gelenMonitor = await monitor.GetStringAsync(IdAdress);
+                List<Urunler> onlinekod = JsonConvert.DeserializeObject<List<Urunler>>(gelenMonitor.ToString());
+                foreach (Urunler liste in onlinekod)
+                {
+                    var urun2 = new Urunler();
+                    urun2.UrunAdi = liste.ISIM;
+                    urun2.Barkod = liste.Barkod;
+                    urun2.Miktar = Convert.ToDouble(liste.Miktar);
+                    urun2.VtSymId = liste.VtSymId;
+                    urunler.Add(urun2);
+                    StokSayim.ilkKayitMi = false;
+                    StokSayim.yeniEvrakSiraNo = Convert.ToInt32(evrak_no);
+                }
+                VeritabaniTemizle();
+                (this.Parent as TabbedPage).CurrentPage = (this.Parent as TabbedPage).Children[0];
             }
-            VeritabaniTemizle();
-            (this.Parent as TabbedPage).CurrentPage = (this.Parent as TabbedPage).Children[0];
+            catch (Exception err)
+            {
+                await DisplayAlert("UYARI", err.Message, "Tamam");
+            }
         }
 
         private void TarihDevamBaslangic()
@@ -166,7 +174,7 @@ namespace RenraZo.Sayim.SayimaDevam
             {
                 bilgi = date_as_string.ToString().Replace("/", "-");
                 var tarih = bilgi.Split('-');
-                tarihbaslangic = "17-06-2019";
+                tarihbaslangic = DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
                 return;
             }
             else
@@ -195,7 +203,7 @@ namespace RenraZo.Sayim.SayimaDevam
             {
                 bilgi = date_as_string.ToString().Replace("/", "-");
                 var tarih = bilgi.Split('-');
-                tarihbitis = "17-06-2019";
+                tarihbitis = DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
                 return;
             }
             else
@@ -209,13 +217,13 @@ namespace RenraZo.Sayim.SayimaDevam
 
         private void PckrSonDevam_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var tarih = e.NewDate.ToString().ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
+            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
             tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
         }
 
         private void PckrIlkDevam_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var tarih = e.NewDate.ToString().ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
+            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
             tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
         }
 
