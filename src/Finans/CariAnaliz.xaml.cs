@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
@@ -107,7 +108,7 @@ namespace RenraZo.Finans
                 HttpClient hc = new HttpClient();
                 hc.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-                string v = "http://panel.example/api/DoraFonksiyon/CariAnalizGetir/?deger=" + EntryCariKodu.Text + "&veriTabaniYolu=" + dbayarlar.First().VeriTabaniYolu
+                string v = "http://panel.example/api/DoraFonksiyon/CariAnalizGetir/?deger=" + Uri.EscapeDataString(EntryCariKodu.Text) + "&veriTabaniYolu=" + dbayarlar.First().VeriTabaniYolu
                     + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + dbayarlar.First().KullanicAdi + "&sifre=" + dbayarlar.First().Sifre;
 
                 var bar2 = await hc.GetStringAsync(v);
@@ -120,13 +121,13 @@ namespace RenraZo.Finans
                 }
                 else
                 {
-                    EntryBakiye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BakiyeTutari));
-                    EntryBekleyenSiparis.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BekleyenSiparisTutari));
-                    EntryFaturasizIrsaliye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.FaturalanmamisIrsaliyeTutari));
-                    EntryKrediLimiti.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KrediLimitiTutari));
-                    EntryKalanLimit.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KalanLimitTutari));
-                    EntryCek.Text = string.Format("{0:N}", decimal.Parse(ayarlar.CekTutari));
-                    EntrySenet.Text = string.Format("{0:N}", decimal.Parse(ayarlar.SenetTutari));
+                    EntryBakiye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BakiyeTutari, CultureInfo.GetCultureInfo("tr-TR")));
+                    EntryBekleyenSiparis.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BekleyenSiparisTutari, CultureInfo.GetCultureInfo("tr-TR")));
+                    EntryFaturasizIrsaliye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.FaturalanmamisIrsaliyeTutari, CultureInfo.GetCultureInfo("tr-TR")));
+                    EntryKrediLimiti.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KrediLimitiTutari, CultureInfo.GetCultureInfo("tr-TR")));
+                    EntryKalanLimit.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KalanLimitTutari, CultureInfo.GetCultureInfo("tr-TR")));
+                    EntryCek.Text = string.Format("{0:N}", decimal.Parse(ayarlar.CekTutari, CultureInfo.GetCultureInfo("tr-TR")));
+                    EntrySenet.Text = string.Format("{0:N}", decimal.Parse(ayarlar.SenetTutari, CultureInfo.GetCultureInfo("tr-TR")));
 
                     UserDialogs.Instance.HideLoading();
                 }

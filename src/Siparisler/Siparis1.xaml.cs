@@ -1,6 +1,7 @@
 using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
@@ -88,7 +89,7 @@ namespace RenraZo.Siparisler
                 UserDialogs.Instance.ShowLoading("Sipariş Bilgileri Getiriliyor...", MaskType.Gradient);
                 HttpClient httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var json = httpClient.GetStringAsync("http://mobil.example/api/DoraFonksiyon/SiparisAyrintisi/?tarih1=" + trh1 + "&tarih2=" + trh2 + "&stokkodu=" + model + "&carikodu=" + model2 + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
+                var json = httpClient.GetStringAsync("http://mobil.example/api/DoraFonksiyon/SiparisAyrintisi/?tarih1=" + trh1 + "&tarih2=" + trh2 + "&stokkodu=" + Uri.EscapeDataString(model) + "&carikodu=" + Uri.EscapeDataString(model2) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
                 List<VeriModel> ilkdinle = JsonConvert.DeserializeObject<List<VeriModel>>(await json);
                 List<VeriModel> dinle = new List<VeriModel>();
                 foreach (var item in ilkdinle)
@@ -98,9 +99,10 @@ namespace RenraZo.Siparisler
                 UserDialogs.Instance.HideLoading();
                 liste_stokayrintisi.ItemsSource = dinle;
             }
-            catch
+            catch (Exception ex)
             {
                 UserDialogs.Instance.HideLoading();
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
         }
 
@@ -125,7 +127,7 @@ namespace RenraZo.Siparisler
             PickerTarihilk.MaximumDate = Convert.ToDateTime(today);
             PickerTarihilk.Date = DateTime.Now;
             PickerTarihilk.Format = "dd/MM/yyyy";
-            var ayir = DateTime.Now.ToShortDateString().ToString().Split(' ');
+            var ayir = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ');
             string bas = "";
             if (ayir[0].Contains("/"))
             {
@@ -148,7 +150,7 @@ namespace RenraZo.Siparisler
             PickerTarihSon.MaximumDate = Convert.ToDateTime(today);
             PickerTarihSon.Date = DateTime.Now;
             PickerTarihSon.Format = "dd/MM/yyyy";
-            var ayir = DateTime.Now.ToShortDateString().ToString().Split(' ');
+            var ayir = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ');
             string bas = "";
             if (ayir[0].Contains("/"))
             {
@@ -166,14 +168,14 @@ namespace RenraZo.Siparisler
         }
         private void PickerTarihilk_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var yeniTarih = e.NewDate.ToString().Replace(".", "-");
+            var yeniTarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
             var rgx = new char[] { '.', '/', '-' };
             var rakamlar = yeniTarih.Substring(0, yeniTarih.Length - 9).Split(rgx);
             trh1 = rakamlar[2] + "-" + rakamlar[1] + "-" + rakamlar[0];
         }
         private void PickerTarihSon_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var yeniTarih = e.NewDate.ToString().Replace(".", "-");
+            var yeniTarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
             var rgx = new char[] { '.', '/', '-' };
             var rakamlar = yeniTarih.Substring(0, yeniTarih.Length - 9).Split(rgx);
             trh2 = rakamlar[2] + "-" + rakamlar[1] + "-" + rakamlar[0];

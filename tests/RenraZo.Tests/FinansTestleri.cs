@@ -1,6 +1,7 @@
 // Finance, reports and the Eko menu: customer analysis, collection and payment, stock report,
 // customer report with its document popup, order detail, the Eko tiles.
 using System;
+using System.Globalization;
 using System.Linq;
 using ErpServer;
 using Xamarin.Forms;
@@ -16,6 +17,18 @@ namespace RenraZo.Tests
         static void Analiz(Oturum o, int satir) => o.Komut("pick ListMenu 3", "click CariAnaliz", "click BtnListele", $"pick liste_bilgi {satir}");
 
         static string Metin(Oturum o, string ad) => o.Gorunum<Entry>(ad).Text;
+
+        /// <summary>Stops the server, then runs the commands: what they printed.</summary>
+        static string SunucuKapali(Oturum o, params string[] komutlar)
+        {
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+            return o.Komut(komutlar);
+        }
+
+        static bool Istendi(string uc, string tarih1, string tarih2) =>
+            HttpIzi.Istekler.Any(i => i.StartsWith("200 ") && i.Contains($"/{uc}/?tarih1={tarih1}&tarih2={tarih2}&"));
+
+        static string Bugun => DateTime.Today.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 
         [Fact]
         public void CariAnalizSatisSonrasiBakiyeSiparisVeLimitleriGosterir()
@@ -41,6 +54,20 @@ namespace RenraZo.Tests
             Assert.Equal("88.250,00", Metin(o, "EntryKalanLimit"));
             Assert.Equal("2.500,00", Metin(o, "EntryCek"));
             Assert.Equal("0,00", Metin(o, "EntrySenet"));
+        }
+
+        [Fact]
+        public void CariAnalizAbdBicimliCihazdaTutarlariGosterir()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            o.Giris();
+            Indir(o);
+
+            Analiz(o, 1);
+
+            Assert.StartsWith("5,000.00", Metin(o, "EntryBakiye"));
+            Assert.StartsWith("89,250.00", Metin(o, "EntryKalanLimit"));
         }
 
         [Theory]
@@ -80,6 +107,26 @@ namespace RenraZo.Tests
             Assert.Contains("[0] 20.11.2026 | ANADOLU TOPTAN GIDA A.Ş. | Giriş Faturası | 1 | 768", rapor);
             Assert.Contains("[1] 01.12.2026 | ABC MARKET LTD. ŞTİ. | Çıkış Faturası | 2 | 120", rapor);
             Assert.Contains("LblKalan Label: 744", rapor);
+
+            var hata = SunucuKapali(o, "click BtnGetir");
+            Assert.Contains("ALERT UYARI", hata);
+            Assert.DoesNotContain("CRASH", hata);
+        }
+
+        [Fact]
+        public void StokRaporuAbdBicimliCihazdaBugunuVeSecilenTarihleriGonderir()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            o.Giris();
+            Indir(o);
+
+            o.Komut("pick ListMenu 7", "click stok3", "click BtnStok", "pick Listeye_gelen_Stok 0", "click BtnGetir");
+            Assert.True(Istendi("StoklarRaporu", Bugun, Bugun));
+
+            var rapor = o.Komut("date PickerTarihilk 2026-11-15", "date PickerTarihSon 2026-11-30", "click BtnGetir", "show");
+            Assert.True(Istendi("StoklarRaporu", "2026-11-15", "2026-11-30"));
+            Assert.Contains("[0] 20.11.2026 | ANADOLU TOPTAN GIDA A.Ş. | Giriş Faturası | 1 | 768", rapor);
         }
 
         [Fact]
@@ -102,6 +149,10 @@ namespace RenraZo.Tests
 
             o.Komut("click BtnKapat");
             Assert.Equal("Cari1", o.Sayfa.GetType().Name);
+
+            var hata = SunucuKapali(o, "pick liste_evraklar 0", "click BtnKapat", "click BtnGetir");
+            Assert.Equal(2, hata.Split("ALERT UYARI").Length - 1);
+            Assert.DoesNotContain("CRASH", hata);
         }
 
         [Fact]
@@ -116,6 +167,49 @@ namespace RenraZo.Tests
 
             Assert.Contains("liste_stokayrintisi ListView: 1 rows", rapor);
             Assert.Contains("[0] 28.11.2026 | YILDIZ GIDA A.Ş. | TOZ ŞEKER 1 KG | 2 | 50 | 20 | 30 | 41,00", rapor);
+
+            var hata = SunucuKapali(o, "click BtnGetir");
+            Assert.Contains("ALERT UYARI", hata);
+            Assert.DoesNotContain("CRASH", hata);
+        }
+
+        [Fact]
+        public void SiparisAyrintisiAbdBicimliCihazdaBugunuVeSecilenTarihleriGonderir()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            o.Giris();
+            Indir(o);
+
+            o.Komut("pick ListMenu 7", "click siparis3", "click BtnCari", "pick liste_bilgi 1", "click BtnStok", "pick Listeye_gelen_Stok 2", "click BtnGetir");
+            Assert.True(Istendi("SiparisAyrintisi", Bugun, Bugun));
+
+            var rapor = o.Komut("date PickerTarihilk 2026-11-01", "date PickerTarihSon 2026-11-30", "click BtnGetir", "show");
+            Assert.True(Istendi("SiparisAyrintisi", "2026-11-01", "2026-11-30"));
+            Assert.Contains("[0] 28.11.2026 | YILDIZ GIDA A.Ş. | TOZ ŞEKER 1 KG | 2 |", rapor);
+        }
+
+        [Fact]
+        public void AmpersandliCariVeStokKodlariAnalizdeVeRaporlardaBulunur()
+        {
+            using var o = new Oturum();
+            o.Giris();
+            var veri = Sunucu.Veri(o.Sunucu);
+            veri.Cariler.Add(new Cari { Kod = "120.M&S", Unvan = "M&S GIDA", KrediLimiti = 1000 });
+            veri.Stoklar.Add(new Stok { Kod = "B&D-100", Ad = "MATKAP", SatisFiyat = 100 });
+            veri.Siparisler.Add(new SiparisSatiri { Seri = "A", Sira = 99, CariKodu = "120.M&S", StokKodu = "B&D-100", Tarih = DateTime.Today, Miktar = 2, BirimFiyat = 100 });
+            veri.StokHareketleri.Add(new StokHareketi { Seri = "A", Sira = 7, StokKodu = "B&D-100", CariKodu = "120.M&S", EvrakTip = 4, Tip = 1, CikisDepo = 1,
+                Tarih = DateTime.Today, Miktar = 3, Tutar = 300 });
+            Indir(o);
+
+            Analiz(o, 6);
+            Assert.Equal("200,00", Metin(o, "EntryBekleyenSiparis"));
+
+            // The new stock heads the stock picker; the new customer is the seventh row of the customer picker.
+            var stok = o.Komut("back", "back", "pick ListMenu 7", "click stok3", "click BtnStok", "pick Listeye_gelen_Stok 0", "click BtnGetir", "show");
+            Assert.Contains("| M&S GIDA | Çıkış Faturası | 7 | 300", stok);
+            var siparis = o.Komut("back", "click siparis3", "click BtnCari", "pick liste_bilgi 6", "click BtnStok", "pick Listeye_gelen_Stok 0", "click BtnGetir", "show");
+            Assert.Contains("| M&S GIDA | MATKAP | 99 | 2 | 0 | 2 | 100,00", siparis);
         }
 
         [Fact]

@@ -105,9 +105,10 @@ namespace RenraZo.Rapor.RaporCari
                 UserDialogs.Instance.HideLoading();
                 liste_evraklar.ItemsSource = veriler;
             }
-            catch
+            catch (Exception ex)
             {
                 UserDialogs.Instance.HideLoading();
+                await DisplayAlert("UYARI", ex.Message, "Tamam");
             }
         }
 

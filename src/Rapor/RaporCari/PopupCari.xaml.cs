@@ -60,7 +60,7 @@ namespace RenraZo.Rapor.RaporCari
             }
             catch (Exception e)
             {
-
+                await DisplayAlert("UYARI", e.Message, "TAMAM");
             }
         }
 	}

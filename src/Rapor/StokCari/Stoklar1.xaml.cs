@@ -5,6 +5,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
@@ -101,7 +102,7 @@ namespace RenraZo.Rapor.StokCari
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 string link = "http://mobil.stockreports.example/api/DoraFonksiyon/StoklarRaporu/?tarih1=" + trh1 + 
                     "&tarih2=" + trh2 +
-                    "&code=" + stokkodu +
+                    "&code=" + Uri.EscapeDataString(stokkodu) +
                     "&veriTabaniYolu=" + liste.First().VeriTabaniYolu +
                     "&databaseAdi=" + MainPage.veritabaniAdi +
                     "&user=" + liste.First().KullanicAdi +
@@ -129,7 +130,7 @@ namespace RenraZo.Rapor.StokCari
 
                 if (stokkodu != "")
                 {
-                    string link1 = "http://mobil.stockreports.example/api/DoraFonksiyon/StokGetirDoraFull/?code=" + stokkodu +
+                    string link1 = "http://mobil.stockreports.example/api/DoraFonksiyon/StokGetirDoraFull/?code=" + Uri.EscapeDataString(stokkodu) +
                     "&veriTabaniYolu=" + liste.First().VeriTabaniYolu +
                     "&databaseAdi=" + MainPage.veritabaniAdi +
                     "&user=" + liste.First().KullanicAdi +
@@ -142,9 +143,10 @@ namespace RenraZo.Rapor.StokCari
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
                 UserDialogs.Instance.HideLoading();
+                await DisplayAlert("UYARI", ex.Message, "Tamam");
             }
 
         }
@@ -156,7 +158,7 @@ namespace RenraZo.Rapor.StokCari
             PickerTarihilk.MaximumDate = Convert.ToDateTime(a);
             PickerTarihilk.Date = DateTime.Now;
             PickerTarihilk.Format = "dd/MM/yyyy";
-            string dateString = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string dateString = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string dateString2 = "";
             if (dateString.Contains("/"))
             {
@@ -180,7 +182,7 @@ namespace RenraZo.Rapor.StokCari
             PickerTarihSon.MaximumDate = Convert.ToDateTime(a);
             PickerTarihSon.Date = DateTime.Now;
             PickerTarihSon.Format = "dd/MM/yyyy";
-            string dateString = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string dateString = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string dateString2 = "";
             if (dateString.Contains("/"))
             {
@@ -201,7 +203,7 @@ namespace RenraZo.Rapor.StokCari
 
         private void PickerTarihilk_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var data = e.NewDate.ToString().Replace(".", "-");
+            var data = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
             string[] strr = data.Substring(0, data.Length - 9).Split('.', '/', '-');
 
             trh1 = strr[2] + "-" + strr[1] + "-" + strr[0];
@@ -209,7 +211,7 @@ namespace RenraZo.Rapor.StokCari
 
         private void PickerTarihSon_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var data = e.NewDate.ToString().Replace(".", "-");
+            var data = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
             string[] strr = data.Substring(0, data.Length - 9).Split('.', '/', '-');
 
             trh2 = strr[2] + "-" + strr[1] + "-" + strr[0];
