@@ -2,6 +2,7 @@ using Acr.UserDialogs;
 using RenraZo.Modull;
 using Newtonsoft.Json;
 using System;
+using System.Globalization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
@@ -108,7 +109,7 @@ namespace RenraZo.Finans
             {
                 UserDialogs.Instance.ShowLoading(islem + " Kaydediliyor...", MaskType.Black);
 
-                string meblag = string.Format("{0:N}", decimal.Parse(EntryTutar.Text));
+                string meblag = string.Format(CultureInfo.GetCultureInfo("tr-TR"), "{0:N}", decimal.Parse(EntryTutar.Text));
                 string tarih = PickerTarih.Date.ToString("yyyy-MM-dd");
                 string seri = dbayarlar.First().TerminalSeri;
                 string baglanti = "&veriTabaniYolu=" + dbayarlar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + dbayarlar.First().KullanicAdi + "&sifre=" + dbayarlar.First().Sifre;

@@ -68,6 +68,10 @@ namespace RenraZo.Tests
 
             Assert.StartsWith("5,000.00", Metin(o, "EntryBakiye"));
             Assert.StartsWith("89,250.00", Metin(o, "EntryKalanLimit"));
+
+            // A collection typed in the device's format reaches the server as the same amount.
+            o.Komut("back", "click ths", "click BtnListele", "pick liste_bilgi 1", "type EntryTutar 1500.5", "click BtnKaydet");
+            Assert.Equal(1500.5m, Sunucu.Veri(o.Sunucu).CariHareketleri.Last().Meblag);
         }
 
         [Theory]
