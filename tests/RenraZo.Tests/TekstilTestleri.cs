@@ -1,6 +1,7 @@
 // Textile: planned textile sale by colour and size, textile order entry, retail stock list
 // (AnaMenuu → Tekstil → TektstilMenu).
 using System;
+using System.Globalization;
 using System.Linq;
 using ErpServer;
 using Xamarin.Forms;
@@ -38,7 +39,8 @@ namespace RenraZo.Tests
 
             // Every open received order once (the list is read from offset 0, by the count).
             Assert.Contains("Liste_Cariler ListView: 3 rows", PlanliSatis(o));
-            o.Komut("pick Liste_Cariler 2", "click BtnSorM", "pick Liste_SorM 2");
+            // A date picked before the SorM and depot pages stays when the page appears again.
+            o.Komut("pick Liste_Cariler 2", "date PckrTarih 2026-03-07", "click BtnSorM", "pick Liste_SorM 2");
             Assert.Equal("SATIŞ", o.Gorunum<Entry>("EntrySorM").Text);
             o.Komut("click BtnDepo", "pick Liste_Depolar 1");
             Assert.Equal("ÜRETİM DEPO", o.Gorunum<Entry>("EntryDepo").Text);
@@ -61,8 +63,39 @@ namespace RenraZo.Tests
             // A delivery note (evrak tip 1) of the header's series and number, out of the depot shown.
             var h = v.StokHareketleri.Where(x => x.Seri == "DBTW" && x.Sira == 1).ToList();
             Assert.Equal(new[] { 5m, 2m }, h.Select(x => x.Miktar).OrderByDescending(m => m));
-            Assert.All(h, x => Assert.Equal((1, 1, "TK001", "120.004", 2, Tisort), (x.EvrakTip, x.Tip, x.StokKodu, x.CariKodu, x.CikisDepo, x.SiparisGuid)));
+            Assert.All(h, x => Assert.Equal((1, 1, "TK001", "120.004", 2, Tisort, new DateTime(2026, 3, 7)), (x.EvrakTip, x.Tip, x.StokKodu, x.CariKodu, x.CikisDepo, x.SiparisGuid, x.Tarih)));
             Assert.Equal(7m, v.Siparisler.Single(s => s.Guid == Tisort).Teslim);
+        }
+
+        [Fact]
+        public void PlanliTekstilSatisiEgikCizgiliTarihliCihazdaSecilenTarihleKaydedilir()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            var v = Tekstil(o);
+            PlanliSatis(o);
+            var cikti = o.Komut("pick Liste_Cariler 2", "date PckrTarih 2026-03-07", "click Btnileri",
+                "type Entry_kodu 8691011300000", "type Entry_Brm_Fiyat 149.90", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
+
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Equal(new DateTime(2026, 3, 7), v.StokHareketleri.Single(x => x.Seri == "DBTW" && x.Sira == 1).Tarih);
+        }
+
+        [Fact]
+        public void PlanliTekstilSatisiHataliEklemeVeSunucuKapaliykenCokmez()
+        {
+            using var o = new Oturum();
+            Tekstil(o);
+            SiparisiAc(o);
+            // Without a price (Temizle: a stock picked in an earlier run of the page stays in SevkStok_Renk).
+            var cikti = o.Komut("click Btn_Temizle", "type Entry_kodu 8691011300000", "type Entry_Miktar 1", "click Btn_Ekle");
+            Assert.Contains("ALERT UYARI: The input string '' was not in a correct format. [TAMAM]", cikti);
+
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+            cikti = o.Komut("type Entry_Brm_Fiyat 149,90", "click Btn_Ekle", "back", "click Btnileri");
+            Assert.DoesNotContain("CRASH", cikti);
+            // Ekle, the header page appearing again, İleri: each request's failure is shown.
+            Assert.Equal(3, cikti.Split("ALERT UYARI: ").Length - 1);
         }
 
         [Fact]
@@ -108,6 +141,16 @@ namespace RenraZo.Tests
             // A customer picked with "?" becomes the filter.
             o.Komut("click BtnCari", "pick liste_bilgi 0");
             Assert.Equal("ABC MARKET LTD. ŞTİ.", o.Gorunum<Entry>("EntryCari").Text);
+        }
+
+        [Fact]
+        public void TekstilSiparisiNoktaOndalikliCihazdaSatirsizReddedilir()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            Tekstil(o);
+
+            Assert.Contains("ALERT UYARI: Lütfen Stok Ekleyin [TAMAM]", o.Komut("click AlinanSiparis", "click Btn_ileri", "click Btn_Tamamla", "click BtnOnay"));
         }
 
         [Fact]

@@ -45,7 +45,7 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
         {
             var dbtest2 = await App.Database.VerileriGetirAsync();
             var web_servis_yolum = dbtest2.First().WebService;
-            if (Entry_Ara_Toplam.Text == "0,00")
+            if (Entry_Ara_Toplam.Text == string.Format("{0:N}", 0))
             {
                await DisplayAlert("UYARI", "Lütfen Stok Ekleyin", "TAMAM");
             }

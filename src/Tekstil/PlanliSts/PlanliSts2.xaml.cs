@@ -3,6 +3,7 @@ using RenraZo.Modull;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
@@ -26,6 +27,7 @@ namespace RenraZo.Tekstil.PlanliSts
         public PlanliSts2()
         {
             InitializeComponent();
+            Tarih1();
             PckrPlansizsatis.SelectedIndex = 0;
             BtnTemizle.Clicked += BtnTemizle_Clicked;
             Btnileri.Clicked += Btnileri_Clicked;
@@ -36,7 +38,6 @@ namespace RenraZo.Tekstil.PlanliSts
         protected override void OnAppearing()
         {
             Gelen_Degerler();
-            Tarih1();
         }
         private async void Gelen_Degerler()
         {
@@ -100,77 +101,84 @@ namespace RenraZo.Tekstil.PlanliSts
         {
             List<Ayar2> config = await App.Database.VerileriGetirAsync();
             string base_adress = config.First().WebService;
-            if (PckrPlansizsatis.SelectedIndex == 0)
+            try
             {
-                string tip = "1";
-                string cins = "0";
-                string evrakTip = "1";
-                HttpClient hC = new HttpClient();
-                hC.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var content = await hC.GetStringAsync("http://mobil.example/api/DoraFonksiyon/StokHareketleriYapilirmi/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evrakTip +
-                      "&evraknoSeri=DBTW&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + config.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" +
-                      config.First().KullanicAdi + "&sifre=" + config.First().Sifre);
-                string sonuc = content.ToString().Replace('"', ' ');
-                if (sonuc == "1")
+                if (PckrPlansizsatis.SelectedIndex == 0)
                 {
-                    await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
-                    return;
+                    string tip = "1";
+                    string cins = "0";
+                    string evrakTip = "1";
+                    HttpClient hC = new HttpClient();
+                    hC.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    var content = await hC.GetStringAsync("http://mobil.example/api/DoraFonksiyon/StokHareketleriYapilirmi/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evrakTip +
+                          "&evraknoSeri=DBTW&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + config.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" +
+                          config.First().KullanicAdi + "&sifre=" + config.First().Sifre);
+                    string sonuc = content.ToString().Replace('"', ' ').Trim();
+                    if (sonuc == "1")
+                    {
+                        await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
+                        return;
+                    }
                 }
-            }
-            else
-            {
-                string tip = "0";
-                string cins = "6";
-                string evrakTip = "63";
-                HttpClient hC = new HttpClient();
-                hC.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var content = await hC.GetStringAsync("http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriYapilirMi/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evrakTip +
-                      "&evraknoSeri=DBTW&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + config.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" +
-                      config.First().KullanicAdi + "&sifre=" + config.First().Sifre);
-                string sonuc = content.ToString().Replace('"', ' ');
-                if (sonuc == "1")
+                else
                 {
-                    await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
-                    return;
+                    string tip = "0";
+                    string cins = "6";
+                    string evrakTip = "63";
+                    HttpClient hC = new HttpClient();
+                    hC.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    var content = await hC.GetStringAsync("http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriYapilirMi/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evrakTip +
+                          "&evraknoSeri=DBTW&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + config.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" +
+                          config.First().KullanicAdi + "&sifre=" + config.First().Sifre);
+                    string sonuc = content.ToString().Replace('"', ' ').Trim();
+                    if (sonuc == "1")
+                    {
+                        await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
+                        return;
+                    }
                 }
-            }
-            SprModell sayfa = new SprModell();
-            sayfa.Personel = EntryPersonel.Text == null ? "" : EntryPersonel.Text;
-            sayfa.SorumluMerkezi = EntrySorM.Text == null ? "" : EntrySorM.Text;
-            sayfa.Tarih = System.DateTime.Parse(tarihh).ToString("dd.MM.yyyy");
-            sayfa.EvrakSeri = EntryEvrakSeri.Text;
-            sayfa.EvrakSira = Int32.Parse(EntryNo.Text);
-            sayfa.BelgeNo = EntryBelge.Text == null ? "" : EntryBelge.Text;
-            sayfa.CariKod = EntryCariKodu.Text == null ? "" : EntryCariKodu.Text;
-            sayfa.CariUnvan = EntryCariAdi.Text == null ? "" : EntryCariAdi.Text;
-            sayfa.Personel = EntryPersonel.Text == null ? "" : EntryPersonel.Text;
-            sayfa.SorumluMerkezi = EntrySorM.Text == null ? "" : EntrySorM.Text;
-            sayfa.DepoAdi = EntryDepo.Text == null ? "" : EntryDepo.Text;
+                SprModell sayfa = new SprModell();
+                sayfa.Personel = EntryPersonel.Text == null ? "" : EntryPersonel.Text;
+                sayfa.SorumluMerkezi = EntrySorM.Text == null ? "" : EntrySorM.Text;
+                sayfa.Tarih = System.DateTime.Parse(tarihh).ToString("dd.MM.yyyy");
+                sayfa.EvrakSeri = EntryEvrakSeri.Text;
+                sayfa.EvrakSira = Int32.Parse(EntryNo.Text);
+                sayfa.BelgeNo = EntryBelge.Text == null ? "" : EntryBelge.Text;
+                sayfa.CariKod = EntryCariKodu.Text == null ? "" : EntryCariKodu.Text;
+                sayfa.CariUnvan = EntryCariAdi.Text == null ? "" : EntryCariAdi.Text;
+                sayfa.Personel = EntryPersonel.Text == null ? "" : EntryPersonel.Text;
+                sayfa.SorumluMerkezi = EntrySorM.Text == null ? "" : EntrySorM.Text;
+                sayfa.DepoAdi = EntryDepo.Text == null ? "" : EntryDepo.Text;
 
-            if (PckrPlansizsatis.SelectedIndex == 0)
-            {
-                irsaliyemi = true;
+                if (PckrPlansizsatis.SelectedIndex == 0)
+                {
+                    irsaliyemi = true;
+                }
+                else
+                {
+                    irsaliyemi = false;
+                }
+                var ayar = await App.Database.IDileGetirAsync(config.First().ID);
+                ayar.Irsaliyemi = irsaliyemi ? "true" : "false";
+                await App.Database.KaydetAsync(ayar);
+                sayfa_bilgileri.Clear();
+                sayfa_bilgileri.Add(sayfa);
+                if (EntryDepo.Text == "")
+                {
+                    await DisplayAlert("UYARI", "Lütfen Depo Seçiniz!", "TAMAM");
+                    return;
+                }
+                await Navigation.PushAsync(new PlanliSts3());
             }
-            else
+            catch (Exception ex)
             {
-                irsaliyemi = false;
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
-            var ayar = await App.Database.IDileGetirAsync(config.First().ID);
-            ayar.Irsaliyemi = irsaliyemi ? "true" : "false";
-            await App.Database.KaydetAsync(ayar);
-            sayfa_bilgileri.Clear();
-            sayfa_bilgileri.Add(sayfa);
-            if (EntryDepo.Text == "")
-            {
-                await DisplayAlert("UYARI", "Lütfen Depo Seçiniz!", "TAMAM");
-                return;
-            }
-            await Navigation.PushAsync(new PlanliSts3());
         }
 
         private void PckrTarih_DateSelected(object sender, DateChangedEventArgs e)
         {
-            string cevir = e.NewDate.ToString();
+            string cevir = e.NewDate.ToString("d.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture);
             cevir = cevir.Replace(".", "-");
             string[] ayir = cevir.Substring(0, cevir.Length - 9).Split('-');
             tarihh = ayir[2] + "-" + ayir[1] + "-" + ayir[0];
@@ -198,7 +206,7 @@ namespace RenraZo.Tekstil.PlanliSts
             PckrTarih.MaximumDate = Convert.ToDateTime(myDate);
             PckrTarih.Date = DateTime.Now;
             PckrTarih.Format = "dd/MM/yyyy";
-            string tarih = DateTime.Now.ToShortDateString().ToString().Split(' ')[0].ToString().Replace(".", "-");
+            string tarih = DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0].ToString().Replace(".", "-");
             string[] ayir = tarih.Split('-');
             tarihh = ayir[2] + "-" + ayir[1] + "-" + ayir[0];
         }

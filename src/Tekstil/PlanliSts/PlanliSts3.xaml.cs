@@ -3,6 +3,7 @@ using RenraZo.Depolar;
 using RenraZo.Modull;
 using RenraZo.Satis.PlanliSatis;
 using System;
+using System.Globalization;
 using System.Net.Http;
 using RenraZo.Satis;
 using System.Collections.Generic;
@@ -193,49 +194,56 @@ namespace RenraZo.Tekstil.PlanliSts
 
 
 
-            var token = new HttpClient();
-
-            token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-
-            var url =
-                $"http://service.example/api/PritevioFonksiyon/BedenNoGetir/?renk=" + (PickerRenk.SelectedIndex + 1) + "&beden=" + (PickerBeden.SelectedIndex + 1) + "&veriTabaniYolu=" +
-                liste.First().VeriTabaniYolu + "&databaseAdi=" +
-                "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
-
-            var response = await token.GetStringAsync(url);
-
-
-
-
-            var bedenosrg =response;
-            bedenosrg = bedenosrg.Replace('"', ' ');
-
-
-
-            var bedenno = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && (x.Barkod==barkodd || x.kod==barkodd));
-
-            if (bedenno == null)
+            try
             {
-                await DisplayAlert("UYARI", "Stok listesinde olmayan bir ürün eklenemez.", "TAMAM");
-                return;
-            }
-            if (bedenno.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
+                var token = new HttpClient();
+
+                token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+
+                var url =
+                    $"http://service.example/api/PritevioFonksiyon/BedenNoGetir/?renk=" + (PickerRenk.SelectedIndex + 1) + "&beden=" + (PickerBeden.SelectedIndex + 1) + "&veriTabaniYolu=" +
+                    liste.First().VeriTabaniYolu + "&databaseAdi=" +
+                    "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+
+                var response = await token.GetStringAsync(url);
+
+
+
+
+                var bedenosrg =response;
+                bedenosrg = bedenosrg.Replace('"', ' ').Trim();
+
+
+
+                var bedenno = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && (x.Barkod==barkodd || x.kod==barkodd));
+
+                if (bedenno == null)
                 {
-                    await DisplayAlert("UYARI", "Miktar kalan miktardan fazla olamaz.", "TAMAM");
+                    await DisplayAlert("UYARI", "Stok listesinde olmayan bir ürün eklenemez.", "TAMAM");
                     return;
                 }
-            bedenno.birimfiyat =  (double.Parse(Entry_Brm_Fiyat.Text.Trim()));
-            bedenno.tamamlananmiktar = bedenno.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
-            bedenno.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (bedenno.tamamlananmiktar);
-            bedenno.planlananmiktar = bedenno.planlananmiktar;
-            bedenno.kalanmiktar = bedenno.planlananmiktar - bedenno.tamamlananmiktar;
-            vergi = (await token.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + bedenno.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
-            Vergi_Top();
+                if (bedenno.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
+                    {
+                        await DisplayAlert("UYARI", "Miktar kalan miktardan fazla olamaz.", "TAMAM");
+                        return;
+                    }
+                bedenno.birimfiyat =  (double.Parse(Entry_Brm_Fiyat.Text.Trim()));
+                bedenno.tamamlananmiktar = bedenno.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
+                bedenno.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (bedenno.tamamlananmiktar);
+                bedenno.planlananmiktar = bedenno.planlananmiktar;
+                bedenno.kalanmiktar = bedenno.planlananmiktar - bedenno.tamamlananmiktar;
+                vergi = (await token.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + bedenno.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
+                Vergi_Top();
             
-            Liste_stoklar.ItemsSource = null;
-            Liste_stoklar.ItemsSource = stokList.ToList();
+                Liste_stoklar.ItemsSource = null;
+                Liste_stoklar.ItemsSource = stokList.ToList();
 
-            Temizle();
+                Temizle();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
 
         }
 
@@ -256,7 +264,7 @@ namespace RenraZo.Tekstil.PlanliSts
        
         private void Tarih()
         {
-            string[] x1 = DateTime.Now.ToShortDateString().ToString().Split(' ').First().ToString().Replace(".", "-").Split('-');
+            string[] x1 = DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture).Split(' ').First().ToString().Replace(".", "-").Split('-');
 
             trh = x1[2] + "-" + x1[1] + "-" + x1[0];
         }
