@@ -62,6 +62,7 @@ namespace RenraZo.CariEkle
             PckrBolge.SelectedIndex = -1;
             PckrGrup.SelectedIndex = -1;
             PckrPlasiyer.SelectedIndex = -1;
+            bolge_kodu = grup_kodu = plasiyer_kodu = "";
         }
         private void Btn_Cikis_Clicked(object sender, EventArgs e)
         {
@@ -100,17 +101,24 @@ namespace RenraZo.CariEkle
         }
         private async void PlasiyerDoldur()
         {
-            List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
-            HttpClient httpClient = new HttpClient();
-            httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            var apiLink = "http://app-server.example/api/DoraFonksiyon/CariPersoneller/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
-            var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
-            PckrPlasiyer.Items.Clear();
-            PersonelDegerleri.Clear();
-            foreach (var urun in listele)
+            try
             {
-                PckrPlasiyer.Items.Add(urun.PersonelAdi + " " + urun.PersonelSoyadi);
-                PersonelDegerleri.Add(urun);
+                List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
+                HttpClient httpClient = new HttpClient();
+                httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var apiLink = "http://app-server.example/api/DoraFonksiyon/CariPersoneller/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
+                PckrPlasiyer.Items.Clear();
+                PersonelDegerleri.Clear();
+                foreach (var urun in listele)
+                {
+                    PckrPlasiyer.Items.Add(urun.PersonelAdi + " " + urun.PersonelSoyadi);
+                    PersonelDegerleri.Add(urun);
+                }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
         }
         private void PckrPlasiyer_SelectedIndexChanged(object sender, EventArgs e)
@@ -122,7 +130,7 @@ namespace RenraZo.CariEkle
                 foreach (var urun in PersonelDegerleri)
                 {
 
-                    if (urun.PersonelSoyadi.Contains(selected.Split(' ')[1]))
+                    if (urun == PersonelDegerleri[pckrSelected])
                     {
                         plasiyer_kodu = urun.TemsilciKodu;
 
@@ -141,7 +149,7 @@ namespace RenraZo.CariEkle
                 foreach (var urun in BolgeDegerleri)
                 {
 
-                    if (urun.BolgeAdi.Contains(selected))
+                    if (urun == BolgeDegerleri[pckrSelected])
                     {
                         bolge_kodu = urun.BolgeKodu;
 
@@ -160,7 +168,7 @@ namespace RenraZo.CariEkle
                 foreach (var urun in GrupDegerleri)
                 {
 
-                    if (urun.GrupAdi.Contains(selected))
+                    if (urun == GrupDegerleri[pckrSelected])
                     {
                         grup_kodu = urun.GrupKodu;
 
@@ -171,32 +179,46 @@ namespace RenraZo.CariEkle
         }
         private async void GrupDoldur()
         {
-            List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
-            HttpClient httpClient = new HttpClient();
-            httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            var apiLink = "http://app-server.example/api/DoraFonksiyon/CariGruplar/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
-            var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
-            PckrGrup.Items.Clear();
-            GrupDegerleri.Clear();
-            foreach (var urun in listele)
+            try
             {
-                PckrGrup.Items.Add(urun.GrupAdi);
-                GrupDegerleri.Add(urun);
+                List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
+                HttpClient httpClient = new HttpClient();
+                httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var apiLink = "http://app-server.example/api/DoraFonksiyon/CariGruplar/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
+                PckrGrup.Items.Clear();
+                GrupDegerleri.Clear();
+                foreach (var urun in listele)
+                {
+                    PckrGrup.Items.Add(urun.GrupAdi);
+                    GrupDegerleri.Add(urun);
+                }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
         }
         private async void BolgeDoldur()
         {
-            List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
-            HttpClient httpClient = new HttpClient();
-            httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            var apiLink = "http://app-server.example/api/DoraFonksiyon/CariBolgeler/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
-            var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
-            PckrBolge.Items.Clear();
-            BolgeDegerleri.Clear();
-            foreach (var urun in listele)
+            try
             {
-                PckrBolge.Items.Add(urun.BolgeAdi);
-                BolgeDegerleri.Add(urun);
+                List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
+                HttpClient httpClient = new HttpClient();
+                httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var apiLink = "http://app-server.example/api/DoraFonksiyon/CariBolgeler/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                var listele = JsonConvert.DeserializeObject<List<Urunler>>(await httpClient.GetStringAsync(apiLink));
+                PckrBolge.Items.Clear();
+                BolgeDegerleri.Clear();
+                foreach (var urun in listele)
+                {
+                    PckrBolge.Items.Add(urun.BolgeAdi);
+                    BolgeDegerleri.Add(urun);
+                }
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
         }
     }

@@ -116,7 +116,7 @@ namespace RenraZo.Etiket
                 await DisplayAlert("UYARI!", "Bu ürüne ait barkod bulunamadı!", "TAMAM");
                 return;
             }
-            if (Entry_Miktar.Text == "")
+            if (!int.TryParse(Entry_Miktar.Text, out int adet))
             {
                
                 await DisplayAlert("UYARI!", "Lütfen basılacak barkod adetini giriniz!", "TAMAM");
@@ -127,7 +127,7 @@ namespace RenraZo.Etiket
                 stok.Barkodu = barkodu;
                 stok.StokAdi = stokadi;
                 stok.StokKodu = stokkodu;
-                stok.Miktar = Convert.ToInt32( Entry_Miktar.Text);
+                stok.Miktar = adet;
 
                
                   

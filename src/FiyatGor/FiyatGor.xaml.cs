@@ -133,7 +133,7 @@ namespace RenraZo.FiyatGor
             {
                 HttpClient client5 = new HttpClient();
                 client5.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var stok_web_servis_yolu5 = "http://mobil.servis.example/api/DoraFonksiyon/Getir/?code=" + gelen + "&veriTabaniYolu=" + ayar2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar2.First().KullanicAdi + "&sifre=" + ayar2.First().Sifre;
+                var stok_web_servis_yolu5 = "http://mobil.servis.example/api/DoraFonksiyon/Getir/?code=" + Uri.EscapeDataString(gelen ?? "") + "&veriTabaniYolu=" + ayar2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar2.First().KullanicAdi + "&sifre=" + ayar2.First().Sifre;
                 VeriModel stok4 = JsonConvert.DeserializeObject<VeriModel>(await client5.GetStringAsync(stok_web_servis_yolu5));
                 if (stok4 != null)
                 {
@@ -146,7 +146,7 @@ namespace RenraZo.FiyatGor
                     var stok_web_servis_yolu11 = "http://mobil.servis.example/api/DoraFonksiyon/StokAdetFiyati/?stokKodu=" + EntryStokKodu.Text + "&veriTabaniYolu=" + ayar2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar2.First().KullanicAdi + "&sifre=" + ayar2.First().Sifre;
                     string fiyat = await client5.GetStringAsync(stok_web_servis_yolu11);
                     string fiyat1 = fiyat.Replace('"', ' ');
-                    EntryadetFiyat.Text = string.Format("{0:N}", decimal.Parse(fiyat1.ToString()));
+                    EntryadetFiyat.Text = string.Format("{0:N}", decimal.Parse(fiyat1.ToString(), new System.Globalization.CultureInfo("tr-TR")));
                     KalanStokGetirmeDepo();
                     UserDialogs.Instance.HideLoading();
                 }
@@ -161,7 +161,7 @@ namespace RenraZo.FiyatGor
             {
                 EntryBarkod.Text = gelen;
                 UserDialogs.Instance.HideLoading();
-                await StokEklemeKisim();
+                await DisplayAlert("UYARI", e.Message, "TAMAM");
             }
         }
 

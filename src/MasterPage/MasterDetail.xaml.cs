@@ -21,10 +21,8 @@ namespace RenraZo.MasterPage
         protected override void OnAppearing()
         {
             base.OnAppearing();
-            // Runs on every appearance, not just at construction: each call rebuilds every section
-            // page and replaces Detail with a fresh home page, so whatever section was open is
-            // discarded.
-            Gold_Menu();
+            // The menu is built once, in the constructor: this page appears again whenever a modal page
+            // over it closes, and a rebuild there would drop the section that was open.
         }
 
         /// <summary>

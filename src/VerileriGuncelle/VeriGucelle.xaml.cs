@@ -38,10 +38,6 @@ namespace RenraZo.VerileriGuncelle
             {
                 List<Ayar2> listee = await App.Database.VerileriGetirAsync();
                 var yenimi = await App.Database.VerileriGetirCariAsync();
-                if (yenimi.Count != 0)
-                {
-                    await App.Database.SilCariAsync();
-                }
 
                 UserDialogs.Instance.ShowLoading("Cariler Güncelleniyor...", MaskType.Black);
 
@@ -53,6 +49,10 @@ namespace RenraZo.VerileriGuncelle
                 
                 string jsoonn = await hrClientt.GetStringAsync(urii);
                 veriler = JsonConvert.DeserializeObject<List<VeriModel>>(jsoonn);
+                if (yenimi.Count != 0)
+                {
+                    await App.Database.SilCariAsync();
+                }
 
                 foreach (var item in veriler)
                 {
@@ -87,7 +87,7 @@ namespace RenraZo.VerileriGuncelle
                 yenitarih = tarih.ToString().Replace("/", "-");
                 var sonBol = yenitarih.Split('-');
 
-                suanki_tarih = "07-29-2019";
+                suanki_tarih = DateTime.Now.ToString("yyyy-MM-d", System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
@@ -120,7 +120,6 @@ namespace RenraZo.VerileriGuncelle
 
 
                 List<Ayar2> listee = await App.Database.VerileriGetirAsync();
-                await App.Database.SilStoklarAsync();
 
                 urii = new Uri("http://mobil-api.example/api/DoraFonksiyon/StokGetirDoraFullBirimFiyatiAlis/?code=&veriTabaniYolu=" + Uri.EscapeDataString(listee.First().VeriTabaniYolu ?? "") + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + Uri.EscapeDataString(listee.First().KullanicAdi ?? "") + "&sifre=" + Uri.EscapeDataString(listee.First().Sifre ?? "") + "");
                 hrClientt.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
@@ -131,7 +130,8 @@ namespace RenraZo.VerileriGuncelle
 
                 List<StokVT2> yenistok = new List<StokVT2>();
 
-                var enyenistk = stklr.OrderBy(x => x.Tarihi).ToList();
+                // The newest row of each stock is kept; the list goes back into date order before it is stored.
+                var enyenistk = stklr.OrderBy(x => x.Tarihi).Reverse().ToList();
 
                 
                 foreach (var item in enyenistk)
@@ -154,6 +154,8 @@ namespace RenraZo.VerileriGuncelle
                     }
 
                 }
+                yenistok.Reverse();
+                await App.Database.SilStoklarAsync();
                 var stklar2 = await App.Database.KaydetStoklarAsync2(yenistok);
 
                 UserDialogs.Instance.HideLoading();

@@ -54,5 +54,18 @@ namespace RenraZo.Tests
             o.Komut("back");
             Assert.Equal("AnaMenuu", o.Sayfa.GetType().Name);
         }
+
+        [Fact]
+        public void UstundekiModalKapanincaAcikBolumKalir()
+        {
+            using var o = new Oturum();
+            o.Giris();
+
+            // The stock download opens a new menu over this one; back closes it.
+            var cikti = o.Komut("pick ListMenu 6", "click stokguncelle", "back");
+
+            Assert.Equal("VeriGucelle", o.Sayfa.GetType().Name);
+            Assert.DoesNotContain("CRASH", cikti);
+        }
     }
 }

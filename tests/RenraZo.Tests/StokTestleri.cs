@@ -1,6 +1,9 @@
 // Stock and master data: data download and the pickers, Stok Bilgisi, favourites, new stock
 // card, new customer card, label printing.
+using System;
+using System.Globalization;
 using System.Linq;
+using System.Text.RegularExpressions;
 using ErpServer;
 using Xamarin.Forms;
 using Xunit;
@@ -39,17 +42,56 @@ namespace RenraZo.Tests
         }
 
         [Fact]
-        public void AyniAdliIkiStokIkisiDeIndirilir()
+        public void AyniAdliIkiStokIkisiDeIndirilirBirStokunEnYeniSatiriKalir()
         {
             using var o = new Oturum();
             o.Giris();
             Sunucu.Veri(o.Sunucu).Stoklar.Add(new Stok { Kod = "ST100", Ad = "TOZ ŞEKER 1 KG", SatisFiyat = 40 });
+            // A later row of ST003 (dated after the seed's 2026-01-06) with a new price.
+            Sunucu.Veri(o.Sunucu).Stoklar.Add(new Stok { Kod = "ST003", Ad = "TOZ ŞEKER 1 KG", SatisFiyat = 45, Tarih = new DateTime(2026, 6, 1) });
 
             Indir(o);
 
-            var kodlar = App.Database.VerileriGetirStoklarAsync().Result.Select(s => s.StokKodu).ToList();
-            Assert.Contains("ST003", kodlar);
-            Assert.Contains("ST100", kodlar);
+            var stoklar = App.Database.VerileriGetirStoklarAsync().Result;
+            Assert.Equal("45,00", stoklar.Single(s => s.StokKodu == "ST003").BirimFiyati);
+            Assert.Contains(stoklar, s => s.StokKodu == "ST100");
+        }
+
+        [Fact]
+        public void SunucuYokkenIndirmeVeriyiKorurHatalarGosterilir()
+        {
+            using var o = new Oturum();
+            o.Giris();
+            Indir(o);
+            o.Komut("pick ListMenu 4");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var sorgu = o.Komut("type EntryBarkod 8690000000011", "enter EntryBarkod");
+            Assert.Contains("ALERT UYARI: ", sorgu);
+            Assert.DoesNotContain("Stok Bulunamadı", sorgu);
+            var indirme = o.Komut("pick ListMenu 6", "click cariguncelle", "click stokguncelle");
+            Assert.Contains("Servera ulaşamadı", indirme);
+            Assert.Equal(6, App.Database.VerileriGetirCariAsync().Result.Count);
+            Assert.Equal(8, App.Database.VerileriGetirStoklarAsync().Result.Count);
+            // Cari Ekle: the three lists show the error; only the single-device check (Kontrol) still fails.
+            var cari = o.Komut("pick ListMenu 9");
+            Assert.Equal(3, Regex.Matches(cari, "ALERT UYARI: ").Count);
+            Assert.Single(Regex.Matches(cari, "CRASH"));
+        }
+
+        [Fact]
+        public void IngilizceTelefondaFiyatVeIndirmeTarihiDogru()
+        {
+            using var o = new Oturum();
+            o.Giris();
+            o.Komut("pick ListMenu 6", "click cariguncelle");
+            var trTarihi = App.Database.VerileriGetirCariAsync().Result.First().Tarih;
+
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            o.Komut("pick ListMenu 4", "type EntryBarkod 8690000000011", "enter EntryBarkod");
+            Assert.Equal(5m.ToString("N", Terminal.Platform.Kultur), o.Gorunum<Entry>("EntryadetFiyat").Text);
+            o.Komut("pick ListMenu 6", "click cariguncelle");
+            Assert.Equal(trTarihi, App.Database.VerileriGetirCariAsync().Result.First().Tarih);
         }
 
         [Fact]
@@ -74,6 +116,11 @@ namespace RenraZo.Tests
             Assert.Contains("liste_hareketler ListView: 3 rows", giris);
             var cikis = o.Komut("back", "click red", "show");
             Assert.Contains("[0] 01.12.2026 | DBTW9 | 2 | MERKEZ DEPO | 24 | ABC MARKET LTD. ŞTİ.", cikis);
+
+            // A Code 39 barcode with a '+' in it.
+            Sunucu.Veri(o.Sunucu).Stok("ST002").Barkodlar.Add(new Barkod { Kod = "AY+5LT" });
+            o.Komut("back", "type EntryBarkod AY+5LT", "enter EntryBarkod");
+            Assert.Equal("ST002", o.Gorunum<Entry>("EntryStokKodu").Text);
         }
 
         [Fact]
@@ -157,6 +204,9 @@ namespace RenraZo.Tests
         {
             using var o = new Oturum();
             o.Giris();
+            // A second KAYA and a group whose name holds PERAKENDE, listed last.
+            Sunucu.Veri(o.Sunucu).Personeller.Add(new Personel { Kod = "P04", Adi = "ALİ", Soyadi = "KAYA" });
+            Sunucu.Veri(o.Sunucu).Gruplar.Add(new KodAd { Kod = "PZN", Adi = "PERAKENDE ZİNCİR" });
 
             var cikti = o.Komut("pick ListMenu 9", "type Entry_kodu 120.010", "type Entry_adi YENİ MARKET",
                 "pick PckrPlasiyer 1", "pick PckrGrup 1", "pick PckrBolge 2", "click Btn_ileri");
@@ -165,6 +215,10 @@ namespace RenraZo.Tests
             var c = Sunucu.Veri(o.Sunucu).Cari("120.010");
             Assert.Equal(("YENİ MARKET", "P02", "PRK", "03"), (c.Unvan, c.TemsilciKodu, c.GrupKodu, c.BolgeKodu));
             Assert.Contains("Hatalı Kayıt!", o.Komut("type Entry_kodu 120.010", "type Entry_adi X", "click Btn_ileri"));
+            // The next card, saved with nothing picked, takes none of the previous codes.
+            o.Komut("type Entry_kodu 120.011", "type Entry_adi İKİNCİ MARKET", "click Btn_ileri");
+            var c2 = Sunucu.Veri(o.Sunucu).Cari("120.011");
+            Assert.Equal(("", "", ""), (c2.TemsilciKodu, c2.GrupKodu, c2.BolgeKodu));
 
             o.Komut("pick ListMenu 6", "click cariguncelle");
             Assert.Contains(App.Database.VerileriGetirCariAsync().Result, k => k.CARIKODU == "120.010" && k.CARIADI == "YENİ MARKET");
@@ -183,6 +237,7 @@ namespace RenraZo.Tests
 
             o.Komut("click ImgEtiket", "type Entry_kodu 8690000000042", "enter Entry_kodu");
             Assert.Contains("Lütfen basılacak barkod adetini giriniz!", o.Komut("click Btn_Ekle"));
+            Assert.Contains("Lütfen basılacak barkod adetini giriniz!", o.Komut("type Entry_Miktar iki", "click Btn_Ekle"));
             o.Komut("type Entry_Miktar 2", "click Btn_Ekle", "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 2", "type Entry_Miktar 1", "click Btn_Ekle");
             Assert.Contains("Liste_stoklar ListView: 2 rows", Ekran(o));
 
