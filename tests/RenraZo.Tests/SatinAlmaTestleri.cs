@@ -33,6 +33,10 @@ namespace RenraZo.Tests
 
             var cikti = o.Komut("pick Liste_Cariler 0", "click Btnileri");
             Assert.DoesNotContain("Listede olan ürünleri", cikti);
+            // A code typed without Enter has no price yet: Ekle is refused, the page goes on.
+            cikti = o.Komut("type Entry_kodu ST001", "type Entry_Miktar 1", "click Btn_Ekle");
+            Assert.Contains("ALERT UYARI:", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
             cikti = o.Komut("type Entry_kodu 8690000000011", "enter Entry_kodu", "click Btn_Ekle");
             Assert.Contains("ALERT UYARI: Miktar giriniz. [TAMAM]", cikti);
             o.Komut("type Entry_Miktar 10", "click Btn_Ekle");
@@ -59,13 +63,20 @@ namespace RenraZo.Tests
             var v = Sunucu.Veri(o.Sunucu);
             int no = v.SonrakiNo("DBTW9");
 
+            // A customer picked in Cari Analiz is cleared by the purchasing menu before the receipt opens.
+            o.Komut("pick ListMenu 3", "click CariAnaliz", "click BtnListele", "pick liste_bilgi 1", "pick ListMenu 2");
             var cikti = o.Komut("click plnszmal.png", "click Btnileri");
             Assert.Contains("ALERT UYARI: Cari Bilgisi Boş Geçilemez! [TAMAM]", cikti);
             o.Komut("click BtnListele", "pick liste_bilgi 4", "pick PckrPlansizsatis 1", "click Btnileri");
+            // A typed code is looked up and the field keeps the stock code, which the price request and the line take.
+            o.Komut("type Entry_kodu 8690000000028", "enter Entry_kodu");
+            Assert.Equal("ST001", o.Gorunum<Entry>("Entry_kodu").Text);
             // 1 KOLİ of ST001 (24) and 2 KOLİ of ST002 (4 each): each stock with its own unit factors.
             o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0", "pick PckrBirim 2", "type Entry_Miktar 1", "click Btn_Ekle");
-            o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "pick PckrBirim 1", "type Entry_Miktar 2", "click Btn_Ekle");
-            o.Komut("click Btn_Tamamla");
+            o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "pick PckrBirim 1", "type Entry_Miktar 2");
+            // An emptied price is refused; typed again, the line keeps its stock's VAT code.
+            Assert.Contains("ALERT UYARI:", o.Komut("type Entry_Brm_Fiyat", "click Btn_Ekle"));
+            o.Komut("type Entry_Brm_Fiyat 189,90", "click Btn_Ekle", "click Btn_Tamamla");
             // VAT codes 3 (8 %) and 2 (1 %) on the line totals 120 and 1.519,20.
             Assert.Equal(24.79m, decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr));
             cikti = o.Komut("click BtnOnay");
@@ -79,6 +90,52 @@ namespace RenraZo.Tests
             Assert.All(yeni, h => Assert.Equal(c.Guid, h.FatUuid));
             o.Komut("click plnszmal.png");
             Assert.Equal((no + 1).ToString(), o.Gorunum<Entry>("EntryNo").Text);
+        }
+
+        [Fact]
+        public void PlanliMalKabulNoktaOndalikliCihazdaSiparisFiyatiniOkur()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            SatinAlma(o, indir: false);
+            var v = Sunucu.Veri(o.Sunucu);
+
+            // ST001's order price comes as "3.20": 10 received are 32.
+            o.Komut("click planlimal.png", "pick Liste_Cariler 0", "click Btnileri", "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0",
+                "type Entry_Miktar 10", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
+
+            var h = v.StokHareketleri.Last(x => x.StokKodu == "ST001");
+            Assert.Equal((10m, 32m), (h.Miktar, h.Tutar));
+        }
+
+        [Fact]
+        public void PlansizMalKabulBirimFiyatiSunucuKapaliykenUyarir()
+        {
+            using var o = new Oturum();
+            SatinAlma(o);
+            o.Komut("click plnszmal.png", "click BtnListele", "pick liste_bilgi 4", "click Btnileri", "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("pick PckrBirim 1");
+
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Contains("ALERT UYARI:", cikti);
+        }
+
+        [Fact]
+        public void PlansizMalKabulOnayiSunucuKapaliykenUyarir()
+        {
+            using var o = new Oturum();
+            SatinAlma(o);
+            // No line: one left unsaved would stay in the page's static list for the next receipt.
+            o.Komut("click plnszmal.png", "click BtnListele", "pick liste_bilgi 4", "click Btnileri", "click Btn_Tamamla");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("click BtnOnay");
+
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Contains("ALERT Uyarı:", cikti);
+            Assert.True(o.Gorunum<Button>("BtnOnay").IsEnabled);
         }
 
         [Fact]

@@ -63,22 +63,30 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
             var  s =stokList.FirstOrDefault(x=>x.kod==Entry_kodu.Text);
             if (s!=null)
             {
-                if (s.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
+                try
                 {
-                    await DisplayAlert("UYARI", "Miktar kalan miktardan fazla olamaz.", "TAMAM");
-                    return;
+                    if (s.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
+                    {
+                        await DisplayAlert("UYARI", "Miktar kalan miktardan fazla olamaz.", "TAMAM");
+                        return;
+                    }
+                   else
+                    {
+                        s.birimfiyat = double.Parse(Entry_Brm_Fiyat.Text.Trim());
+                        s.tamamlananmiktar = s.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
+                        s.Tutar = double.Parse(Entry_Brm_Fiyat.Text )* s.tamamlananmiktar;
+                        s.planlananmiktar = s.planlananmiktar;
+                        s.kalanmiktar = s.planlananmiktar - s.tamamlananmiktar;
+                        // vergi is the stock's VAT code (1-4): its rate applies to the line total, as PlanliMalKabul4 posts it.
+                        string oran = vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "0";
+                        liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * decimal.Parse(Entry_Miktar.Text) * decimal.Parse(oran) / 100;
+                        toplamvergi += liste_satir_vergi;
+                    }
                 }
-               else
+                catch (Exception ex)
                 {
-                    s.birimfiyat = double.Parse(Entry_Brm_Fiyat.Text.Trim());
-                    s.tamamlananmiktar = s.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
-                    s.Tutar = double.Parse(Entry_Brm_Fiyat.Text )* s.tamamlananmiktar;
-                    s.planlananmiktar = s.planlananmiktar;
-                    s.kalanmiktar = s.planlananmiktar - s.tamamlananmiktar;
-                    // vergi is the stock's VAT code (1-4): its rate applies to the line total, as PlanliMalKabul4 posts it.
-                    string oran = vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "0";
-                    liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * decimal.Parse(Entry_Miktar.Text) * decimal.Parse(oran) / 100;
-                    toplamvergi += liste_satir_vergi;
+                    await DisplayAlert("UYARI", ex.Message, "TAMAM");
+                    return;
                 }
             }
            else
@@ -188,7 +196,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                         http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
                        string url =
-                        "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + result + "&veriTabaniYolu=" +
+                        "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(result) + "&veriTabaniYolu=" +
                         ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi +
                         "&sifre=" + ayar.First().Sifre;
                       
@@ -251,7 +259,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                 List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
                 HttpClient http = new HttpClient();
                 http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    string url = "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Entry_kodu.Text + "&veriTabaniYolu=" +
+                    string url = "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&veriTabaniYolu=" +
                    ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi +
                    "&sifre=" + ayar.First().Sifre;
 
@@ -340,7 +348,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     var  stok = new Stoklar();
                     stok.ad = item.STOKADI;
                     stok.kod = item.STOKKOD;
-                    stok.birimfiyat = Convert.ToDouble(item.BIRIMFIYAT.Replace('.', ','));
+                    stok.birimfiyat = Convert.ToDouble(item.BIRIMFIYAT, System.Globalization.CultureInfo.InvariantCulture);
                     stok.planlananmiktar = double.Parse(item.MIKTAR.ToString());
                     stok.tamamlananmiktar = double.Parse(0.ToString());
                     stok.kalanmiktar = stok.planlananmiktar - stok.tamamlananmiktar;

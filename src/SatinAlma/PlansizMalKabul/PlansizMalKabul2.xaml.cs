@@ -123,7 +123,15 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                         brm();
                         var veriler = await App.Database.VerileriGetirAsync();
                         Tutar_toplam();
-                        Vergi_Top();
+                        try
+                        {
+                            Vergi_Top();
+                        }
+                        catch (Exception ex)
+                        {
+                            await DisplayAlert("UYARI", ex.Message, "TAMAM");
+                            return;
+                        }
                         Siparis_Model urunler = new Siparis_Model
                         {
                             StokAdi = EntryStokAdi.Text,
@@ -160,7 +168,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
             {
 
                 birim_miktar = double.Parse(Entry_Miktar.Text);
-                donenKatsayi = birim_miktar.ToString();
+                donenKatsayi = "1";
             }
             if (brm == 1)
             {
@@ -173,14 +181,14 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
             {
 
                 birim_miktar = ((double.Parse(Entry_Miktar.Text)) * (-1)) * birimDegerleri.First().STOKBIRIM3KATSAYI;
-                donenKatsayi = birimDegerleri.First().STOKBIRIM2KATSAYI.ToString();
+                donenKatsayi = birimDegerleri.First().STOKBIRIM3KATSAYI.ToString();
                 brim_adi = PckrBirim.Items[0];
             }
             if (brm == 3)
             {
 
                 birim_miktar = ((double.Parse(Entry_Miktar.Text)) * (-1)) * birimDegerleri.First().STOKBIRIM4KATSAYI;
-                donenKatsayi = birimDegerleri.First().STOKBIRIM2KATSAYI.ToString();
+                donenKatsayi = birimDegerleri.First().STOKBIRIM4KATSAYI.ToString();
                 brim_adi = PckrBirim.Items[0];
             }
         }
@@ -257,7 +265,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                         client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
                         string uri = "http://mobil.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?" +
-                            "code=" + result + "&veriTabaniYolu=" + veriler.First().VeriTabaniYolu +
+                            "code=" + Uri.EscapeDataString(result) + "&veriTabaniYolu=" + veriler.First().VeriTabaniYolu +
                             "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + veriler.First().KullanicAdi + "&sifre=" + veriler.First().Sifre + "";
 
                         var json = await client.GetStringAsync(uri);
@@ -325,16 +333,23 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
         }
         private async void BirimFiyati()
         {
-            var veriler = await App.Database.VerileriGetirAsync();
-            HttpClient client = new HttpClient();
-            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            try
+            {
+                var veriler = await App.Database.VerileriGetirAsync();
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-            string uri = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?" +
-                "code=" + Entry_kodu.Text + "&birim=" + brim_adi + "&veriTabaniYolu=" + veriler.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi +
-                "&user=" + veriler.First().KullanicAdi + "&sifre=" + veriler.First().Sifre + "";
-            var json = await client.GetStringAsync(uri);
-            var deger = JsonConvert.DeserializeObject<string>(json);
-            Entry_Brm_Fiyat.Text = deger.ToString();
+                string uri = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?" +
+                    "code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&birim=" + brim_adi + "&veriTabaniYolu=" + veriler.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi +
+                    "&user=" + veriler.First().KullanicAdi + "&sifre=" + veriler.First().Sifre + "";
+                var json = await client.GetStringAsync(uri);
+                var deger = JsonConvert.DeserializeObject<string>(json);
+                Entry_Brm_Fiyat.Text = deger.ToString();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
         }
         public async Task StokEklemeKisim()
         {
@@ -356,7 +371,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                     client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
                     string uri = "http://mobil.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?" +
-                        "code=" + Entry_kodu.Text + "&veriTabaniYolu=" + veriler.First().VeriTabaniYolu +
+                        "code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + veriler.First().VeriTabaniYolu +
                         "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + veriler.First().KullanicAdi + "&sifre=" + veriler.First().Sifre + "";
 
                     var json = await client.GetStringAsync(uri);
@@ -365,7 +380,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                     if (deger != null)
                     {
                         Entry_Miktar.Text = "";
-                        Entry_kodu.Text = deger.STOKBARKODNO;
+                        Entry_kodu.Text = deger.STOKKODU;
                         EntryStokAdi.Text = deger.STOKISMI;
                         Entry_Brm_Fiyat.Text = string.Format("{0:N}", deger.FIYAT);
                         stok_ad = deger.STOKISMI;
@@ -400,9 +415,10 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
         private void Vergi_Top()
         {
-            // vergi is the stock's VAT code (1-4): its rate applies to the line total.
-            vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : vergi;
             decimal _birimfiy = (decimal.Parse(Entry_Brm_Fiyat.Text));
+            // vergi is the stock's VAT code (1-4): its rate applies to the line total. Turned into the rate once the price is read,
+            // so that an Ekle refused for its price leaves the code for the next one.
+            vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : vergi;
             decimal _vergi = (decimal.Parse(vergi));
             liste_satir_vergi = ((_birimfiy) * (decimal)birim_miktar * _vergi) / 100;
             toplamvergi = toplamvergi + liste_satir_vergi;
@@ -426,7 +442,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
         private void Tarih()
         {
-            string dt = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string dt = DateTime.Now.ToString("dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture).Split(' ')[0];
             string db = "";
             if (dt.Contains("/"))
             {
@@ -479,7 +495,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
                 string uri = "http://mobil.example/api/DoraFonksiyon/StokListesiBirimTipdnz/?" +
-                    "code=" + Entry_kodu.Text + "&veriTabaniYolu=" + veriler.First().VeriTabaniYolu +
+                    "code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + veriler.First().VeriTabaniYolu +
                    "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + veriler.First().KullanicAdi + "&sifre=" + veriler.First().Sifre + "";
 
                 var json = await client.GetStringAsync(uri);

@@ -93,29 +93,29 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
             client3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
 
-            foreach (object Sut in PlansizMalKabul1.sayfa_bilgileri)
-            {
-                SprModell data = Sut as SprModell;
-
-                if(((await App.Database.VerileriGetirAsync()).First().Irsaliyemi == "false"))
-                {
-                    var url = "http://mobile-api.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=" + 0 + "&cins=" + 0 + "&evrakTip=" + 3 + "&evraknoSeri=" + data.EvrakSeri + "&evraknoSira=" + data.EvrakSira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                    sonevrakserino = await client3.GetStringAsync(url);
-                }
-                else
-                {
-                    var url = "http://mobile-api.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=" + 0 + "&cins=" + 0 + "&evrakTip=" + 13 + "&evraknoSeri=" + data.EvrakSeri + "&evraknoSira=" + data.EvrakSira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                    sonevrakserino = await client3.GetStringAsync(url);
-                }
-                
-                var cariurl = "http://mobile-api.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=0&evraknoSeri=" + data.EvrakSeri + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                soncarievrak = await client3.GetStringAsync(cariurl);
-            }
-
-            soncarievrak = soncarievrak.Replace('"', ' ').Trim();
-            sonevrakserino = sonevrakserino.Replace('"', ' ').Trim(); 
             try
             {
+                foreach (object Sut in PlansizMalKabul1.sayfa_bilgileri)
+                {
+                    SprModell data = Sut as SprModell;
+
+                    if(((await App.Database.VerileriGetirAsync()).First().Irsaliyemi == "false"))
+                    {
+                        var url = "http://mobile-api.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=" + 0 + "&cins=" + 0 + "&evrakTip=" + 3 + "&evraknoSeri=" + data.EvrakSeri + "&evraknoSira=" + data.EvrakSira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                        sonevrakserino = await client3.GetStringAsync(url);
+                    }
+                    else
+                    {
+                        var url = "http://mobile-api.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=" + 0 + "&cins=" + 0 + "&evrakTip=" + 13 + "&evraknoSeri=" + data.EvrakSeri + "&evraknoSira=" + data.EvrakSira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                        sonevrakserino = await client3.GetStringAsync(url);
+                    }
+                
+                    var cariurl = "http://mobile-api.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=0&evraknoSeri=" + data.EvrakSeri + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                    soncarievrak = await client3.GetStringAsync(cariurl);
+                }
+
+                soncarievrak = soncarievrak.Replace('"', ' ').Trim();
+                sonevrakserino = sonevrakserino.Replace('"', ' ').Trim(); 
                 string evraktip = "";
                 string id;
                 
