@@ -156,7 +156,9 @@ namespace RenraZo.Tests
             // Back from the stock picker the list still shows the lines, not the characters of a JSON answer.
             var ekran = o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "show");
             Assert.Contains("Liste_stoklar ListView: 1 rows", ekran);
-            o.Komut("pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla");
+            // An emptied price is refused; typed again, the line keeps its stock's VAT code.
+            Assert.Contains("ALERT UYARI:", o.Komut("pick PckrBirim 1", "type Entry_Miktar 1", "type Entry_Brm_Fiyat", "click Btn_Ekle"));
+            o.Komut("type Entry_Brm_Fiyat 189,90", "click Btn_Ekle", "click Btn_Tamamla");
             // VAT codes 3 (8 %) and 2 (1 %) on the line totals 30 and 759,60.
             Assert.Equal(10.00m, decimal.Parse(o.Gorunum<Entry>("Entry_KDV").Text, tr));
             cikti = o.Komut("click BtnOnay");
@@ -166,6 +168,56 @@ namespace RenraZo.Tests
             Assert.Equal(new[] { ("ST001", 6m), ("ST002", 4m) }, yeni.Select(h => (h.StokKodu, h.Miktar)));
             Assert.All(yeni, h => Assert.Equal(("320.001", "IAD-7", 1, true), (h.CariKodu, h.BelgeNo, h.CikisDepo, h.Iade)));
             Assert.Equal(merkez - 4, v.Kalan("ST002", 1));
+        }
+
+        [Fact]
+        public void SatinIadeEgikCizgiliTarihliCihazdaTarihiDogruYazar()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            SatinAlma(o);
+            var v = Sunucu.Veri(o.Sunucu);
+            var gun = System.DateTime.Today.AddDays(-3);
+            string[] iade = { "click Btnileri", "type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 2", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay" };
+
+            // Today's date, then a date picked before the supplier and the depot, which return to the header page.
+            o.Komut(new[] { "click Iade.png", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0" }.Concat(iade).ToArray());
+            var cikti = o.Komut(new[] { "click Iade.png", $"date PckrTarih {gun:yyyy-MM-dd}", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0" }.Concat(iade).ToArray());
+
+            Assert.DoesNotContain("CRASH", cikti);
+            var h = v.StokHareketleri.TakeLast(2).ToList();
+            Assert.Equal(new[] { System.DateTime.Today, gun }, h.Select(x => x.Tarih));
+        }
+
+        [Fact]
+        public void SatinIadeBirimFiyatiSunucuKapaliykenUyarir()
+        {
+            using var o = new Oturum();
+            SatinAlma(o);
+            o.Komut("click Iade.png", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri",
+                "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("pick PckrBirim 1");
+
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Contains("ALERT UYARI:", cikti);
+        }
+
+        [Fact]
+        public void SatinIadeOnayiSunucuKapaliykenUyarir()
+        {
+            using var o = new Oturum();
+            SatinAlma(o);
+            // No line: one left unsaved would stay in the page's static list for the next return.
+            o.Komut("click Iade.png", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri", "click Btn_Tamamla");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("click BtnOnay");
+
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Contains("ALERT Uyarı:", cikti);
+            Assert.True(o.Gorunum<Button>("BtnOnay").IsEnabled);
         }
     }
 }

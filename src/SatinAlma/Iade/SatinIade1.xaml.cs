@@ -25,6 +25,7 @@ namespace RenraZo.SatinAlma.Iade
             InitializeComponent();
 
             gelen_sayfa_adi = ad;
+            Tarih1();
 
             PckrPlansizsatis.SelectedIndex = 0;
             EntryDepo.Text = "Merkez Depo";
@@ -56,7 +57,6 @@ namespace RenraZo.SatinAlma.Iade
         {
             base.OnAppearing();
             Kontrol();
-            Tarih1();
             Gelen_Degerler();
         }
 
@@ -139,7 +139,7 @@ namespace RenraZo.SatinAlma.Iade
             PckrTarih.Date = DateTime.Now;
             PckrTarih.Format = "dd/MM/yyyy";
 
-            string pcktarih = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string pcktarih = DateTime.Now.ToString("dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture).Split(' ')[0];
             string[] pcktarih1;
             string pckgonder = "";
             if (pcktarih.Contains("/"))
@@ -181,7 +181,15 @@ namespace RenraZo.SatinAlma.Iade
             SprModell spr = new SprModell();
             spr.CariKod = liste.First().CariKodu;
             spr.EvrakSeri = terminal_serisi;
-            spr.EvrakSira = int.Parse(EntryNo.Text);
+            try
+            {
+                spr.EvrakSira = int.Parse(EntryNo.Text);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+                return;
+            }
             spr.OdemePlani = EntryOP.Text ?? "";
             spr.BelgeNo = EntryBelge.Text;
             spr.Tarih = tarihh;
@@ -190,7 +198,7 @@ namespace RenraZo.SatinAlma.Iade
             sayfa_bilgileri.Clear();
             sayfa_bilgileri.Add(spr);
 
-            if (EntryCariKodu.Text == "")
+            if (string.IsNullOrEmpty(EntryCariKodu.Text))
             {
                 await DisplayAlert("UYARI", "Cari Bilgisi Boş Geçilemez!", "TAMAM");
             }
@@ -224,7 +232,7 @@ namespace RenraZo.SatinAlma.Iade
 
         private void PckrTarih_DateSelected(object sender, DateChangedEventArgs e)
         {
-            string pcktarih = e.NewDate.ToString().Replace(".", "-");
+            string pcktarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture).Replace(".", "-");
             string[] pcktarih1 = pcktarih.Substring(0, (pcktarih.Length - 9)).Split('-');
             tarihh = pcktarih1[2] + "-" + pcktarih1[1] + "-" + pcktarih1[0];
 

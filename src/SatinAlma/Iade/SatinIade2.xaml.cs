@@ -82,7 +82,15 @@ namespace RenraZo.SatinAlma.Iade
                 brm();
                 List<Ayar2> Bilgiler = await App.Database.VerileriGetirAsync();
                 Tutar_toplam();
-                Vergi_Top();
+                try
+                {
+                    Vergi_Top();
+                }
+                catch (Exception ex)
+                {
+                    await DisplayAlert("UYARI", ex.Message, "TAMAM");
+                    return;
+                }
                 Siparis_Model model = new Siparis_Model();
                 {
                     model.StokAdi = EntryStokAdi.Text;
@@ -230,13 +238,20 @@ namespace RenraZo.SatinAlma.Iade
 
         private async void BirimFiyati()
         {
-            List<Ayar2> bilgiler = await App.Database.VerileriGetirAsync();
-            System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
-            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            string adress = "http://mobil.service.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&birim=" + Uri.EscapeDataString(this.brim_adi ?? "") + "&veriTabaniYolu=" + bilgiler.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + bilgiler.First().KullanicAdi + "&sifre=" + bilgiler.First().Sifre;
-            var stok_bilgileri = await client.GetStringAsync(adress);
-            string FIYAT = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(stok_bilgileri);
-            this.Entry_Brm_Fiyat.Text = FIYAT.ToString();
+            try
+            {
+                List<Ayar2> bilgiler = await App.Database.VerileriGetirAsync();
+                System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                string adress = "http://mobil.service.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&birim=" + Uri.EscapeDataString(this.brim_adi ?? "") + "&veriTabaniYolu=" + bilgiler.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + bilgiler.First().KullanicAdi + "&sifre=" + bilgiler.First().Sifre;
+                var stok_bilgileri = await client.GetStringAsync(adress);
+                string FIYAT = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(stok_bilgileri);
+                this.Entry_Brm_Fiyat.Text = FIYAT.ToString();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
         }
         private void brm()
         {
@@ -320,9 +335,11 @@ namespace RenraZo.SatinAlma.Iade
         }
         private void Vergi_Top()
         {
-            // vergi is the stock's VAT code (1-4): its rate applies to the line total.
+            decimal fiyat = decimal.Parse(Entry_Brm_Fiyat.Text);
+            // vergi is the stock's VAT code (1-4): its rate applies to the line total. Turned into the rate once the price is read,
+            // so that an Ekle refused for its price leaves the code for the next one.
             vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : vergi;
-            liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * (decimal)birim_miktar * decimal.Parse(vergi.ToString()) / 100;
+            liste_satir_vergi = fiyat * (decimal)birim_miktar * decimal.Parse(vergi.ToString()) / 100;
             toplamvergi = toplamvergi + liste_satir_vergi;
         }
         void Tutar_toplam()
@@ -346,7 +363,7 @@ namespace RenraZo.SatinAlma.Iade
         public static decimal? liste_satir_vergi = 0;
         void Tarih()
         {
-            string trh2 = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string trh2 = DateTime.Now.ToString("dd.MM.yyyy", System.Globalization.CultureInfo.InvariantCulture).Split(' ')[0];
             string tr = "";
             if (trh2.Contains("/"))
             {

@@ -67,23 +67,23 @@ namespace RenraZo.SatinAlma.Iade
             string fat_uuid = "";
             HttpClient client3 = new HttpClient();
             client3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            foreach (SprModell item in SatinIade1.sayfa_bilgileri)
-            {
-                string uri6;
-                if (listem_yeni.First().Irsaliyemi == "false")
-                {
-                    uri6 = "http://mobil.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=0&cins=0&evrakTip=3&evraknoSeri=" + item.EvrakSeri + "&evraknoSira=" + item.EvrakSira + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
-                    sonevrakserino = await client3.GetStringAsync(uri6);
-                }
-                else
-                {
-                    uri6 = "http://mobil.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=0&cins=0&evrakTip=13&evraknoSeri=" + item.EvrakSeri + "&evraknoSira=" + item.EvrakSira + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
-                    sonevrakserino = await client3.GetStringAsync(uri6);
-                }
-            }
-            sonevrakserino = sonevrakserino.Replace('"', ' ').Trim();
             try
             {
+                foreach (SprModell item in SatinIade1.sayfa_bilgileri)
+                {
+                    string uri6;
+                    if (listem_yeni.First().Irsaliyemi == "false")
+                    {
+                        uri6 = "http://mobil.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=0&cins=0&evrakTip=3&evraknoSeri=" + item.EvrakSeri + "&evraknoSira=" + item.EvrakSira + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
+                        sonevrakserino = await client3.GetStringAsync(uri6);
+                    }
+                    else
+                    {
+                        uri6 = "http://mobil.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=0&cins=0&evrakTip=13&evraknoSeri=" + item.EvrakSeri + "&evraknoSira=" + item.EvrakSira + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
+                        sonevrakserino = await client3.GetStringAsync(uri6);
+                    }
+                }
+                sonevrakserino = sonevrakserino.Replace('"', ' ').Trim();
                 if (( await App.Database.VerileriGetirAsync()).First().Irsaliyemi == "false")
                 {
                     foreach (Siparis_Model item in _veriler)
