@@ -78,7 +78,8 @@ public static partial class Uclar
         };
 
         u["CariHesapSonEvrakNo"] = q => Duz(q.V.SonrakiNo(q["evraknoSeri"]));
-        u["CariHesapHareketleriYapilirMi"] = q => Duz(q.V.CariEvrakVar(q["evraknoSeri"], q.Tam("evrakNosira")) ? 1 : 0);
+        // "1" or "0" as a JSON string, like StokHareketleriYapilirmi.
+        u["CariHesapHareketleriYapilirMi"] = q => Json((q.V.CariEvrakVar(q["evraknoSeri"], q.Tam("evrakNosira")) ? 1 : 0).ToString());
         // Posts a customer movement (invoice, collection, payment) and answers its GUID, bare.
         u["CariHesapHareketleriKayit"] = q =>
         {

@@ -44,7 +44,8 @@ public static partial class Uclar
     {
         // ---- stock movements ----
         u["StokHareketleriSonEvrakNo"] = q => Duz(q.V.SonrakiNo(q["evraknoSeri"]));
-        u["StokHareketleriYapilirmi"] = q => Duz(q.V.StokEvrakVar(q["evraknoSeri"], q.Tam("evrakNosira")) ? 1 : 0);
+        // "1" or "0" as a JSON string, quotes included, as the callers' Replace('"', ' ') reads it.
+        u["StokHareketleriYapilirmi"] = q => Json((q.V.StokEvrakVar(q["evraknoSeri"], q.Tam("evrakNosira")) ? 1 : 0).ToString());
         // One movement line: Tip 0 into GirisDepoId, 1 out of CikisDepoId, 2 from CikisDepoId to GirisDepoId
         // (DepoNo when those are not depots). SiparisGuid adds the quantity to that order line's delivered quantity.
         u["StokHareketKaydet"] = q =>

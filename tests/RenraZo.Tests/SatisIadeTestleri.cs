@@ -33,11 +33,11 @@ namespace RenraZo.Tests
             // By typed barcode, by the stock picker (2 KOLİ of 20 PAKET), by scan (then deleted).
             o.Komut("type Entry_kodu 8690000000011", "enter Entry_kodu", "type Entry_Miktar 10", "click Btn_Ekle");
             o.Komut("click Btn_Stok_Sec", "type Stok_search ŞEKER", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 2", "click Btn_Ekle");
-            o.Komut("scan 8690000000073", "click barkod2", "type Entry_Miktar 1", "click Btn_Ekle", "pick Liste_stoklar 2", "answer Sil");
+            o.Komut("scan 8690000000073", "click barkod2", "type Entry_Miktar 2", "click Btn_Ekle", "pick Liste_stoklar 2", "answer Sil");
             o.Komut("click Btn_Tamamla");
             // VAT codes 3 (8 % of 50) and 2 (1 % of 1.700).
             Assert.Equal(21m, Kdv(o));
-            var cikti = o.Komut("type EntryAciklama1 kapida", "click BtnOnay");
+            var cikti = o.Komut("type EntryAciklama1 kapıda #2", "click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
             var h = v.StokHareketleri.Where(x => x.Seri == "DBTW9" && x.Sira == 4).ToList();
@@ -47,7 +47,7 @@ namespace RenraZo.Tests
             var c = v.CariHareketleri.Last();
             Assert.Equal(("120.003", 4, 1750m, 17m, 4m), (c.CariKodu, c.Sira, c.Meblag, c.Vergi[1], c.Vergi[2]));
             Assert.Equal(bakiye + 1771m, v.Bakiye("120.003"));
-            Assert.Equal("kapida", v.EvrakAciklamalari.Single(a => a.EvrakTip == 4 && a.Sira == 4).Acik1);
+            Assert.Equal("kapıda #2", v.EvrakAciklamalari.Single(a => a.EvrakTip == 4 && a.Sira == 4).Acik1);
             o.Komut("pick ListMenu 1", "click plnszsts.png");
             Assert.Equal("5", o.Gorunum<Entry>("EntryNo").Text);
         }
@@ -65,8 +65,45 @@ namespace RenraZo.Tests
             o.Komut("click BtnListele", "pick liste_bilgi 0", "click Btnileri");
             Assert.Contains("ALERT UYARI: Lütfen Stok Seçiniz [TAMAM]", o.Komut("click Btn_Ekle"));
             Assert.Contains("ALERT UYARI: Lütfen Miktar Giriniz [TAMAM]", o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "click Btn_Ekle"));
+            Assert.Contains("ALERT UYARI: Lütfen Miktar Giriniz [TAMAM]", o.Komut("type Entry_Miktar 2x", "click Btn_Ekle"));
+            var cikti = o.Komut("type Entry_Miktar 2", "type Entry_Brm_Fiyat ", "click Btn_Ekle");
+            Assert.Contains("ALERT UYARI: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
 
             Assert.Equal(hareket, v.StokHareketleri.Count);
+        }
+
+        [Theory]
+        [InlineData("plnszsts.png")]
+        public void SunucuKapaliykenBirimFiyatiUyarir(string kutucuk)
+        {
+            using var o = new Oturum();
+            Satis(o);
+            o.Komut($"click {kutucuk}", "click BtnListele", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri",
+                "click Btn_Stok_Sec", "type Stok_search ŞEKER", "pick Listeye_gelen_Stok 0");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("pick PckrBirim 1");
+
+            Assert.Contains("ALERT UYARI: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
+        }
+
+        [Theory]
+        [InlineData("plnszsts.png")]
+        public void SunucuKapaliykenOnayUyarirDugmeyiAcar(string kutucuk)
+        {
+            using var o = new Oturum();
+            Satis(o);
+            o.Komut($"click {kutucuk}", "click BtnListele", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri",
+                "type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla");
+            o.Sunucu.StopAsync().GetAwaiter().GetResult();
+
+            var cikti = o.Komut("click BtnOnay");
+
+            Assert.Contains("ALERT Uyarı: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.True(o.Gorunum<Button>("BtnOnay").IsEnabled);
         }
 
         [Fact]

@@ -1,7 +1,9 @@
 // Sales I: planned sale from an open received order, and received/given order entry.
 using System;
+using System.Globalization;
 using System.Linq;
 using ErpServer;
+using Terminal;
 using Xamarin.Forms;
 using Xunit;
 
@@ -33,12 +35,16 @@ namespace RenraZo.Tests
                 "click Btnpersonel", "pick Liste_Personeller 0", "click BtnDepo", "pick Liste_Depolar 1");
             Assert.Equal("ÜRETİM DEPO", o.Gorunum<Entry>("EntryDepo").Text);
             Assert.Equal("4", o.Gorunum<Entry>("EntryNo").Text.Trim());
-            o.Komut("click Btnileri", "type Entry_kodu 8690000000011", "enter Entry_kodu", "type Entry_Miktar 5", "click Btn_Ekle");
+            // No stock is handed back on the first opening: no "not in the list" warning.
+            Assert.DoesNotContain("ALERT", o.Komut("click Btnileri"));
+            o.Komut("type Entry_kodu 8690000000011", "enter Entry_kodu", "type Entry_Miktar 5", "click Btn_Ekle");
             // The order-line picker's return keeps the quantity delivered above.
             o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "type Entry_Miktar 2", "click Btn_Ekle");
             o.Komut("click Btn_Tamamla");
             // The VAT shown is the VAT posted below.
             Assert.Equal(("91,64", "614,64"), (o.Gorunum<Entry>("Entry_KDV").Text, o.Gorunum<Entry>("Entry_Genel_Toplam").Text));
+            // Staying on the page keeps its lines.
+            o.Komut("click BtnCikiss", "answer HAYIR");
             var cikti = o.Komut("type EntryAciklama1 teslim", "click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
@@ -90,6 +96,47 @@ namespace RenraZo.Tests
 
             var h = v.StokHareketleri.Last();
             Assert.Equal(("ST006", 10m, 2, "sa3"), (h.StokKodu, h.Miktar, h.CikisDepo, h.SiparisGuid));
+        }
+
+        [Fact]
+        public void AyGunSiraliCihazdaBugunVeSecilenGunYazilir()
+        {
+            using var o = new Oturum();
+            Platform.Kultur = new CultureInfo("en-US");
+            Satis(o);
+            var v = Sunucu.Veri(o.Sunucu);
+            var gun = new DateTime(DateTime.Today.Year, 1, 2);
+
+            // 2 of ST004 from the order's lines: its price 249.00 as sent by the server.
+            o.Komut("click PlanliSatis2.png", "pick Liste_Cariler 0", "click Btnileri", "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1",
+                "type Entry_Miktar 2", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
+            var h = v.StokHareketleri.Last();
+            Assert.Equal(("ST004", 498m, DateTime.Today), (h.StokKodu, h.Tutar, h.Tarih));
+
+            o.Komut("click ImgSatis", "click PlanliSatis2.png", "pick Liste_Cariler 1", $"date PckrTarih {gun:yyyy-MM-dd}", "click Btnileri",
+                "type Entry_kodu ST002", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
+            Assert.Equal(("ST002", gun), (v.StokHareketleri.Last().StokKodu, v.StokHareketleri.Last().Tarih));
+        }
+
+        [Fact]
+        public void PlanliSatisEksikVeHataliGirdiyiUyarir()
+        {
+            using var o = new Oturum();
+            Satis(o);
+            var v = Sunucu.Veri(o.Sunucu);
+            int hareket = v.StokHareketleri.Count;
+
+            var cikti = o.Komut("click PlanliSatis2.png", "pick Liste_Cariler 0", "type EntryNo ", "click Btnileri");
+            Assert.Contains("ALERT UYARI: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Equal("PlanliSatis2", o.Sayfa.GetType().Name);
+            o.Komut("type EntryNo 4", "click Btnileri", "type Entry_kodu ST001", "enter Entry_kodu");
+            Assert.Contains("ALERT UYARI: Miktar giriniz. [TAMAM]", o.Komut("type Entry_Miktar 2x", "click Btn_Ekle"));
+            cikti = o.Komut("type Entry_Miktar 2", "type Entry_Brm_Fiyat ", "click Btn_Ekle");
+            Assert.Contains("ALERT UYARI: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
+
+            Assert.Equal(hareket, v.StokHareketleri.Count);
         }
 
         [Fact]

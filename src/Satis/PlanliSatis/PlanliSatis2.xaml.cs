@@ -4,6 +4,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -133,75 +134,82 @@ namespace RenraZo.Satis.PlanliSatis
 
         private async void Btnileri_Clicked(object sender, EventArgs e)
         {
-            var ykleyegelen = await App.Database.VerileriGetirAsync();
-            var Web_adresi = ykleyegelen.First().WebService;
-            if (PckrPlansizsatis.SelectedIndex == 0)
+            try
             {
-                var tip2 = "1";
-                var cins2 = "0";
-                var evrakTip2 = "1";
-                HttpClient webClient3 = new HttpClient();
-                webClient3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                string url3 = ("http://mobil.example/api/DoraFonksiyon/StokHareketleriYapilirmi/?tip=" + tip2 + "&cins=" + cins2 + "&evrakTip=" + evrakTip2 + "&evraknoSeri=" + terminal_serisi + "&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + ykleyegelen.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ykleyegelen.First().KullanicAdi + "&sifre=" + ykleyegelen.First().Sifre);
-                var enyeniyitendir = (await webClient3.GetStringAsync(url3)).ToString().Replace('"', ' ');
-                if (enyeniyitendir == "1")
+                var ykleyegelen = await App.Database.VerileriGetirAsync();
+                var Web_adresi = ykleyegelen.First().WebService;
+                if (PckrPlansizsatis.SelectedIndex == 0)
                 {
-                    await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
+                    var tip2 = "1";
+                    var cins2 = "0";
+                    var evrakTip2 = "1";
+                    HttpClient webClient3 = new HttpClient();
+                    webClient3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    string url3 = ("http://mobil.example/api/DoraFonksiyon/StokHareketleriYapilirmi/?tip=" + tip2 + "&cins=" + cins2 + "&evrakTip=" + evrakTip2 + "&evraknoSeri=" + terminal_serisi + "&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + ykleyegelen.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ykleyegelen.First().KullanicAdi + "&sifre=" + ykleyegelen.First().Sifre);
+                    var enyeniyitendir = (await webClient3.GetStringAsync(url3)).ToString().Replace('"', ' ').Trim();
+                    if (enyeniyitendir == "1")
+                    {
+                        await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
+                        return;
+                    }
+                }
+                else
+                {
+                    var tipp = "0";
+                    var cinss = "6";
+                    var evrakTipp = "63";
+                    HttpClient webClient3 = new HttpClient();
+                    webClient3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    string url3 = ("http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriYapilirMi/?tip=" + tipp + "&cins=" + cinss + "&evrakTip=" + evrakTipp + "&evraknoSeri=" + terminal_serisi + "&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + ykleyegelen.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ykleyegelen.First().KullanicAdi + "&sifre=" + ykleyegelen.First().Sifre);
+                    var enyeniyitendir = (await webClient3.GetStringAsync(url3)).ToString().Replace('"', ' ').Trim();
+                    if (enyeniyitendir == "1")
+                    {
+                        await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
+                        return;
+                    }
+                }
+                SprModell ekle = new SprModell();
+                ekle.Personel = EntryPersonel.Text == null ? "" : EntryPersonel.Text;
+                ekle.SorumluMerkezi = EntrySorM.Text == null ? "" : EntrySorM.Text;
+                ekle.Tarih = tarihh;
+                ekle.EvrakSeri = terminal_serisi;
+                ekle.EvrakSira = int.Parse(EntryNo.Text);
+                ekle.BelgeNo = EntryBelge.Text == null ? "" : EntryBelge.Text;
+                ekle.CariKod = EntryCariKodu.Text == null ? "" : EntryCariKodu.Text;
+                ekle.CariUnvan = EntryCariAdi.Text == null ? "" : EntryCariAdi.Text;
+                ekle.OdemePlani = EntryOP.Text == null ? "" : EntryOP.Text;
+                ekle.Personel = EntryPersonel.Text == null ? "" : EntryPersonel.Text;
+                ekle.SorumluMerkezi = EntrySorM.Text == null ? "" : EntrySorM.Text;
+                ekle.DepoAdi = EntryDepo.Text == null ? "" : EntryDepo.Text;
+
+                if (PckrPlansizsatis.SelectedIndex == 0)
+                {
+                    irsaliyemi = false;
+                }
+                else
+                {
+                    irsaliyemi = true;
+                }
+                sayfa_bilgileri.Clear();
+                sayfa_bilgileri.Add(ekle);
+
+
+                if (EntryDepo.Text == "")
+                {
+                    await DisplayAlert("UYARI", "Lütfen Depo Seçiniz!", "TAMAM");
                     return;
                 }
+                await Navigation.PushAsync(new PlanliSatis3(sayfa_Adi));
             }
-            else
+            catch (Exception ex)
             {
-                var tipp = "0";
-                var cinss = "6";
-                var evrakTipp = "63";
-                HttpClient webClient3 = new HttpClient();
-                webClient3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                string url3 = ("http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriYapilirMi/?tip=" + tipp + "&cins=" + cinss + "&evrakTip=" + evrakTipp + "&evraknoSeri=" + terminal_serisi + "&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + ykleyegelen.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ykleyegelen.First().KullanicAdi + "&sifre=" + ykleyegelen.First().Sifre);
-                var enyeniyitendir = (await webClient3.GetStringAsync(url3)).ToString().Replace('"', ' ');
-                if (enyeniyitendir == "1")
-                {
-                    await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
-                    return;
-                }
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
             }
-            SprModell ekle = new SprModell();
-            ekle.Personel = EntryPersonel.Text == null ? "" : EntryPersonel.Text;
-            ekle.SorumluMerkezi = EntrySorM.Text == null ? "" : EntrySorM.Text;
-            ekle.Tarih = tarihh;
-            ekle.EvrakSeri = terminal_serisi;
-            ekle.EvrakSira = int.Parse(EntryNo.Text);
-            ekle.BelgeNo = EntryBelge.Text == null ? "" : EntryBelge.Text;
-            ekle.CariKod = EntryCariKodu.Text == null ? "" : EntryCariKodu.Text;
-            ekle.CariUnvan = EntryCariAdi.Text == null ? "" : EntryCariAdi.Text;
-            ekle.OdemePlani = EntryOP.Text == null ? "" : EntryOP.Text;
-            ekle.Personel = EntryPersonel.Text == null ? "" : EntryPersonel.Text;
-            ekle.SorumluMerkezi = EntrySorM.Text == null ? "" : EntrySorM.Text;
-            ekle.DepoAdi = EntryDepo.Text == null ? "" : EntryDepo.Text;
-
-            if (PckrPlansizsatis.SelectedIndex == 0)
-            {
-                irsaliyemi = false;
-            }
-            else
-            {
-                irsaliyemi = true;
-            }
-            sayfa_bilgileri.Clear();
-            sayfa_bilgileri.Add(ekle);
-
-
-            if (EntryDepo.Text == "")
-            {
-                await DisplayAlert("UYARI", "Lütfen Depo Seçiniz!", "TAMAM");
-                return;
-            }
-            await Navigation.PushAsync(new PlanliSatis3(sayfa_Adi));
         }
         private void PckrTarih_DateSelected(object sender, DateChangedEventArgs e)
         {
 
-            var tarihh23 = e.NewDate.ToString().ToString().Split(' ')[0];
+            var tarihh23 = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Split(' ')[0];
             string ynoo = "";
             if (tarihh23.Contains("/"))
             {
@@ -254,7 +262,7 @@ namespace RenraZo.Satis.PlanliSatis
             PckrTarih.MaximumDate = Convert.ToDateTime(gun);
             PckrTarih.Date = System.DateTime.Now;
             PckrTarih.Format = "dd/MM/yyyy";
-            var tarihh23 = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            var tarihh23 = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string ynoo = "";
             if (tarihh23.Contains("/"))
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -133,7 +134,7 @@ namespace RenraZo.Satis.PlanliSatis
 
         private async void Btn_Ekle_Clicked(object sender, EventArgs e)
         {
-            if (Entry_Miktar.Text.Trim() == "" || Entry_Miktar.Text.Trim() == "0")
+            if (Entry_Miktar.Text.Trim() == "" || Entry_Miktar.Text.Trim() == "0" || !double.TryParse(Entry_Miktar.Text.Trim(), out _))
             {
                 await DisplayAlert("UYARI", "Miktar giriniz.", "TAMAM");
                 return;
@@ -152,11 +153,19 @@ namespace RenraZo.Satis.PlanliSatis
                 return;
             }
 
-            itbl.birimfiyat = double.Parse(Entry_Brm_Fiyat.Text.Trim());
-            itbl.tamamlananmiktar += double.Parse(Entry_Miktar.Text.Trim());
-            itbl.Tutar = double.Parse(Entry_Brm_Fiyat.Text) * itbl.tamamlananmiktar;
-            itbl.kalanmiktar = itbl.planlananmiktar - itbl.tamamlananmiktar;
-            Vergi_Top();
+            try
+            {
+                itbl.birimfiyat = double.Parse(Entry_Brm_Fiyat.Text.Trim());
+                itbl.tamamlananmiktar += double.Parse(Entry_Miktar.Text.Trim());
+                itbl.Tutar = double.Parse(Entry_Brm_Fiyat.Text) * itbl.tamamlananmiktar;
+                itbl.kalanmiktar = itbl.planlananmiktar - itbl.tamamlananmiktar;
+                Vergi_Top();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+                return;
+            }
 
             Liste_stoklar.ItemsSource = null;
             Liste_stoklar.ItemsSource = stokList.ToList();
@@ -182,7 +191,7 @@ namespace RenraZo.Satis.PlanliSatis
         }
         private void Tarih()
         {
-            string trh2 = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string trh2 = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string[] Bol;
             string gelen_Tarih = "";
             if (trh2.Contains("/"))
@@ -236,7 +245,7 @@ namespace RenraZo.Satis.PlanliSatis
                         var client = new HttpClient();
                         client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                         var url = "http://api.service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" +
-                              result + "&veriTabaniYolu=" +
+                              Uri.EscapeDataString(result) + "&veriTabaniYolu=" +
                               DataBilgileri.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" +
                               DataBilgileri.First().KullanicAdi + "&sifre=" + DataBilgileri.First().Sifre;
                         var HttpResponse = await client.GetStringAsync(url);
@@ -303,7 +312,7 @@ namespace RenraZo.Satis.PlanliSatis
                 var client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 var url = "http://api.service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" +
-                          Entry_kodu.Text + "&veriTabaniYolu=" +
+                          Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" +
                           DataBilgileri.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" +
                           DataBilgileri.First().KullanicAdi + "&sifre=" + DataBilgileri.First().Sifre;
                 var HttpResponse = await client.GetStringAsync(url);
@@ -364,7 +373,7 @@ namespace RenraZo.Satis.PlanliSatis
                     Stoklar itbl = new Stoklar();
                     itbl.ad = dto.STOKADI;
                     itbl.kod = dto.STOKKOD;
-                    itbl.birimfiyat = Convert.ToDouble(dto.BIRIMFIYAT.Replace('.', ','));
+                    itbl.birimfiyat = Convert.ToDouble(dto.BIRIMFIYAT, CultureInfo.InvariantCulture);
                     itbl.planlananmiktar = double.Parse(dto.MIKTAR.ToString());
                     itbl.tamamlananmiktar = double.Parse(0.ToString());
                     itbl.kalanmiktar = itbl.planlananmiktar - itbl.tamamlananmiktar;
@@ -405,7 +414,7 @@ namespace RenraZo.Satis.PlanliSatis
                     gelenMiktar = stokMiktari.ToString();
 
                     Stoklar itbl2 = stokList.FirstOrDefault(u => u.kod == gelenStokKodu);
-                    if (itbl2 ==  null)
+                    if (itbl2 ==  null && gelenStokKodu != "")
                     {
                         await DisplayAlert("UYARI", "Listede olan ürünleri ekleyebilirsiniz!", "TAMAM");
                         Temizle();

@@ -65,7 +65,6 @@ namespace RenraZo.Satis.PlanliSatis
         private async void BtnCikiss_Clicked(object sender, EventArgs e)
         {
 
-            _veriler2.Clear();
             await BackButtonPressed();
         }
 

@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
@@ -99,7 +100,7 @@ namespace RenraZo.Satis.PlansizSatis
                 await DisplayAlert("UYARI", "Lütfen Stok Seçiniz", "TAMAM");
                 return;
             }
-            else if (Entry_Miktar.Text == "")
+            else if (Entry_Miktar.Text == "" || !double.TryParse(Entry_Miktar.Text, out _))
             {
                 await DisplayAlert("UYARI", "Lütfen Miktar Giriniz", "TAMAM");
                 return;
@@ -112,7 +113,15 @@ namespace RenraZo.Satis.PlansizSatis
             brm();
             var verilerdb = await App.Database.VerileriGetirAsync();
             Tutar_toplam();
-            Vergi_Top();
+            try
+            {
+                Vergi_Top();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+                return;
+            }
             Siparis_Model model = new Siparis_Model()
             {
                 StokAdi = EntryStokAdi.Text,
@@ -198,7 +207,7 @@ namespace RenraZo.Satis.PlansizSatis
                     {
                         HttpClient client = new HttpClient();
                         client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                        var url = "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + result + "&veriTabaniYolu=" + data_ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayar.First().KullanicAdi + "&sifre=" + data_ayar.First().Sifre;
+                        var url = "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(result) + "&veriTabaniYolu=" + data_ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayar.First().KullanicAdi + "&sifre=" + data_ayar.First().Sifre;
                         var content = await client.GetStringAsync(url);
                         var Mesajlarım = JsonConvert.DeserializeObject<VeriModel>(content);
                         Entry_Miktar.Text = "";
@@ -265,15 +274,22 @@ namespace RenraZo.Satis.PlansizSatis
 
         private async void BirimFiyati() //Birim fiyatı için.
         {
-            var verilerdb = await App.Database.VerileriGetirAsync();
+            try
+            {
+                var verilerdb = await App.Database.VerileriGetirAsync();
 
-            HttpClient client = new HttpClient();
-            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            var url = "http://service.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim=" + brim_adi + "&veriTabaniYolu=" + verilerdb.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb.First().KullanicAdi + "&sifre=" + verilerdb.First().Sifre;
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var url = "http://service.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&birim=" + brim_adi + "&veriTabaniYolu=" + verilerdb.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb.First().KullanicAdi + "&sifre=" + verilerdb.First().Sifre;
 
-            var content = await client.GetStringAsync(url);
-            var Mesajlarım = JsonConvert.DeserializeObject<string>(content);
-            Entry_Brm_Fiyat.Text = Mesajlarım.ToString();
+                var content = await client.GetStringAsync(url);
+                var Mesajlarım = JsonConvert.DeserializeObject<string>(content);
+                Entry_Brm_Fiyat.Text = Mesajlarım.ToString();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
         }
 
         public async Task StokEklemeKisim()
@@ -291,7 +307,7 @@ namespace RenraZo.Satis.PlansizSatis
             if (selecIndex == 0)
             {
                 birim_miktar = double.Parse(Entry_Miktar.Text);
-                donenKatsayi = birim_miktar.ToString();
+                donenKatsayi = "1";
             }
             else if (selecIndex == 1)
             {
@@ -322,7 +338,7 @@ namespace RenraZo.Satis.PlansizSatis
 
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url = "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Entry_kodu.Text + "&veriTabaniYolu=" + data_ayarlar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayarlar.First().KullanicAdi + "&sifre=" + data_ayarlar.First().Sifre;
+                var url = "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + data_ayarlar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayarlar.First().KullanicAdi + "&sifre=" + data_ayarlar.First().Sifre;
                 var content = await client.GetStringAsync(url);
                 var Mesajlarım = JsonConvert.DeserializeObject<VeriModel>(content);
                 Entry_Miktar.Text = "";
@@ -385,7 +401,7 @@ namespace RenraZo.Satis.PlansizSatis
 
         void Tarih()
         {
-            var tarih = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            var tarih = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string degis = "";
             if (tarih.Contains("/"))
             {
@@ -425,7 +441,7 @@ namespace RenraZo.Satis.PlansizSatis
 
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url = "http://service.example/api/DoraFonksiyon/StokListesiBirimTipdnz/?code=" + Entry_kodu.Text + "&veriTabaniYolu=" + verilerdb2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb2.First().KullanicAdi + "&sifre=" + verilerdb2.First().Sifre;
+                var url = "http://service.example/api/DoraFonksiyon/StokListesiBirimTipdnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + verilerdb2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb2.First().KullanicAdi + "&sifre=" + verilerdb2.First().Sifre;
                 var content = await client.GetStringAsync(url);
                 var Mesajlarım = JsonConvert.DeserializeObject<List<VeriModel>>(content);
                 if (Mesajlarım != null)

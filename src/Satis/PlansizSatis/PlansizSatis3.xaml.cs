@@ -82,59 +82,59 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 		string fat_uuid = "";
 		global::System.Net.Http.HttpClient client = new global::System.Net.Http.HttpClient();
 		client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-		foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
-		{
-			if (global::System.Linq.Enumerable.First(await App.Database.VerileriGetirAsync()).Irsaliyemi == "false")
-			{
-				string link_evrak_plansiz_son_evraknumarası = "http://api.vendor.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=1&cins=0&evrakTip=4&evraknoSeri=" + 
-					i.EvrakSeri + 
-					"&evraknoSira=" + 
-					i.EvrakSira + 
-					"&veriTabaniYolu=" + 
-					global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
-					"&databaseAdi=" + 
-					MainPage.veritabaniAdi + 
-					"&user=" + 
-					global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
-					"&sifre=" + 
-					global::System.Linq.Enumerable.First(dataAyar).Sifre;
-				sonevrakserino = await client.GetStringAsync(link_evrak_plansiz_son_evraknumarası);
-			}
-			else
-			{
-				string link_evrak_plansiz_son_evraknumarası = "http://api.vendor.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=1&cins=0&evrakTip=1&evraknoSeri=" + 
-					i.EvrakSeri + 
-					"&evraknoSira=" + 
-					i.EvrakSira + 
-					"&veriTabaniYolu=" + 
-					global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
-					"&databaseAdi=" + 
-					MainPage.veritabaniAdi + 
-					"&user=" + 
-					global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
-					"&sifre=" + 
-					global::System.Linq.Enumerable.First(dataAyar).Sifre;
-				sonevrakserino = await client.GetStringAsync(link_evrak_plansiz_son_evraknumarası);
-				string link_son_evraknumarası_carihareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?" + 
-					"evrakTip=63" + 
-					"&evraknoSeri=" + 
-					i.EvrakSeri + 
-					"&veriTabaniYolu=" + 
-					global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
-					"&databaseAdi=" + 
-					MainPage.veritabaniAdi + 
-					"&user=" + 
-					global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
-					"&sifre=" + 
-					global::System.Linq.Enumerable.First(dataAyar).Sifre;
-				soncarievrak = await client.GetStringAsync(link_son_evraknumarası_carihareket);
-			}
-		}
-		sonevrakserino = sonevrakserino.Replace('"', ' ').Trim();
-		soncarievrak = soncarievrak.Replace('"', ' ').Trim();
-		var evraktip = "";
 		try
 		{
+			foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+			{
+				if (global::System.Linq.Enumerable.First(await App.Database.VerileriGetirAsync()).Irsaliyemi == "false")
+				{
+					string link_evrak_plansiz_son_evraknumarası = "http://api.vendor.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=1&cins=0&evrakTip=4&evraknoSeri=" + 
+						i.EvrakSeri + 
+						"&evraknoSira=" + 
+						i.EvrakSira + 
+						"&veriTabaniYolu=" + 
+						global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+						"&databaseAdi=" + 
+						MainPage.veritabaniAdi + 
+						"&user=" + 
+						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+						"&sifre=" + 
+						global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					sonevrakserino = await client.GetStringAsync(link_evrak_plansiz_son_evraknumarası);
+				}
+				else
+				{
+					string link_evrak_plansiz_son_evraknumarası = "http://api.vendor.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=1&cins=0&evrakTip=1&evraknoSeri=" + 
+						i.EvrakSeri + 
+						"&evraknoSira=" + 
+						i.EvrakSira + 
+						"&veriTabaniYolu=" + 
+						global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+						"&databaseAdi=" + 
+						MainPage.veritabaniAdi + 
+						"&user=" + 
+						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+						"&sifre=" + 
+						global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					sonevrakserino = await client.GetStringAsync(link_evrak_plansiz_son_evraknumarası);
+					string link_son_evraknumarası_carihareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?" + 
+						"evrakTip=63" + 
+						"&evraknoSeri=" + 
+						i.EvrakSeri + 
+						"&veriTabaniYolu=" + 
+						global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+						"&databaseAdi=" + 
+						MainPage.veritabaniAdi + 
+						"&user=" + 
+						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+						"&sifre=" + 
+						global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					soncarievrak = await client.GetStringAsync(link_son_evraknumarası_carihareket);
+				}
+			}
+			sonevrakserino = sonevrakserino.Replace('"', ' ').Trim();
+			soncarievrak = soncarievrak.Replace('"', ' ').Trim();
+			var evraktip = "";
 			if (global::System.Linq.Enumerable.First(await App.Database.VerileriGetirAsync()).Irsaliyemi == "false")
 			{
 				foreach (global::RenraZo.Modull.Siparis_Model item in _veriler)
@@ -291,9 +291,9 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 					"evraktip=" + (global::System.Linq.Enumerable.First(dataAyar).Irsaliyemi == "true" ? 1 : 4) + 
 					"&evrakseri=" + i.EvrakSeri + 
 					"&evraksira=" + acklm_link2 + 
-					"&acik1=" + aciklama1 + 
-					"&acik2=" + aciklama2 + 
-					"&acik3=" + aciklama3 + 
+					"&acik1=" + global::System.Uri.EscapeDataString(aciklama1) + 
+					"&acik2=" + global::System.Uri.EscapeDataString(aciklama2) + 
+					"&acik3=" + global::System.Uri.EscapeDataString(aciklama3) + 
 					"&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
 					"&databaseAdi=" + MainPage.veritabaniAdi + 
 					"&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
