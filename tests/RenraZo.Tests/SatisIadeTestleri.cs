@@ -106,6 +106,26 @@ namespace RenraZo.Tests
             Assert.True(o.Gorunum<Button>("BtnOnay").IsEnabled);
         }
 
+        [Theory]
+        [InlineData("plnszsts.png", 1)]
+        public void BirakilanBelgeninSatirlariYenisineGecmez(string kutucuk, int evrakTip)
+        {
+            using var o = new Oturum();
+            var v = Satis(o);
+            string Baslik(int cari) => $"click {kutucuk}|click BtnListele|pick liste_bilgi {cari}|click BtnDepo|pick Liste_Depolar 0|click Btnileri";
+            // A document left on its line page with a line of ST002.
+            o.Komut(Baslik(0).Split('|'));
+            o.Komut("type Entry_kodu ST002", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "pick ListMenu 0", "pick ListMenu 1");
+
+            o.Komut(Baslik(1).Split('|'));
+            o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 3", "click Btn_Ekle", "click Btn_Tamamla");
+            Assert.Equal(1.2m, Kdv(o));
+            o.Komut("click BtnOnay");
+
+            var h = v.StokHareketleri.Where(x => x.Seri == "DBTW9" && x.Sira == 4).ToList();
+            Assert.Equal(new[] { ("ST001", 3m, evrakTip) }, h.Select(x => (x.StokKodu, x.Miktar, x.EvrakTip)));
+        }
+
         [Fact]
         public void SatisIadeFaturasiDepoyaAlirCariyiAlacaklandirir()
         {

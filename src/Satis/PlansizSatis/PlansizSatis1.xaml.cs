@@ -27,6 +27,9 @@ namespace RenraZo.Satis.PlansizSatis
         {
             InitializeComponent();
             gelen_sayfa_adi = ad;
+            // A new sale starts with no lines (a sale left unfinished keeps them in PlansizSatis2's list).
+            PlansizSatis2.stok_bilgileri.Clear();
+            PlansizSatis2.toplamvergi = 0;
             Tarih1();
             PckrPlansizsatis.SelectedIndex = 0;
             BtnListele.Clicked += BtnListele_Clicked;
