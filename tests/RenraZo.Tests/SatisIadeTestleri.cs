@@ -75,6 +75,7 @@ namespace RenraZo.Tests
 
         [Theory]
         [InlineData("plnszsts.png")]
+        [InlineData("Iade.png")]
         public void SunucuKapaliykenBirimFiyatiUyarir(string kutucuk)
         {
             using var o = new Oturum();
@@ -91,6 +92,7 @@ namespace RenraZo.Tests
 
         [Theory]
         [InlineData("plnszsts.png")]
+        [InlineData("Iade.png")]
         public void SunucuKapaliykenOnayUyarirDugmeyiAcar(string kutucuk)
         {
             using var o = new Oturum();
@@ -108,6 +110,7 @@ namespace RenraZo.Tests
 
         [Theory]
         [InlineData("plnszsts.png", 1)]
+        [InlineData("Iade.png", 13)]
         public void BirakilanBelgeninSatirlariYenisineGecmez(string kutucuk, int evrakTip)
         {
             using var o = new Oturum();
@@ -140,9 +143,11 @@ namespace RenraZo.Tests
             // 1 KOLİ of ST003 (20 PAKET), then 1 KOLİ of ST002 with its own factor (4 ADET).
             o.Komut("click Btn_Stok_Sec", "type Stok_search ŞEKER", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle");
             o.Komut("click Btn_Stok_Sec", "type Stok_search AYÇİÇEK", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1", "type Entry_Miktar 1", "click Btn_Ekle");
+            // A line of 2 added and deleted leaves the VAT as it was.
+            o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 2", "click Btn_Ekle", "pick Liste_stoklar 2", "answer Sil");
             o.Komut("click Btn_Tamamla");
             Assert.Equal(16.10m, Kdv(o));
-            var cikti = o.Komut("click BtnOnay");
+            var cikti = o.Komut("type EntryAciklama1 iade #7", "click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
             var h = v.StokHareketleri.Where(x => x.Seri == "DBTW9" && x.Sira == 4).ToList();
@@ -150,6 +155,40 @@ namespace RenraZo.Tests
             Assert.All(h, x => Assert.Equal((4, true, 0, 1, gun), (x.EvrakTip, x.Iade, x.Yon, x.GirisDepo, x.Tarih)));
             Assert.Equal(yag + 4, v.Kalan("ST002", 1));
             Assert.Equal(bakiye - 1625.696m, v.Bakiye("120.001"));
+            Assert.Equal("iade #7", v.EvrakAciklamalari.Last().Acik1);
+        }
+
+        [Fact]
+        public void IadeEksikVeHataliGirdiyiUyarir()
+        {
+            using var o = new Oturum();
+            var v = Satis(o);
+            int hareket = v.StokHareketleri.Count;
+
+            var cikti = o.Komut("click Iade.png", "click BtnListele", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 0", "type EntryNo ", "click Btnileri");
+            Assert.Contains("ALERT UYARI: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
+            o.Komut("type EntryNo 4", "click Btnileri", "type Entry_kodu ST001", "enter Entry_kodu");
+            Assert.Contains("ALERT UYARI: Lütfen Miktar Giriniz [TAMAM]", o.Komut("type Entry_Miktar 2x", "click Btn_Ekle"));
+            cikti = o.Komut("type Entry_Miktar 2", "type Entry_Brm_Fiyat ", "click Btn_Ekle");
+            Assert.Contains("ALERT UYARI: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
+
+            Assert.Equal(hareket, v.StokHareketleri.Count);
+        }
+
+        [Fact]
+        public void IadeAyGunSiraliCihazdaSecilenGunYazilir()
+        {
+            using var o = new Oturum();
+            Terminal.Platform.Kultur = new CultureInfo("en-US");
+            var v = Satis(o);
+            var gun = new System.DateTime(System.DateTime.Today.Year, 1, 2);
+
+            o.Komut("click Iade.png", $"date PckrTarih {gun:yyyy-MM-dd}", "click BtnListele", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 0",
+                "click Btnileri", "type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 3", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
+
+            Assert.Equal(("ST001", gun), (v.StokHareketleri.Last().StokKodu, v.StokHareketleri.Last().Tarih));
         }
 
         [Fact]

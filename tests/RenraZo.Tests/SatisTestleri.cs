@@ -161,17 +161,19 @@ namespace RenraZo.Tests
         public void SiparisGirisiAcikSiparislerdeGorunur(int menu, string kutucuk, int tip, int cari, string planli)
         {
             using var o = new Oturum();
+            var v = Sunucu.Veri(o.Sunucu);
+            v.Stok("ST004").Ad = "SIVI DETERJAN #4";
             o.Giris();
             o.Komut("pick ListMenu 6", "click cariguncelle.png", "click stokguncelle.png", $"pick ListMenu {menu}");
-            var v = Sunucu.Veri(o.Sunucu);
 
             o.Komut($"click {kutucuk}", "click BtnListele", $"pick liste_bilgi {cari}", "click BtnDepo", "pick Liste_Depolar 1", "type EntryOP 30", "click Btnileri");
             // 2 KOLİ of ST004 (4 ADET each) at the base unit's price.
             o.Komut("click Btn_Stok_Sec", "type Stok_search DETERJAN", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1",
                 "type Entry_Miktar 2", "click Btn_Ekle", "click Btn_Tamamla");
-            var cikti = o.Komut("click BtnOnay");
+            var cikti = o.Komut("type EntryAciklama1 kapı #3", "click BtnOnay");
 
             Assert.Contains("ALERT UYARI: Siparişiniz Eklendi [OK]", cikti);
+            Assert.Equal("kapı #3", v.EvrakAciklamalari.Last().Acik1);
             var s = v.Siparisler.Last();
             Assert.Equal((tip, "DBTW9", 1, "ST004", 8m, 249m, 2, "G30"), (s.Tip, s.Seri, s.Sira, s.StokKodu, s.Miktar, s.BirimFiyat, s.DepoNo, s.OdemePlani));
             var liste = o.Komut($"pick ListMenu {menu}", $"click {planli}", "show");

@@ -114,8 +114,8 @@ namespace RenraZo.Satis.AlinanSiparis
                 {
                     HttpClient client2 = new HttpClient();
                     client2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    id = "http://mobil.siparis-servis.example/api/DoraFonksiyon/UrunListEkle/?SiparisGuid=" + by + "&BirimFiyat=" + dt.BirimFiyati+ "&KullaniciAdi=" + dt.KullaniciAdi + "&Tutar=" + dt.listedeki_satir_sayisi_toplam_tutar +"&MusteriKod=" + dt.MusteriKod +"&StokKodu=" + dt.StokKodu + "&KayitTarihi=" + dt.KayitTarihi + "&Tarih=" + dt.Tarih + "&Birim="
-                           + dt.Birim + "&UrunAdi=" + dt.StokAdi + "&Miktar=" + dt.Miktar +
+                    id = "http://mobil.siparis-servis.example/api/DoraFonksiyon/UrunListEkle/?SiparisGuid=" + by + "&BirimFiyat=" + dt.BirimFiyati+ "&KullaniciAdi=" + Uri.EscapeDataString(dt.KullaniciAdi ?? "") + "&Tutar=" + dt.listedeki_satir_sayisi_toplam_tutar +"&MusteriKod=" + dt.MusteriKod +"&StokKodu=" + dt.StokKodu + "&KayitTarihi=" + dt.KayitTarihi + "&Tarih=" + dt.Tarih + "&Birim="
+                           + dt.Birim + "&UrunAdi=" + Uri.EscapeDataString(dt.StokAdi ?? "") + "&Miktar=" + dt.Miktar +
                            "&Fiyat=23&BirimAdi=" + dt.BirimAdi + "&VergiOrani=" + Decimal.Parse(dt.VergiOrani.ToString()) * ((100 - Decimal.Parse(Iskontor.ToString())) / 100) + "&EvrakSeri=" + terminal_serisi + "&Iskonto=" + Iskontor + "&EvrakSira=" + evraksirano + "&BelgeNo=25&SatirNo=" + satir + "&PlasiyerKodu=" + plasiyer_kod + "&SiparisTutar=35" + "&DepoNumarasi="
                            + depono + "&SiparisTipi=" + siparis_tipi + "&Barkod=23" + "&Odemeplani=" + odemeplani + "&ID=35" + "&SorumlulukMerkezi=" + liste.First().SorM_Kodu +
                            "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
@@ -143,7 +143,7 @@ namespace RenraZo.Satis.AlinanSiparis
                     var evrakSiraa = await client4.GetStringAsync(urir);
 
 
-                    var urisi = "http://mobil.siparis-servis.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + Tip + "&evrakseri=" + terminal_serisi + "&evraksira=" + evrakSiraa + "&acik1=" + aciklama1 + "&acik2=" + aciklama2 + "&acik3=" + aciklama3 +
+                    var urisi = "http://mobil.siparis-servis.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + Tip + "&evrakseri=" + terminal_serisi + "&evraksira=" + evrakSiraa + "&acik1=" + Uri.EscapeDataString(aciklama1) + "&acik2=" + Uri.EscapeDataString(aciklama2) + "&acik3=" + Uri.EscapeDataString(aciklama3) +
                "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 
                     await client4.GetStringAsync(urisi);

@@ -217,7 +217,7 @@ namespace RenraZo.Satis.AlinanSiparis
                 var data_ayar = await App.Database.VerileriGetirAsync();
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url = "http://mobil.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + kod + "&veriTabaniYolu=" + data_ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayar.First().KullanicAdi + "&sifre=" + data_ayar.First().Sifre;
+                var url = "http://mobil.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(kod) + "&veriTabaniYolu=" + data_ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayar.First().KullanicAdi + "&sifre=" + data_ayar.First().Sifre;
                 var content = await client.GetStringAsync(url);
                 var stok = JsonConvert.DeserializeObject<VeriModel>(content);
                 Entry_Miktar.Text = "";
@@ -269,7 +269,7 @@ namespace RenraZo.Satis.AlinanSiparis
                 var verilerdb = await App.Database.VerileriGetirAsync();
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim=" + brim_adi + "&veriTabaniYolu=" + verilerdb.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb.First().KullanicAdi + "&sifre=" + verilerdb.First().Sifre;
+                var url = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&birim=" + brim_adi + "&veriTabaniYolu=" + verilerdb.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb.First().KullanicAdi + "&sifre=" + verilerdb.First().Sifre;
                 var content = await client.GetStringAsync(url);
                 var fiyat = JsonConvert.DeserializeObject<string>(content);
                 if (fiyat != null)
@@ -353,7 +353,7 @@ namespace RenraZo.Satis.AlinanSiparis
 
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url = "http://mobil.example/api/DoraFonksiyon/StokListesiBirimTipdnz/?code=" + Entry_kodu.Text + "&veriTabaniYolu=" + ayar.VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.KullanicAdi + "&sifre=" + ayar.Sifre;
+                var url = "http://mobil.example/api/DoraFonksiyon/StokListesiBirimTipdnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + ayar.VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.KullanicAdi + "&sifre=" + ayar.Sifre;
                 var content = await client.GetStringAsync(url);
                 var birimler = JsonConvert.DeserializeObject<List<VeriModel>>(content);
                 if (birimler != null && birimler.Count > 0)

@@ -7,6 +7,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
@@ -31,6 +32,9 @@ namespace RenraZo.Satis.Iade
         {
             InitializeComponent();
             gelen_sayfa_adi = ad;
+            // A new return starts with no lines (a return left unfinished keeps them in Iade2's list).
+            Iade2.stok_bilgileri.Clear();
+            Iade2.toplamvergi = 0;
             Tarih1();
             PckrPlansizsatis.SelectedIndex = 0;
             EntryDepo.Text = "Merkez Depo";
@@ -168,7 +172,7 @@ namespace RenraZo.Satis.Iade
             PckrTarih.Format = "dd/MM/yyyy";
 
 
-            string mystring = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string mystring = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string tarih = "";
 
             if (mystring.Contains("/"))
@@ -210,7 +214,15 @@ namespace RenraZo.Satis.Iade
             SprModell sprmodell = new SprModell();
             sprmodell.CariKod = veriler.First().CariKodu;
             sprmodell.EvrakSeri = EntryEvrakSeri.Text;
-            sprmodell.EvrakSira = int.Parse(EntryNo.Text);
+            try
+            {
+                sprmodell.EvrakSira = int.Parse(EntryNo.Text);
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+                return;
+            }
             sprmodell.BelgeNo = EntryBelge.Text;
             sprmodell.OdemePlani = EntryOP.Text;
             sprmodell.Tarih = tarihh;
@@ -255,7 +267,7 @@ namespace RenraZo.Satis.Iade
 
         private void PckrTarih_DateSelected(object sender, DateChangedEventArgs e)
         {
-            string mystring = e.NewDate.ToString().ToString().Split(' ')[0];
+            string mystring = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Split(' ')[0];
             string tarih = "";
 
             if (mystring.Contains("/"))

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Net.Http;
 using Xamarin.Forms;
@@ -102,7 +103,7 @@ namespace RenraZo.Satis.Iade
             {
                 await DisplayAlert("UYARI", "Lütfen Stok Seçiniz", "TAMAM");
             }
-            else if (Entry_Miktar.Text == "")
+            else if (Entry_Miktar.Text == "" || !double.TryParse(Entry_Miktar.Text, out _))
             {
                 await DisplayAlert("UYARI", "Lütfen Miktar Giriniz", "TAMAM");
             }
@@ -117,7 +118,15 @@ namespace RenraZo.Satis.Iade
                 List<Ayar2> liste = await App.Database.VerileriGetirAsync();
                 Tutar_toplam();
                 //==============
-                Vergi_Top();
+                try
+                {
+                    Vergi_Top();
+                }
+                catch (Exception ex)
+                {
+                    await DisplayAlert("UYARI", ex.Message, "TAMAM");
+                    return;
+                }
                 //================
                 Siparis_Model kys = new Siparis_Model();
 
@@ -157,7 +166,7 @@ namespace RenraZo.Satis.Iade
             if (secilen_brm_index == 0)
             {
                 birim_miktar = double.Parse(Entry_Miktar.Text);
-                donenKatsayi = (birim_miktar).ToString();
+                donenKatsayi = "1";
             }
             if (secilen_brm_index == 1)
             {
@@ -168,13 +177,13 @@ namespace RenraZo.Satis.Iade
             if (secilen_brm_index == 2)
             {
                 birim_miktar = double.Parse((Entry_Miktar.Text)) * (-birimDegerleri.First().STOKBIRIM3KATSAYI);
-                donenKatsayi = (birimDegerleri.First().STOKBIRIM2KATSAYI).ToString();
+                donenKatsayi = (birimDegerleri.First().STOKBIRIM3KATSAYI).ToString();
                 brim_adi = PckrBirim.Items[0];
             }
             if (secilen_brm_index == 3)
             {
                 birim_miktar = double.Parse((Entry_Miktar.Text)) * (-birimDegerleri.First().STOKBIRIM4KATSAYI);
-                donenKatsayi = (birimDegerleri.First().STOKBIRIM2KATSAYI).ToString();
+                donenKatsayi = (birimDegerleri.First().STOKBIRIM4KATSAYI).ToString();
                 brim_adi = PckrBirim.Items[0];
             }
         }
@@ -244,7 +253,7 @@ namespace RenraZo.Satis.Iade
                         HttpClient client = new HttpClient();
                         client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                         string genel_url = "http://mobil.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code="
-                             + result + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                             + Uri.EscapeDataString(result) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 
                         var Result = await client.GetStringAsync(genel_url);
                         var gelen = Result;
@@ -323,15 +332,22 @@ namespace RenraZo.Satis.Iade
         }
         private async void BirimFiyati()
         {
-            List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-            HttpClient client = new HttpClient();
-            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            string genel_url = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code="
-                 + Entry_kodu.Text + "&birim=" + brim_adi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre; ;
-            var Result = await client.GetStringAsync(genel_url);
-            var gelen = Result;
-            String birimFyt = JsonConvert.DeserializeObject<string>(gelen);
-            Entry_Brm_Fiyat.Text = birimFyt.ToString();
+            try
+            {
+                List<Ayar2> liste = await App.Database.VerileriGetirAsync();
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                string genel_url = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code="
+                     + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&birim=" + brim_adi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre; ;
+                var Result = await client.GetStringAsync(genel_url);
+                var gelen = Result;
+                String birimFyt = JsonConvert.DeserializeObject<string>(gelen);
+                Entry_Brm_Fiyat.Text = birimFyt.ToString();
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
         }
         public async System.Threading.Tasks.Task StokEklemeKisim()
         {
@@ -358,7 +374,7 @@ namespace RenraZo.Satis.Iade
                     
                     client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                     string genel_url = "http://mobil.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code="
-                         + Entry_kodu.Text + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                         + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 
 
                     var Result = await client.GetStringAsync(genel_url);
@@ -446,7 +462,7 @@ namespace RenraZo.Satis.Iade
         //==============================================
         private void Tarih()
         {
-                    string ytrt = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+                    string ytrt = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
 
                     string trh_ktrr = "";
 
@@ -505,7 +521,7 @@ namespace RenraZo.Satis.Iade
                 HttpClient client = new HttpClient();
                     client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                     string genel_url = "http://mobil.example/api/DoraFonksiyon/StokListesiBirimTipdnz/?code="
-                         + Entry_kodu.Text + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                         + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 
                     var Result = await client.GetStringAsync(genel_url);
                     var gelen = Result;

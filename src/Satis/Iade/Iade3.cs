@@ -82,24 +82,24 @@ namespace RenraZo.Satis.Iade
 			HttpClient client3 = new HttpClient();
 			client3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-			foreach (SprModell data in Iade1.sayfa_bilgileri)
-			{
-				string gelen;
-				if (((await App.Database.VerileriGetirAsync()).First().Irsaliyemi) == "false")
-				{
-					gelen = "http://service.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=1&cins=0&evrakTip=4&evraknoSeri=" + data.EvrakSeri + "&evraknoSira=" + data.EvrakSira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
-				}
-				else
-				{
-					gelen = "http://service.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=1&cins=0&evrakTip=1&evraknoSeri=" + data.EvrakSeri + "&evraknoSira=" + data.EvrakSira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
-				}
-				sonevrakserino = await client3.GetStringAsync(gelen);
-			}
-
-			sonevrakserino = sonevrakserino.Replace('"', ' ').Trim();
-
 			try
 			{
+				foreach (SprModell data in Iade1.sayfa_bilgileri)
+				{
+					string gelen;
+					if (((await App.Database.VerileriGetirAsync()).First().Irsaliyemi) == "false")
+					{
+						gelen = "http://service.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=1&cins=0&evrakTip=4&evraknoSeri=" + data.EvrakSeri + "&evraknoSira=" + data.EvrakSira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+					}
+					else
+					{
+						gelen = "http://service.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=1&cins=0&evrakTip=1&evraknoSeri=" + data.EvrakSeri + "&evraknoSira=" + data.EvrakSira + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+					}
+					sonevrakserino = await client3.GetStringAsync(gelen);
+				}
+
+				sonevrakserino = sonevrakserino.Replace('"', ' ').Trim();
+
 				string evraktip;
 
 				if ((await App.Database.VerileriGetirAsync()).First().Irsaliyemi == "false")
@@ -198,7 +198,7 @@ namespace RenraZo.Satis.Iade
 					string olmaeytti = "http://service.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + terminal_serisi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 					var veri = await client4.GetStringAsync(olmaeytti);
 
-					string gelen1 = "http://service.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + (liste.First().Irsaliyemi == "true" ? 13 : 4) + "&evrakseri=" + terminal_serisi + "&evraksira=" + veri + "&acik1=" + evraktip + "&acik2=" + aciklama2 + "&acik3=" + aciklama3 + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+					string gelen1 = "http://service.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + (liste.First().Irsaliyemi == "true" ? 13 : 4) + "&evrakseri=" + terminal_serisi + "&evraksira=" + veri + "&acik1=" + Uri.EscapeDataString(evraktip) + "&acik2=" + Uri.EscapeDataString(aciklama2) + "&acik3=" + Uri.EscapeDataString(aciklama3) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 					await client4.GetStringAsync(gelen1);
 				}
 				catch { }
