@@ -1,7 +1,9 @@
 // Sales I: planned sale from an open received order, and received/given order entry.
 using System;
+using System.Globalization;
 using System.Linq;
 using ErpServer;
+using Terminal;
 using Xamarin.Forms;
 using Xunit;
 
@@ -33,12 +35,16 @@ namespace RenraZo.Tests
                 "click Btnpersonel", "pick Liste_Personeller 0", "click BtnDepo", "pick Liste_Depolar 1");
             Assert.Equal("ÜRETİM DEPO", o.Gorunum<Entry>("EntryDepo").Text);
             Assert.Equal("4", o.Gorunum<Entry>("EntryNo").Text.Trim());
-            o.Komut("click Btnileri", "type Entry_kodu 8690000000011", "enter Entry_kodu", "type Entry_Miktar 5", "click Btn_Ekle");
+            // No stock is handed back on the first opening: no "not in the list" warning.
+            Assert.DoesNotContain("ALERT", o.Komut("click Btnileri"));
+            o.Komut("type Entry_kodu 8690000000011", "enter Entry_kodu", "type Entry_Miktar 5", "click Btn_Ekle");
             // The order-line picker's return keeps the quantity delivered above.
             o.Komut("click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1", "type Entry_Miktar 2", "click Btn_Ekle");
             o.Komut("click Btn_Tamamla");
             // The VAT shown is the VAT posted below.
             Assert.Equal(("91,64", "614,64"), (o.Gorunum<Entry>("Entry_KDV").Text, o.Gorunum<Entry>("Entry_Genel_Toplam").Text));
+            // Staying on the page keeps its lines.
+            o.Komut("click BtnCikiss", "answer HAYIR");
             var cikti = o.Komut("type EntryAciklama1 teslim", "click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", cikti);
@@ -93,6 +99,47 @@ namespace RenraZo.Tests
         }
 
         [Fact]
+        public void AyGunSiraliCihazdaBugunVeSecilenGunYazilir()
+        {
+            using var o = new Oturum();
+            Platform.Kultur = new CultureInfo("en-US");
+            Satis(o);
+            var v = Sunucu.Veri(o.Sunucu);
+            var gun = new DateTime(DateTime.Today.Year, 1, 2);
+
+            // 2 of ST004 from the order's lines: its price 249.00 as sent by the server.
+            o.Komut("click PlanliSatis2.png", "pick Liste_Cariler 0", "click Btnileri", "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 1",
+                "type Entry_Miktar 2", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
+            var h = v.StokHareketleri.Last();
+            Assert.Equal(("ST004", 498m, DateTime.Today), (h.StokKodu, h.Tutar, h.Tarih));
+
+            o.Komut("click ImgSatis", "click PlanliSatis2.png", "pick Liste_Cariler 1", $"date PckrTarih {gun:yyyy-MM-dd}", "click Btnileri",
+                "type Entry_kodu ST002", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla", "click BtnOnay");
+            Assert.Equal(("ST002", gun), (v.StokHareketleri.Last().StokKodu, v.StokHareketleri.Last().Tarih));
+        }
+
+        [Fact]
+        public void PlanliSatisEksikVeHataliGirdiyiUyarir()
+        {
+            using var o = new Oturum();
+            Satis(o);
+            var v = Sunucu.Veri(o.Sunucu);
+            int hareket = v.StokHareketleri.Count;
+
+            var cikti = o.Komut("click PlanliSatis2.png", "pick Liste_Cariler 0", "type EntryNo ", "click Btnileri");
+            Assert.Contains("ALERT UYARI: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
+            Assert.Equal("PlanliSatis2", o.Sayfa.GetType().Name);
+            o.Komut("type EntryNo 4", "click Btnileri", "type Entry_kodu ST001", "enter Entry_kodu");
+            Assert.Contains("ALERT UYARI: Miktar giriniz. [TAMAM]", o.Komut("type Entry_Miktar 2x", "click Btn_Ekle"));
+            cikti = o.Komut("type Entry_Miktar 2", "type Entry_Brm_Fiyat ", "click Btn_Ekle");
+            Assert.Contains("ALERT UYARI: ", cikti);
+            Assert.DoesNotContain("CRASH", cikti);
+
+            Assert.Equal(hareket, v.StokHareketleri.Count);
+        }
+
+        [Fact]
         public void KullanilmisEvrakNumarasiReddedilir()
         {
             using var o = new Oturum();
@@ -114,17 +161,19 @@ namespace RenraZo.Tests
         public void SiparisGirisiAcikSiparislerdeGorunur(int menu, string kutucuk, int tip, int cari, string planli)
         {
             using var o = new Oturum();
+            var v = Sunucu.Veri(o.Sunucu);
+            v.Stok("ST004").Ad = "SIVI DETERJAN #4";
             o.Giris();
             o.Komut("pick ListMenu 6", "click cariguncelle.png", "click stokguncelle.png", $"pick ListMenu {menu}");
-            var v = Sunucu.Veri(o.Sunucu);
 
             o.Komut($"click {kutucuk}", "click BtnListele", $"pick liste_bilgi {cari}", "click BtnDepo", "pick Liste_Depolar 1", "type EntryOP 30", "click Btnileri");
             // 2 KOLİ of ST004 (4 ADET each) at the base unit's price.
             o.Komut("click Btn_Stok_Sec", "type Stok_search DETERJAN", "pick Listeye_gelen_Stok 0", "pick PckrBirim 1",
                 "type Entry_Miktar 2", "click Btn_Ekle", "click Btn_Tamamla");
-            var cikti = o.Komut("click BtnOnay");
+            var cikti = o.Komut("type EntryAciklama1 kapı #3", "click BtnOnay");
 
             Assert.Contains("ALERT UYARI: Siparişiniz Eklendi [OK]", cikti);
+            Assert.Equal("kapı #3", v.EvrakAciklamalari.Last().Acik1);
             var s = v.Siparisler.Last();
             Assert.Equal((tip, "DBTW9", 1, "ST004", 8m, 249m, 2, "G30"), (s.Tip, s.Seri, s.Sira, s.StokKodu, s.Miktar, s.BirimFiyat, s.DepoNo, s.OdemePlani));
             var liste = o.Komut($"pick ListMenu {menu}", $"click {planli}", "show");
