@@ -64,11 +64,14 @@ namespace RenraZo.Tests
             Assert.Contains("ALERT UYARI: Cari Bilgisi Boş Geçilemez! [TAMAM]", o.Komut("click plnszsts.png", "click Btnileri"));
             o.Komut("click BtnListele", "pick liste_bilgi 0", "click Btnileri");
             Assert.Contains("ALERT UYARI: Lütfen Stok Seçiniz [TAMAM]", o.Komut("click Btn_Ekle"));
-            Assert.Contains("ALERT UYARI: Lütfen Miktar Giriniz [TAMAM]", o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "click Btn_Ekle"));
+            Assert.Contains("ALERT UYARI: Lütfen Miktar Giriniz [TAMAM]", o.Komut("type Entry_kodu ST002", "enter Entry_kodu", "click Btn_Ekle"));
             Assert.Contains("ALERT UYARI: Lütfen Miktar Giriniz [TAMAM]", o.Komut("type Entry_Miktar 2x", "click Btn_Ekle"));
             var cikti = o.Komut("type Entry_Miktar 2", "type Entry_Brm_Fiyat ", "click Btn_Ekle");
             Assert.Contains("ALERT UYARI: ", cikti);
             Assert.DoesNotContain("CRASH", cikti);
+            // The line added after the refused one keeps the stock's 1 % VAT (code 2).
+            o.Komut("type Entry_Brm_Fiyat 100", "click Btn_Ekle", "click Btn_Tamamla");
+            Assert.Equal(2m, Kdv(o));
 
             Assert.Equal(hareket, v.StokHareketleri.Count);
         }
@@ -168,11 +171,14 @@ namespace RenraZo.Tests
             var cikti = o.Komut("click Iade.png", "click BtnListele", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 0", "type EntryNo ", "click Btnileri");
             Assert.Contains("ALERT UYARI: ", cikti);
             Assert.DoesNotContain("CRASH", cikti);
-            o.Komut("type EntryNo 4", "click Btnileri", "type Entry_kodu ST001", "enter Entry_kodu");
+            o.Komut("type EntryNo 4", "click Btnileri", "type Entry_kodu ST002", "enter Entry_kodu");
             Assert.Contains("ALERT UYARI: Lütfen Miktar Giriniz [TAMAM]", o.Komut("type Entry_Miktar 2x", "click Btn_Ekle"));
             cikti = o.Komut("type Entry_Miktar 2", "type Entry_Brm_Fiyat ", "click Btn_Ekle");
             Assert.Contains("ALERT UYARI: ", cikti);
             Assert.DoesNotContain("CRASH", cikti);
+            // The line added after the refused one keeps the stock's 1 % VAT (code 2).
+            o.Komut("type Entry_Brm_Fiyat 100", "click Btn_Ekle", "click Btn_Tamamla");
+            Assert.Equal(2m, Kdv(o));
 
             Assert.Equal(hareket, v.StokHareketleri.Count);
         }

@@ -376,9 +376,11 @@ namespace RenraZo.Satis.PlansizSatis
 
         void Vergi_Top()
         {
-            // vergi is the stock's VAT code (1-4): its rate applies to the line total.
+            decimal fiyat = decimal.Parse(Entry_Brm_Fiyat.Text);
+            // vergi is the stock's VAT code (1-4): its rate applies to the line total. Turned into the rate once the price is read,
+            // so that an Ekle refused for its price leaves the code for the next one.
             vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : vergi;
-            liste_satir_vergi = decimal.Parse(Entry_Brm_Fiyat.Text) * (decimal)birim_miktar * decimal.Parse(vergi.ToString()) / 100;
+            liste_satir_vergi = fiyat * (decimal)birim_miktar * decimal.Parse(vergi.ToString()) / 100;
             toplamvergi += liste_satir_vergi;
         }
 
