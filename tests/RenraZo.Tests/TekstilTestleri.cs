@@ -32,6 +32,21 @@ namespace RenraZo.Tests
         }
 
         [Fact]
+        public void PlanliTekstilSatisiKullanilmisEvrakNumarasiniReddeder()
+        {
+            using var o = new Oturum();
+            var v = Tekstil(o);
+            PlanliSatis(o);
+            o.Komut("pick Liste_Cariler 2");
+            // Another device posts a dispatch note under the number proposed here.
+            int sira = int.Parse(o.Gorunum<Entry>("EntryNo").Text);
+            v.StokHareketleri.Add(new StokHareketi { Seri = "DBTW", Sira = sira, EvrakTip = 1, Tip = 1, StokKodu = "TK001", Miktar = 1, CikisDepo = 1, No = v.Sonraki() });
+
+            Assert.Contains("ALERT UYARI: Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz. [TAMAM]", o.Komut("click Btnileri"));
+            Assert.Equal("PlanliSts2", o.Sayfa.GetType().Name);
+        }
+
+        [Fact]
         public void PlanliTekstilSatisiRenkVeBedenleTeslimEder()
         {
             using var o = new Oturum();
