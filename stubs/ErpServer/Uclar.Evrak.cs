@@ -164,9 +164,10 @@ public static partial class Uclar
         // ---- textile colours and sizes ----
         u["RenkIsimleri"] = q => Json(q.V.Renkler.Select(a => new { Adi = a }));
         u["BedenIsimleri"] = q => Json(q.V.Bedenler.Select(a => new { Adi = a }));
-        u["BarkodRenkNoGetir"] = q => Duz(Varyant(q).Renk);
-        u["BarkodBedenNoGetir"] = q => Duz(Varyant(q).Beden);
-        u["BedenNoGetir"] = q => Duz(BedenNo(q.Tam("renk"), q.Tam("beden")));
+        // The numbers as JSON strings, quotes included, as the callers' Replace('"', ' ') reads them.
+        u["BarkodRenkNoGetir"] = q => Json(Varyant(q).Renk.ToString());
+        u["BarkodBedenNoGetir"] = q => Json(Varyant(q).Beden.ToString());
+        u["BedenNoGetir"] = q => Json(BedenNo(q.Tam("renk"), q.Tam("beden")).ToString());
 
         // ---- counting ----
         u["SonEvrakNoGetir"] = q => Duz(q.V.SayimSatirlari.Select(s => s.Sira).DefaultIfEmpty(0).Max());
