@@ -126,7 +126,10 @@ namespace RenraZo.Tests
 
             var cikti = o.Komut("click satisfisi.png", "pick PckrSatisTuru 1", "click Btnileri");
             Assert.Contains("ALERT UYARI: Cari Bilgisi Boş Geçilemez! [TAMAM]", cikti);
-            o.Komut("click BtnCari", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 1", "click Btnileri");
+            // An unplanned sale left on its line page with a line: a new slip starts without it.
+            o.Komut("pick ListMenu 1", "click plnszsts.png", "click BtnListele", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri",
+                "type Entry_kodu ST002", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "pick ListMenu 5");
+            o.Komut("click satisfisi.png", "pick PckrSatisTuru 1", "click BtnCari", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 1", "click Btnileri");
             o.Komut("type Entry_kodu 8690000000011", "enter Entry_kodu", "type Entry_Miktar 4", "click Btn_Ekle");
             cikti = o.Komut("click Btn_Tamamla", "click BtnOnay");
 

@@ -30,6 +30,9 @@ namespace RenraZo.UretimDepo.SatisFisi
         {
             InitializeComponent();
             gelen_sayfa_adi = ad;
+            // A new slip starts with no lines (a sale left unfinished keeps them in PlansizSatis2's list).
+            PlansizSatis2.stok_bilgileri.Clear();
+            PlansizSatis2.toplamvergi = 0;
             Tarih1();
             PckrSatisTuru.SelectedIndex = 0;
 
