@@ -127,7 +127,7 @@ namespace RenraZo.Tests
         {
             using var o = new Oturum();
             SatinAlma(o);
-            // No line: one left unsaved would stay in the page's static list for the next receipt.
+            // No line is needed: Onayla first asks the server for the document number.
             o.Komut("click plnszmal.png", "click BtnListele", "pick liste_bilgi 4", "click Btnileri", "click Btn_Tamamla");
             o.Sunucu.StopAsync().GetAwaiter().GetResult();
 
@@ -136,6 +136,27 @@ namespace RenraZo.Tests
             Assert.DoesNotContain("CRASH", cikti);
             Assert.Contains("ALERT Uyarı:", cikti);
             Assert.True(o.Gorunum<Button>("BtnOnay").IsEnabled);
+        }
+
+        [Theory]
+        [InlineData("plnszmal.png")]
+        [InlineData("Iade.png")]
+        public void BirakilanBelgeninSatirlariYenisineGecmez(string kutucuk)
+        {
+            using var o = new Oturum();
+            SatinAlma(o);
+            var v = Sunucu.Veri(o.Sunucu);
+            int no = v.SonrakiNo("DBTW9");
+            string[] baslik = { $"click {kutucuk}", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri" };
+            // A document left on its line page with a line of ST002.
+            o.Komut(baslik);
+            o.Komut("type Entry_kodu ST002", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "pick ListMenu 0", "pick ListMenu 2");
+
+            o.Komut(baslik);
+            o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 3", "click Btn_Ekle", "click Btn_Tamamla");
+            Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", o.Komut("click BtnOnay"));
+
+            Assert.Equal(new[] { ("ST001", 3m) }, v.StokHareketleri.Where(h => h.Seri == "DBTW9" && h.Sira == no).Select(h => (h.StokKodu, h.Miktar)));
         }
 
         [Fact]
@@ -209,7 +230,7 @@ namespace RenraZo.Tests
         {
             using var o = new Oturum();
             SatinAlma(o);
-            // No line: one left unsaved would stay in the page's static list for the next return.
+            // No line is needed: Onayla first asks the server for the document number.
             o.Komut("click Iade.png", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri", "click Btn_Tamamla");
             o.Sunucu.StopAsync().GetAwaiter().GetResult();
 

@@ -25,6 +25,9 @@ namespace RenraZo.SatinAlma.Iade
             InitializeComponent();
 
             gelen_sayfa_adi = ad;
+            // A new return starts with no lines (a return left unfinished keeps them in SatinIade2's list).
+            SatinIade2.stok_bilgileri.Clear();
+            SatinIade2.toplamvergi = 0;
             Tarih1();
 
             PckrPlansizsatis.SelectedIndex = 0;

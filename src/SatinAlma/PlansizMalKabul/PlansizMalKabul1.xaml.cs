@@ -27,6 +27,9 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
         {
             InitializeComponent();
             gelen_sayfa_adi = ad;
+            // A new receipt starts with no lines (a receipt left unfinished keeps them in PlansizMalKabul2's list).
+            PlansizMalKabul2.stok_bilgileri.Clear();
+            PlansizMalKabul2.toplamvergi = 0;
             Tarih1();
             PckrPlansizsatis.SelectedIndex = 0;
             BtnListele.Clicked += BtnListele_Clicked;
