@@ -121,13 +121,14 @@ namespace RenraZo.Finans
                 }
                 else
                 {
-                    EntryBakiye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BakiyeTutari, CultureInfo.GetCultureInfo("tr-TR")));
-                    EntryBekleyenSiparis.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BekleyenSiparisTutari, CultureInfo.GetCultureInfo("tr-TR")));
-                    EntryFaturasizIrsaliye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.FaturalanmamisIrsaliyeTutari, CultureInfo.GetCultureInfo("tr-TR")));
-                    EntryKrediLimiti.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KrediLimitiTutari, CultureInfo.GetCultureInfo("tr-TR")));
-                    EntryKalanLimit.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KalanLimitTutari, CultureInfo.GetCultureInfo("tr-TR")));
-                    EntryCek.Text = string.Format("{0:N}", decimal.Parse(ayarlar.CekTutari, CultureInfo.GetCultureInfo("tr-TR")));
-                    EntrySenet.Text = string.Format("{0:N}", decimal.Parse(ayarlar.SenetTutari, CultureInfo.GetCultureInfo("tr-TR")));
+                    var tr = CultureInfo.GetCultureInfo("tr-TR");
+                    EntryBakiye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BakiyeTutari, tr));
+                    EntryBekleyenSiparis.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BekleyenSiparisTutari, tr));
+                    EntryFaturasizIrsaliye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.FaturalanmamisIrsaliyeTutari, tr));
+                    EntryKrediLimiti.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KrediLimitiTutari, tr));
+                    EntryKalanLimit.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KalanLimitTutari, tr));
+                    EntryCek.Text = string.Format("{0:N}", decimal.Parse(ayarlar.CekTutari, tr));
+                    EntrySenet.Text = string.Format("{0:N}", decimal.Parse(ayarlar.SenetTutari, tr));
 
                     UserDialogs.Instance.HideLoading();
                 }
