@@ -18,13 +18,6 @@ namespace RenraZo.Tests
 
         static string Metin(Oturum o, string ad) => o.Gorunum<Entry>(ad).Text;
 
-        /// <summary>Stops the server, then runs the commands: what they printed.</summary>
-        static string SunucuKapali(Oturum o, params string[] komutlar)
-        {
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-            return o.Komut(komutlar);
-        }
-
         static bool Istendi(string uc, string tarih1, string tarih2) =>
             HttpIzi.Istekler.Any(i => i.StartsWith("200 ") && i.Contains($"/{uc}/?tarih1={tarih1}&tarih2={tarih2}&"));
 
@@ -112,7 +105,7 @@ namespace RenraZo.Tests
             Assert.Contains("[1] 01.12.2026 | ABC MARKET LTD. ŞTİ. | Çıkış Faturası | 2 | 120", rapor);
             Assert.Contains("LblKalan Label: 744", rapor);
 
-            var hata = SunucuKapali(o, "click BtnGetir");
+            var hata = o.SunucuKapali("click BtnGetir");
             Assert.Contains("ALERT UYARI", hata);
             Assert.DoesNotContain("CRASH", hata);
         }
@@ -154,7 +147,7 @@ namespace RenraZo.Tests
             o.Komut("click BtnKapat");
             Assert.Equal("Cari1", o.Sayfa.GetType().Name);
 
-            var hata = SunucuKapali(o, "pick liste_evraklar 0", "click BtnKapat", "click BtnGetir");
+            var hata = o.SunucuKapali("pick liste_evraklar 0", "click BtnKapat", "click BtnGetir");
             Assert.Equal(2, hata.Split("ALERT UYARI").Length - 1);
             Assert.DoesNotContain("CRASH", hata);
         }
@@ -172,7 +165,7 @@ namespace RenraZo.Tests
             Assert.Contains("liste_stokayrintisi ListView: 1 rows", rapor);
             Assert.Contains("[0] 28.11.2026 | YILDIZ GIDA A.Ş. | TOZ ŞEKER 1 KG | 2 | 50 | 20 | 30 | 41,00", rapor);
 
-            var hata = SunucuKapali(o, "click BtnGetir");
+            var hata = o.SunucuKapali("click BtnGetir");
             Assert.Contains("ALERT UYARI", hata);
             Assert.DoesNotContain("CRASH", hata);
         }

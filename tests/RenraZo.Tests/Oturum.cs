@@ -43,6 +43,13 @@ namespace RenraZo.Tests
         /// <summary>Runs the commands in turn and gives all they printed.</summary>
         public string Komut(params string[] satirlar) => string.Concat(satirlar.Select(Platform.Komut));
 
+        /// <summary>Stops the server, then runs the commands: what they printed.</summary>
+        public string SunucuKapali(params string[] satirlar)
+        {
+            Sunucu.StopAsync().GetAwaiter().GetResult();
+            return Komut(satirlar);
+        }
+
         public Page Sayfa => Platform.MevcutSayfa;
 
         public T Gorunum<T>(string ad) where T : class => (T)Platform.Gorunum(ad);

@@ -108,30 +108,34 @@ namespace RenraZo.Tests
             Assert.Equal((10m, 32m), (h.Miktar, h.Tutar));
         }
 
-        [Fact]
-        public void PlansizMalKabulBirimFiyatiSunucuKapaliykenUyarir()
+        /// <summary>The unplanned receipt's or the return's header with supplier 320.001 and MERKEZ, then İleri.</summary>
+        static string[] Baslik(string kutucuk) =>
+            new[] { $"click {kutucuk}", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri" };
+
+        [Theory]
+        [InlineData("plnszmal.png")]
+        [InlineData("Iade.png")]
+        public void BirimFiyatiSunucuKapaliykenUyarir(string kutucuk)
         {
             using var o = new Oturum();
             SatinAlma(o);
-            o.Komut("click plnszmal.png", "click BtnListele", "pick liste_bilgi 4", "click Btnileri", "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("pick PckrBirim 1");
+            o.Komut(Baslik(kutucuk).Concat(new[] { "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0" }).ToArray());
+            var cikti = o.SunucuKapali("pick PckrBirim 1");
 
             Assert.DoesNotContain("CRASH", cikti);
             Assert.Contains("ALERT UYARI:", cikti);
         }
 
-        [Fact]
-        public void PlansizMalKabulOnayiSunucuKapaliykenUyarir()
+        [Theory]
+        [InlineData("plnszmal.png")]
+        [InlineData("Iade.png")]
+        public void OnayiSunucuKapaliykenUyarir(string kutucuk)
         {
             using var o = new Oturum();
             SatinAlma(o);
             // No line is needed: Onayla first asks the server for the document number.
-            o.Komut("click plnszmal.png", "click BtnListele", "pick liste_bilgi 4", "click Btnileri", "click Btn_Tamamla");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("click BtnOnay");
+            o.Komut(Baslik(kutucuk).Append("click Btn_Tamamla").ToArray());
+            var cikti = o.SunucuKapali("click BtnOnay");
 
             Assert.DoesNotContain("CRASH", cikti);
             Assert.Contains("ALERT Uyarı:", cikti);
@@ -147,12 +151,11 @@ namespace RenraZo.Tests
             SatinAlma(o);
             var v = Sunucu.Veri(o.Sunucu);
             int no = v.SonrakiNo("DBTW9");
-            string[] baslik = { $"click {kutucuk}", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri" };
             // A document left on its line page with a line of ST002.
-            o.Komut(baslik);
+            o.Komut(Baslik(kutucuk));
             o.Komut("type Entry_kodu ST002", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "pick ListMenu 0", "pick ListMenu 2");
 
-            o.Komut(baslik);
+            o.Komut(Baslik(kutucuk));
             o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 3", "click Btn_Ekle", "click Btn_Tamamla");
             Assert.Contains("ALERT Uyarı: Kaydedildi [TAMAM]", o.Komut("click BtnOnay"));
 
@@ -208,37 +211,6 @@ namespace RenraZo.Tests
             Assert.DoesNotContain("CRASH", cikti);
             var h = v.StokHareketleri.TakeLast(2).ToList();
             Assert.Equal(new[] { System.DateTime.Today, gun }, h.Select(x => x.Tarih));
-        }
-
-        [Fact]
-        public void SatinIadeBirimFiyatiSunucuKapaliykenUyarir()
-        {
-            using var o = new Oturum();
-            SatinAlma(o);
-            o.Komut("click Iade.png", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri",
-                "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("pick PckrBirim 1");
-
-            Assert.DoesNotContain("CRASH", cikti);
-            Assert.Contains("ALERT UYARI:", cikti);
-        }
-
-        [Fact]
-        public void SatinIadeOnayiSunucuKapaliykenUyarir()
-        {
-            using var o = new Oturum();
-            SatinAlma(o);
-            // No line is needed: Onayla first asks the server for the document number.
-            o.Komut("click Iade.png", "click BtnListele", "pick liste_bilgi 4", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri", "click Btn_Tamamla");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("click BtnOnay");
-
-            Assert.DoesNotContain("CRASH", cikti);
-            Assert.Contains("ALERT Uyarı:", cikti);
-            Assert.True(o.Gorunum<Button>("BtnOnay").IsEnabled);
         }
     }
 }

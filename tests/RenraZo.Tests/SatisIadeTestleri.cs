@@ -76,6 +76,10 @@ namespace RenraZo.Tests
             Assert.Equal(hareket, v.StokHareketleri.Count);
         }
 
+        /// <summary>The unplanned sale's or the return's header: customer row N, depot MERKEZ, then İleri.</summary>
+        static string[] Baslik(string kutucuk, int cari) =>
+            new[] { $"click {kutucuk}", "click BtnListele", $"pick liste_bilgi {cari}", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri" };
+
         [Theory]
         [InlineData("plnszsts.png")]
         [InlineData("Iade.png")]
@@ -83,11 +87,9 @@ namespace RenraZo.Tests
         {
             using var o = new Oturum();
             Satis(o);
-            o.Komut($"click {kutucuk}", "click BtnListele", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri",
-                "click Btn_Stok_Sec", "type Stok_search ŞEKER", "pick Listeye_gelen_Stok 0");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("pick PckrBirim 1");
+            o.Komut(Baslik(kutucuk, 0));
+            o.Komut("click Btn_Stok_Sec", "type Stok_search ŞEKER", "pick Listeye_gelen_Stok 0");
+            var cikti = o.SunucuKapali("pick PckrBirim 1");
 
             Assert.Contains("ALERT UYARI: ", cikti);
             Assert.DoesNotContain("CRASH", cikti);
@@ -100,11 +102,9 @@ namespace RenraZo.Tests
         {
             using var o = new Oturum();
             Satis(o);
-            o.Komut($"click {kutucuk}", "click BtnListele", "pick liste_bilgi 0", "click BtnDepo", "pick Liste_Depolar 0", "click Btnileri",
-                "type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("click BtnOnay");
+            o.Komut(Baslik(kutucuk, 0));
+            o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "click Btn_Tamamla");
+            var cikti = o.SunucuKapali("click BtnOnay");
 
             Assert.Contains("ALERT Uyarı: ", cikti);
             Assert.DoesNotContain("CRASH", cikti);
@@ -118,12 +118,11 @@ namespace RenraZo.Tests
         {
             using var o = new Oturum();
             var v = Satis(o);
-            string Baslik(int cari) => $"click {kutucuk}|click BtnListele|pick liste_bilgi {cari}|click BtnDepo|pick Liste_Depolar 0|click Btnileri";
             // A document left on its line page with a line of ST002.
-            o.Komut(Baslik(0).Split('|'));
+            o.Komut(Baslik(kutucuk, 0));
             o.Komut("type Entry_kodu ST002", "enter Entry_kodu", "type Entry_Miktar 1", "click Btn_Ekle", "pick ListMenu 0", "pick ListMenu 1");
 
-            o.Komut(Baslik(1).Split('|'));
+            o.Komut(Baslik(kutucuk, 1));
             o.Komut("type Entry_kodu ST001", "enter Entry_kodu", "type Entry_Miktar 3", "click Btn_Ekle", "click Btn_Tamamla");
             Assert.Equal(1.2m, Kdv(o));
             o.Komut("click BtnOnay");

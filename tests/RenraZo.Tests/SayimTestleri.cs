@@ -76,9 +76,7 @@ namespace RenraZo.Tests
         {
             using var o = new Oturum();
             Sayim(o);
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("scan 8690000000028", "click barkod2", "pick TabbedPage1 2", "type EntryBarkod 8690000000028", "enter EntryBarkod");
+            var cikti = o.SunucuKapali("scan 8690000000028", "click barkod2", "pick TabbedPage1 2", "type EntryBarkod 8690000000028", "enter EntryBarkod");
 
             Assert.DoesNotContain("CRASH", cikti);
             Assert.DoesNotContain("Stok Bulunamadı", cikti);
@@ -91,9 +89,7 @@ namespace RenraZo.Tests
             using var o = new Oturum();
             Sayim(o);
             o.Komut("pick TabbedPage1 1", "click BtnDepoDevam", "pick Liste_Depolar 0", "date PckrIlkDevam 2026-12-01", "click BtnYenileDevam");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("pick SayimaDevamListeYenile 0", "show");
+            var cikti = o.SunucuKapali("pick SayimaDevamListeYenile 0", "show");
 
             Assert.DoesNotContain("CRASH", cikti);
             Assert.Contains("ALERT UYARI:", cikti);

@@ -64,9 +64,7 @@ namespace RenraZo.Tests
             o.Giris();
             Indir(o);
             o.Komut("pick ListMenu 4");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var sorgu = o.Komut("type EntryBarkod 8690000000011", "enter EntryBarkod");
+            var sorgu = o.SunucuKapali("type EntryBarkod 8690000000011", "enter EntryBarkod");
             Assert.Contains("ALERT UYARI: ", sorgu);
             Assert.DoesNotContain("Stok Bulunamadı", sorgu);
             var indirme = o.Komut("pick ListMenu 6", "click cariguncelle", "click stokguncelle");

@@ -109,9 +109,7 @@ namespace RenraZo.Tests
             UretimDepo(o);
             o.Komut(baslik.Split('|'));
             o.Komut("click Btnileri", "click Btn_Stok_Sec", "pick Listeye_gelen_Stok 0");
-            o.Sunucu.StopAsync().GetAwaiter().GetResult();
-
-            var cikti = o.Komut("pick PckrBirim 1");
+            var cikti = o.SunucuKapali("pick PckrBirim 1");
             Assert.DoesNotContain("CRASH", cikti);
             Assert.Contains("ALERT UYARI: ", cikti);
         }
