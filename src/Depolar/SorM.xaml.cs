@@ -60,15 +60,22 @@ namespace RenraZo.Depolar
 
         private async void Gelen_Degerler()
         {
-            List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
-            string web = ayar.First().WebService;
-            string isim = "";
-            HttpClient client = new HttpClient();
-            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-            string url = "http://mobil.example/api/DoraFonksiyon/SmListesi/?isim=" + Kodla(isim) + "&veriTabaniYolu=" + Kodla(ayar.First().VeriTabaniYolu) + "&databaseAdi=" + Kodla(MainPage.veritabaniAdi) + "&user=" + Kodla(ayar.First().KullanicAdi) + "&sifre=" + Kodla(ayar.First().Sifre) + "";
-            string content = await client.GetStringAsync(url);
-            List<SprModell> listem = JsonConvert.DeserializeObject<List<SprModell>>(content);
-            Liste_SorM.ItemsSource = listem;
+            try
+            {
+                List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
+                string web = ayar.First().WebService;
+                string isim = "";
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                string url = "http://mobil.example/api/DoraFonksiyon/SmListesi/?isim=" + Kodla(isim) + "&veriTabaniYolu=" + Kodla(ayar.First().VeriTabaniYolu) + "&databaseAdi=" + Kodla(MainPage.veritabaniAdi) + "&user=" + Kodla(ayar.First().KullanicAdi) + "&sifre=" + Kodla(ayar.First().Sifre) + "";
+                string content = await client.GetStringAsync(url);
+                List<SprModell> listem = JsonConvert.DeserializeObject<List<SprModell>>(content);
+                Liste_SorM.ItemsSource = listem;
+            }
+            catch (Exception ex)
+            {
+                await DisplayAlert("UYARI", ex.Message, "TAMAM");
+            }
         }
     }
 }

@@ -106,10 +106,10 @@ namespace RenraZo.Tests
             var cikti = o.Komut("click Btn_Temizle", "type Entry_kodu 8691011300000", "type Entry_Miktar 1", "click Btn_Ekle");
             Assert.Contains("ALERT UYARI: The input string '' was not in a correct format. [TAMAM]", cikti);
 
-            cikti = o.SunucuKapali("type Entry_Brm_Fiyat 149,90", "click Btn_Ekle", "back", "click Btnileri");
+            cikti = o.SunucuKapali("type Entry_Brm_Fiyat 149,90", "click Btn_Ekle", "back", "click Btnileri", "click BtnSorM");
             Assert.DoesNotContain("CRASH", cikti);
-            // Ekle, the header page appearing again, İleri: each request's failure is shown.
-            Assert.Equal(3, cikti.Split("ALERT UYARI: ").Length - 1);
+            // Ekle, the header page appearing again, İleri, the SorM list: each request's failure is shown.
+            Assert.Equal(4, cikti.Split("ALERT UYARI: ").Length - 1);
         }
 
         [Fact]
