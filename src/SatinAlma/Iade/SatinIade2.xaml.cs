@@ -172,8 +172,8 @@ namespace RenraZo.SatinAlma.Iade
                         System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
                         client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                         string adress = "http://mobil.service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(result ?? "") + "&veriTabaniYolu=" + bilgiler.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + bilgiler.First().KullanicAdi + "&sifre=" + bilgiler.First().Sifre;
-                        var stok_bilgileri = await client.GetStringAsync(adress);
-                        VeriModel degerler = Newtonsoft.Json.JsonConvert.DeserializeObject<VeriModel>(stok_bilgileri);
+                        var json = await client.GetStringAsync(adress);
+                        VeriModel degerler = Newtonsoft.Json.JsonConvert.DeserializeObject<VeriModel>(json);
                         Entry_Miktar.Text = "";
                         if (degerler != null)
                         {
@@ -244,8 +244,8 @@ namespace RenraZo.SatinAlma.Iade
                 System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 string adress = "http://mobil.service.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&birim=" + Uri.EscapeDataString(this.brim_adi ?? "") + "&veriTabaniYolu=" + bilgiler.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + bilgiler.First().KullanicAdi + "&sifre=" + bilgiler.First().Sifre;
-                var stok_bilgileri = await client.GetStringAsync(adress);
-                string FIYAT = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(stok_bilgileri);
+                var json = await client.GetStringAsync(adress);
+                string FIYAT = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(json);
                 this.Entry_Brm_Fiyat.Text = FIYAT.ToString();
             }
             catch (Exception ex)
@@ -300,8 +300,8 @@ namespace RenraZo.SatinAlma.Iade
                 System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 string adress = "http://mobil.service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&veriTabaniYolu=" + bilgiler.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + bilgiler.First().KullanicAdi + "&sifre=" + bilgiler.First().Sifre;
-                var stok_bilgileri = await client.GetStringAsync(adress);
-                VeriModel degerler = Newtonsoft.Json.JsonConvert.DeserializeObject<VeriModel>(stok_bilgileri);
+                var json = await client.GetStringAsync(adress);
+                VeriModel degerler = Newtonsoft.Json.JsonConvert.DeserializeObject<VeriModel>(json);
                 Entry_Miktar.Text = "";
                 if (degerler != null)
                 {
@@ -400,8 +400,8 @@ namespace RenraZo.SatinAlma.Iade
                 System.Net.Http.HttpClient client = new System.Net.Http.HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 string adress = "http://mobil.service.example/api/DoraFonksiyon/StokListesiBirimTipdnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&veriTabaniYolu=" + bilgiler.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + bilgiler.First().KullanicAdi + "&sifre=" + bilgiler.First().Sifre;
-                var stok_bilgileri = await client.GetStringAsync(adress);
-                List<VeriModel> degerler = Newtonsoft.Json.JsonConvert.DeserializeObject<List<VeriModel>>(stok_bilgileri);
+                var json = await client.GetStringAsync(adress);
+                List<VeriModel> degerler = Newtonsoft.Json.JsonConvert.DeserializeObject<List<VeriModel>>(json);
                 if (degerler != null)
                 {
                     foreach (var item in degerler)
@@ -425,7 +425,7 @@ namespace RenraZo.SatinAlma.Iade
                 }
                 vergi = bilgiler.First().Vergi.ToString();
                 Entry_Miktar.Text = "";
-                Liste_stoklar.ItemsSource = SatinIade2.stok_bilgileri;
+                Liste_stoklar.ItemsSource = stok_bilgileri;
                 if (EntryStokAdi.Text == "")
                 {
                     stok_ad = (bilgiler.FirstOrDefault().StokAdi ?? "").ToString();
