@@ -182,11 +182,9 @@ namespace RenraZo.SatinAlma.Iade
                             Entry_Brm_Fiyat.Text = String.Format("{0:N}", degerler.FIYAT);
                             EntryStokAdi.Text = degerler.STOKISMI;
                             vergi = degerler.STOKPREKANDEVERGI;
-                            string bos = "";
                             if (degerler.STOKBIRIM1AD == "" || degerler.STOKBIRIM1AD == null)
                             {
-                                bos = "ADET";
-                                PckrBirim.Items.Add(bos);
+                                PckrBirim.Items.Add("ADET");
                                 PckrBirim.SelectedIndex = 0;
                             }
                             else
@@ -245,8 +243,8 @@ namespace RenraZo.SatinAlma.Iade
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 string adress = "http://mobil.service.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&birim=" + Uri.EscapeDataString(this.brim_adi ?? "") + "&veriTabaniYolu=" + bilgiler.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + bilgiler.First().KullanicAdi + "&sifre=" + bilgiler.First().Sifre;
                 var json = await client.GetStringAsync(adress);
-                string FIYAT = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(json);
-                this.Entry_Brm_Fiyat.Text = FIYAT.ToString();
+                string fiyat = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(json);
+                this.Entry_Brm_Fiyat.Text = fiyat;
             }
             catch (Exception ex)
             {
@@ -310,11 +308,9 @@ namespace RenraZo.SatinAlma.Iade
                     Entry_Brm_Fiyat.Text = String.Format("{0:N}", degerler.FIYAT);
                     EntryStokAdi.Text = degerler.STOKISMI;
                     vergi = degerler.STOKPREKANDEVERGI;
-                    string bos = "";
                     if (degerler.STOKBIRIM1AD == "" || degerler.STOKBIRIM1AD == null)
                     {
-                        bos = "ADET";
-                        PckrBirim.Items.Add(bos);
+                        PckrBirim.Items.Add("ADET");
                         PckrBirim.SelectedIndex = 0;
                     }
                     else
@@ -339,7 +335,7 @@ namespace RenraZo.SatinAlma.Iade
             // vergi is the stock's VAT code (1-4): its rate applies to the line total. Turned into the rate once the price is read,
             // so that an Ekle refused for its price leaves the code for the next one.
             vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : vergi;
-            liste_satir_vergi = fiyat * (decimal)birim_miktar * decimal.Parse(vergi.ToString()) / 100;
+            liste_satir_vergi = fiyat * (decimal)birim_miktar * decimal.Parse(vergi) / 100;
             toplamvergi = toplamvergi + liste_satir_vergi;
         }
         void Tutar_toplam()
@@ -367,12 +363,12 @@ namespace RenraZo.SatinAlma.Iade
             string tr = "";
             if (trh2.Contains("/"))
             {
-                tr = trh2.ToString().Replace("/", "-");
+                tr = trh2.Replace("/", "-");
                 trh = "18-07-2019";
             }
             else
             {
-                tr = trh2.ToString().Replace(".", "-");
+                tr = trh2.Replace(".", "-");
                 var datePart2 = tr.Split('-');
                 trh = datePart2[2] + "-" + datePart2[1] + "-" + datePart2[0];
             }
@@ -387,11 +383,11 @@ namespace RenraZo.SatinAlma.Iade
                 birimDegerleri.Clear();
                 List<Ayar2> bilgiler = await App.Database.VerileriGetirAsync();
                 string fiyat = bilgiler.FirstOrDefault().BirimFiyati ?? "";
-                Entry_kodu.Text = (bilgiler.FirstOrDefault().StokKodu ?? "").ToString();
+                Entry_kodu.Text = bilgiler.FirstOrDefault().StokKodu ?? "";
                 Entry_Miktar.Text = "";
                 if (fiyat == "")
                 {
-                    Entry_Brm_Fiyat.Text = "0,00"; ;
+                    Entry_Brm_Fiyat.Text = "0,00";
                 }
                 else
                 {
@@ -428,7 +424,7 @@ namespace RenraZo.SatinAlma.Iade
                 Liste_stoklar.ItemsSource = stok_bilgileri;
                 if (EntryStokAdi.Text == "")
                 {
-                    stok_ad = (bilgiler.FirstOrDefault().StokAdi ?? "").ToString();
+                    stok_ad = bilgiler.FirstOrDefault().StokAdi ?? "";
                     EntryStokAdi.Text = stok_ad;
                 }
             }
