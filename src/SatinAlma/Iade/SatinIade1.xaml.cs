@@ -91,10 +91,10 @@ namespace RenraZo.SatinAlma.Iade
 
                 EntryEvrakSeri.Text = terminal_serisi;
 
-                var httpClient2 = new HttpClient();
-                httpClient2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                string urrrl = "http://api.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=" + tip + "&cins=" + cinns + "&evrakTip=" + evraktip + "&evraknoSeri=" + terminal_serisi + "&evraknoSira=&veriTabaniYolu=" + liste.First().VeriTabaniYolu+ "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
-                string sevkno = (await httpClient2.GetStringAsync(urrrl)).ToString().Replace('"', ' ');
+                var httpClient = new HttpClient();
+                httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                string url = "http://api.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=" + tip + "&cins=" + cinns + "&evrakTip=" + evraktip + "&evraknoSeri=" + terminal_serisi + "&evraknoSira=&veriTabaniYolu=" + liste.First().VeriTabaniYolu+ "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                string sevkno = (await httpClient.GetStringAsync(url)).Replace('"', ' ');
                 EntryNo.Text = sevkno;
                 try
                 {
@@ -138,7 +138,7 @@ namespace RenraZo.SatinAlma.Iade
             DateTime dt = DateTime.Now.AddDays(20);
 
             PckrTarih.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrTarih.MaximumDate = Convert.ToDateTime(dt);
+            PckrTarih.MaximumDate = dt;
             PckrTarih.Date = DateTime.Now;
             PckrTarih.Format = "dd/MM/yyyy";
 
@@ -147,13 +147,13 @@ namespace RenraZo.SatinAlma.Iade
             string pckgonder = "";
             if (pcktarih.Contains("/"))
             {
-                pckgonder = pcktarih.ToString().Replace("/", "-");
+                pckgonder = pcktarih.Replace("/", "-");
                 pcktarih1 = pckgonder.Split('-');
                 tarihh = pcktarih1[2] + "-" + pcktarih1[1] + "-" + pcktarih1[0];
             }
             else
             {
-                pckgonder = pcktarih.ToString().Replace(".", "-");
+                pckgonder = pcktarih.Replace(".", "-");
                 string[] tartih = pckgonder.Split('-');
                 tarihh = tartih[2] + "-" + tartih[1] + "-" + tartih[0];
             }
