@@ -118,8 +118,8 @@ namespace RenraZo.SatinAlma.Iade
                         HttpClient client2 = new HttpClient();
                         client2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                         string uri5 = "http://mobil.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=0&evraknoSeri=" + gelenVeriler.EvrakSeri + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
-                        var jsonstr3 = await client2.GetStringAsync(uri5);
-                        var numarasi = Convert.ToInt32(jsonstr3.ToString().Replace('"', ' '));
+                        var json = await client2.GetStringAsync(uri5);
+                        var numarasi = Convert.ToInt32(json.Replace('"', ' '));
                         var urii2 = "http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + liste.First().CariKodu + "&Tarih=" + gelenVeriler.Tarih + "&Evraktip=" + evraktip + "&Meblag=" + Entry_Ara_Toplam.Text + "&DovizKur=1&Aciklama=&EvrakNoSeri=" + gelenVeriler.EvrakSeri + "&EvrakNoSira=" + numarasi + "&CariCinsi=6&CariTip=1&BelgeTarihi=" + gelenVeriler.Tarih + "&ChaDCins=0&ChaKarsiDCinsi=0&Cha_Vergi1=" + cha_vergi1 + "&Cha_Vergi2=" + cha_vergi2 + "&Cha_Vergi3=" + cha_vergi3 + "&Cha_Vergi4=" + cha_vergi4 + "&NormalIade=1&HareketGuid=&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
                         fat_uuid = await client3.GetStringAsync(urii2);
                         break;
@@ -131,21 +131,20 @@ namespace RenraZo.SatinAlma.Iade
                     {
                         var gelenVeriler = (SprModell)item;
                         string uri = "http://mobil.example/api/DoraFonksiyon/EIrsaliyeDetayEkle/?&evrakTip=1&evrakNoSeri=" + gelenVeriler.EvrakSeri + "&evrakNoSira=" + sonevrakserino + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
-                        var jsonstr2 = await client3.GetStringAsync(uri);
+                        await client3.GetStringAsync(uri);
                         break;
                     }
                 }
                 foreach (var itemem in SatinIade1.sayfa_bilgileri)
                 {
                     var gelenVeriler = (SprModell)itemem;
-                    var evraktipx = gelenVeriler.EvrakSira;
-                    string evraktip = evraktipx.ToString();
+                    string evrakSira = gelenVeriler.EvrakSira.ToString();
                     foreach (Siparis_Model item in _veriler)
                     {
                         var depoid = listem_yeni.FirstOrDefault().depoID.ToString() ?? "";
-                        var brm = "";
-                        var uri2 = "http://mobil.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0&Tarih=" + gelenVeriler.Tarih + "&DBCno=0&StokKod=" + item.StokKodu + "&Evraktip=" + (listem_yeni.First().Irsaliyemi == "true" ? 1 : 3) + "&Miktar=" + item.Miktar + "&NormalIade=1&EvrakNoSeri=" + gelenVeriler.EvrakSeri + "&EvrakNoSira=" + sonevrakserino + "&Cins=0&Tip=" + (listem_yeni.First().Irsaliyemi == "true" ? 1 : 0) + "&CariKodu=" + gelenVeriler.CariKod + "&BelgeNo=" + gelenVeriler.BelgeNo + "&OdemeOP=0&DepoNo=" + depoid + "&SrmMerkezi=&GirisDepoId=" + depoid + "&CikisDepoId=" + depoid + "&Tutar=" + item.Tutar + "&siparistipi=plansiz&HareketGuid=" + brm + "&sth_evraknoSira=" + evraktip + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
-                        brm = await client3.GetStringAsync(uri2);
+                        var hareketGuid = "";
+                        var uri2 = "http://mobil.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0&Tarih=" + gelenVeriler.Tarih + "&DBCno=0&StokKod=" + item.StokKodu + "&Evraktip=" + (listem_yeni.First().Irsaliyemi == "true" ? 1 : 3) + "&Miktar=" + item.Miktar + "&NormalIade=1&EvrakNoSeri=" + gelenVeriler.EvrakSeri + "&EvrakNoSira=" + sonevrakserino + "&Cins=0&Tip=" + (listem_yeni.First().Irsaliyemi == "true" ? 1 : 0) + "&CariKodu=" + gelenVeriler.CariKod + "&BelgeNo=" + gelenVeriler.BelgeNo + "&OdemeOP=0&DepoNo=" + depoid + "&SrmMerkezi=&GirisDepoId=" + depoid + "&CikisDepoId=" + depoid + "&Tutar=" + item.Tutar + "&siparistipi=plansiz&HareketGuid=" + hareketGuid + "&sth_evraknoSira=" + evrakSira + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
+                        hareketGuid = await client3.GetStringAsync(uri2);
                     }
                     try
                     {
@@ -158,9 +157,9 @@ namespace RenraZo.SatinAlma.Iade
                         aciklama2 = Uri.EscapeDataString(EntryAciklama2.Text ?? "");
                         aciklama3 = Uri.EscapeDataString(EntryAciklama3.Text ?? "");
                         string url = "http://mobil.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + gelenVeriler.EvrakSeri + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
-                        string string1 = await client4.GetStringAsync(url);
-                        string url2 = "http://mobil.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + ((listem_yeni.First().Irsaliyemi == "true") ? 1 : 3) + "&evrakseri=" + gelenVeriler.EvrakSeri + "&evraksira=" + string1 + "&acik1=" + aciklama1 + "&acik2=" + aciklama2 + "&acik3=" + aciklama3 + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
-                        string string2 = await client4.GetStringAsync(url2);
+                        string aciklamaSira = await client4.GetStringAsync(url);
+                        string url2 = "http://mobil.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + ((listem_yeni.First().Irsaliyemi == "true") ? 1 : 3) + "&evrakseri=" + gelenVeriler.EvrakSeri + "&evraksira=" + aciklamaSira + "&acik1=" + aciklama1 + "&acik2=" + aciklama2 + "&acik3=" + aciklama3 + "&veriTabaniYolu=" + listem_yeni.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + listem_yeni.First().KullanicAdi + "&sifre=" + listem_yeni.First().Sifre;
+                        await client4.GetStringAsync(url2);
                         break;
                     }
                     catch
@@ -190,7 +189,6 @@ namespace RenraZo.SatinAlma.Iade
             decimal? tutar = 0;
             foreach (Siparis_Model stok in SatinIade2.stok_bilgileri)
             {
-                var urunAdi = stok.StokAdi;
                 decimal? listedeki_tutar_listede_satirlar_toplam = Decimal.Parse(stok.listedeki_satir_sayisi_toplam_tutar);
                 tutar = tutar + listedeki_tutar_listede_satirlar_toplam;
             }
