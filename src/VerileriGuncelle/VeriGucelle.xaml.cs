@@ -36,19 +36,19 @@ namespace RenraZo.VerileriGuncelle
 
             try
             {
-                List<Ayar2> listee = await App.Database.VerileriGetirAsync();
+                List<Ayar2> liste = await App.Database.VerileriGetirAsync();
                 var yenimi = await App.Database.VerileriGetirCariAsync();
 
                 UserDialogs.Instance.ShowLoading("Cariler Güncelleniyor...", MaskType.Black);
 
-                Uri urii = null;
+                Uri adres = null;
 
-                HttpClient hrClientt = new HttpClient();
-                hrClientt.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                urii = new Uri("http://mobil-api.example/api/DoraFonksiyon/CariListele/?deger=&veriTabaniYolu=" + Uri.EscapeDataString(listee.First().VeriTabaniYolu ?? "") + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + Uri.EscapeDataString(listee.First().KullanicAdi ?? "") + "&sifre=" + Uri.EscapeDataString(listee.First().Sifre ?? "") + "");
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                adres = new Uri("http://mobil-api.example/api/DoraFonksiyon/CariListele/?deger=&veriTabaniYolu=" + Uri.EscapeDataString(liste.First().VeriTabaniYolu ?? "") + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + Uri.EscapeDataString(liste.First().KullanicAdi ?? "") + "&sifre=" + Uri.EscapeDataString(liste.First().Sifre ?? "") + "");
                 
-                string jsoonn = await hrClientt.GetStringAsync(urii);
-                veriler = JsonConvert.DeserializeObject<List<VeriModel>>(jsoonn);
+                string json = await client.GetStringAsync(adres);
+                veriler = JsonConvert.DeserializeObject<List<VeriModel>>(json);
                 if (yenimi.Count != 0)
                 {
                     await App.Database.SilCariAsync();
@@ -79,19 +79,19 @@ namespace RenraZo.VerileriGuncelle
 
         void Tarih()
         {
-            var tarih = DateTime.Now.ToShortDateString().ToString().Split()[0];
+            var tarih = DateTime.Now.ToShortDateString().Split()[0];
             string yenitarih = "";
 
             if (tarih.Contains("/"))
             {
-                yenitarih = tarih.ToString().Replace("/", "-");
+                yenitarih = tarih.Replace("/", "-");
                 var sonBol = yenitarih.Split('-');
 
                 suanki_tarih = DateTime.Now.ToString("yyyy-MM-d", System.Globalization.CultureInfo.InvariantCulture);
             }
             else
             {
-                yenitarih = tarih.ToString().Replace(".", "-");
+                yenitarih = tarih.Replace(".", "-");
                 var sonBol = yenitarih.Split('-');
 
                 suanki_tarih = sonBol[2] + "-" + sonBol[1] + "-" + sonBol[0];
@@ -114,18 +114,18 @@ namespace RenraZo.VerileriGuncelle
             {
                 UserDialogs.Instance.ShowLoading("Stoklar Günceleniyor...", MaskType.Black);
 
-                Uri urii = null;
+                Uri adres = null;
 
-                HttpClient hrClientt = new HttpClient();
+                HttpClient client = new HttpClient();
 
 
-                List<Ayar2> listee = await App.Database.VerileriGetirAsync();
+                List<Ayar2> liste = await App.Database.VerileriGetirAsync();
 
-                urii = new Uri("http://mobil-api.example/api/DoraFonksiyon/StokGetirDoraFullBirimFiyatiAlis/?code=&veriTabaniYolu=" + Uri.EscapeDataString(listee.First().VeriTabaniYolu ?? "") + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + Uri.EscapeDataString(listee.First().KullanicAdi ?? "") + "&sifre=" + Uri.EscapeDataString(listee.First().Sifre ?? "") + "");
-                hrClientt.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                adres = new Uri("http://mobil-api.example/api/DoraFonksiyon/StokGetirDoraFullBirimFiyatiAlis/?code=&veriTabaniYolu=" + Uri.EscapeDataString(liste.First().VeriTabaniYolu ?? "") + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + Uri.EscapeDataString(liste.First().KullanicAdi ?? "") + "&sifre=" + Uri.EscapeDataString(liste.First().Sifre ?? "") + "");
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 
-                string jsoonn = await hrClientt.GetStringAsync(urii);
-                stklr = JsonConvert.DeserializeObject<List<VeriModel>>(jsoonn);
+                string json = await client.GetStringAsync(adres);
+                stklr = JsonConvert.DeserializeObject<List<VeriModel>>(json);
 
 
                 List<StokVT2> yenistok = new List<StokVT2>();
@@ -156,7 +156,7 @@ namespace RenraZo.VerileriGuncelle
                 }
                 yenistok.Reverse();
                 await App.Database.SilStoklarAsync();
-                var stklar2 = await App.Database.KaydetStoklarAsync2(yenistok);
+                await App.Database.KaydetStoklarAsync2(yenistok);
 
                 UserDialogs.Instance.HideLoading();
                 await Navigation.PushModalAsync(new MasterDetail());
