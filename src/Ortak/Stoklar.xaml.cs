@@ -43,12 +43,12 @@ namespace RenraZo.Ortak
             string stk_kodu = buton.CommandParameter.ToString();
             try
             {
-                List<Ayar2> alk = await App.Database.VerileriGetirAsync();
-                var authClient = new HttpClient();
-                authClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
+                var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-                var content = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklar/?code=1&veriTabaniYolu=" + alk.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + alk.First().KullanicAdi + "&sifre=" + alk.First().Sifre;
-                var response = await authClient.GetStringAsync(content);
+                var url = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklar/?code=1&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                var response = await client.GetStringAsync(url);
 
                 skkulanilanlar_liste2.Clear();
                 skkulanilanlar_liste2 = JsonConvert.DeserializeObject<List<StokVT2>>(response);
@@ -56,8 +56,8 @@ namespace RenraZo.Ortak
                 if (skkulanilanlar_liste2.Count == 0)
                 {
 
-                    var content2 = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklarCikarma/?code=" + stk_kodu + "&durum=true&veriTabaniYolu=" + alk.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + alk.First().KullanicAdi + "&sifre=" + alk.First().Sifre;
-                    var response2 = await authClient.GetStringAsync(content2);
+                    var url2 = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklarCikarma/?code=" + stk_kodu + "&durum=true&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                    await client.GetStringAsync(url2);
                     await DisplayAlert("UYARI", "Sık kullanılanlara eklendi!", "TAMAM");
 
                 }
@@ -74,16 +74,16 @@ namespace RenraZo.Ortak
                     {
                         if (await DisplayAlert("UYARI", "Sık kullanılanlara daha önce eklediniz!! Çıkarmak İstiyorsunuz", "EVET", "HAYIR"))
                         {
-                            var content3 = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklarCikarma/?code=" + stk_kodu + "&durum=false&veriTabaniYolu=" + alk.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + alk.First().KullanicAdi + "&sifre=" + alk.First().Sifre;
-                            var response3 = await authClient.GetStringAsync(content3);
+                            var url3 = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklarCikarma/?code=" + stk_kodu + "&durum=false&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                            await client.GetStringAsync(url3);
                             await DisplayAlert("UYARI", "Sık kullanılanlardan Çıkarıldı", "Tamam");
                         }
                     }
                     else
                     {
 
-                        var content2 = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklarCikarma/?code=" + stk_kodu + "&durum=true&veriTabaniYolu=" + alk.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + alk.First().KullanicAdi + "&sifre=" + alk.First().Sifre;
-                        var response2 = await authClient.GetStringAsync(content2);
+                        var url2 = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklarCikarma/?code=" + stk_kodu + "&durum=true&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                        await client.GetStringAsync(url2);
                         await DisplayAlert("UYARI", "Sık kullanılanlara eklendi!", "TAMAM");
                     }
                 }
@@ -98,12 +98,12 @@ namespace RenraZo.Ortak
         {
             try
             {
-                List<Ayar2> alk = await App.Database.VerileriGetirAsync();
-                var authClient = new HttpClient();
-                authClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
+                var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-                var content = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklar/?code=1&veriTabaniYolu=" + alk.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + alk.First().KullanicAdi + "&sifre=" + alk.First().Sifre;
-                var response = await authClient.GetStringAsync(content);
+                var url = "http://mobil.example/api/DoraFonksiyon/SKKulanilanStoklar/?code=1&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                var response = await client.GetStringAsync(url);
 
                 skkulanilanlar_list.Clear();
                 skkulanilanlar_list = JsonConvert.DeserializeObject<List<StokVT2>>(response);
