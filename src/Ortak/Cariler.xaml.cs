@@ -127,11 +127,11 @@ namespace RenraZo.Ortak
         {
             try
             {
-                List<CarilerKayit2> aa = await App.Database.VerileriGetirCariAsync();
-                liste_bilgi.ItemsSource = aa;
+                List<CarilerKayit2> cariler = await App.Database.VerileriGetirCariAsync();
+                liste_bilgi.ItemsSource = cariler;
                 // An empty table means no local data has been loaded yet, so the user is told to
                 // refresh from the side menu.
-                if (aa.Count == 0)
+                if (cariler.Count == 0)
                 {
                     await DisplayAlert("UYARI", "Lütfen sol menüden verilerinizi güncelleyin!", "TAMAM");
                 }
