@@ -14,7 +14,7 @@ namespace RenraZo.MasterPage
         public MasterDetail()
         {
             InitializeComponent();
-            Gold_Menu();
+            Menu_Olustur();
            
         }
 
@@ -28,7 +28,7 @@ namespace RenraZo.MasterPage
         /// <summary>
         /// Builds the ten side-menu entries and resets the detail area to the home page.
         /// </summary>
-        private void Gold_Menu()
+        private void Menu_Olustur()
         {
             var menu = new List<Menu>
                    {
