@@ -126,7 +126,6 @@ namespace RenraZo.CariEkle
             int pckrSelected = PckrPlasiyer.SelectedIndex;
             if (pckrSelected > -1)
             {
-                string selected = PckrPlasiyer.Items[pckrSelected];
                 foreach (var urun in PersonelDegerleri)
                 {
 
@@ -145,7 +144,6 @@ namespace RenraZo.CariEkle
             int pckrSelected = PckrBolge.SelectedIndex;
             if (pckrSelected > -1)
             {
-                string selected = PckrBolge.Items[pckrSelected];
                 foreach (var urun in BolgeDegerleri)
                 {
 
@@ -164,7 +162,6 @@ namespace RenraZo.CariEkle
             int pckrSelected = PckrGrup.SelectedIndex;
             if (pckrSelected > -1)
             {
-                string selected = PckrGrup.Items[pckrSelected];
                 foreach (var urun in GrupDegerleri)
                 {
 
