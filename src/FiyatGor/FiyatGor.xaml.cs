@@ -128,25 +128,24 @@ namespace RenraZo.FiyatGor
         {
             UserDialogs.Instance.ShowLoading("Stok Bilgisi Getiriliyor...", MaskType.Black);
             List<Ayar2> ayar2 = await App.Database.VerileriGetirAsync();
-            string webService = ayar2.First().WebService;
             try
             {
-                HttpClient client5 = new HttpClient();
-                client5.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var stok_web_servis_yolu5 = "http://mobil.servis.example/api/DoraFonksiyon/Getir/?code=" + Uri.EscapeDataString(gelen ?? "") + "&veriTabaniYolu=" + ayar2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar2.First().KullanicAdi + "&sifre=" + ayar2.First().Sifre;
-                VeriModel stok4 = JsonConvert.DeserializeObject<VeriModel>(await client5.GetStringAsync(stok_web_servis_yolu5));
-                if (stok4 != null)
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var stok_web_servis_yolu = "http://mobil.servis.example/api/DoraFonksiyon/Getir/?code=" + Uri.EscapeDataString(gelen ?? "") + "&veriTabaniYolu=" + ayar2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar2.First().KullanicAdi + "&sifre=" + ayar2.First().Sifre;
+                VeriModel stok = JsonConvert.DeserializeObject<VeriModel>(await client.GetStringAsync(stok_web_servis_yolu));
+                if (stok != null)
                 {
-                    EntryBarkod.Text = stok4.STOKBARKODNO;
-                    EntryStokAd.Text = stok4.STOKISMI;
-                    Entrymiktr.Text = stok4.STOKBAKIYE.ToString();
-                    EntryStokKodu.Text = stok4.STOKKODU;
-                    EntryBarkodTur.Text = stok4.STOKBIRIM1AD;
-                    client5.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    var stok_web_servis_yolu11 = "http://mobil.servis.example/api/DoraFonksiyon/StokAdetFiyati/?stokKodu=" + EntryStokKodu.Text + "&veriTabaniYolu=" + ayar2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar2.First().KullanicAdi + "&sifre=" + ayar2.First().Sifre;
-                    string fiyat = await client5.GetStringAsync(stok_web_servis_yolu11);
+                    EntryBarkod.Text = stok.STOKBARKODNO;
+                    EntryStokAd.Text = stok.STOKISMI;
+                    Entrymiktr.Text = stok.STOKBAKIYE.ToString();
+                    EntryStokKodu.Text = stok.STOKKODU;
+                    EntryBarkodTur.Text = stok.STOKBIRIM1AD;
+                    client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    var fiyat_web_servis_yolu = "http://mobil.servis.example/api/DoraFonksiyon/StokAdetFiyati/?stokKodu=" + EntryStokKodu.Text + "&veriTabaniYolu=" + ayar2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar2.First().KullanicAdi + "&sifre=" + ayar2.First().Sifre;
+                    string fiyat = await client.GetStringAsync(fiyat_web_servis_yolu);
                     string fiyat1 = fiyat.Replace('"', ' ');
-                    EntryadetFiyat.Text = string.Format("{0:N}", decimal.Parse(fiyat1.ToString(), new System.Globalization.CultureInfo("tr-TR")));
+                    EntryadetFiyat.Text = string.Format("{0:N}", decimal.Parse(fiyat1, new System.Globalization.CultureInfo("tr-TR")));
                     KalanStokGetirmeDepo();
                     UserDialogs.Instance.HideLoading();
                 }
@@ -196,8 +195,8 @@ namespace RenraZo.FiyatGor
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 var url = "http://mobil.servis.example/api/DoraFonksiyon/DepolardakiStok2Yeni/?stokkodu=" + EntryStokKodu.Text + "&veriTabaniYolu=" + ayar2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar2.First().KullanicAdi + "&sifre=" + ayar2.First().Sifre;
-                List<VeriModel> depoe = JsonConvert.DeserializeObject<List<VeriModel>>(await client.GetStringAsync(url));
-                Liste_stoklar.ItemsSource = depoe;
+                List<VeriModel> depolar = JsonConvert.DeserializeObject<List<VeriModel>>(await client.GetStringAsync(url));
+                Liste_stoklar.ItemsSource = depolar;
             }
             catch { }
         }
