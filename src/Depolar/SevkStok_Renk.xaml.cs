@@ -72,13 +72,13 @@ namespace RenraZo.Depolar
             try
             {
                 List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-                string tipp = "0";
-                string cinss = "0";
-                HttpClient token = new HttpClient();
-                token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                string url = "http://service.example/api/PritevioFonksiyon/SK_StokListesiRenkBeden/?tip=" + tipp + "&cins=" + cinss + "&evrakseri=" + Tekstil.PlanliSts.PlanliSts1.evrakSeri + "&evraksira=" + Tekstil.PlanliSts.PlanliSts1.evrakNo + "&veriTabaniYolu=" +
+                string tip = "0";
+                string cins = "0";
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                string url = "http://service.example/api/PritevioFonksiyon/SK_StokListesiRenkBeden/?tip=" + tip + "&cins=" + cins + "&evrakseri=" + Tekstil.PlanliSts.PlanliSts1.evrakSeri + "&evraksira=" + Tekstil.PlanliSts.PlanliSts1.evrakNo + "&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" + "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
-                string response = await token.GetStringAsync(url);
+                string response = await client.GetStringAsync(url);
                 veriler = (JsonConvert.DeserializeObject<List<SprModell>>(response) ?? new List<SprModell>()).OrderBy(x => x.STOKKOD).ToList();
                 Listeye_gelen_Stok.ItemsSource = veriler;
             }
