@@ -63,7 +63,6 @@ namespace RenraZo.Depolar
             try
             {
                 List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
-                string web = ayar.First().WebService;
                 string isim = "";
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
