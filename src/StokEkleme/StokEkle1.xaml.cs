@@ -72,14 +72,13 @@ namespace RenraZo.StokEkleme
                     return;
                 }
 
-                var VergiTip = "";
-                VergiTip = (vergiSecim == "Yok" ? "1" : (vergiSecim == "1" ? "2" : (vergiSecim == "8" ? "3" : (vergiSecim == "18" ? "4" : "1"))));
+                var VergiTip = (vergiSecim == "Yok" ? "1" : (vergiSecim == "1" ? "2" : (vergiSecim == "8" ? "3" : (vergiSecim == "18" ? "4" : "1"))));
 
                 var DbBilgi = await App.Database.VerileriGetirAsync();
                 HttpClient hc = new HttpClient();
                 hc.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                string eskiYonetimUrl = "http://service.example/api/DoraFonksiyon/StokEklemePro/?StokAdi=" + Uri.EscapeDataString(EntryStokAdi.Text) + "&StokKodu=" + Uri.EscapeDataString(EntryStokKodu.Text) + "&Barkodu=" + Uri.EscapeDataString(EntryBarkodu.Text) + "&birimAdi=" + brim_adi + "&Vergi=" + VergiTip + "&fiyat=" + (EntryFiyat.Text ?? "").Replace(',', '.') + "&veriTabaniYolu=" + DbBilgi.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + DbBilgi.First().KullanicAdi + "&sifre=" + DbBilgi.First().Sifre + "";
-                await hc.GetStringAsync(eskiYonetimUrl);
+                string stokEklemeUrl = "http://service.example/api/DoraFonksiyon/StokEklemePro/?StokAdi=" + Uri.EscapeDataString(EntryStokAdi.Text) + "&StokKodu=" + Uri.EscapeDataString(EntryStokKodu.Text) + "&Barkodu=" + Uri.EscapeDataString(EntryBarkodu.Text) + "&birimAdi=" + brim_adi + "&Vergi=" + VergiTip + "&fiyat=" + (EntryFiyat.Text ?? "").Replace(',', '.') + "&veriTabaniYolu=" + DbBilgi.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + DbBilgi.First().KullanicAdi + "&sifre=" + DbBilgi.First().Sifre + "";
+                await hc.GetStringAsync(stokEklemeUrl);
 
                 await DisplayAlert("UYARI", "Stok Eklendi", "TAMAM");
                 await Navigation.PopAsync();
