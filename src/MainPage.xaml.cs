@@ -82,11 +82,11 @@ namespace RenraZo
                 {
                     // Updates the first stored row by its ID. First() throws on an empty table,
                     // which the catch reports as a failed login.
-                    Ayar2 ad = await App.Database.IDileGetirAsync(ayarview.First().ID);
-                    ad.login_kul_adi = EntryName.Text;
-                    ad.login_sifre = EntrySifre.Text;
-                    ad.TerminalSeri = "DBTW9";
-                    // This Ayar2 is filled but never saved; only ad is passed to KaydetAsync.
+                    Ayar2 ayarKaydi = await App.Database.IDileGetirAsync(ayarview.First().ID);
+                    ayarKaydi.login_kul_adi = EntryName.Text;
+                    ayarKaydi.login_sifre = EntrySifre.Text;
+                    ayarKaydi.TerminalSeri = "DBTW9";
+                    // This Ayar2 is filled but never saved; only ayarKaydi is passed to KaydetAsync.
                     Ayar2 ayar = new Ayar2();
                     ayar.DepoNo = "1";
                     ayar.SorumlulukMerkezi = "";
@@ -99,14 +99,14 @@ namespace RenraZo
                     ayar.Sayim = "true";
                     ayar.Finans = "true";
                     ayar.Etiket = "true";
-                    ad.KullanicAdi = "app_local";
+                    ayarKaydi.KullanicAdi = "app_local";
 
                     // Writes the same literal that OnAppearing compares against, so after a demo
                     // login the setup page is skipped on later visits.
-                    ad.Sifre = "cabxbychcsdxeqbvbv";
-                    ad.VeriTabaniYolu = "cgcdbvbybxcdbvbycbcabvbycece";
+                    ayarKaydi.Sifre = "cabxbychcsdxeqbvbv";
+                    ayarKaydi.VeriTabaniYolu = "cgcdbvbybxcdbvbycbcabvbycece";
 
-                    await App.Database.KaydetAsync(ad);
+                    await App.Database.KaydetAsync(ayarKaydi);
 
                     await Navigation.PushModalAsync(new MasterDetail());
                 }
@@ -153,10 +153,10 @@ namespace RenraZo
                 }
                 else
                 {
-                    Ayar2 ad = await App.Database.IDileGetirAsync(ayarview2.First().ID);
-                    ad.login_kul_adi = EntryName.Text;
-                    ad.login_sifre = EntrySifre.Text;
-                    await App.Database.KaydetAsync(ad);
+                    Ayar2 ayarKaydi = await App.Database.IDileGetirAsync(ayarview2.First().ID);
+                    ayarKaydi.login_kul_adi = EntryName.Text;
+                    ayarKaydi.login_sifre = EntrySifre.Text;
+                    await App.Database.KaydetAsync(ayarKaydi);
                 }
 
 
@@ -176,10 +176,10 @@ namespace RenraZo
                 }
                 else
                 {
-                    Ayar2 ad = await App.Database.IDileGetirAsync(ayarview2.First().ID);
-                    ad.login_kul_adi = "";
-                    ad.login_sifre = "";
-                    await App.Database.KaydetAsync(ad);
+                    Ayar2 ayarKaydi = await App.Database.IDileGetirAsync(ayarview2.First().ID);
+                    ayarKaydi.login_kul_adi = "";
+                    ayarKaydi.login_sifre = "";
+                    await App.Database.KaydetAsync(ayarKaydi);
                 }
 
             }
