@@ -80,24 +80,24 @@ namespace RenraZo.Siparisler
             try
             {
                 List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-                string model = "";
-                string model2 = "";
-                model = liste.First().StokKodu ?? "";
-                model2 = liste.First().CariKodu ?? "";
+                string stokkodu = "";
+                string carikodu = "";
+                stokkodu = liste.First().StokKodu ?? "";
+                carikodu = liste.First().CariKodu ?? "";
 
                 liste_stokayrintisi.ItemsSource = null;
                 UserDialogs.Instance.ShowLoading("Sipariş Bilgileri Getiriliyor...", MaskType.Gradient);
                 HttpClient httpClient = new HttpClient();
                 httpClient.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var json = httpClient.GetStringAsync("http://mobil.example/api/DoraFonksiyon/SiparisAyrintisi/?tarih1=" + trh1 + "&tarih2=" + trh2 + "&stokkodu=" + Uri.EscapeDataString(model) + "&carikodu=" + Uri.EscapeDataString(model2) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
-                List<VeriModel> ilkdinle = JsonConvert.DeserializeObject<List<VeriModel>>(await json);
-                List<VeriModel> dinle = new List<VeriModel>();
-                foreach (var item in ilkdinle)
+                var json = httpClient.GetStringAsync("http://mobil.example/api/DoraFonksiyon/SiparisAyrintisi/?tarih1=" + trh1 + "&tarih2=" + trh2 + "&stokkodu=" + Uri.EscapeDataString(stokkodu) + "&carikodu=" + Uri.EscapeDataString(carikodu) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
+                List<VeriModel> veriler = JsonConvert.DeserializeObject<List<VeriModel>>(await json);
+                List<VeriModel> satirlar = new List<VeriModel>();
+                foreach (var item in veriler)
                 {
-                    dinle.Add(item);
+                    satirlar.Add(item);
                 }
                 UserDialogs.Instance.HideLoading();
-                liste_stokayrintisi.ItemsSource = dinle;
+                liste_stokayrintisi.ItemsSource = satirlar;
             }
             catch (Exception ex)
             {
