@@ -122,46 +122,46 @@ namespace RenraZo.Siparisler
         public string trh2 = "";
         private void Tarih1()
         {
-            DateTime today = DateTime.Now.AddDays(1);
+            DateTime yarin = DateTime.Now.AddDays(1);
             PickerTarihilk.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PickerTarihilk.MaximumDate = Convert.ToDateTime(today);
+            PickerTarihilk.MaximumDate = yarin;
             PickerTarihilk.Date = DateTime.Now;
             PickerTarihilk.Format = "dd/MM/yyyy";
             var ayir = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ');
             string bas = "";
             if (ayir[0].Contains("/"))
             {
-                bas = ayir[0].ToString().Replace("/", "-");
+                bas = ayir[0].Replace("/", "-");
                 string[] bol = bas.Split('-');
 
                 trh1 = "2019-01-06";
             }
             else
             {
-                bas = ayir[0].ToString().Replace(".", "-");
+                bas = ayir[0].Replace(".", "-");
                 string[] bol = bas.Split('-');
                 trh1 = bol[2] + "-" + bol[1] + "-" + bol[0];
             }
         }
         private void Tarih2()
         {
-            DateTime today = DateTime.Now.AddDays(1);
+            DateTime yarin = DateTime.Now.AddDays(1);
             PickerTarihSon.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PickerTarihSon.MaximumDate = Convert.ToDateTime(today);
+            PickerTarihSon.MaximumDate = yarin;
             PickerTarihSon.Date = DateTime.Now;
             PickerTarihSon.Format = "dd/MM/yyyy";
             var ayir = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ');
             string bas = "";
             if (ayir[0].Contains("/"))
             {
-                bas = ayir[0].ToString().Replace("/", "-");
+                bas = ayir[0].Replace("/", "-");
                 string[] bol = bas.Split('-');
 
                 trh2 = "2019-11-06";
             }
             else
             {
-                bas = ayir[0].ToString().Replace(".", "-");
+                bas = ayir[0].Replace(".", "-");
                 string[] bol = bas.Split('-');
                 trh2 = bol[2] + "-" + bol[1] + "-" + bol[0];
             }
@@ -169,15 +169,15 @@ namespace RenraZo.Siparisler
         private void PickerTarihilk_DateSelected(object sender, DateChangedEventArgs e)
         {
             var yeniTarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
-            var rgx = new char[] { '.', '/', '-' };
-            var rakamlar = yeniTarih.Substring(0, yeniTarih.Length - 9).Split(rgx);
+            var ayiricilar = new char[] { '.', '/', '-' };
+            var rakamlar = yeniTarih.Substring(0, yeniTarih.Length - 9).Split(ayiricilar);
             trh1 = rakamlar[2] + "-" + rakamlar[1] + "-" + rakamlar[0];
         }
         private void PickerTarihSon_DateSelected(object sender, DateChangedEventArgs e)
         {
             var yeniTarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
-            var rgx = new char[] { '.', '/', '-' };
-            var rakamlar = yeniTarih.Substring(0, yeniTarih.Length - 9).Split(rgx);
+            var ayiricilar = new char[] { '.', '/', '-' };
+            var rakamlar = yeniTarih.Substring(0, yeniTarih.Length - 9).Split(ayiricilar);
             trh2 = rakamlar[2] + "-" + rakamlar[1] + "-" + rakamlar[0];
         }
         async void VeritabaniTemizle()
