@@ -111,22 +111,22 @@ namespace RenraZo.Rapor.StokCari
                 string veriJson = await client.GetStringAsync(link);
                 List<VeriModel> veriler = JsonConvert.DeserializeObject<List<VeriModel>>(veriJson);
 
-                List<VeriModel> dcc = new List<VeriModel>();
-                foreach (VeriModel dc in veriler)
+                List<VeriModel> satirlar = new List<VeriModel>();
+                foreach (VeriModel satir in veriler)
                 {
-                    if(dc.EvrakTip == "0") { dc.EvrakTip = "Depo Çıkış Fişi"; }
-                    if (dc.EvrakTip == "1") { dc.EvrakTip = "Çıkış İrsaliyesi"; }
-                    else if (dc.EvrakTip == "2") { dc.EvrakTip = "Depo Transfer Fişi"; }
-                    else if (dc.EvrakTip == "3") { dc.EvrakTip = "Giriş Faturası"; }
-                    else if (dc.EvrakTip == "4") { dc.EvrakTip = "Çıkış Faturası"; }
-                    else if (dc.EvrakTip == "12") { dc.EvrakTip = "Depo Giriş Fişi"; }
-                    else if (dc.EvrakTip == "13") { dc.EvrakTip = "Giriş İrsaliyesi"; }
-                    else if (dc.EvrakTip == "15") { dc.EvrakTip = "Depolar Arası Satış Fişi"; }
-                    else if (dc.EvrakTip == "17") { dc.EvrakTip = "Depolar Arası Nakliye Fişi"; }
-                    dcc.Add(dc);
+                    if(satir.EvrakTip == "0") { satir.EvrakTip = "Depo Çıkış Fişi"; }
+                    if (satir.EvrakTip == "1") { satir.EvrakTip = "Çıkış İrsaliyesi"; }
+                    else if (satir.EvrakTip == "2") { satir.EvrakTip = "Depo Transfer Fişi"; }
+                    else if (satir.EvrakTip == "3") { satir.EvrakTip = "Giriş Faturası"; }
+                    else if (satir.EvrakTip == "4") { satir.EvrakTip = "Çıkış Faturası"; }
+                    else if (satir.EvrakTip == "12") { satir.EvrakTip = "Depo Giriş Fişi"; }
+                    else if (satir.EvrakTip == "13") { satir.EvrakTip = "Giriş İrsaliyesi"; }
+                    else if (satir.EvrakTip == "15") { satir.EvrakTip = "Depolar Arası Satış Fişi"; }
+                    else if (satir.EvrakTip == "17") { satir.EvrakTip = "Depolar Arası Nakliye Fişi"; }
+                    satirlar.Add(satir);
                 }
                 UserDialogs.Instance.HideLoading();
-                liste_stokayrintisi.ItemsSource = dcc;
+                liste_stokayrintisi.ItemsSource = satirlar;
 
                 if (stokkodu != "")
                 {
