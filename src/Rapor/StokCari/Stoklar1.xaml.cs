@@ -30,7 +30,7 @@ namespace RenraZo.Rapor.StokCari
 
         private void BtnGetir_Clicked(object sender, EventArgs e)
         {
-            SiparisGetir();
+            RaporGetir();
         }
 
         void BtnTemizle_Clicked(object sender, EventArgs e)
@@ -76,7 +76,7 @@ namespace RenraZo.Rapor.StokCari
             EntryStok.Text = liste.First().StokAdi ?? "";
         }
 
-        private async void SiparisGetir()
+        private async void RaporGetir()
         {
             try
             {
