@@ -153,23 +153,23 @@ namespace RenraZo.Rapor.StokCari
 
         private void Tarih1()
         {
-            DateTime a = DateTime.Now.AddDays(1);
+            DateTime yarin = DateTime.Now.AddDays(1);
             PickerTarihilk.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PickerTarihilk.MaximumDate = Convert.ToDateTime(a);
+            PickerTarihilk.MaximumDate = yarin;
             PickerTarihilk.Date = DateTime.Now;
             PickerTarihilk.Format = "dd/MM/yyyy";
             string dateString = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string dateString2 = "";
             if (dateString.Contains("/"))
             {
-                dateString2 = dateString.ToString().Replace("/", "-");
+                dateString2 = dateString.Replace("/", "-");
                 string[] strr2 = dateString2.Split('-');
 
                 trh1 = "2019-09-20";
             }
             else
             {
-                dateString2 = dateString.ToString().Replace(".", "-");
+                dateString2 = dateString.Replace(".", "-");
                 string[] strr2 = dateString2.Split('-');
 
                 trh1 = strr2[2] + "-" + strr2[1] + "-" + strr2[0];
@@ -177,23 +177,23 @@ namespace RenraZo.Rapor.StokCari
         }
         private void Tarih2()
         {
-            DateTime a = DateTime.Now.AddDays(1);
+            DateTime yarin = DateTime.Now.AddDays(1);
             PickerTarihSon.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PickerTarihSon.MaximumDate = Convert.ToDateTime(a);
+            PickerTarihSon.MaximumDate = yarin;
             PickerTarihSon.Date = DateTime.Now;
             PickerTarihSon.Format = "dd/MM/yyyy";
             string dateString = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string dateString2 = "";
             if (dateString.Contains("/"))
             {
-                dateString2 = dateString.ToString().Replace("/", "-");
+                dateString2 = dateString.Replace("/", "-");
                 string[] strr2 = dateString2.Split('-');
 
                 trh2 = "2019-09-30";
             }
             else
             {
-                dateString2 = dateString.ToString().Replace(".", "-");
+                dateString2 = dateString.Replace(".", "-");
                 string[] strr2 = dateString2.Split('-');
 
                 trh2 = strr2[2] + "-" + strr2[1] + "-" + strr2[0];
