@@ -47,14 +47,14 @@ namespace RenraZo.Rapor.RaporCari
                     HttpClient client = new HttpClient();
                     client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                     string path = "http://mobil.example/api/DoraFonksiyon/CarilerRaporuPopup2Yeni/?tip=" + Kodla(Cari1.tiklanan_EvrakTip) + "&EvrakSira=" + Kodla(Cari1.tiklanan_evrak_no) + "&veriTabaniYolu=" + Kodla(liste.First().VeriTabaniYolu) + "&databaseAdi=" + Kodla(MainPage.veritabaniAdi) + "&user=" + Kodla(liste.First().KullanicAdi) + "&sifre=" + Kodla(liste.First().Sifre);
-                    string cevir = await client.GetStringAsync(path);
-                    var itemx2 = Newtonsoft.Json.JsonConvert.DeserializeObject<List<VeriModel>>(cevir);
-                    liste_popup.ItemsSource = itemx2;
+                    string veriJson = await client.GetStringAsync(path);
+                    var veriler = Newtonsoft.Json.JsonConvert.DeserializeObject<List<VeriModel>>(veriJson);
+                    liste_popup.ItemsSource = veriler;
                     #region Toplam
                     string path2 = "http://mobil.example/api/DoraFonksiyon/CarilerRaporuPopupToplam/?tip=" + Kodla(Cari1.tiklanan_EvrakTip) + "&EvrakSira=" + Kodla(Cari1.tiklanan_evrak_no) + "&veriTabaniYolu=" + Kodla(liste.First().VeriTabaniYolu) + "&databaseAdi=" + Kodla(MainPage.veritabaniAdi) + "&user=" + Kodla(liste.First().KullanicAdi) + "&sifre=" + Kodla(liste.First().Sifre);
-                    string cevir2 = await client.GetStringAsync(path2);
-                    var itemx3 = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(cevir2);
-                    LblKalan.Text = itemx3;
+                    string toplamJson = await client.GetStringAsync(path2);
+                    var toplam = Newtonsoft.Json.JsonConvert.DeserializeObject<string>(toplamJson);
+                    LblKalan.Text = toplam;
                     #endregion
                 }
             }
