@@ -108,11 +108,11 @@ namespace RenraZo.Finans
                 HttpClient hc = new HttpClient();
                 hc.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-                string v = "http://panel.example/api/DoraFonksiyon/CariAnalizGetir/?deger=" + Uri.EscapeDataString(EntryCariKodu.Text) + "&veriTabaniYolu=" + dbayarlar.First().VeriTabaniYolu
+                string link = "http://panel.example/api/DoraFonksiyon/CariAnalizGetir/?deger=" + Uri.EscapeDataString(EntryCariKodu.Text) + "&veriTabaniYolu=" + dbayarlar.First().VeriTabaniYolu
                     + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + dbayarlar.First().KullanicAdi + "&sifre=" + dbayarlar.First().Sifre;
 
-                var bar2 = await hc.GetStringAsync(v);
-                var ayarlar = JsonConvert.DeserializeObject<CariAnalizSinif>(bar2);
+                var veriJson = await hc.GetStringAsync(link);
+                var analiz = JsonConvert.DeserializeObject<CariAnalizSinif>(veriJson);
 
                 if (EntryCariAdi.Text == "" || EntryCariAdi == null)
                 {
@@ -122,13 +122,13 @@ namespace RenraZo.Finans
                 else
                 {
                     var tr = CultureInfo.GetCultureInfo("tr-TR");
-                    EntryBakiye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BakiyeTutari, tr));
-                    EntryBekleyenSiparis.Text = string.Format("{0:N}", decimal.Parse(ayarlar.BekleyenSiparisTutari, tr));
-                    EntryFaturasizIrsaliye.Text = string.Format("{0:N}", decimal.Parse(ayarlar.FaturalanmamisIrsaliyeTutari, tr));
-                    EntryKrediLimiti.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KrediLimitiTutari, tr));
-                    EntryKalanLimit.Text = string.Format("{0:N}", decimal.Parse(ayarlar.KalanLimitTutari, tr));
-                    EntryCek.Text = string.Format("{0:N}", decimal.Parse(ayarlar.CekTutari, tr));
-                    EntrySenet.Text = string.Format("{0:N}", decimal.Parse(ayarlar.SenetTutari, tr));
+                    EntryBakiye.Text = string.Format("{0:N}", decimal.Parse(analiz.BakiyeTutari, tr));
+                    EntryBekleyenSiparis.Text = string.Format("{0:N}", decimal.Parse(analiz.BekleyenSiparisTutari, tr));
+                    EntryFaturasizIrsaliye.Text = string.Format("{0:N}", decimal.Parse(analiz.FaturalanmamisIrsaliyeTutari, tr));
+                    EntryKrediLimiti.Text = string.Format("{0:N}", decimal.Parse(analiz.KrediLimitiTutari, tr));
+                    EntryKalanLimit.Text = string.Format("{0:N}", decimal.Parse(analiz.KalanLimitTutari, tr));
+                    EntryCek.Text = string.Format("{0:N}", decimal.Parse(analiz.CekTutari, tr));
+                    EntrySenet.Text = string.Format("{0:N}", decimal.Parse(analiz.SenetTutari, tr));
 
                     UserDialogs.Instance.HideLoading();
                 }
