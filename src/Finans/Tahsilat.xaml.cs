@@ -117,11 +117,11 @@ namespace RenraZo.Finans
                 HttpClient hc = new HttpClient();
                 hc.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-                string v = "http://panel.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=" + evrakTip + "&evraknoSeri=" + seri + baglanti;
-                int evrakno = Convert.ToInt32((await hc.GetStringAsync(v)).Replace('"', ' '));
+                string evrakNoLink = "http://panel.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=" + evrakTip + "&evraknoSeri=" + seri + baglanti;
+                int evrakno = Convert.ToInt32((await hc.GetStringAsync(evrakNoLink)).Replace('"', ' '));
 
-                string v2 = "http://panel.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + Uri.EscapeDataString(dbayarlar.First().CariKodu) + "&Tarih=" + tarih + "&Evraktip=" + evrakTip + "&Meblag=" + Uri.EscapeDataString(meblag) + "&DovizKur=1&Aciklama=" + Uri.EscapeDataString(EntryAciklama.Text ?? "") + "&EvrakNoSeri=" + seri + "&EvrakNoSira=" + evrakno + "&CariCinsi=0&CariTip=" + cariTip + "&BelgeTarihi=" + tarih + "&ChaDCins=0&ChaKarsiDCinsi=0&Cha_Vergi1=0&Cha_Vergi2=0&Cha_Vergi3=0&Cha_Vergi4=0&NormalIade=0&HareketGuid=" + baglanti;
-                await hc.GetStringAsync(v2);
+                string kayitLink = "http://panel.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + Uri.EscapeDataString(dbayarlar.First().CariKodu) + "&Tarih=" + tarih + "&Evraktip=" + evrakTip + "&Meblag=" + Uri.EscapeDataString(meblag) + "&DovizKur=1&Aciklama=" + Uri.EscapeDataString(EntryAciklama.Text ?? "") + "&EvrakNoSeri=" + seri + "&EvrakNoSira=" + evrakno + "&CariCinsi=0&CariTip=" + cariTip + "&BelgeTarihi=" + tarih + "&ChaDCins=0&ChaKarsiDCinsi=0&Cha_Vergi1=0&Cha_Vergi2=0&Cha_Vergi3=0&Cha_Vergi4=0&NormalIade=0&HareketGuid=" + baglanti;
+                await hc.GetStringAsync(kayitLink);
 
                 UserDialogs.Instance.HideLoading();
                 await DisplayAlert("UYARI", "Kaydedildi!", "TAMAM");
