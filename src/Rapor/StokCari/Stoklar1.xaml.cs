@@ -30,7 +30,7 @@ namespace RenraZo.Rapor.StokCari
 
         private void BtnGetir_Clicked(object sender, EventArgs e)
         {
-            SiparisGetir();
+            RaporGetir();
         }
 
         void BtnTemizle_Clicked(object sender, EventArgs e)
@@ -76,7 +76,7 @@ namespace RenraZo.Rapor.StokCari
             EntryStok.Text = liste.First().StokAdi ?? "";
         }
 
-        private async void SiparisGetir()
+        private async void RaporGetir()
         {
             try
             {
@@ -111,22 +111,22 @@ namespace RenraZo.Rapor.StokCari
                 string veriJson = await client.GetStringAsync(link);
                 List<VeriModel> veriler = JsonConvert.DeserializeObject<List<VeriModel>>(veriJson);
 
-                List<VeriModel> dcc = new List<VeriModel>();
-                foreach (VeriModel dc in veriler)
+                List<VeriModel> satirlar = new List<VeriModel>();
+                foreach (VeriModel satir in veriler)
                 {
-                    if(dc.EvrakTip == "0") { dc.EvrakTip = "Depo Çıkış Fişi"; }
-                    if (dc.EvrakTip == "1") { dc.EvrakTip = "Çıkış İrsaliyesi"; }
-                    else if (dc.EvrakTip == "2") { dc.EvrakTip = "Depo Transfer Fişi"; }
-                    else if (dc.EvrakTip == "3") { dc.EvrakTip = "Giriş Faturası"; }
-                    else if (dc.EvrakTip == "4") { dc.EvrakTip = "Çıkış Faturası"; }
-                    else if (dc.EvrakTip == "12") { dc.EvrakTip = "Depo Giriş Fişi"; }
-                    else if (dc.EvrakTip == "13") { dc.EvrakTip = "Giriş İrsaliyesi"; }
-                    else if (dc.EvrakTip == "15") { dc.EvrakTip = "Depolar Arası Satış Fişi"; }
-                    else if (dc.EvrakTip == "17") { dc.EvrakTip = "Depolar Arası Nakliye Fişi"; }
-                    dcc.Add(dc);
+                    if(satir.EvrakTip == "0") { satir.EvrakTip = "Depo Çıkış Fişi"; }
+                    if (satir.EvrakTip == "1") { satir.EvrakTip = "Çıkış İrsaliyesi"; }
+                    else if (satir.EvrakTip == "2") { satir.EvrakTip = "Depo Transfer Fişi"; }
+                    else if (satir.EvrakTip == "3") { satir.EvrakTip = "Giriş Faturası"; }
+                    else if (satir.EvrakTip == "4") { satir.EvrakTip = "Çıkış Faturası"; }
+                    else if (satir.EvrakTip == "12") { satir.EvrakTip = "Depo Giriş Fişi"; }
+                    else if (satir.EvrakTip == "13") { satir.EvrakTip = "Giriş İrsaliyesi"; }
+                    else if (satir.EvrakTip == "15") { satir.EvrakTip = "Depolar Arası Satış Fişi"; }
+                    else if (satir.EvrakTip == "17") { satir.EvrakTip = "Depolar Arası Nakliye Fişi"; }
+                    satirlar.Add(satir);
                 }
                 UserDialogs.Instance.HideLoading();
-                liste_stokayrintisi.ItemsSource = dcc;
+                liste_stokayrintisi.ItemsSource = satirlar;
 
                 if (stokkodu != "")
                 {
@@ -153,23 +153,23 @@ namespace RenraZo.Rapor.StokCari
 
         private void Tarih1()
         {
-            DateTime a = DateTime.Now.AddDays(1);
+            DateTime yarin = DateTime.Now.AddDays(1);
             PickerTarihilk.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PickerTarihilk.MaximumDate = Convert.ToDateTime(a);
+            PickerTarihilk.MaximumDate = yarin;
             PickerTarihilk.Date = DateTime.Now;
             PickerTarihilk.Format = "dd/MM/yyyy";
             string dateString = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string dateString2 = "";
             if (dateString.Contains("/"))
             {
-                dateString2 = dateString.ToString().Replace("/", "-");
+                dateString2 = dateString.Replace("/", "-");
                 string[] strr2 = dateString2.Split('-');
 
                 trh1 = "2019-09-20";
             }
             else
             {
-                dateString2 = dateString.ToString().Replace(".", "-");
+                dateString2 = dateString.Replace(".", "-");
                 string[] strr2 = dateString2.Split('-');
 
                 trh1 = strr2[2] + "-" + strr2[1] + "-" + strr2[0];
@@ -177,23 +177,23 @@ namespace RenraZo.Rapor.StokCari
         }
         private void Tarih2()
         {
-            DateTime a = DateTime.Now.AddDays(1);
+            DateTime yarin = DateTime.Now.AddDays(1);
             PickerTarihSon.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PickerTarihSon.MaximumDate = Convert.ToDateTime(a);
+            PickerTarihSon.MaximumDate = yarin;
             PickerTarihSon.Date = DateTime.Now;
             PickerTarihSon.Format = "dd/MM/yyyy";
             string dateString = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string dateString2 = "";
             if (dateString.Contains("/"))
             {
-                dateString2 = dateString.ToString().Replace("/", "-");
+                dateString2 = dateString.Replace("/", "-");
                 string[] strr2 = dateString2.Split('-');
 
                 trh2 = "2019-09-30";
             }
             else
             {
-                dateString2 = dateString.ToString().Replace(".", "-");
+                dateString2 = dateString.Replace(".", "-");
                 string[] strr2 = dateString2.Split('-');
 
                 trh2 = strr2[2] + "-" + strr2[1] + "-" + strr2[0];
