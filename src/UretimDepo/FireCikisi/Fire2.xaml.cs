@@ -110,7 +110,6 @@ namespace RenraZo.UretimDepo.FireCikisi
 			{
 				Btn_Tamamla.IsEnabled = false;
 				var liste = await App.Database.VerileriGetirAsync();
-				var baglanti = liste.First().WebService;
 				if (eklenenler.Count == 0)
 				{
 					Btn_Tamamla.IsEnabled = true;
@@ -122,7 +121,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 
 				foreach (SprModell item in stok_bilgileri)
 				{
-					foreach (Siparis_Model var in eklenenler)
+					foreach (Siparis_Model satir in eklenenler)
 					{
 						var depoid = liste.First().depoID.ToString();
 						UserDialogs.Instance.ShowLoading("Fire Çıkışı Yapılıyor...", MaskType.Clear);
@@ -130,11 +129,11 @@ namespace RenraZo.UretimDepo.FireCikisi
 						HttpClient http = new HttpClient();
 						http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 						string HareketGuid = "";
-						string url = "http://mobil-api.example/api/DoraFonksiyon/StokHareketKaydet/?&DBCno=0&StokKod=" + var.StokKodu +
-							   "&Evraktip=0&Miktar=" + var.Miktar + "&NormalIade=0&EvrakNoSeri=" + item.EvrakSeri + "&EvrakNoSira=" + item.EvrakSira +
+						string url = "http://mobil-api.example/api/DoraFonksiyon/StokHareketKaydet/?&DBCno=0&StokKod=" + satir.StokKodu +
+							   "&Evraktip=0&Miktar=" + satir.Miktar + "&NormalIade=0&EvrakNoSeri=" + item.EvrakSeri + "&EvrakNoSira=" + item.EvrakSira +
 							   "&Cins=4&Tip=1&CariKodu=&BelgeNo=" + item.BelgeNo +
 							   "&OdemeOP=0&DepoNo=" + 1 + "&SrmMerkezi=&Tarih=" + item.Tarih + "&GirisDepoId=" + depoid +
-							   "&CikisDepoId=" + depoid + "&Tutar=" + var.listedeki_satir_sayisi_toplam_tutar +
+							   "&CikisDepoId=" + depoid + "&Tutar=" + satir.listedeki_satir_sayisi_toplam_tutar +
 							   "&HareketGuid=" + HareketGuid + "&sth_evraknoSira=" + sthEvraNoSira + "&fat_uuid=" + fat_uuid +
 							  "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 						HareketGuid = await http.GetStringAsync(url);
@@ -149,9 +148,8 @@ namespace RenraZo.UretimDepo.FireCikisi
 				UserDialogs.Instance.HideLoading();
 				await Navigation.PopToRootAsync();
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				var s = ex;
 				Btn_Tamamla.IsEnabled = true;
 				UserDialogs.Instance.HideLoading();
 				await DisplayAlert("Uyarı", "Kayıt İşlemi Başarısız!", "TAMAM");
@@ -277,9 +275,8 @@ namespace RenraZo.UretimDepo.FireCikisi
 							await StokEklemeKisim();
 						}
 					}
-					catch (Exception ac)
+					catch (Exception)
 					{
-						var b = ac;
 						Entry_kodu.Text = result;
 						await StokEklemeKisim();
 					}
@@ -287,9 +284,8 @@ namespace RenraZo.UretimDepo.FireCikisi
 					await App.Database.VerileriGetirStoklarAsync();
 				}
 			}
-			catch (Exception a)
+			catch (Exception)
 			{
-				var s = a;
 				await DisplayAlert("Barkod", "Okunmadı", "TAMAM");
 			}
 		}
@@ -403,9 +399,8 @@ namespace RenraZo.UretimDepo.FireCikisi
 					}
 				}
 			}
-			catch (Exception h)
+			catch (Exception)
 			{
-				var s = h;
 				await StokEklemeKisim();
 			}
 		}
@@ -488,23 +483,23 @@ namespace RenraZo.UretimDepo.FireCikisi
 				var listesonbarkod = JsonConvert.DeserializeObject<List<VeriModel>>(await http.GetStringAsync(url));
 				if (listesonbarkod != null)
 				{
-					foreach (VeriModel var in listesonbarkod)
+					foreach (VeriModel item in listesonbarkod)
 					{
-						birimDegerleri.Add(var);
-						PckrBirim.Items.Add(var.STOKBIRIM1AD);
-						if (var.STOKBIRIM2AD != "")
+						birimDegerleri.Add(item);
+						PckrBirim.Items.Add(item.STOKBIRIM1AD);
+						if (item.STOKBIRIM2AD != "")
 						{
-							PckrBirim.Items.Add(var.STOKBIRIM2AD);
+							PckrBirim.Items.Add(item.STOKBIRIM2AD);
 						}
 
-						if (var.STOKBIRIM3AD != "")
+						if (item.STOKBIRIM3AD != "")
 						{
-							PckrBirim.Items.Add(var.STOKBIRIM3AD);
+							PckrBirim.Items.Add(item.STOKBIRIM3AD);
 						}
 
-						if (var.STOKBIRIM4AD != "")
+						if (item.STOKBIRIM4AD != "")
 						{
-							PckrBirim.Items.Add(var.STOKBIRIM4AD);
+							PckrBirim.Items.Add(item.STOKBIRIM4AD);
 						}
 					}
 					PckrBirim.SelectedIndex = 0;
