@@ -256,11 +256,9 @@ namespace RenraZo.UretimDepo.FireCikisi
 							stok_ad = stoklistebarcode.STOKISMI;
 							stk_barcode_stok_adi = stoklistebarcode.STOKISMI;
 							vergi = stoklistebarcode.STOKPREKANDEVERGI;
-							string stok_ismi_barcode = "";
 							if (stoklistebarcode.STOKBIRIM1AD == "" || stoklistebarcode.STOKBIRIM1AD == null)
 							{
-								stok_ismi_barcode = "ADET";
-								PckrBirim.Items.Add(stok_ismi_barcode);
+								PckrBirim.Items.Add("ADET");
 								PckrBirim.SelectedIndex = 0;
 							}
 							else
@@ -370,26 +368,24 @@ namespace RenraZo.UretimDepo.FireCikisi
 					http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 					var url = "http://mobil-api.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Entry_kodu.Text + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu +
 							   "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-					var list = JsonConvert.DeserializeObject<VeriModel>(await http.GetStringAsync(url));
+					var stok = JsonConvert.DeserializeObject<VeriModel>(await http.GetStringAsync(url));
 					Entry_Miktar.Text = "";
-					if (list != null)
+					if (stok != null)
 					{
 						Entry_Miktar.Text = "";
-						Entry_kodu.Text = list.STOKKODU;
-						EntryStokAdi.Text = list.STOKISMI;
-						Entry_Brm_Fiyat.Text = string.Format("{0:N}", list.FIYAT);
-						stok_ad = list.STOKISMI;
-						vergi = list.STOKPREKANDEVERGI;
-						string stok_ismi_barcode = "";
-						if (list.STOKBIRIM1AD == "" || list.STOKBIRIM1AD == null)
+						Entry_kodu.Text = stok.STOKKODU;
+						EntryStokAdi.Text = stok.STOKISMI;
+						Entry_Brm_Fiyat.Text = string.Format("{0:N}", stok.FIYAT);
+						stok_ad = stok.STOKISMI;
+						vergi = stok.STOKPREKANDEVERGI;
+						if (stok.STOKBIRIM1AD == "" || stok.STOKBIRIM1AD == null)
 						{
-							stok_ismi_barcode = "ADET";
-							PckrBirim.Items.Add(stok_ismi_barcode);
+							PckrBirim.Items.Add("ADET");
 							PckrBirim.SelectedIndex = 0;
 						}
 						else
 						{
-							PckrBirim.Items.Add(list.STOKBIRIM1AD);
+							PckrBirim.Items.Add(stok.STOKBIRIM1AD);
 							PckrBirim.SelectedIndex = 0;
 						}
 					}
@@ -415,10 +411,10 @@ namespace RenraZo.UretimDepo.FireCikisi
 		{
 			vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "26";
 
-			double tl_kc = double.Parse(Entry_Brm_Fiyat.Text);
-			double tl_orani = double.Parse(vergi.ToString());
-			double hesaplanmis = ((tl_kc * tl_orani) / 100);
-			liste_satir_vergi = decimal.Parse(hesaplanmis.ToString());
+			double birim_fiyat = double.Parse(Entry_Brm_Fiyat.Text);
+			double vergi_orani = double.Parse(vergi);
+			double satir_vergisi = ((birim_fiyat * vergi_orani) / 100);
+			liste_satir_vergi = decimal.Parse(satir_vergisi.ToString());
 			toplamvergi = toplamvergi + liste_satir_vergi;
 		}
 
@@ -427,7 +423,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 			try
 			{
 				double fiyat_degeri = Convert.ToDouble(Entry_Brm_Fiyat.Text.Trim());
-				double katsayi_degeri = Convert.ToDouble(Entry_Miktar.Text.Trim());
+				double miktar = Convert.ToDouble(Entry_Miktar.Text.Trim());
 				liste_adet_tutar = fiyat_degeri * birim_miktar;
 				listedeki_satir_sayisi_toplam_tutar = liste_adet_tutar;
 				satir_toplami = string.Format("{0:N}", listedeki_satir_sayisi_toplam_tutar);
@@ -440,18 +436,18 @@ namespace RenraZo.UretimDepo.FireCikisi
 
 		private void Tarih()
 		{
-			string gecici = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
-			string gecici2 = "";
-			if (gecici.Contains("/"))
+			string bugun = DateTime.Now.ToShortDateString().Split(' ')[0];
+			string tireli = "";
+			if (bugun.Contains("/"))
 			{
-				gecici2 = gecici.ToString().Replace("/", "-");
-				var trh_split = gecici2.Split('-');
+				tireli = bugun.Replace("/", "-");
+				var trh_split = tireli.Split('-');
 				trh = "18-07-2019";
 			}
 			else
 			{
-				gecici2 = gecici.ToString().Replace(".", "-");
-				var trh_split = gecici2.Split('-');
+				tireli = bugun.Replace(".", "-");
+				var trh_split = tireli.Split('-');
 				trh = trh_split[2] + "-" + trh_split[1] + "-" + trh_split[0];
 			}
 		}
@@ -465,7 +461,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 				var liste = await App.Database.VerileriGetirAsync();
 
 				string gelenbirimfiyat = liste.FirstOrDefault().BirimFiyati ?? "";
-				Entry_kodu.Text = (liste.FirstOrDefault().StokKodu ?? "").ToString();
+				Entry_kodu.Text = liste.FirstOrDefault().StokKodu ?? "";
 				Entry_Miktar.Text = "";
 				if (gelenbirimfiyat == "")
 				{
@@ -508,7 +504,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 				vergi = liste.First().Vergi.ToString();
 				Entry_Miktar.Text = "";
 				Liste_stoklar.ItemsSource = eklenenler;
-				stok_ad = (liste.FirstOrDefault().StokAdi ?? "").ToString();
+				stok_ad = liste.FirstOrDefault().StokAdi ?? "";
 				EntryStokAdi.Text = stok_ad;
 			}
 			catch
