@@ -110,7 +110,6 @@ namespace RenraZo.UretimDepo.SarfCikisi
                
                 Btn_Tamamla.IsEnabled = false;
                 List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-                var wservis = liste.First().WebService;
 
                 if (eklenenler.Count == 0)
                 {
@@ -118,25 +117,24 @@ namespace RenraZo.UretimDepo.SarfCikisi
                     Btn_Tamamla.IsEnabled = true;
                     return;
                 }
-                string depoIdsi = liste.First().depoID.ToString();
                 string fat_uuid = "";
                 foreach (SprModell item in stok_bilgileri)
                 {
-                    foreach (Siparis_Model ab in eklenenler)
+                    foreach (Siparis_Model satir in eklenenler)
                     {
 
                         UserDialogs.Instance.ShowLoading("Sarf Çıkışı Yapılıyor...", MaskType.Clear);
                         string sequence = item.EvrakSira.ToString();
-                        HttpClient client_2 = new HttpClient();
-                        client_2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                        string jsonSonuc_2 = "";
-                        var url_2 = "http://mobil.example/api/DoraFonksiyon/StokHareketKaydet/?&DBCno=" + "0" + "&StokKod=" + ab.StokKodu + "&Evraktip=" +
-                        "0" + "&Miktar=" + ab.Miktar + "&NormalIade=" + "0" + "&EvrakNoSeri=" + item.EvrakSeri + "&EvrakNoSira=" +
+                        HttpClient client = new HttpClient();
+                        client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                        string jsonSonuc = "";
+                        var url = "http://mobil.example/api/DoraFonksiyon/StokHareketKaydet/?&DBCno=" + "0" + "&StokKod=" + satir.StokKodu + "&Evraktip=" +
+                        "0" + "&Miktar=" + satir.Miktar + "&NormalIade=" + "0" + "&EvrakNoSeri=" + item.EvrakSeri + "&EvrakNoSira=" +
                         item.EvrakSira + "&Cins=" + "5" + "&Tip=" + "1" + "&CariKodu=" + "" + "&BelgeNo=" + item.BelgeNo +
-                        "&OdemeOP=" + "0" + "&DepoNo=" + "1" + "&SrmMerkezi=" + "" + "&Tarih=" + item.Tarih + "&GirisDepoId=" + liste.First().depoID + "&CikisDepoId=" + liste.First().depoID + "&Tutar=" + ab.listedeki_satir_sayisi_toplam_tutar + "&HareketGuid=" + jsonSonuc_2 + "&sth_evraknoSira=" + sequence + "&fat_uuid=" + fat_uuid +
+                        "&OdemeOP=" + "0" + "&DepoNo=" + "1" + "&SrmMerkezi=" + "" + "&Tarih=" + item.Tarih + "&GirisDepoId=" + liste.First().depoID + "&CikisDepoId=" + liste.First().depoID + "&Tutar=" + satir.listedeki_satir_sayisi_toplam_tutar + "&HareketGuid=" + jsonSonuc + "&sth_evraknoSira=" + sequence + "&fat_uuid=" + fat_uuid +
                                                           "&veriTabaniYolu="+liste.First().VeriTabaniYolu+"&databaseAdi="+MainPage.veritabaniAdi+"&user="+liste.First().KullanicAdi+"&sifre="+liste.First().Sifre;
 
-                        jsonSonuc_2 = await client_2.GetStringAsync(url_2);
+                        jsonSonuc = await client.GetStringAsync(url);
 
                     }
                 }
@@ -152,9 +150,8 @@ namespace RenraZo.UretimDepo.SarfCikisi
                 await Navigation.PopToRootAsync();
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var a = ex;
                 Btn_Tamamla.IsEnabled = true;
                 UserDialogs.Instance.HideLoading();
                 await DisplayAlert("Uyarı", "Kayıt İşlemi Başarısız!", "TAMAM");
@@ -281,9 +278,8 @@ namespace RenraZo.UretimDepo.SarfCikisi
                         }
 
                     }
-                    catch(Exception ex)
+                    catch(Exception)
                     {
-                        var b = ex;
                         Entry_kodu.Text = (result);
                         await StokEklemeKisim();
                     }
@@ -296,9 +292,8 @@ namespace RenraZo.UretimDepo.SarfCikisi
                     }
                 }
             }
-            catch(Exception ex)
+            catch(Exception)
             {
-                var a = ex;
                 await this.DisplayAlert("Barkod", "Okunmadı", "TAMAM");
             }
 
@@ -416,9 +411,8 @@ namespace RenraZo.UretimDepo.SarfCikisi
                 }
 
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var a = ex;
                 await this.StokEklemeKisim();
             }
         }
