@@ -206,15 +206,15 @@ namespace RenraZo.UretimDepo.SarfCikisi
         //********************************************Listelerde tıklanan veriyi silme *********************************//
         private async void Liste_stoklar_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-            string a = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme", "Sil");
-            if (a == "Sil")
+            string action = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme", "Sil");
+            if (action == "Sil")
             {
                 int nereden = Liste_stoklar.TemplatedItems.GetGlobalIndexOfItem(e.Item);
                 Siparis_Model deger = e.Item as Siparis_Model;
 
-                double res_1 = deger.Tutar;
-                decimal deger_1 = decimal.Parse(res_1.ToString()) * (decimal.Parse(deger.VergiOrani ?? "") / 100);
-                toplamvergi -= deger_1;
+                double tutar = deger.Tutar;
+                decimal satir_vergisi = decimal.Parse(tutar.ToString()) * (decimal.Parse(deger.VergiOrani ?? "") / 100);
+                toplamvergi -= satir_vergisi;
                 eklenenler.RemoveAt(nereden);
                 yenile();
                 Temizle();
@@ -361,8 +361,8 @@ namespace RenraZo.UretimDepo.SarfCikisi
                 var uri = "http://mobil.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Entry_kodu.Text + "&birim="
                 + brim_adi+"&veriTabaniYolu="+liste.First().VeriTabaniYolu+"&databaseAdi="+MainPage.veritabaniAdi+"&user="+liste.First().KullanicAdi+"&sifre="+liste.First().Sifre;
                 var content = await request.GetStringAsync(uri);
-                var b = JsonConvert.DeserializeObject<string>(content);
-                Entry_Brm_Fiyat.Text = b.ToString();
+                var birimFiyati = JsonConvert.DeserializeObject<string>(content);
+                Entry_Brm_Fiyat.Text = birimFiyati.ToString();
             }
             catch (Exception ex)
             {
@@ -426,10 +426,10 @@ namespace RenraZo.UretimDepo.SarfCikisi
         {
             vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "26";
 
-            double res_1 = double.Parse(Entry_Brm_Fiyat.Text);
-            double res_2 = double.Parse(vergi.ToString());
-            double res_3 = (res_1 * res_2) / 100;
-            liste_satir_vergi = decimal.Parse(res_3.ToString());
+            double birim_fiyat = double.Parse(Entry_Brm_Fiyat.Text);
+            double vergi_orani = double.Parse(vergi);
+            double satir_vergisi = (birim_fiyat * vergi_orani) / 100;
+            liste_satir_vergi = decimal.Parse(satir_vergisi.ToString());
             toplamvergi = toplamvergi + liste_satir_vergi;
 
         }
@@ -438,9 +438,9 @@ namespace RenraZo.UretimDepo.SarfCikisi
         {
             try
             {
-                var deger_1 = Convert.ToDouble(Entry_Brm_Fiyat.Text.Trim());
-                var deger = Convert.ToDouble(Entry_Miktar.Text.Trim());
-                liste_adet_tutar = deger_1 * birim_miktar;
+                var fiyat_degeri = Convert.ToDouble(Entry_Brm_Fiyat.Text.Trim());
+                var miktar = Convert.ToDouble(Entry_Miktar.Text.Trim());
+                liste_adet_tutar = fiyat_degeri * birim_miktar;
                 listedeki_satir_sayisi_toplam_tutar = liste_adet_tutar;
                 satir_toplami = string.Format("{0:N}", listedeki_satir_sayisi_toplam_tutar);
             }
@@ -450,19 +450,19 @@ namespace RenraZo.UretimDepo.SarfCikisi
 
         private void Tarih()
         {
-            string ab = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
-            string gelen = "";
-            if (ab.Contains("/"))
+            string bugun = DateTime.Now.ToShortDateString().Split(' ')[0];
+            string tireli = "";
+            if (bugun.Contains("/"))
             {
-                gelen = ab.ToString().Replace('/', '-');
-                string[] asd = gelen.Split('-');
+                tireli = bugun.Replace('/', '-');
+                string[] trh_split = tireli.Split('-');
                 trh = "18-07-2019";
             }
             else
             {
-                gelen = ab.ToString().Replace('.', '-');
-                string[] asd = gelen.Split('-');
-                trh = asd[2] + "-" + asd[1] + "-" + asd[0];
+                tireli = bugun.Replace('.', '-');
+                string[] trh_split = tireli.Split('-');
+                trh = trh_split[2] + "-" + trh_split[1] + "-" + trh_split[0];
             }
 
         }
@@ -475,7 +475,7 @@ namespace RenraZo.UretimDepo.SarfCikisi
                 List<Ayar2> liste = await App.Database.VerileriGetirAsync();
                 var gelenBirimFiyati = liste.FirstOrDefault().BirimFiyati ?? "";
 
-                Entry_kodu.Text = (liste.FirstOrDefault().StokKodu ?? "").ToString();
+                Entry_kodu.Text = liste.FirstOrDefault().StokKodu ?? "";
                 Entry_Miktar.Text = "";
                 if (gelenBirimFiyati == "")
                 {
@@ -515,7 +515,7 @@ namespace RenraZo.UretimDepo.SarfCikisi
                 vergi = liste.First().Vergi.ToString();
                 Entry_Miktar.Text = "";
                 Liste_stoklar.ItemsSource = eklenenler;
-                stok_ad = (liste.FirstOrDefault().StokAdi ?? "").ToString();
+                stok_ad = liste.FirstOrDefault().StokAdi ?? "";
                 EntryStokAdi.Text = stok_ad;
 
 
