@@ -101,7 +101,6 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
             {
                 Btn_Tamamla.IsEnabled = false;
                 var liste = await App.Database.VerileriGetirAsync();
-                var depo_ary = liste.First().WebService;
 
                 if (eklenenler.Count == 0)
                 {
@@ -122,7 +121,7 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
                         http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
                         var url = "http://mobil.example/api/DoraFonksiyon/StokHareketKaydet/?&DBCno=0&StokKod=" + model.StokKodu + "&Evraktip=2&Miktar=" + model.Miktar + "&NormalIade=0&EvrakNoSeri=" + item.EvrakSeri + "&EvrakNoSira=" + item.EvrakSira + "&Cins=6&Tip=2&CariKodu=&BelgeNo=" + item.BelgeNo + "&OdemeOP=0&DepoNo=" + 1 + "&SrmMerkezi=&Tarih=" + item.Tarih + "&GirisDepoId=" + depoID + "&CikisDepoId=" + depoID2 + "&Tutar=" + model.listedeki_satir_sayisi_toplam_tutar + "&HareketGuid=" + "" + "&sth_evraknoSira=" + sira + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                        var eklen = await http.GetStringAsync(url);
+                        await http.GetStringAsync(url);
                     }
                 }
 
@@ -193,11 +192,11 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
             if (aksiyon == "Sil")
             {
                 var index = this.Liste_stoklar.TemplatedItems.GetGlobalIndexOfItem(e.Item);
-                Siparis_Model liste = e.Item as Siparis_Model;
+                Siparis_Model secilen = e.Item as Siparis_Model;
                 //-------Fiyat
-                double tut = liste.Tutar;
-                decimal s = decimal.Parse(tut.ToString()) * (decimal.Parse(liste.VergiOrani ?? "") / 100);
-                toplamvergi -= s;
+                double tutar = secilen.Tutar;
+                decimal satir_vergisi = decimal.Parse(tutar.ToString()) * (decimal.Parse(secilen.VergiOrani ?? "") / 100);
+                toplamvergi -= satir_vergisi;
                 //---------
                 eklenenler.RemoveAt(index);
                 yenile();
@@ -400,12 +399,12 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
         private void Vergi_Top()
         {
             vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "26";  // vergi eðer 1 ise 0 değilse 2 ise 1 değilse 3 ise 8 değilse 4 ise 18 değilse 26 yap.
-            double v1 = double.Parse(Entry_Brm_Fiyat.Text);
-            double v2 = double.Parse(vergi.ToString());
+            double birim_fiyat = double.Parse(Entry_Brm_Fiyat.Text);
+            double vergi_orani = double.Parse(vergi);
 
-            double v3 = v1 * v2 / 100;
+            double satir_vergisi = birim_fiyat * vergi_orani / 100;
 
-            liste_satir_vergi = decimal.Parse(v3.ToString());
+            liste_satir_vergi = decimal.Parse(satir_vergisi.ToString());
 
             toplamvergi = toplamvergi + liste_satir_vergi;
 
@@ -431,19 +430,19 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
         }
         private void Tarih()
         {
-            string deger = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
-            string kPARCA = "";
-            if (deger.Contains("/"))
+            string bugun = DateTime.Now.ToShortDateString().Split(' ')[0];
+            string tireli = "";
+            if (bugun.Contains("/"))
             {
-                kPARCA = deger.ToString().Replace("/", "-");
-                string[] SPLIT = kPARCA.Split('-');
+                tireli = bugun.Replace("/", "-");
+                string[] trh_split = tireli.Split('-');
                 trh = "19-07-2019";
             }
             else
             {
-                kPARCA = deger.ToString().Replace(".", "-");
-                string[] SPLIT = kPARCA.Split('-');
-                trh = SPLIT[2] + "-" + SPLIT[1] + "-" + SPLIT[0];
+                tireli = bugun.Replace(".", "-");
+                string[] trh_split = tireli.Split('-');
+                trh = trh_split[2] + "-" + trh_split[1] + "-" + trh_split[0];
             }
         }
         private async void Gelen_Stok_Degerleri()
@@ -454,18 +453,18 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
                 PckrBirim.Items.Clear();
                 birimDegerleri.Clear();
                 var liste = await App.Database.VerileriGetirAsync();
-                var keyvalue2 = liste.FirstOrDefault().BirimFiyati ?? "";
-                var keyvalue3 = liste.FirstOrDefault().StokKodu ?? "";
-                Entry_kodu.Text = keyvalue3.ToString();
+                var gelenBirimFiyati = liste.FirstOrDefault().BirimFiyati ?? "";
+                var gelenStokKodu = liste.FirstOrDefault().StokKodu ?? "";
+                Entry_kodu.Text = gelenStokKodu;
 
                 Entry_Miktar.Text = "";
-                if (keyvalue2 == "")
+                if (gelenBirimFiyati == "")
                 {
                     Entry_Brm_Fiyat.Text = "0,00";
                 }
                 else
                 {
-                    Entry_Brm_Fiyat.Text = String.Format("{0:N}", keyvalue2);
+                    Entry_Brm_Fiyat.Text = String.Format("{0:N}", gelenBirimFiyati);
 
                 }
                 var http = new HttpClient();
@@ -493,7 +492,7 @@ namespace RenraZo.UretimDepo.DepolarArasiSevk
                 vergi = liste.First().Vergi.ToString();
                 Entry_Miktar.Text = "";
                 Liste_stoklar.ItemsSource = eklenenler;
-                stok_ad = (liste.FirstOrDefault().StokAdi ?? "").ToString();
+                stok_ad = liste.FirstOrDefault().StokAdi ?? "";
                 EntryStokAdi.Text = stok_ad;
             }
             catch (Exception ex)
