@@ -78,17 +78,17 @@ namespace RenraZo.UretimDepo.SatisFisi
                 string evraktip = "1";
 
                 List<Ayar2> liste1 = await App.Database.VerileriGetirAsync();
-                Ayar2 ayarlar2 = await App.Database.IDileGetirAsync(liste1.First().ID);
+                Ayar2 ayarlar = await App.Database.IDileGetirAsync(liste1.First().ID);
                 if (PckrSatisTuru.SelectedIndex == 1)
                 {
-                    ayarlar2.Irsaliyemi = "false";
+                    ayarlar.Irsaliyemi = "false";
                     evraktip = "4";
                 }
                 else
                 {
-                    ayarlar2.Irsaliyemi = "true";
+                    ayarlar.Irsaliyemi = "true";
                 }
-                await App.Database.KaydetAsync(ayarlar2);
+                await App.Database.KaydetAsync(ayarlar);
 
                 List<Ayar2> liste = await App.Database.VerileriGetirAsync();
                 terminal_serisi = liste.First().TerminalSeri ?? "";
