@@ -110,7 +110,6 @@ namespace RenraZo.UretimDepo.FireCikisi
 			{
 				Btn_Tamamla.IsEnabled = false;
 				var liste = await App.Database.VerileriGetirAsync();
-				var baglanti = liste.First().WebService;
 				if (eklenenler.Count == 0)
 				{
 					Btn_Tamamla.IsEnabled = true;
@@ -122,7 +121,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 
 				foreach (SprModell item in stok_bilgileri)
 				{
-					foreach (Siparis_Model var in eklenenler)
+					foreach (Siparis_Model satir in eklenenler)
 					{
 						var depoid = liste.First().depoID.ToString();
 						UserDialogs.Instance.ShowLoading("Fire Çıkışı Yapılıyor...", MaskType.Clear);
@@ -130,11 +129,11 @@ namespace RenraZo.UretimDepo.FireCikisi
 						HttpClient http = new HttpClient();
 						http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 						string HareketGuid = "";
-						string url = "http://mobil-api.example/api/DoraFonksiyon/StokHareketKaydet/?&DBCno=0&StokKod=" + var.StokKodu +
-							   "&Evraktip=0&Miktar=" + var.Miktar + "&NormalIade=0&EvrakNoSeri=" + item.EvrakSeri + "&EvrakNoSira=" + item.EvrakSira +
+						string url = "http://mobil-api.example/api/DoraFonksiyon/StokHareketKaydet/?&DBCno=0&StokKod=" + satir.StokKodu +
+							   "&Evraktip=0&Miktar=" + satir.Miktar + "&NormalIade=0&EvrakNoSeri=" + item.EvrakSeri + "&EvrakNoSira=" + item.EvrakSira +
 							   "&Cins=4&Tip=1&CariKodu=&BelgeNo=" + item.BelgeNo +
 							   "&OdemeOP=0&DepoNo=" + 1 + "&SrmMerkezi=&Tarih=" + item.Tarih + "&GirisDepoId=" + depoid +
-							   "&CikisDepoId=" + depoid + "&Tutar=" + var.listedeki_satir_sayisi_toplam_tutar +
+							   "&CikisDepoId=" + depoid + "&Tutar=" + satir.listedeki_satir_sayisi_toplam_tutar +
 							   "&HareketGuid=" + HareketGuid + "&sth_evraknoSira=" + sthEvraNoSira + "&fat_uuid=" + fat_uuid +
 							  "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 						HareketGuid = await http.GetStringAsync(url);
@@ -149,9 +148,8 @@ namespace RenraZo.UretimDepo.FireCikisi
 				UserDialogs.Instance.HideLoading();
 				await Navigation.PopToRootAsync();
 			}
-			catch (Exception ex)
+			catch (Exception)
 			{
-				var s = ex;
 				Btn_Tamamla.IsEnabled = true;
 				UserDialogs.Instance.HideLoading();
 				await DisplayAlert("Uyarı", "Kayıt İşlemi Başarısız!", "TAMAM");
@@ -258,11 +256,9 @@ namespace RenraZo.UretimDepo.FireCikisi
 							stok_ad = stoklistebarcode.STOKISMI;
 							stk_barcode_stok_adi = stoklistebarcode.STOKISMI;
 							vergi = stoklistebarcode.STOKPREKANDEVERGI;
-							string stok_ismi_barcode = "";
 							if (stoklistebarcode.STOKBIRIM1AD == "" || stoklistebarcode.STOKBIRIM1AD == null)
 							{
-								stok_ismi_barcode = "ADET";
-								PckrBirim.Items.Add(stok_ismi_barcode);
+								PckrBirim.Items.Add("ADET");
 								PckrBirim.SelectedIndex = 0;
 							}
 							else
@@ -277,9 +273,8 @@ namespace RenraZo.UretimDepo.FireCikisi
 							await StokEklemeKisim();
 						}
 					}
-					catch (Exception ac)
+					catch (Exception)
 					{
-						var b = ac;
 						Entry_kodu.Text = result;
 						await StokEklemeKisim();
 					}
@@ -287,9 +282,8 @@ namespace RenraZo.UretimDepo.FireCikisi
 					await App.Database.VerileriGetirStoklarAsync();
 				}
 			}
-			catch (Exception a)
+			catch (Exception)
 			{
-				var s = a;
 				await DisplayAlert("Barkod", "Okunmadı", "TAMAM");
 			}
 		}
@@ -374,26 +368,24 @@ namespace RenraZo.UretimDepo.FireCikisi
 					http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 					var url = "http://mobil-api.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Entry_kodu.Text + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu +
 							   "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-					var list = JsonConvert.DeserializeObject<VeriModel>(await http.GetStringAsync(url));
+					var stok = JsonConvert.DeserializeObject<VeriModel>(await http.GetStringAsync(url));
 					Entry_Miktar.Text = "";
-					if (list != null)
+					if (stok != null)
 					{
 						Entry_Miktar.Text = "";
-						Entry_kodu.Text = list.STOKKODU;
-						EntryStokAdi.Text = list.STOKISMI;
-						Entry_Brm_Fiyat.Text = string.Format("{0:N}", list.FIYAT);
-						stok_ad = list.STOKISMI;
-						vergi = list.STOKPREKANDEVERGI;
-						string stok_ismi_barcode = "";
-						if (list.STOKBIRIM1AD == "" || list.STOKBIRIM1AD == null)
+						Entry_kodu.Text = stok.STOKKODU;
+						EntryStokAdi.Text = stok.STOKISMI;
+						Entry_Brm_Fiyat.Text = string.Format("{0:N}", stok.FIYAT);
+						stok_ad = stok.STOKISMI;
+						vergi = stok.STOKPREKANDEVERGI;
+						if (stok.STOKBIRIM1AD == "" || stok.STOKBIRIM1AD == null)
 						{
-							stok_ismi_barcode = "ADET";
-							PckrBirim.Items.Add(stok_ismi_barcode);
+							PckrBirim.Items.Add("ADET");
 							PckrBirim.SelectedIndex = 0;
 						}
 						else
 						{
-							PckrBirim.Items.Add(list.STOKBIRIM1AD);
+							PckrBirim.Items.Add(stok.STOKBIRIM1AD);
 							PckrBirim.SelectedIndex = 0;
 						}
 					}
@@ -403,9 +395,8 @@ namespace RenraZo.UretimDepo.FireCikisi
 					}
 				}
 			}
-			catch (Exception h)
+			catch (Exception)
 			{
-				var s = h;
 				await StokEklemeKisim();
 			}
 		}
@@ -420,10 +411,10 @@ namespace RenraZo.UretimDepo.FireCikisi
 		{
 			vergi = vergi == "1" ? "0" : vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "26";
 
-			double tl_kc = double.Parse(Entry_Brm_Fiyat.Text);
-			double tl_orani = double.Parse(vergi.ToString());
-			double hesaplanmis = ((tl_kc * tl_orani) / 100);
-			liste_satir_vergi = decimal.Parse(hesaplanmis.ToString());
+			double birim_fiyat = double.Parse(Entry_Brm_Fiyat.Text);
+			double vergi_orani = double.Parse(vergi);
+			double satir_vergisi = ((birim_fiyat * vergi_orani) / 100);
+			liste_satir_vergi = decimal.Parse(satir_vergisi.ToString());
 			toplamvergi = toplamvergi + liste_satir_vergi;
 		}
 
@@ -432,7 +423,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 			try
 			{
 				double fiyat_degeri = Convert.ToDouble(Entry_Brm_Fiyat.Text.Trim());
-				double katsayi_degeri = Convert.ToDouble(Entry_Miktar.Text.Trim());
+				double miktar = Convert.ToDouble(Entry_Miktar.Text.Trim());
 				liste_adet_tutar = fiyat_degeri * birim_miktar;
 				listedeki_satir_sayisi_toplam_tutar = liste_adet_tutar;
 				satir_toplami = string.Format("{0:N}", listedeki_satir_sayisi_toplam_tutar);
@@ -445,18 +436,18 @@ namespace RenraZo.UretimDepo.FireCikisi
 
 		private void Tarih()
 		{
-			string gecici = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
-			string gecici2 = "";
-			if (gecici.Contains("/"))
+			string bugun = DateTime.Now.ToShortDateString().Split(' ')[0];
+			string tireli = "";
+			if (bugun.Contains("/"))
 			{
-				gecici2 = gecici.ToString().Replace("/", "-");
-				var trh_split = gecici2.Split('-');
+				tireli = bugun.Replace("/", "-");
+				var trh_split = tireli.Split('-');
 				trh = "18-07-2019";
 			}
 			else
 			{
-				gecici2 = gecici.ToString().Replace(".", "-");
-				var trh_split = gecici2.Split('-');
+				tireli = bugun.Replace(".", "-");
+				var trh_split = tireli.Split('-');
 				trh = trh_split[2] + "-" + trh_split[1] + "-" + trh_split[0];
 			}
 		}
@@ -470,7 +461,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 				var liste = await App.Database.VerileriGetirAsync();
 
 				string gelenbirimfiyat = liste.FirstOrDefault().BirimFiyati ?? "";
-				Entry_kodu.Text = (liste.FirstOrDefault().StokKodu ?? "").ToString();
+				Entry_kodu.Text = liste.FirstOrDefault().StokKodu ?? "";
 				Entry_Miktar.Text = "";
 				if (gelenbirimfiyat == "")
 				{
@@ -488,23 +479,23 @@ namespace RenraZo.UretimDepo.FireCikisi
 				var listesonbarkod = JsonConvert.DeserializeObject<List<VeriModel>>(await http.GetStringAsync(url));
 				if (listesonbarkod != null)
 				{
-					foreach (VeriModel var in listesonbarkod)
+					foreach (VeriModel item in listesonbarkod)
 					{
-						birimDegerleri.Add(var);
-						PckrBirim.Items.Add(var.STOKBIRIM1AD);
-						if (var.STOKBIRIM2AD != "")
+						birimDegerleri.Add(item);
+						PckrBirim.Items.Add(item.STOKBIRIM1AD);
+						if (item.STOKBIRIM2AD != "")
 						{
-							PckrBirim.Items.Add(var.STOKBIRIM2AD);
+							PckrBirim.Items.Add(item.STOKBIRIM2AD);
 						}
 
-						if (var.STOKBIRIM3AD != "")
+						if (item.STOKBIRIM3AD != "")
 						{
-							PckrBirim.Items.Add(var.STOKBIRIM3AD);
+							PckrBirim.Items.Add(item.STOKBIRIM3AD);
 						}
 
-						if (var.STOKBIRIM4AD != "")
+						if (item.STOKBIRIM4AD != "")
 						{
-							PckrBirim.Items.Add(var.STOKBIRIM4AD);
+							PckrBirim.Items.Add(item.STOKBIRIM4AD);
 						}
 					}
 					PckrBirim.SelectedIndex = 0;
@@ -513,7 +504,7 @@ namespace RenraZo.UretimDepo.FireCikisi
 				vergi = liste.First().Vergi.ToString();
 				Entry_Miktar.Text = "";
 				Liste_stoklar.ItemsSource = eklenenler;
-				stok_ad = (liste.FirstOrDefault().StokAdi ?? "").ToString();
+				stok_ad = liste.FirstOrDefault().StokAdi ?? "";
 				EntryStokAdi.Text = stok_ad;
 			}
 			catch
