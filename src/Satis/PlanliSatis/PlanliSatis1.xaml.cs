@@ -78,7 +78,7 @@ namespace RenraZo.Satis.PlanliSatis
                     var apiadresii = "http://api.example/api/DoraFonksiyon/AlinanSiparisListesiSayisi/?veriTabaniYolu=" + mevcut.First().VeriTabaniYolu +
                        "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + mevcut.First().KullanicAdi + "&sifre=" + mevcut.First().Sifre;
                     var datax = await client2.GetStringAsync(apiadresii);
-                    string sayi = datax.ToString().Replace('"', ' ');
+                    string sayi = datax.Replace('"', ' ');
 
                     int _toplamsayi = Convert.ToInt32(sayi);
                     int yenisira = 0;
@@ -91,8 +91,8 @@ namespace RenraZo.Satis.PlanliSatis
                                         "&veriTabaniYolu=" + mevcut.First().VeriTabaniYolu + "&databaseAdi=" +
                                         MainPage.veritabaniAdi + "&user=" + mevcut.First().KullanicAdi + "&sifre=" + mevcut.First().Sifre;
                         var _stoklarsip = await client2.GetStringAsync(_api);
-                        List<PlanliClass> Ssip = JsonConvert.DeserializeObject<List<PlanliClass>>(_stoklarsip);
-                        List<PlanliClass> SsipLista = new List<PlanliClass>();
+                        List<PlanliClass> gelenSiparisler = JsonConvert.DeserializeObject<List<PlanliClass>>(_stoklarsip);
+                        List<PlanliClass> siparisler = new List<PlanliClass>();
                         if (EntryCari.Text == null)
                         {
                             EntryCari.Text = "";
@@ -103,7 +103,7 @@ namespace RenraZo.Satis.PlanliSatis
                         }
                         if (EntryDepo.Text != "" && EntryCari.Text == "")
                         {
-                            SsipLista = Ssip.Where(x => x.DepoAdi.ToUpper().Contains(EntryDepo.Text.Trim().ToUpper())).Select(x => new PlanliClass()
+                            siparisler = gelenSiparisler.Where(x => x.DepoAdi.ToUpper().Contains(EntryDepo.Text.Trim().ToUpper())).Select(x => new PlanliClass()
                             {
                                 SiparisTarihi = x.SiparisTarihi,
                                 EvrakSeri = x.EvrakSeri,
@@ -122,7 +122,7 @@ namespace RenraZo.Satis.PlanliSatis
                         }
                         else if (EntryCari.Text != "" && EntryDepo.Text == "")
                         {
-                            SsipLista = Ssip.Where(x => x.CariAdi.ToUpper().Trim().Contains(EntryCari.Text.Trim().ToUpper())).Select(x => new PlanliClass()
+                            siparisler = gelenSiparisler.Where(x => x.CariAdi.ToUpper().Trim().Contains(EntryCari.Text.Trim().ToUpper())).Select(x => new PlanliClass()
                             {
                                 SiparisTarihi = x.SiparisTarihi,
                                 EvrakSeri = x.EvrakSeri,
@@ -142,7 +142,7 @@ namespace RenraZo.Satis.PlanliSatis
 
                         else if (EntryCari.Text != "" && EntryDepo.Text != "")
                         {
-                            SsipLista = Ssip.Where(x => x.CariAdi.ToUpper().Contains(EntryCari.Text.Trim().ToUpper()) 
+                            siparisler = gelenSiparisler.Where(x => x.CariAdi.ToUpper().Contains(EntryCari.Text.Trim().ToUpper()) 
                             && x.DepoAdi.ToUpper().Contains(EntryDepo.Text.Trim().ToUpper()))
                                 .Select(x => new PlanliClass()
                                 {
@@ -164,7 +164,7 @@ namespace RenraZo.Satis.PlanliSatis
 
                         else if (EntryCari.Text == "" && EntryDepo.Text == "")
                         {
-                            SsipLista = Ssip.Select(x => new PlanliClass()
+                            siparisler = gelenSiparisler.Select(x => new PlanliClass()
                             {
                                 SiparisTarihi = x.SiparisTarihi,
                                 EvrakSeri = x.EvrakSeri,
@@ -182,23 +182,23 @@ namespace RenraZo.Satis.PlanliSatis
                             }).Distinct().ToList();
                         }
                         yenisira += 10;
-                        foreach (var item3 in SsipLista)
+                        foreach (var siparis in siparisler)
                         {
                             SprModell ekle = new SprModell()
                             {
-                                EvrakSira = item3.EvrakSira,
-                                CariKod = item3.MusteriKodu,
-                                CariUnvan = item3.CariAdi,
-                                EvrakSeri = item3.EvrakSeri,
-                                DovizCinsi = item3.DovizCinsi.ToString(),
-                                DovizKuru = item3.DovizKuru.ToString(),
-                                OdemePlani = (item3.OdemePlani == 0) ? "Peşin" : "Ödemeli",
-                                DepoAdi = item3.DepoAdi,
-                                DepoId = item3.DepoNumarasi.ToString(),
-                                Tarih = DateTime.Parse(item3.SiparisTarihi.ToString()).ToString("dd.MM.yyyy"),
-                                FirmaAdi = item3.FirmaAdi,
-                                FirmaNo = item3.FirmaNo.ToString(),
-                                SiparisToplami = item3.SiparisTutari.ToString(),
+                                EvrakSira = siparis.EvrakSira,
+                                CariKod = siparis.MusteriKodu,
+                                CariUnvan = siparis.CariAdi,
+                                EvrakSeri = siparis.EvrakSeri,
+                                DovizCinsi = siparis.DovizCinsi.ToString(),
+                                DovizKuru = siparis.DovizKuru.ToString(),
+                                OdemePlani = (siparis.OdemePlani == 0) ? "Peşin" : "Ödemeli",
+                                DepoAdi = siparis.DepoAdi,
+                                DepoId = siparis.DepoNumarasi.ToString(),
+                                Tarih = siparis.SiparisTarihi.ToString("dd.MM.yyyy"),
+                                FirmaAdi = siparis.FirmaAdi,
+                                FirmaNo = siparis.FirmaNo.ToString(),
+                                SiparisToplami = siparis.SiparisTutari.ToString(),
                                 EklemeID = sayac,
                             };
                             sayac++;
@@ -209,10 +209,10 @@ namespace RenraZo.Satis.PlanliSatis
                     Acr.UserDialogs.UserDialogs.Instance.HideLoading();
                     Liste_Cariler.ItemsSource = eklenen;
                 }
-                catch (Exception a)
+                catch (Exception ex)
                 {
                     Acr.UserDialogs.UserDialogs.Instance.HideLoading();
-                    await DisplayAlert("UYARI", a.Message, "TAMAM");
+                    await DisplayAlert("UYARI", ex.Message, "TAMAM");
                 }
             }
             else
