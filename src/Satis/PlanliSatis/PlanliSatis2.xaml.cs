@@ -66,15 +66,13 @@ namespace RenraZo.Satis.PlanliSatis
         {
             var liste = await App.Database.VerileriGetirAsync();
             terminal_serisi = liste.First().TerminalSeri == null ? "" : liste.First().TerminalSeri;
-            var Web_adresi = liste.First().WebService;
             try
             {
 
                 var tip = "1";
                 var cins = "0";
                 var evraktip = "1";
-                var list2 = await App.Database.VerileriGetirAsync();
-                var guncelle1 = await App.Database.IDileGetirAsync(list2.First().ID);
+                var guncelle1 = await App.Database.IDileGetirAsync(liste.First().ID);
                 if (PckrPlansizsatis.SelectedIndex == 0)
                 {
                     guncelle1.Irsaliyemi = "true";
@@ -93,10 +91,10 @@ namespace RenraZo.Satis.PlanliSatis
                 HttpClient webClient2 = new HttpClient();
                 webClient2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 string url2 = ("http://mobil.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evraktip + "&evraknoSeri=" + terminal_serisi + "&evraknoSira=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
-                var enyeniyitendir = (await webClient2.GetStringAsync(url2)).ToString().Replace('"', ' ');
+                var sonEvrakNo = (await webClient2.GetStringAsync(url2)).Replace('"', ' ');
                 try
                 {
-                    EntryNo.Text = enyeniyitendir;
+                    EntryNo.Text = sonEvrakNo;
                     EntryCariKodu.Text = PlanliSatis1.secilen_cari_kod == null ? "" : PlanliSatis1.secilen_cari_kod;
                     EntryCariAdi.Text = PlanliSatis1.secilen_cari == null ? "" : PlanliSatis1.secilen_cari;
                     EntryDepo.Text = liste.First().depoAdi == null || liste.First().depoAdi == "" ? "Merkez Depo" : liste.First().depoAdi;
@@ -136,18 +134,17 @@ namespace RenraZo.Satis.PlanliSatis
         {
             try
             {
-                var ykleyegelen = await App.Database.VerileriGetirAsync();
-                var Web_adresi = ykleyegelen.First().WebService;
+                var liste = await App.Database.VerileriGetirAsync();
                 if (PckrPlansizsatis.SelectedIndex == 0)
                 {
-                    var tip2 = "1";
-                    var cins2 = "0";
-                    var evrakTip2 = "1";
-                    HttpClient webClient3 = new HttpClient();
-                    webClient3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    string url3 = ("http://mobil.example/api/DoraFonksiyon/StokHareketleriYapilirmi/?tip=" + tip2 + "&cins=" + cins2 + "&evrakTip=" + evrakTip2 + "&evraknoSeri=" + terminal_serisi + "&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + ykleyegelen.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ykleyegelen.First().KullanicAdi + "&sifre=" + ykleyegelen.First().Sifre);
-                    var enyeniyitendir = (await webClient3.GetStringAsync(url3)).ToString().Replace('"', ' ').Trim();
-                    if (enyeniyitendir == "1")
+                    var tip = "1";
+                    var cins = "0";
+                    var evrakTip = "1";
+                    HttpClient client = new HttpClient();
+                    client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    string url = ("http://mobil.example/api/DoraFonksiyon/StokHareketleriYapilirmi/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evrakTip + "&evraknoSeri=" + terminal_serisi + "&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
+                    var kayitVar = (await client.GetStringAsync(url)).Replace('"', ' ').Trim();
+                    if (kayitVar == "1")
                     {
                         await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
                         return;
@@ -155,14 +152,14 @@ namespace RenraZo.Satis.PlanliSatis
                 }
                 else
                 {
-                    var tipp = "0";
-                    var cinss = "6";
-                    var evrakTipp = "63";
-                    HttpClient webClient3 = new HttpClient();
-                    webClient3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    string url3 = ("http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriYapilirMi/?tip=" + tipp + "&cins=" + cinss + "&evrakTip=" + evrakTipp + "&evraknoSeri=" + terminal_serisi + "&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + ykleyegelen.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ykleyegelen.First().KullanicAdi + "&sifre=" + ykleyegelen.First().Sifre);
-                    var enyeniyitendir = (await webClient3.GetStringAsync(url3)).ToString().Replace('"', ' ').Trim();
-                    if (enyeniyitendir == "1")
+                    var tip = "0";
+                    var cins = "6";
+                    var evrakTip = "63";
+                    HttpClient client = new HttpClient();
+                    client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    string url = ("http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriYapilirMi/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evrakTip + "&evraknoSeri=" + terminal_serisi + "&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
+                    var kayitVar = (await client.GetStringAsync(url)).Replace('"', ' ').Trim();
+                    if (kayitVar == "1")
                     {
                         await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
                         return;
@@ -209,18 +206,18 @@ namespace RenraZo.Satis.PlanliSatis
         private void PckrTarih_DateSelected(object sender, DateChangedEventArgs e)
         {
 
-            var tarihh23 = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Split(' ')[0];
-            string ynoo = "";
-            if (tarihh23.Contains("/"))
+            var tarihMetni = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Split(' ')[0];
+            string tireliTarih = "";
+            if (tarihMetni.Contains("/"))
             {
-                ynoo = tarihh23.ToString().Replace("/", "-");
-                var noDizisi = ynoo.Split('-');
+                tireliTarih = tarihMetni.Replace("/", "-");
+                var noDizisi = tireliTarih.Split('-');
                 tarihh = noDizisi[2] + "-" + noDizisi[1] + "-" + noDizisi[0];
             }
             else
             {
-                ynoo = tarihh23.ToString().Replace(".", "-");
-                var noDizisi = ynoo.Split('-');
+                tireliTarih = tarihMetni.Replace(".", "-");
+                var noDizisi = tireliTarih.Split('-');
                 tarihh = noDizisi[2] + "-" + noDizisi[1] + "-" + noDizisi[0];
             }
         }
@@ -259,30 +256,30 @@ namespace RenraZo.Satis.PlanliSatis
         {
             var gun = DateTime.Now.AddDays(20);
             PckrTarih.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrTarih.MaximumDate = Convert.ToDateTime(gun);
+            PckrTarih.MaximumDate = gun;
             PckrTarih.Date = System.DateTime.Now;
             PckrTarih.Format = "dd/MM/yyyy";
-            var tarihh23 = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
-            string ynoo = "";
-            if (tarihh23.Contains("/"))
+            var tarihMetni = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
+            string tireliTarih = "";
+            if (tarihMetni.Contains("/"))
             {
-                ynoo = tarihh23.ToString().Replace("/", "-");
-                var noDizisi = ynoo.Split('-');
+                tireliTarih = tarihMetni.Replace("/", "-");
+                var noDizisi = tireliTarih.Split('-');
                 tarihh = "17-07-2019";
                 return;
             }
             else
             {
-                ynoo = tarihh23.ToString().Replace(".", "-");
-                var noDizisi = ynoo.Split('-');
+                tireliTarih = tarihMetni.Replace(".", "-");
+                var noDizisi = tireliTarih.Split('-');
                 tarihh = noDizisi[2] + "-" + noDizisi[1] + "-" + noDizisi[0];
                 return;
             }
         }
         async void VeritabaniTemizle()
         {
-            var list2 = await App.Database.VerileriGetirAsync();
-            var guncelle1 = await App.Database.IDileGetirAsync(list2.First().ID);
+            var liste = await App.Database.VerileriGetirAsync();
+            var guncelle1 = await App.Database.IDileGetirAsync(liste.First().ID);
             guncelle1.CariAdi = "";
             guncelle1.CariKodu = "";
             guncelle1.CariBakiye = "";
