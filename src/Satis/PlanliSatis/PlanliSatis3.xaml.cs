@@ -140,14 +140,14 @@ namespace RenraZo.Satis.PlanliSatis
                 return;
             }
 
-            Stoklar itbl = stokList.FirstOrDefault(x => x.kod == Entry_kodu.Text);
-            if (itbl == null)
+            Stoklar stok = stokList.FirstOrDefault(x => x.kod == Entry_kodu.Text);
+            if (stok == null)
             {
                 await DisplayAlert("UYARI", "Stok listesinde olmayan bir ürün eklenemez.", "TAMAM");
                 return;
             }
 
-            if (itbl.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
+            if (stok.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
             {
                 await DisplayAlert("UYARI", "Miktar kalan miktardan fazla olamaz.", "TAMAM");
                 return;
@@ -155,10 +155,10 @@ namespace RenraZo.Satis.PlanliSatis
 
             try
             {
-                itbl.birimfiyat = double.Parse(Entry_Brm_Fiyat.Text.Trim());
-                itbl.tamamlananmiktar += double.Parse(Entry_Miktar.Text.Trim());
-                itbl.Tutar = double.Parse(Entry_Brm_Fiyat.Text) * itbl.tamamlananmiktar;
-                itbl.kalanmiktar = itbl.planlananmiktar - itbl.tamamlananmiktar;
+                stok.birimfiyat = double.Parse(Entry_Brm_Fiyat.Text.Trim());
+                stok.tamamlananmiktar += double.Parse(Entry_Miktar.Text.Trim());
+                stok.Tutar = double.Parse(Entry_Brm_Fiyat.Text) * stok.tamamlananmiktar;
+                stok.kalanmiktar = stok.planlananmiktar - stok.tamamlananmiktar;
                 Vergi_Top();
             }
             catch (Exception ex)
@@ -260,8 +260,8 @@ namespace RenraZo.Satis.PlanliSatis
                             EntryStokAdi.Text = gelenveri.STOKISMI;
                             vergi = gelenveri.STOKPREKANDEVERGI;
 
-                            Stoklar itbl2 = stokList.FirstOrDefault(u => u.kod == gelenveri.STOKKODU);
-                            if (itbl2 == null)
+                            Stoklar stok = stokList.FirstOrDefault(u => u.kod == gelenveri.STOKKODU);
+                            if (stok == null)
                             {
                                 await DisplayAlert("UYARI", "Listede olan ürünleri ekleyebilirsiniz!", "TAMAM");
                                 Temizle();
@@ -327,8 +327,8 @@ namespace RenraZo.Satis.PlanliSatis
                     EntryStokAdi.Text = gelenveri.STOKISMI;
                     vergi = gelenveri.STOKPREKANDEVERGI;
 
-                    Stoklar itbl2 = stokList.FirstOrDefault(u => u.kod == gelenveri.STOKKODU);
-                    if (itbl2 == null)
+                    Stoklar stok = stokList.FirstOrDefault(u => u.kod == gelenveri.STOKKODU);
+                    if (stok == null)
                     {
                         await DisplayAlert("UYARI", "Listede olan ürünleri ekleyebilirsiniz!", "TAMAM");
                         Temizle();
@@ -370,16 +370,16 @@ namespace RenraZo.Satis.PlanliSatis
                 if (stokList.Count == 0)
                 foreach (SprModell dto in gelenveri)
                 {
-                    Stoklar itbl = new Stoklar();
-                    itbl.ad = dto.STOKADI;
-                    itbl.kod = dto.STOKKOD;
-                    itbl.birimfiyat = Convert.ToDouble(dto.BIRIMFIYAT, CultureInfo.InvariantCulture);
-                    itbl.planlananmiktar = double.Parse(dto.MIKTAR.ToString());
-                    itbl.tamamlananmiktar = double.Parse(0.ToString());
-                    itbl.kalanmiktar = itbl.planlananmiktar - itbl.tamamlananmiktar;
-                    itbl.Tutar = itbl.birimfiyat * itbl.tamamlananmiktar;
-                    itbl.Guid = dto.SIPARISGUID.ToString();
-                    stokList.Add(itbl);
+                    Stoklar stok = new Stoklar();
+                    stok.ad = dto.STOKADI;
+                    stok.kod = dto.STOKKOD;
+                    stok.birimfiyat = Convert.ToDouble(dto.BIRIMFIYAT, CultureInfo.InvariantCulture);
+                    stok.planlananmiktar = dto.MIKTAR;
+                    stok.tamamlananmiktar = 0;
+                    stok.kalanmiktar = stok.planlananmiktar - stok.tamamlananmiktar;
+                    stok.Tutar = stok.birimfiyat * stok.tamamlananmiktar;
+                    stok.Guid = dto.SIPARISGUID.ToString();
+                    stokList.Add(stok);
                 }
 
                 Liste_stoklar.ItemsSource = null;
@@ -413,8 +413,8 @@ namespace RenraZo.Satis.PlanliSatis
 
                     gelenMiktar = stokMiktari.ToString();
 
-                    Stoklar itbl2 = stokList.FirstOrDefault(u => u.kod == gelenStokKodu);
-                    if (itbl2 ==  null && gelenStokKodu != "")
+                    Stoklar stok = stokList.FirstOrDefault(u => u.kod == gelenStokKodu);
+                    if (stok ==  null && gelenStokKodu != "")
                     {
                         await DisplayAlert("UYARI", "Listede olan ürünleri ekleyebilirsiniz!", "TAMAM");
                         Temizle();
