@@ -104,7 +104,7 @@ namespace RenraZo.Satis.PlanliSatis
             double cha_vergi3 = 0;
             double cha_vergi4 = 0;
             string fat_uuid = "";
-            Iskontor = Entry_Iskonto.Text == null ? (0).ToString() : Entry_Iskonto.Text.Trim();
+            Iskontor = Entry_Iskonto.Text == null ? "0" : Entry_Iskonto.Text.Trim();
 
             HttpClient client3 = new HttpClient();
             client3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
@@ -150,11 +150,11 @@ namespace RenraZo.Satis.PlanliSatis
 
                         HttpClient http = new HttpClient();
                         http.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                        string adres = "http://api.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=" + "63" + "&evraknoSeri=" + gelenVeriler.EvrakSeri + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                        var result11 = await http.GetStringAsync(adres);
-                        int evrakno = Int32.Parse(result11.ToString().Replace('"', ' '));
+                        string adres = "http://api.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=" + evraktip + "&evraknoSeri=" + gelenVeriler.EvrakSeri + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                        var sonEvrakNo = await http.GetStringAsync(adres);
+                        int evrakno = Int32.Parse(sonEvrakNo.Replace('"', ' '));
 
-                        string cari_hareketi = "http://api.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + liste.First().CariKodu + "&Tarih=" + gelenVeriler.Tarih.ToString() + "&Evraktip=" + evraktip + "&Meblag=" + Entry_Ara_Toplam.Text + "&DovizKur=" + "1" + "&Aciklama=" + "" + "&EvrakNoSeri=" + gelenVeriler.EvrakSeri + "&EvrakNoSira=" + evrakno.ToString() + "&CariCinsi=" + (6).ToString() + "&CariTip=" + "0" +
+                        string cari_hareketi = "http://api.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + liste.First().CariKodu + "&Tarih=" + gelenVeriler.Tarih.ToString() + "&Evraktip=" + evraktip + "&Meblag=" + Entry_Ara_Toplam.Text + "&DovizKur=" + "1" + "&Aciklama=" + "" + "&EvrakNoSeri=" + gelenVeriler.EvrakSeri + "&EvrakNoSira=" + evrakno.ToString() + "&CariCinsi=" + "6" + "&CariTip=" + "0" +
                                        "&BelgeTarihi=" + gelenVeriler.Tarih.ToString() + "&plasiyer_kodu=" + liste.First().Personel_Kodu + "&SorumlulukMerkezi=" + liste.First().SorM_Kodu +
                                        "&ChaDCins=" + "0" + "&ChaKarsiDCinsi=" + "0" + "&Cha_Vergi1=" + cha_vergi1.ToString() + "&Cha_Vergi2=" + cha_vergi2.ToString() + "&Cha_Vergi3=" + cha_vergi3.ToString() + "&Cha_Vergi4=" + cha_vergi4.ToString() +
                                        "&NormalIade=" + "0" + "&HareketGuid=" + "" +
@@ -243,8 +243,8 @@ namespace RenraZo.Satis.PlanliSatis
                     foreach (var data in PlanliSatis2.sayfa_bilgileri)
                     {
                         var gelenVeriler = ((SprModell)data);
-                        string a = "http://api.example/api/DoraFonksiyon/EIrsaliyeDetayEkle/?" + "&evrakTip=1" + "&evrakNoSeri=" + gelenVeriler.EvrakSeri + "&evrakNoSira=" + gelenVeriler.EvrakSira.ToString() + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                        await client3.GetStringAsync(a);
+                        string adres = "http://api.example/api/DoraFonksiyon/EIrsaliyeDetayEkle/?" + "&evrakTip=1" + "&evrakNoSeri=" + gelenVeriler.EvrakSeri + "&evrakNoSira=" + gelenVeriler.EvrakSira.ToString() + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                        await client3.GetStringAsync(adres);
                         break;
                     }
                     foreach (var data in PlanliSatis2.sayfa_bilgileri)
@@ -372,21 +372,18 @@ namespace RenraZo.Satis.PlanliSatis
         }
         private void Hesaplama_Plansiz(List<Stoklar> list)
         {
-            decimal? akp = 0;
+            decimal? araToplam = 0;
             foreach (var data in list)
             {
-                string a1 = data.ad;
-                double a2 = data.Tutar;
 
-                decimal? fg = new decimal?(decimal.Parse(a2.ToString()));
-                akp += fg;
+                araToplam += decimal.Parse(data.Tutar.ToString());
 
             }
 
-            Entry_Ara_Toplam.Text = string.Format("{0:N}", akp);
+            Entry_Ara_Toplam.Text = string.Format("{0:N}", araToplam);
             Entry_KDV.Text = string.Format("{0:N}", PlanliSatis3.toplamvergi);
-            Entry_Genel_Toplam.Text = string.Format("{0:N}", (akp + PlanliSatis3.toplamvergi));
-            gnlToplam = (akp + PlanliSatis3.toplamvergi);
+            Entry_Genel_Toplam.Text = string.Format("{0:N}", (araToplam + PlanliSatis3.toplamvergi));
+            gnlToplam = (araToplam + PlanliSatis3.toplamvergi);
 
         }
     }
