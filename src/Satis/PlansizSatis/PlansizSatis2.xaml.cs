@@ -160,9 +160,9 @@ namespace RenraZo.Satis.PlansizSatis
 
         private async void Liste_stoklar_ItemTapped(System.Object sender, ItemTappedEventArgs e)
         {
-            var durum2 = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme", "Sil");
+            var secim = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme", "Sil");
 
-            if (durum2 == "Sil")
+            if (secim == "Sil")
             {
                 int secilen_satir_index = Liste_stoklar.TemplatedItems.GetGlobalIndexOfItem(e.Item);
                 Siparis_Model ListedScanItems = e.Item as Siparis_Model;
@@ -209,18 +209,18 @@ namespace RenraZo.Satis.PlansizSatis
                         client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                         var url = "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(result) + "&veriTabaniYolu=" + data_ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayar.First().KullanicAdi + "&sifre=" + data_ayar.First().Sifre;
                         var content = await client.GetStringAsync(url);
-                        var Mesajlarım = JsonConvert.DeserializeObject<VeriModel>(content);
+                        var stok = JsonConvert.DeserializeObject<VeriModel>(content);
                         Entry_Miktar.Text = "";
-                        if (Mesajlarım != null)
+                        if (stok != null)
                         {
                             Entry_Miktar.Text = "";
-                            Entry_kodu.Text = Mesajlarım.STOKKODU;
-                            Entry_Brm_Fiyat.Text = string.Format("{0:N}", Mesajlarım.FIYAT);
-                            EntryStokAdi.Text = Mesajlarım.STOKISMI;
+                            Entry_kodu.Text = stok.STOKKODU;
+                            Entry_Brm_Fiyat.Text = string.Format("{0:N}", stok.FIYAT);
+                            EntryStokAdi.Text = stok.STOKISMI;
 
-                            vergi = Mesajlarım.STOKPREKANDEVERGI;
+                            vergi = stok.STOKPREKANDEVERGI;
                             var birimadi = "";
-                            if (Mesajlarım.STOKBIRIM1AD == "" || Mesajlarım.STOKBIRIM1AD == null)
+                            if (stok.STOKBIRIM1AD == "" || stok.STOKBIRIM1AD == null)
                             {
                                 birimadi = "ADET";
                                 PckrBirim.Items.Add(birimadi);
@@ -228,7 +228,7 @@ namespace RenraZo.Satis.PlansizSatis
                             }                            
                             else
                             {
-                                PckrBirim.Items.Add(Mesajlarım.STOKBIRIM1AD);
+                                PckrBirim.Items.Add(stok.STOKBIRIM1AD);
                                 PckrBirim.SelectedIndex = 0;                                
                             }
                         }
@@ -283,8 +283,8 @@ namespace RenraZo.Satis.PlansizSatis
                 var url = "http://service.example/api/DoraFonksiyon/BirimFiyatidnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text ?? "") + "&birim=" + brim_adi + "&veriTabaniYolu=" + verilerdb.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb.First().KullanicAdi + "&sifre=" + verilerdb.First().Sifre;
 
                 var content = await client.GetStringAsync(url);
-                var Mesajlarım = JsonConvert.DeserializeObject<string>(content);
-                Entry_Brm_Fiyat.Text = Mesajlarım.ToString();
+                var fiyat = JsonConvert.DeserializeObject<string>(content);
+                Entry_Brm_Fiyat.Text = fiyat.ToString();
             }
             catch (Exception ex)
             {
@@ -294,8 +294,8 @@ namespace RenraZo.Satis.PlansizSatis
 
         public async Task StokEklemeKisim()
         {
-            var durum89 = await DisplayAlert("UYARI", "Stok Bulunamadı!Yeni Stok Eklemek İstiyor musunuz!", "EVET", "HAYIR");
-            if (durum89)
+            var sonuc = await DisplayAlert("UYARI", "Stok Bulunamadı!Yeni Stok Eklemek İstiyor musunuz!", "EVET", "HAYIR");
+            if (sonuc)
             {
                 await Navigation.PushAsync(new StokEkle1(Entry_kodu.Text));
             }
@@ -340,18 +340,18 @@ namespace RenraZo.Satis.PlansizSatis
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 var url = "http://service.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + data_ayarlar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayarlar.First().KullanicAdi + "&sifre=" + data_ayarlar.First().Sifre;
                 var content = await client.GetStringAsync(url);
-                var Mesajlarım = JsonConvert.DeserializeObject<VeriModel>(content);
+                var stok = JsonConvert.DeserializeObject<VeriModel>(content);
                 Entry_Miktar.Text = "";
-                if (Mesajlarım != null)
+                if (stok != null)
                 {
                     Entry_Miktar.Text = "";
-                    Entry_kodu.Text = Mesajlarım.STOKBARKODNO;
-                    EntryStokAdi.Text = Mesajlarım.STOKISMI;                    
-                    Entry_Brm_Fiyat.Text = string.Format("{0:N}", Mesajlarım.FIYAT);
-                    stok_ad = Mesajlarım.STOKISMI;
-                    vergi = Mesajlarım.STOKPREKANDEVERGI;
+                    Entry_kodu.Text = stok.STOKBARKODNO;
+                    EntryStokAdi.Text = stok.STOKISMI;                    
+                    Entry_Brm_Fiyat.Text = string.Format("{0:N}", stok.FIYAT);
+                    stok_ad = stok.STOKISMI;
+                    vergi = stok.STOKPREKANDEVERGI;
                     var birimadi = "";
-                    if (Mesajlarım.STOKBIRIM1AD == "" || Mesajlarım.STOKBIRIM1AD == null)
+                    if (stok.STOKBIRIM1AD == "" || stok.STOKBIRIM1AD == null)
                     {
                         birimadi = "ADET";
                         PckrBirim.Items.Add(birimadi);
@@ -359,7 +359,7 @@ namespace RenraZo.Satis.PlansizSatis
                     }                    
                     else
                     {
-                        PckrBirim.Items.Add(Mesajlarım.STOKBIRIM1AD);
+                        PckrBirim.Items.Add(stok.STOKBIRIM1AD);
                         PckrBirim.SelectedIndex = 0;
                     }
                 }
@@ -427,28 +427,28 @@ namespace RenraZo.Satis.PlansizSatis
                 PckrBirim.Items.Clear();
                 birimDegerleri.Clear();
                 var verilerdb2 = await App.Database.VerileriGetirAsync();
-                var fiyatt = verilerdb2.FirstOrDefault().BirimFiyati ?? "";
+                var fiyat = verilerdb2.FirstOrDefault().BirimFiyati ?? "";
 
-                Entry_kodu.Text = (verilerdb2.FirstOrDefault().StokKodu ?? "").ToString();
+                Entry_kodu.Text = verilerdb2.FirstOrDefault().StokKodu ?? "";
                 Entry_Miktar.Text = "";
 
-                if(fiyatt == "")
+                if(fiyat == "")
                 {
                     Entry_Brm_Fiyat.Text = "0,00";
                 }                
                 else
                 {
-                    Entry_Brm_Fiyat.Text = string.Format("{0:N}", fiyatt);
+                    Entry_Brm_Fiyat.Text = string.Format("{0:N}", fiyat);
                 }
 
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 var url = "http://service.example/api/DoraFonksiyon/StokListesiBirimTipdnz/?code=" + Uri.EscapeDataString(Entry_kodu.Text) + "&veriTabaniYolu=" + verilerdb2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb2.First().KullanicAdi + "&sifre=" + verilerdb2.First().Sifre;
                 var content = await client.GetStringAsync(url);
-                var Mesajlarım = JsonConvert.DeserializeObject<List<VeriModel>>(content);
-                if (Mesajlarım != null)
+                var birimler = JsonConvert.DeserializeObject<List<VeriModel>>(content);
+                if (birimler != null)
                 {
-                    foreach (VeriModel item in Mesajlarım)
+                    foreach (VeriModel item in birimler)
                     {
                         birimDegerleri.Add(item);
                         PckrBirim.Items.Add(item.STOKBIRIM1AD);
@@ -474,7 +474,7 @@ namespace RenraZo.Satis.PlansizSatis
                 vergi = verilerdb2.First().Vergi.ToString();
                 Entry_Miktar.Text = "";
                 Liste_stoklar.ItemsSource = stok_bilgileri;
-                stok_ad = (verilerdb2.FirstOrDefault().StokAdi ?? "").ToString();
+                stok_ad = verilerdb2.FirstOrDefault().StokAdi ?? "";
                 EntryStokAdi.Text = stok_ad;
             }
             catch
