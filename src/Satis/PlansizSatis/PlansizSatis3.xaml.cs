@@ -72,7 +72,6 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 		global::Acr.UserDialogs.UserDialogs.Instance.ShowLoading("İşlem kaydediliyor...", global::Acr.UserDialogs.MaskType.Clear);
 		global::System.Collections.Generic.List<global::RenraZo.Modull.Ayar2> dataAyar = await App.Database.VerileriGetirAsync();
 		terminal_serisi = global::System.Linq.Enumerable.First(dataAyar).TerminalSeri == null ? "" : global::System.Linq.Enumerable.First(dataAyar).TerminalSeri;
-		string webservicess = global::System.Linq.Enumerable.First(dataAyar).WebService;
 		string sonevrakserino = "";
 		string soncarievrak = "";
 		double cha_vergi1 = 0;
@@ -170,8 +169,8 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 							global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
 							"&sifre=" + 
 							global::System.Linq.Enumerable.First(dataAyar).Sifre;
-						string evrakno_carihareket_2 = await client_plans_2.GetStringAsync(evrakno_carihareket);
-						int evrakno_carihareket_3 = global::System.Convert.ToInt32(evrakno_carihareket_2.ToString().Replace('"', ' '));
+						string sonEvrakNo = await client_plans_2.GetStringAsync(evrakno_carihareket);
+						int evrakno = global::System.Convert.ToInt32(sonEvrakNo.Replace('"', ' '));
 						string cari_hareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + 
 							global::System.Linq.Enumerable.First(dataAyar).CariKodu + 
 							"&Tarih=" + 
@@ -185,7 +184,7 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 							"&EvrakNoSeri=" + 
 							i.EvrakSeri + 
 							"&EvrakNoSira=" + 
-							evrakno_carihareket_3.ToString() + 
+							evrakno.ToString() + 
 							"&CariCinsi=6" + 
 							"&CariTip=0" + 
 							"&BelgeTarihi=" + 
@@ -233,7 +232,7 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
 						"&sifre=" + 
 						global::System.Linq.Enumerable.First(dataAyar).Sifre;
-					string header = await client.GetStringAsync(link_ırsaliyecheader_kaydet);
+					await client.GetStringAsync(link_ırsaliyecheader_kaydet);
 					break;
 				}
 			}
@@ -286,11 +285,11 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 					aciklama2 = EntryAciklama2.Text == null ? "" : EntryAciklama2.Text;
 					aciklama3 = EntryAciklama3.Text == null ? "" : EntryAciklama3.Text;
 					string acklm_link = "http://api.vendor.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + i.EvrakSeri + "&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + "&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre;
-					string acklm_link2 = await client2.GetStringAsync(acklm_link);
+					string evrak_sira_result = await client2.GetStringAsync(acklm_link);
 					string aciklama_kaydet = "http://api.vendor.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?" + 
 					"evraktip=" + (global::System.Linq.Enumerable.First(dataAyar).Irsaliyemi == "true" ? 1 : 4) + 
 					"&evrakseri=" + i.EvrakSeri + 
-					"&evraksira=" + acklm_link2 + 
+					"&evraksira=" + evrak_sira_result + 
 					"&acik1=" + global::System.Uri.EscapeDataString(aciklama1) + 
 					"&acik2=" + global::System.Uri.EscapeDataString(aciklama2) + 
 					"&acik3=" + global::System.Uri.EscapeDataString(aciklama3) + 
@@ -298,7 +297,7 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 					"&databaseAdi=" + MainPage.veritabaniAdi + 
 					"&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
 					"&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre;
-					string aciklama_kaydet2 = await client2.GetStringAsync(aciklama_kaydet);
+					await client2.GetStringAsync(aciklama_kaydet);
 				}
 				catch
 				{
@@ -317,8 +316,8 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 		await DisplayAlert("Uyarı", "Kaydedildi", "TAMAM");
 		_veriler.Clear();
 		PlansizSatis2.stok_bilgileri.Clear();
-		PlansizSatis2.toplamvergi = new global::System.Nullable<global::System.Decimal>(default(global::System.Decimal));
-		PlansizSatis2.liste_satir_vergi = new global::System.Nullable<global::System.Decimal>(default(global::System.Decimal));
+		PlansizSatis2.toplamvergi = 0;
+		PlansizSatis2.liste_satir_vergi = 0;
 		VeritabaniTemizle();
 		BtnOnay.IsEnabled = true;
 		global::Acr.UserDialogs.UserDialogs.Instance.HideLoading();
@@ -326,11 +325,10 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 	}
 	private void Hesaplama_Plansiz()
 	{
-		global::System.Nullable<decimal> araToplam = new global::System.Nullable<global::System.Decimal>(default(global::System.Decimal));
+		decimal? araToplam = 0;
 		foreach (global::RenraZo.Modull.Siparis_Model item in PlansizSatis2.stok_bilgileri)
 		{
-			string total = item.StokAdi;
-			araToplam = araToplam + new global::System.Nullable<global::System.Decimal>(global::System.Decimal.Parse(item.listedeki_satir_sayisi_toplam_tutar));
+			araToplam += decimal.Parse(item.listedeki_satir_sayisi_toplam_tutar);
 		}
 		Entry_Ara_Toplam.Text = string.Format("{0:N}", araToplam);
 		Entry_KDV.Text = string.Format("{0:N}", PlansizSatis2.toplamvergi);
