@@ -65,7 +65,6 @@ namespace RenraZo.Satis.PlanliSatis
         {
             Acr.UserDialogs.UserDialogs.Instance.ShowLoading("Listeleniyor...", Acr.UserDialogs.MaskType.Black);
             var mevcut = await App.Database.VerileriGetirAsync();
-            string CalisanWS = mevcut.First().WebService;
             if (PickerPlanlisatis.SelectedIndex == 0)
             {
                 try
@@ -90,8 +89,8 @@ namespace RenraZo.Satis.PlanliSatis
                                             "yenisira=" + yenisira.ToString() +
                                         "&veriTabaniYolu=" + mevcut.First().VeriTabaniYolu + "&databaseAdi=" +
                                         MainPage.veritabaniAdi + "&user=" + mevcut.First().KullanicAdi + "&sifre=" + mevcut.First().Sifre;
-                        var _stoklarsip = await client2.GetStringAsync(_api);
-                        List<PlanliClass> gelenSiparisler = JsonConvert.DeserializeObject<List<PlanliClass>>(_stoklarsip);
+                        var siparisCevabi = await client2.GetStringAsync(_api);
+                        List<PlanliClass> gelenSiparisler = JsonConvert.DeserializeObject<List<PlanliClass>>(siparisCevabi);
                         List<PlanliClass> siparisler = new List<PlanliClass>();
                         if (EntryCari.Text == null)
                         {

@@ -191,18 +191,18 @@ namespace RenraZo.Satis.PlanliSatis
         }
         private void Tarih()
         {
-            string trh2 = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
+            string tarihMetni = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
             string[] Bol;
             string gelen_Tarih = "";
-            if (trh2.Contains("/"))
+            if (tarihMetni.Contains("/"))
             {
-                gelen_Tarih = trh2.ToString().Replace("/", "-");
+                gelen_Tarih = tarihMetni.Replace("/", "-");
                 Bol = gelen_Tarih.Split('-');
                 trh = "17-07-2019";
             }
             else
             {
-                gelen_Tarih = trh2.ToString().Replace(".", "-");
+                gelen_Tarih = tarihMetni.Replace(".", "-");
                 Bol = gelen_Tarih.Split('-');
                 trh = Bol[2] + "-" + Bol[1] + "-" + Bol[0];
             }
@@ -354,7 +354,6 @@ namespace RenraZo.Satis.PlanliSatis
         private async void Secilen_Stoklar()
         {
             List<Ayar2> DataBilgileri = await App.Database.VerileriGetirAsync();
-            string WebService = DataBilgileri.First().WebService;
             string tip = "0";
             string cins = "0";
             gelenEvrakNo = PlanliSatis1.evrakNo;

@@ -97,7 +97,6 @@ namespace RenraZo.Satis.PlanliSatis
             UserDialogs.Instance.ShowLoading("İşlem kaydediliyor...", MaskType.Clear);
 
             List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-            string WebService = liste.First().WebService;
 
             double cha_vergi1 = 0;
             double cha_vergi2 = 0;
