@@ -1,27 +1,39 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Acr.UserDialogs;
+using Newtonsoft.Json;
+using RenraZo.Modull;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
 namespace RenraZo.Satis.PlansizSatis
 {
-[Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-public partial class PlansizSatis3 : global::Xamarin.Forms.ContentPage
+[XamlCompilation(XamlCompilationOptions.Compile)]
+public partial class PlansizSatis3 : ContentPage
 {
-public global::System.Double top_tutar;
+public double top_tutar;
 
-public global::System.Nullable<global::System.Decimal> gnlToplam;
+public decimal? gnlToplam;
 
-public global::System.Boolean irsaliyemii;
+public bool irsaliyemii;
 
-public global::System.Collections.ArrayList _veriler;
+public ArrayList _veriler;
 
-public global::System.String terminal_serisi;
+public string terminal_serisi;
 
-public PlansizSatis3 (global::System.Collections.ArrayList list)
+public PlansizSatis3 (ArrayList list)
 	{
 		{
 			{
-				global::System.Decimal sifir = default (global::System.Decimal);
-				gnlToplam = new global::System.Nullable<global::System.Decimal>(sifir);
+				decimal sifir = default (decimal);
+				gnlToplam = new decimal?(sifir);
 			}
 			irsaliyemii = PlansizSatis1.irsaliyemi;
-			_veriler = new global::System.Collections.ArrayList();
+			_veriler = new ArrayList();
 			terminal_serisi = "";
 			InitializeComponent ();
 			Kontrol();
@@ -58,20 +70,20 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 			}
 		}
 	}
-	private async void BtnIptal_Clicked(global::System.Object sender, global::System.EventArgs e)
+	private async void BtnIptal_Clicked(object sender, EventArgs e)
 	{
 		await Navigation.PushAsync(new PlansizSatis2(""));
 	}
-	private async void BtnCikiss_Clicked(global::System.Object sender, global::System.EventArgs e)
+	private async void BtnCikiss_Clicked(object sender, EventArgs e)
 	{
 		await BackButtonPressed();
 	}
-	private async void BtnOnay_Clicked(global::System.Object sender, global::System.EventArgs e)
+	private async void BtnOnay_Clicked(object sender, EventArgs e)
 	{
 		BtnOnay.IsEnabled = false;
-		global::Acr.UserDialogs.UserDialogs.Instance.ShowLoading("İşlem kaydediliyor...", global::Acr.UserDialogs.MaskType.Clear);
-		global::System.Collections.Generic.List<global::RenraZo.Modull.Ayar2> dataAyar = await App.Database.VerileriGetirAsync();
-		terminal_serisi = global::System.Linq.Enumerable.First(dataAyar).TerminalSeri == null ? "" : global::System.Linq.Enumerable.First(dataAyar).TerminalSeri;
+		UserDialogs.Instance.ShowLoading("İşlem kaydediliyor...", MaskType.Clear);
+		List<Ayar2> dataAyar = await App.Database.VerileriGetirAsync();
+		terminal_serisi = dataAyar.First().TerminalSeri == null ? "" : dataAyar.First().TerminalSeri;
 		string sonevrakserino = "";
 		string soncarievrak = "";
 		double cha_vergi1 = 0;
@@ -79,26 +91,26 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 		double cha_vergi3 = 0;
 		double cha_vergi4 = 0;
 		string fat_uuid = "";
-		global::System.Net.Http.HttpClient client = new global::System.Net.Http.HttpClient();
+		HttpClient client = new HttpClient();
 		client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 		try
 		{
-			foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+			foreach (SprModell i in PlansizSatis1.sayfa_bilgileri)
 			{
-				if (global::System.Linq.Enumerable.First(await App.Database.VerileriGetirAsync()).Irsaliyemi == "false")
+				if ((await App.Database.VerileriGetirAsync()).First().Irsaliyemi == "false")
 				{
 					string link_evrak_plansiz_son_evraknumarası = "http://api.vendor.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?&tip=1&cins=0&evrakTip=4&evraknoSeri=" + 
 						i.EvrakSeri + 
 						"&evraknoSira=" + 
 						i.EvrakSira + 
 						"&veriTabaniYolu=" + 
-						global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+						dataAyar.First().VeriTabaniYolu + 
 						"&databaseAdi=" + 
 						MainPage.veritabaniAdi + 
 						"&user=" + 
-						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+						dataAyar.First().KullanicAdi + 
 						"&sifre=" + 
-						global::System.Linq.Enumerable.First(dataAyar).Sifre;
+						dataAyar.First().Sifre;
 					sonevrakserino = await client.GetStringAsync(link_evrak_plansiz_son_evraknumarası);
 				}
 				else
@@ -108,38 +120,38 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 						"&evraknoSira=" + 
 						i.EvrakSira + 
 						"&veriTabaniYolu=" + 
-						global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+						dataAyar.First().VeriTabaniYolu + 
 						"&databaseAdi=" + 
 						MainPage.veritabaniAdi + 
 						"&user=" + 
-						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+						dataAyar.First().KullanicAdi + 
 						"&sifre=" + 
-						global::System.Linq.Enumerable.First(dataAyar).Sifre;
+						dataAyar.First().Sifre;
 					sonevrakserino = await client.GetStringAsync(link_evrak_plansiz_son_evraknumarası);
 					string link_son_evraknumarası_carihareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?" + 
 						"evrakTip=63" + 
 						"&evraknoSeri=" + 
 						i.EvrakSeri + 
 						"&veriTabaniYolu=" + 
-						global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+						dataAyar.First().VeriTabaniYolu + 
 						"&databaseAdi=" + 
 						MainPage.veritabaniAdi + 
 						"&user=" + 
-						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+						dataAyar.First().KullanicAdi + 
 						"&sifre=" + 
-						global::System.Linq.Enumerable.First(dataAyar).Sifre;
+						dataAyar.First().Sifre;
 					soncarievrak = await client.GetStringAsync(link_son_evraknumarası_carihareket);
 				}
 			}
 			sonevrakserino = sonevrakserino.Replace('"', ' ').Trim();
 			soncarievrak = soncarievrak.Replace('"', ' ').Trim();
 			var evraktip = "";
-			if (global::System.Linq.Enumerable.First(await App.Database.VerileriGetirAsync()).Irsaliyemi == "false")
+			if ((await App.Database.VerileriGetirAsync()).First().Irsaliyemi == "false")
 			{
-				foreach (global::RenraZo.Modull.Siparis_Model item in _veriler)
+				foreach (Siparis_Model item in _veriler)
 				{
 					string vergi_kontor;
-					vergi_kontor = await new global::System.Net.Http.HttpClient { DefaultRequestHeaders = { { "User-Agent", "Mozilla" }, } }.GetStringAsync("http://api.vendor.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.StokKodu + "&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + "&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre);
+					vergi_kontor = await new HttpClient { DefaultRequestHeaders = { { "User-Agent", "Mozilla" }, } }.GetStringAsync("http://api.vendor.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.StokKodu + "&veriTabaniYolu=" + dataAyar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + dataAyar.First().KullanicAdi + "&sifre=" + dataAyar.First().Sifre);
 					vergi_kontor = vergi_kontor.Replace("\\", " ");
 					vergi_kontor = vergi_kontor.Replace('"', ' ').Trim();
 					if (vergi_kontor == "1")
@@ -151,28 +163,28 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 					else if (vergi_kontor == "4")
 						cha_vergi4 += (item.Tutar * 18) / 100;
 				}
-				foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+				foreach (SprModell i in PlansizSatis1.sayfa_bilgileri)
 				{
 					evraktip = "63";
 					{
-						global::System.Net.Http.HttpClient client_plans_2 = new global::System.Net.Http.HttpClient();
+						HttpClient client_plans_2 = new HttpClient();
 						client_plans_2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 						string evrakno_carihareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?" + 
 							"evrakTip=63" + 
 							"&evraknoSeri=" + 
 							i.EvrakSeri + 
 							"&veriTabaniYolu=" + 
-							global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+							dataAyar.First().VeriTabaniYolu + 
 							"&databaseAdi=" + 
 							MainPage.veritabaniAdi + 
 							"&user=" + 
-							global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+							dataAyar.First().KullanicAdi + 
 							"&sifre=" + 
-							global::System.Linq.Enumerable.First(dataAyar).Sifre;
+							dataAyar.First().Sifre;
 						string sonEvrakNo = await client_plans_2.GetStringAsync(evrakno_carihareket);
-						int evrakno = global::System.Convert.ToInt32(sonEvrakNo.Replace('"', ' '));
+						int evrakno = Convert.ToInt32(sonEvrakNo.Replace('"', ' '));
 						string cari_hareket = "http://api.vendor.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + 
-							global::System.Linq.Enumerable.First(dataAyar).CariKodu + 
+							dataAyar.First().CariKodu + 
 							"&Tarih=" + 
 							i.Tarih.ToString() + 
 							"&Evraktip=" + 
@@ -202,13 +214,13 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 							"&NormalIade=0" + 
 							"&HareketGuid=" + 
 							"&veriTabaniYolu=" + 
-							global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+							dataAyar.First().VeriTabaniYolu + 
 							"&databaseAdi=" + 
 							MainPage.veritabaniAdi + 
 							"&user=" + 
-							global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+							dataAyar.First().KullanicAdi + 
 							"&sifre=" + 
-							global::System.Linq.Enumerable.First(dataAyar).Sifre;
+							dataAyar.First().Sifre;
 						fat_uuid = await client.GetStringAsync(cari_hareket);
 					}
 					break;
@@ -216,7 +228,7 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 			}
 			else
 			{
-				foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+				foreach (SprModell i in PlansizSatis1.sayfa_bilgileri)
 				{
 					string link_ırsaliyecheader_kaydet = "http://api.vendor.example/api/DoraFonksiyon/EIrsaliyeDetayEkle/?" + 
 						"&evrakTip=1" + 
@@ -225,23 +237,23 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 						"&evrakNoSira=" + 
 						sonevrakserino + 
 						"&veriTabaniYolu=" + 
-						global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+						dataAyar.First().VeriTabaniYolu + 
 						"&databaseAdi=" + 
 						MainPage.veritabaniAdi + 
 						"&user=" + 
-						global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
+						dataAyar.First().KullanicAdi + 
 						"&sifre=" + 
-						global::System.Linq.Enumerable.First(dataAyar).Sifre;
+						dataAyar.First().Sifre;
 					await client.GetStringAsync(link_ırsaliyecheader_kaydet);
 					break;
 				}
 			}
-			foreach (global::RenraZo.Modull.SprModell i in PlansizSatis1.sayfa_bilgileri)
+			foreach (SprModell i in PlansizSatis1.sayfa_bilgileri)
 			{
 				evraktip = i.EvrakSira.ToString();
-				foreach (global::RenraZo.Modull.Siparis_Model item in _veriler)
+				foreach (Siparis_Model item in _veriler)
 				{
-					string depono = global::System.Linq.Enumerable.FirstOrDefault(dataAyar).depoID.ToString() == null ? "" : global::System.Linq.Enumerable.FirstOrDefault(dataAyar).depoID.ToString();
+					string depono = dataAyar.FirstOrDefault().depoID.ToString() == null ? "" : dataAyar.FirstOrDefault().depoID.ToString();
 					string link_evrak_irsaliyeli_detay_kaydet;
 					string plans_kontrol = "";
 					link_evrak_irsaliyeli_detay_kaydet = "http://api.vendor.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0" + 
@@ -249,14 +261,14 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 					"&DBCno=0" + 
 					"&StokKod=" + item.StokKodu + 
 					"&Evraktip=" + 
-					(global::System.Linq.Enumerable.First(dataAyar).Irsaliyemi == "true" ? 1 : 4) + 
+					(dataAyar.First().Irsaliyemi == "true" ? 1 : 4) + 
 					"&Miktar=" + item.Miktar.ToString() + 
 					"&NormalIade=0" + 
 					"&EvrakNoSeri=" + i.EvrakSeri + 
 					"&EvrakNoSira=" + sonevrakserino + 
 					"&Cins=0" + 
 					"&Tip=1" + 
-					"&CariKodu=" + global::System.Linq.Enumerable.First(dataAyar).CariKodu + 
+					"&CariKodu=" + dataAyar.First().CariKodu + 
 					"&BelgeNo=" + i.BelgeNo + 
 					"&OdemeOP=" + i.OdemePlani + 
 					"&DepoNo=" + depono + 
@@ -268,15 +280,15 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 					"&HareketGuid=" + plans_kontrol + 
 					"&sth_evraknoSira=" + evraktip + 
 					"&fat_uuid=" + fat_uuid + 
-					"&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+					"&veriTabaniYolu=" + dataAyar.First().VeriTabaniYolu + 
 					"&databaseAdi=" + MainPage.veritabaniAdi + 
-					"&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
-					"&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					"&user=" + dataAyar.First().KullanicAdi + 
+					"&sifre=" + dataAyar.First().Sifre;
 					plans_kontrol = await client.GetStringAsync(link_evrak_irsaliyeli_detay_kaydet);
 				}
 				try
 				{
-					global::System.Net.Http.HttpClient client2 = new global::System.Net.Http.HttpClient();
+					HttpClient client2 = new HttpClient();
 					client2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 					string aciklama1 = "";
 					string aciklama2 = "";
@@ -284,19 +296,19 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 					aciklama1 = EntryAciklama1.Text == null ? "" : EntryAciklama1.Text;
 					aciklama2 = EntryAciklama2.Text == null ? "" : EntryAciklama2.Text;
 					aciklama3 = EntryAciklama3.Text == null ? "" : EntryAciklama3.Text;
-					string acklm_link = "http://api.vendor.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + i.EvrakSeri + "&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + "&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					string acklm_link = "http://api.vendor.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + i.EvrakSeri + "&veriTabaniYolu=" + dataAyar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + dataAyar.First().KullanicAdi + "&sifre=" + dataAyar.First().Sifre;
 					string evrak_sira_result = await client2.GetStringAsync(acklm_link);
 					string aciklama_kaydet = "http://api.vendor.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?" + 
-					"evraktip=" + (global::System.Linq.Enumerable.First(dataAyar).Irsaliyemi == "true" ? 1 : 4) + 
+					"evraktip=" + (dataAyar.First().Irsaliyemi == "true" ? 1 : 4) + 
 					"&evrakseri=" + i.EvrakSeri + 
 					"&evraksira=" + evrak_sira_result + 
-					"&acik1=" + global::System.Uri.EscapeDataString(aciklama1) + 
-					"&acik2=" + global::System.Uri.EscapeDataString(aciklama2) + 
-					"&acik3=" + global::System.Uri.EscapeDataString(aciklama3) + 
-					"&veriTabaniYolu=" + global::System.Linq.Enumerable.First(dataAyar).VeriTabaniYolu + 
+					"&acik1=" + Uri.EscapeDataString(aciklama1) + 
+					"&acik2=" + Uri.EscapeDataString(aciklama2) + 
+					"&acik3=" + Uri.EscapeDataString(aciklama3) + 
+					"&veriTabaniYolu=" + dataAyar.First().VeriTabaniYolu + 
 					"&databaseAdi=" + MainPage.veritabaniAdi + 
-					"&user=" + global::System.Linq.Enumerable.First(dataAyar).KullanicAdi + 
-					"&sifre=" + global::System.Linq.Enumerable.First(dataAyar).Sifre;
+					"&user=" + dataAyar.First().KullanicAdi + 
+					"&sifre=" + dataAyar.First().Sifre;
 					await client2.GetStringAsync(aciklama_kaydet);
 				}
 				catch
@@ -306,10 +318,10 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 				break;
 			}
 		}
-		catch (global::System.Exception exc)
+		catch (Exception exc)
 		{
 			BtnOnay.IsEnabled = true;
-			global::Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+			UserDialogs.Instance.HideLoading();
 			await DisplayAlert("Uyarı", exc.Message, "TAMAM");
 			return;
 		}
@@ -320,13 +332,13 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 		PlansizSatis2.liste_satir_vergi = 0;
 		VeritabaniTemizle();
 		BtnOnay.IsEnabled = true;
-		global::Acr.UserDialogs.UserDialogs.Instance.HideLoading();
+		UserDialogs.Instance.HideLoading();
 		await Navigation.PopToRootAsync();
 	}
 	private void Hesaplama_Plansiz()
 	{
 		decimal? araToplam = 0;
-		foreach (global::RenraZo.Modull.Siparis_Model item in PlansizSatis2.stok_bilgileri)
+		foreach (Siparis_Model item in PlansizSatis2.stok_bilgileri)
 		{
 			araToplam += decimal.Parse(item.listedeki_satir_sayisi_toplam_tutar);
 		}
@@ -335,7 +347,7 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 		Entry_Genel_Toplam.Text = string.Format("{0:N}", (araToplam + PlansizSatis2.toplamvergi));
 		gnlToplam = (araToplam + PlansizSatis2.toplamvergi);
 	}
-	public async global::System.Threading.Tasks.Task BackButtonPressed()
+	public async Task BackButtonPressed()
 	{
 		if (await DisplayAlert("UYARI", "Çıkış Yapmak İstiyor musunuz!", "EVET", "HAYIR"))
 		{
@@ -346,8 +358,8 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 	}
 	private async void VeritabaniTemizle()
 	{
-		global::System.Collections.Generic.List<global::RenraZo.Modull.Ayar2> dataAyar = await App.Database.VerileriGetirAsync();
-		global::RenraZo.Modull.Ayar2 veri = await App.Database.IDileGetirAsync(global::System.Linq.Enumerable.First(dataAyar).ID);
+		List<Ayar2> dataAyar = await App.Database.VerileriGetirAsync();
+		Ayar2 veri = await App.Database.IDileGetirAsync(dataAyar.First().ID);
 		veri.CariAdi = "";
 		veri.CariKodu = "";
 		veri.CariBakiye = "";
@@ -367,14 +379,14 @@ public PlansizSatis3 (global::System.Collections.ArrayList list)
 		veri.Irsaliyemi = "";
 		await App.Database.KaydetAsync(veri);
 	}
-	private void Entry_Iskonto_TextChanged(object sender, global::Xamarin.Forms.TextChangedEventArgs e)
+	private void Entry_Iskonto_TextChanged(object sender, TextChangedEventArgs e)
 	{
 		try
 		{
 			if (Entry_Iskonto.Text != "0" && Entry_Iskonto.Text != "")
 			{
-				decimal iskonto = global::System.Convert.ToDecimal(Entry_Iskonto.Text) / 100;
-				decimal _toplam = (global::System.Decimal.Parse(Entry_Ara_Toplam.Text) + global::System.Decimal.Parse(Entry_KDV.Text)) * iskonto;
+				decimal iskonto = Convert.ToDecimal(Entry_Iskonto.Text) / 100;
+				decimal _toplam = (decimal.Parse(Entry_Ara_Toplam.Text) + decimal.Parse(Entry_KDV.Text)) * iskonto;
 				Entry_Genel_Toplam.Text = string.Format("{0:N}", (gnlToplam - _toplam));
 			}
 			else
