@@ -15,7 +15,7 @@ namespace RenraZo.Satis.Iade
 	public partial class Iade3 : ContentPage
 	{
 		public double top_tutar;
-		public decimal? gnlToplam = new decimal?(0M);
+		public decimal? gnlToplam = 0;
 		public bool irsaliyemii = Iade1.irsaliyemi;
 		public ArrayList _veriler = new ArrayList();
 
@@ -109,23 +109,23 @@ namespace RenraZo.Satis.Iade
 
 					foreach (Siparis_Model item in _veriler)
 					{
-						string gelenveriTabaniYolu = await client2.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.StokKodu + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "");
-						gelenveriTabaniYolu = gelenveriTabaniYolu.Replace(@"\", " ");
-						gelenveriTabaniYolu = gelenveriTabaniYolu.Replace('"', ' ').Trim();
+						string vergi_kodu = await client2.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.StokKodu + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "");
+						vergi_kodu = vergi_kodu.Replace(@"\", " ");
+						vergi_kodu = vergi_kodu.Replace('"', ' ').Trim();
 
-						if (gelenveriTabaniYolu == "1")
+						if (vergi_kodu == "1")
 						{
 							cha_vergi1 = cha_vergi1 + item.Tutar * 0 / 100;
 						}
-						else if (gelenveriTabaniYolu == "2")
+						else if (vergi_kodu == "2")
 						{
 							cha_vergi2 = cha_vergi2 + item.Tutar * 1 / 100;
 						}
-						else if (gelenveriTabaniYolu == "3")
+						else if (vergi_kodu == "3")
 						{
 							cha_vergi3 = cha_vergi3 + item.Tutar * 8 / 100;
 						}
-						else if (gelenveriTabaniYolu == "4")
+						else if (vergi_kodu == "4")
 						{
 							cha_vergi4 = cha_vergi4 + item.Tutar * 18 / 100;
 						}
@@ -143,7 +143,7 @@ namespace RenraZo.Satis.Iade
 
 						var WebServis = "http://service.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=63" + "&evraknoSeri=" + data.EvrakSeri + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-						var autoincrement = Convert.ToInt32((await client5.GetStringAsync(WebServis)).ToString().Replace('"', ' '));
+						var autoincrement = Convert.ToInt32((await client5.GetStringAsync(WebServis)).Replace('"', ' '));
 
 						string url28 = "http://service.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + liste.First().CariKodu + "&Tarih=" + data.Tarih + "&Evraktip=" + evraktip + "&Meblag=" + Entry_Ara_Toplam.Text + "&DovizKur=1&Aciklama=&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + autoincrement + "&CariCinsi=6&CariTip=0&BelgeTarihi=" + data.Tarih + "&ChaDCins=0&ChaKarsiDCinsi=0&Cha_Vergi1=" + cha_vergi1 + "&Cha_Vergi2=" + cha_vergi2 + "&Cha_Vergi3=" + cha_vergi3 + "&Cha_Vergi4=" + cha_vergi4 + "&NormalIade=1&HareketGuid=" + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu +
 							 "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
@@ -167,15 +167,15 @@ namespace RenraZo.Satis.Iade
 
 				foreach (SprModell data in Iade1.sayfa_bilgileri)
 				{
-					evraktip = data.EvrakSira + "";
+					string evrak_sira = data.EvrakSira + "";
 
 					foreach (Siparis_Model item in _veriler)
 					{
-						string plasyer1 = liste.FirstOrDefault().depoID.ToString() ?? "";
+						string depo_no = liste.FirstOrDefault().depoID.ToString() ?? "";
 						string sonuc = "";
 
 						string url = "http://service.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0&Tarih=" + data.Tarih
-						+ "&DBCno=0&StokKod=" + item.StokKodu + "&Evraktip=" + (liste.First().Irsaliyemi == "true" ? 13 : 4) + "&Miktar=" + item.Miktar + "&NormalIade=1&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + sonevrakserino + "&Cins=0&Tip=" + (liste.First().Irsaliyemi == "true" ? 0 : 1) + "&CariKodu=" + data.CariKod + "&BelgeNo=" + data.BelgeNo + "&OdemeOP=0&DepoNo=" + plasyer1 + "&SrmMerkezi=" + liste.First().SorM_Kodu + "&GirisDepoId=" + plasyer1 + "&CikisDepoId=" + plasyer1 + "&Tutar=" + item.Tutar + "&siparistipi=plansiz" + "&HareketGuid=" + sonuc + "&sth_evraknoSira=" + evraktip + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+						+ "&DBCno=0&StokKod=" + item.StokKodu + "&Evraktip=" + (liste.First().Irsaliyemi == "true" ? 13 : 4) + "&Miktar=" + item.Miktar + "&NormalIade=1&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + sonevrakserino + "&Cins=0&Tip=" + (liste.First().Irsaliyemi == "true" ? 0 : 1) + "&CariKodu=" + data.CariKod + "&BelgeNo=" + data.BelgeNo + "&OdemeOP=0&DepoNo=" + depo_no + "&SrmMerkezi=" + liste.First().SorM_Kodu + "&GirisDepoId=" + depo_no + "&CikisDepoId=" + depo_no + "&Tutar=" + item.Tutar + "&siparistipi=plansiz" + "&HareketGuid=" + sonuc + "&sth_evraknoSira=" + evrak_sira + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
 						sonuc = await client3.GetStringAsync(url);
 
@@ -188,17 +188,16 @@ namespace RenraZo.Satis.Iade
 					HttpClient client4 = new HttpClient();
 					client4.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-					evraktip = "";
-					string aciklama2 = "", aciklama3 = "";
+					string aciklama1 = "", aciklama2 = "", aciklama3 = "";
 
-					evraktip = EntryAciklama1.Text ?? "";
+					aciklama1 = EntryAciklama1.Text ?? "";
 					aciklama2 = EntryAciklama2.Text ?? "";
 					aciklama3 = EntryAciklama3.Text ?? "";
 
-					string olmaeytti = "http://service.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + terminal_serisi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
-					var veri = await client4.GetStringAsync(olmaeytti);
+					string evrak_sira_url = "http://service.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + terminal_serisi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+					var veri = await client4.GetStringAsync(evrak_sira_url);
 
-					string gelen1 = "http://service.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + (liste.First().Irsaliyemi == "true" ? 13 : 4) + "&evrakseri=" + terminal_serisi + "&evraksira=" + veri + "&acik1=" + Uri.EscapeDataString(evraktip) + "&acik2=" + Uri.EscapeDataString(aciklama2) + "&acik3=" + Uri.EscapeDataString(aciklama3) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+					string gelen1 = "http://service.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + (liste.First().Irsaliyemi == "true" ? 13 : 4) + "&evrakseri=" + terminal_serisi + "&evraksira=" + veri + "&acik1=" + Uri.EscapeDataString(aciklama1) + "&acik2=" + Uri.EscapeDataString(aciklama2) + "&acik3=" + Uri.EscapeDataString(aciklama3) + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 					await client4.GetStringAsync(gelen1);
 				}
 				catch { }
@@ -208,8 +207,8 @@ namespace RenraZo.Satis.Iade
 				_veriler.Clear();
 
 				Iade2.stok_bilgileri.Clear();
-				Iade2.toplamvergi = new decimal?(0M);
-				Iade2.liste_satir_vergi = new decimal?(0M);
+				Iade2.toplamvergi = 0;
+				Iade2.liste_satir_vergi = 0;
 				VeritabaniTemizle();
 
 				BtnOnay.IsEnabled = true;
