@@ -205,12 +205,12 @@ namespace RenraZo.Satis.Iade
             {
 
 
-                var index = Liste_stoklar.TemplatedItems.GetGlobalIndexOfItem((e as ItemTappedEventArgs).Item);
+                var index = Liste_stoklar.TemplatedItems.GetGlobalIndexOfItem(e.Item);
                 Siparis_Model secilen = e.Item as Siparis_Model;
                 //=========
-                double top_tutr = secilen.Tutar;
-                decimal top_txt = decimal.Parse(top_tutr.ToString())  * (decimal.Parse(secilen.VergiOrani) / 100);
-                toplamvergi = toplamvergi - top_txt;
+                double tutar = secilen.Tutar;
+                decimal satir_vergi = decimal.Parse(tutar.ToString())  * (decimal.Parse(secilen.VergiOrani) / 100);
+                toplamvergi = toplamvergi - satir_vergi;
                 //============
 
                 stok_bilgileri.RemoveAt(index);
@@ -464,23 +464,23 @@ namespace RenraZo.Satis.Iade
         //==============================================
         private void Tarih()
         {
-                    string ytrt = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
+                    string bugun = DateTime.Now.ToString("dd.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0];
 
-                    string trh_ktrr = "";
+                    string tarih_metni = "";
 
-                    if (ytrt.Contains("/"))
+                    if (bugun.Contains("/"))
                     {
-                        trh_ktrr = ytrt.ToString().Replace("/", "-");
+                        tarih_metni = bugun.Replace("/", "-");
 
-                    trh_ktrr.Split('-');
+                    tarih_metni.Split('-');
 
                     trh = "18-07-2019";
             }
                     else
                     {
-                        trh_ktrr = ytrt.ToString().Replace(".", "-");
+                        tarih_metni = bugun.Replace(".", "-");
 
-                        string[] tarih = trh_ktrr.Split('-');
+                        string[] tarih = tarih_metni.Split('-');
                         trh = tarih[2] + '-' + tarih[1] + '-' + tarih[0];
             }
            
@@ -507,7 +507,7 @@ namespace RenraZo.Satis.Iade
 
                 var birim_deg = liste.FirstOrDefault().BirimFiyati ?? "";
 
-                Entry_kodu.Text = (liste.FirstOrDefault().StokKodu ?? "").ToString();
+                Entry_kodu.Text = liste.FirstOrDefault().StokKodu ?? "";
                 Entry_Miktar.Text = "";
 
                 if (birim_deg == "")
@@ -528,10 +528,10 @@ namespace RenraZo.Satis.Iade
                     var Result = await client.GetStringAsync(genel_url);
                     var gelen = Result;
 
-                    List<VeriModel> Readers = JsonConvert.DeserializeObject<List<VeriModel>>(gelen);
-                    if (Readers != null)
+                    List<VeriModel> birimler = JsonConvert.DeserializeObject<List<VeriModel>>(gelen);
+                    if (birimler != null)
                     {
-                        foreach (var z in Readers)
+                        foreach (var z in birimler)
                         {
                             birimDegerleri.Add(z);
                             PckrBirim.Items.Add(z.STOKBIRIM1AD);
@@ -552,8 +552,7 @@ namespace RenraZo.Satis.Iade
                 Entry_Miktar.Text = "";
                 Liste_stoklar.ItemsSource = stok_bilgileri;
                 
-                var stok_at = liste.FirstOrDefault().StokAdi ?? "";
-                stok_ad = (stok_at).ToString();
+                stok_ad = liste.FirstOrDefault().StokAdi ?? "";
                 EntryStokAdi.Text = stok_ad;
 
             }
