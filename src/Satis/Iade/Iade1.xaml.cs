@@ -109,7 +109,6 @@ namespace RenraZo.Satis.Iade
         {
             var liste = await App.Database.VerileriGetirAsync();
             terminal_serisi = liste.First().TerminalSeri == null ? "" : liste.First().TerminalSeri.ToString();
-            var webbb =  liste.First().WebService;
             try
             {
                 string tip = "1";
@@ -132,11 +131,11 @@ namespace RenraZo.Satis.Iade
                 EntryEvrakSeri.Text = terminal_serisi;
 
 
-                HttpClient client3 = new HttpClient();
-                client3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                Uri chekcAdress3 = new Uri("http://mobil.service.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evraktip + "&evraknoSeri=" + terminal_serisi + "&evraknoSira=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "");
-                var icerenler = await client3.GetStringAsync(chekcAdress3);
-                var no = icerenler.ToString().Replace('"', ' ');
+                HttpClient client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                Uri adres = new Uri("http://mobil.service.example/api/DoraFonksiyon/StokHareketleriSonEvrakNo/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evraktip + "&evraknoSeri=" + terminal_serisi + "&evraknoSira=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "");
+                var icerenler = await client.GetStringAsync(adres);
+                var no = icerenler.Replace('"', ' ');
                 EntryNo.Text = no;
 
                 try
@@ -163,11 +162,11 @@ namespace RenraZo.Satis.Iade
         {
             DateTime Suan = DateTime.Now;
 
-            var Sonrakisenelik = Suan.AddDays(20);
+            var sonTarih = Suan.AddDays(20);
 
 
             PckrTarih.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrTarih.MaximumDate = Convert.ToDateTime(Sonrakisenelik);
+            PckrTarih.MaximumDate = sonTarih;
             PckrTarih.Date = DateTime.Now;
             PckrTarih.Format = "dd/MM/yyyy";
 
@@ -177,7 +176,7 @@ namespace RenraZo.Satis.Iade
 
             if (mystring.Contains("/"))
             {
-                tarih = mystring.ToString().Replace('/', '-');
+                tarih = mystring.Replace('/', '-');
                 string[] aa = tarih.Split('-');
                 
                 tarihh = DateTime.Now.ToString("dd-MM-yyyy");
@@ -185,7 +184,7 @@ namespace RenraZo.Satis.Iade
 
             else
             {
-                tarih = mystring.ToString().Replace('.', '-');
+                tarih = mystring.Replace('.', '-');
                 string[] aa = tarih.Split('-');
                 tarihh = aa[2] + "-" + aa[1] + "-" + aa[0];
 
@@ -272,13 +271,13 @@ namespace RenraZo.Satis.Iade
 
             if (mystring.Contains("/"))
             {
-                tarih = mystring.ToString().Replace('/', '-');
+                tarih = mystring.Replace('/', '-');
                 var aa = tarih.Split('-');
                 tarihh = aa[2] + "-" + aa[1] + "-" + aa[0];
             }
             else
             {
-                tarih = mystring.ToString().Replace('.', '-');
+                tarih = mystring.Replace('.', '-');
                 var aa = tarih.Split('-');
                 tarihh = aa[2] + "-" + aa[1] + "-" + aa[0];
             }
