@@ -65,7 +65,6 @@ namespace RenraZo.Satis.AlinanSiparis
 
             UserDialogs.Instance.ShowLoading("Siparişiniz Ekleniyor...", MaskType.Black);
 
-            string webServis = liste.First().WebService;
             int depono = liste.First().depoID ?? 1;
 
             string odemeplani = liste.First().OdemePlani?? "";
@@ -95,15 +94,15 @@ namespace RenraZo.Satis.AlinanSiparis
             {
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var urii = "http://mobil.siparis-servis.example/api/DoraFonksiyon/sonEvrakNo/?evrakNo=" + terminal_serisi + "&siparisTipi=" + siparis_tipi +
+                var son_evrak_url = "http://mobil.siparis-servis.example/api/DoraFonksiyon/sonEvrakNo/?evrakNo=" + terminal_serisi + "&siparisTipi=" + siparis_tipi +
             "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" +liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                var json = await client.GetStringAsync(urii);
-                var sato = (JsonConvert.DeserializeObject(json)).ToString().Replace('"', ' ').Replace('\\', ' ');
-                evraksirano = int.Parse(sato) + 1;
+                var json = await client.GetStringAsync(son_evrak_url);
+                var son_evrak_no = (JsonConvert.DeserializeObject(json)).ToString().Replace('"', ' ').Replace('\\', ' ');
+                evraksirano = int.Parse(son_evrak_no) + 1;
 
-                string id;
+                string satir_url;
 
-                string by = "";
+                string siparis_guid = "";
                 string plasiyer_kod=liste.First().Personel_Kodu;
                 if (plasiyer_kod == "")
                 {
@@ -114,12 +113,12 @@ namespace RenraZo.Satis.AlinanSiparis
                 {
                     HttpClient client2 = new HttpClient();
                     client2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    id = "http://mobil.siparis-servis.example/api/DoraFonksiyon/UrunListEkle/?SiparisGuid=" + by + "&BirimFiyat=" + dt.BirimFiyati+ "&KullaniciAdi=" + Uri.EscapeDataString(dt.KullaniciAdi ?? "") + "&Tutar=" + dt.listedeki_satir_sayisi_toplam_tutar +"&MusteriKod=" + dt.MusteriKod +"&StokKodu=" + dt.StokKodu + "&KayitTarihi=" + dt.KayitTarihi + "&Tarih=" + dt.Tarih + "&Birim="
+                    satir_url = "http://mobil.siparis-servis.example/api/DoraFonksiyon/UrunListEkle/?SiparisGuid=" + siparis_guid + "&BirimFiyat=" + dt.BirimFiyati+ "&KullaniciAdi=" + Uri.EscapeDataString(dt.KullaniciAdi ?? "") + "&Tutar=" + dt.listedeki_satir_sayisi_toplam_tutar +"&MusteriKod=" + dt.MusteriKod +"&StokKodu=" + dt.StokKodu + "&KayitTarihi=" + dt.KayitTarihi + "&Tarih=" + dt.Tarih + "&Birim="
                            + dt.Birim + "&UrunAdi=" + Uri.EscapeDataString(dt.StokAdi ?? "") + "&Miktar=" + dt.Miktar +
-                           "&Fiyat=23&BirimAdi=" + dt.BirimAdi + "&VergiOrani=" + Decimal.Parse(dt.VergiOrani.ToString()) * ((100 - Decimal.Parse(Iskontor.ToString())) / 100) + "&EvrakSeri=" + terminal_serisi + "&Iskonto=" + Iskontor + "&EvrakSira=" + evraksirano + "&BelgeNo=25&SatirNo=" + satir + "&PlasiyerKodu=" + plasiyer_kod + "&SiparisTutar=35" + "&DepoNumarasi="
+                           "&Fiyat=23&BirimAdi=" + dt.BirimAdi + "&VergiOrani=" + Decimal.Parse(dt.VergiOrani.ToString()) * ((100 - Decimal.Parse(Iskontor)) / 100) + "&EvrakSeri=" + terminal_serisi + "&Iskonto=" + Iskontor + "&EvrakSira=" + evraksirano + "&BelgeNo=25&SatirNo=" + satir + "&PlasiyerKodu=" + plasiyer_kod + "&SiparisTutar=35" + "&DepoNumarasi="
                            + depono + "&SiparisTipi=" + siparis_tipi + "&Barkod=23" + "&Odemeplani=" + odemeplani + "&ID=35" + "&SorumlulukMerkezi=" + liste.First().SorM_Kodu +
                            "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                    by = await client.GetStringAsync(id);
+                    siparis_guid = await client.GetStringAsync(satir_url);
                     satir++;
                 }
                 try
@@ -265,7 +264,6 @@ namespace RenraZo.Satis.AlinanSiparis
 
             foreach (Siparis_Model dt in SiparisUrunEkleme.stok_bilgileri)
             {
-                string siparisler = dt.StokAdi;
                 decimal? aTotal = (decimal.Parse(dt.listedeki_satir_sayisi_toplam_tutar));
 
                 toplam_fiyat = toplam_fiyat + aTotal;
