@@ -214,10 +214,10 @@ namespace RenraZo.Satis.AlinanSiparis
             {
                 PckrBirim.Items.Clear();
                 birimDegerleri.Clear();
-                var data_ayar = await App.Database.VerileriGetirAsync();
+                var verilerdb = await App.Database.VerileriGetirAsync();
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url = "http://mobil.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(kod) + "&veriTabaniYolu=" + data_ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + data_ayar.First().KullanicAdi + "&sifre=" + data_ayar.First().Sifre;
+                var url = "http://mobil.example/api/DoraFonksiyon/StokListesiBarkodluDnz/?code=" + Uri.EscapeDataString(kod) + "&veriTabaniYolu=" + verilerdb.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + verilerdb.First().KullanicAdi + "&sifre=" + verilerdb.First().Sifre;
                 var content = await client.GetStringAsync(url);
                 var stok = JsonConvert.DeserializeObject<VeriModel>(content);
                 Entry_Miktar.Text = "";
@@ -285,13 +285,13 @@ namespace RenraZo.Satis.AlinanSiparis
         // The line is kept in the main unit: the ERP keeps the factors of units 2-4 negative.
         void brm()
         {
-            var selecIndex = PckrBirim.SelectedIndex;
+            var selectedIndex = PckrBirim.SelectedIndex;
             double miktar = double.Parse(Entry_Miktar.Text);
             katsayi = 1;
-            if (selecIndex > 0 && birimDegerleri.Count > 0)
+            if (selectedIndex > 0 && birimDegerleri.Count > 0)
             {
-                katsayi = -(selecIndex == 1 ? birimDegerleri.First().STOKBIRIM2KATSAYI
-                    : selecIndex == 2 ? birimDegerleri.First().STOKBIRIM3KATSAYI
+                katsayi = -(selectedIndex == 1 ? birimDegerleri.First().STOKBIRIM2KATSAYI
+                    : selectedIndex == 2 ? birimDegerleri.First().STOKBIRIM3KATSAYI
                     : birimDegerleri.First().STOKBIRIM4KATSAYI);
                 brim_adi = PckrBirim.Items[0];
             }
@@ -337,8 +337,8 @@ namespace RenraZo.Satis.AlinanSiparis
             Liste_stoklar.ItemsSource = stok_bilgileri;
             try
             {
-                var verilerdb2 = await App.Database.VerileriGetirAsync();
-                var ayar = verilerdb2.First();
+                var verilerdb = await App.Database.VerileriGetirAsync();
+                var ayar = verilerdb.First();
                 if (string.IsNullOrEmpty(ayar.StokKodu))
                 {
                     return;
@@ -388,12 +388,12 @@ namespace RenraZo.Satis.AlinanSiparis
         private async void VeritabaniTemizle()
         {
             var verilerdb = await App.Database.VerileriGetirAsync();
-            var db = await App.Database.IDileGetirAsync(verilerdb.First().ID);
-            db.StokAdi = "";
-            db.StokKodu = "";
-            db.Birim = "";
-            db.BirimFiyati = "";
-            await App.Database.KaydetAsync(db);
+            var ayar = await App.Database.IDileGetirAsync(verilerdb.First().ID);
+            ayar.StokAdi = "";
+            ayar.StokKodu = "";
+            ayar.Birim = "";
+            ayar.BirimFiyati = "";
+            await App.Database.KaydetAsync(ayar);
         }
     }
 }
