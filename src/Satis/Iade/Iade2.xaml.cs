@@ -258,18 +258,18 @@ namespace RenraZo.Satis.Iade
                         var Result = await client.GetStringAsync(genel_url);
                         var gelen = Result;
 
-                        VeriModel Readers = JsonConvert.DeserializeObject<VeriModel>(gelen);
+                        VeriModel stok = JsonConvert.DeserializeObject<VeriModel>(gelen);
                         Entry_Miktar.Text = "";
 
-                        if (Readers != null)
+                        if (stok != null)
                         {
                             Entry_Miktar.Text = "";
-                            Entry_kodu.Text = Readers.STOKKODU;
-                            Entry_Brm_Fiyat.Text = string.Format("{0:N}", Readers.FIYAT);
-                            EntryStokAdi.Text = Readers.STOKISMI;
-                            vergi = Readers.STOKPREKANDEVERGI;
+                            Entry_kodu.Text = stok.STOKKODU;
+                            Entry_Brm_Fiyat.Text = string.Format("{0:N}", stok.FIYAT);
+                            EntryStokAdi.Text = stok.STOKISMI;
+                            vergi = stok.STOKPREKANDEVERGI;
                             string bos = "";
-                            if (Readers.STOKBIRIM1AD == "" || Readers.STOKBIRIM1AD == null)
+                            if (stok.STOKBIRIM1AD == "" || stok.STOKBIRIM1AD == null)
                             {
                                 bos = "ADET";
                                 PckrBirim.Items.Add(bos);
@@ -277,7 +277,7 @@ namespace RenraZo.Satis.Iade
                             }
                             else
                             {
-                                PckrBirim.Items.Add(Readers.STOKBIRIM1AD);
+                                PckrBirim.Items.Add(stok.STOKBIRIM1AD);
                                 PckrBirim.SelectedIndex = 0;
                             }
 
@@ -380,20 +380,20 @@ namespace RenraZo.Satis.Iade
                     var Result = await client.GetStringAsync(genel_url);
                     var gelen = Result;
 
-                    VeriModel Readers = JsonConvert.DeserializeObject<VeriModel>(gelen);
+                    VeriModel stok = JsonConvert.DeserializeObject<VeriModel>(gelen);
                     Entry_Miktar.Text = "";
 
-                    if (Readers != null)
+                    if (stok != null)
                     {
                         Entry_Miktar.Text = "";
-                        Entry_kodu.Text = Readers.STOKBARKODNO;
-                        EntryStokAdi.Text = Readers.STOKISMI;
-                        Entry_Brm_Fiyat.Text = string.Format("{0:N}", Readers.FIYAT);
-                        stok_ad = Readers.STOKISMI;
-                        vergi = Readers.STOKPREKANDEVERGI;
+                        Entry_kodu.Text = stok.STOKBARKODNO;
+                        EntryStokAdi.Text = stok.STOKISMI;
+                        Entry_Brm_Fiyat.Text = string.Format("{0:N}", stok.FIYAT);
+                        stok_ad = stok.STOKISMI;
+                        vergi = stok.STOKPREKANDEVERGI;
                         string bos = "";
 
-                        if (Readers.STOKBIRIM1AD == "" || Readers.STOKBIRIM1AD == null)
+                        if (stok.STOKBIRIM1AD == "" || stok.STOKBIRIM1AD == null)
                         {
                             bos = "ADET";
                             PckrBirim.Items.Add(bos);
@@ -401,7 +401,7 @@ namespace RenraZo.Satis.Iade
                         }
                         else
                         {
-                            PckrBirim.Items.Add(Readers.STOKBIRIM1AD);
+                            PckrBirim.Items.Add(stok.STOKBIRIM1AD);
                             PckrBirim.SelectedIndex = 0;
                         }
                                                            
@@ -489,12 +489,12 @@ namespace RenraZo.Satis.Iade
         private async void VeritabaniTemizle()
         {
             List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-            var kys = await App.Database.IDileGetirAsync(liste.First().ID);
-            kys.StokAdi = "";
-            kys.StokKodu = "";
-            kys.Birim = "";
-            kys.BirimFiyati = "";
-            await App.Database.KaydetAsync(kys);
+            var ayar = await App.Database.IDileGetirAsync(liste.First().ID);
+            ayar.StokAdi = "";
+            ayar.StokKodu = "";
+            ayar.Birim = "";
+            ayar.BirimFiyati = "";
+            await App.Database.KaydetAsync(ayar);
         }
         private async void Gelen_Stok_Degerleri()
         {
