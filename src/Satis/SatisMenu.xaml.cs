@@ -59,28 +59,28 @@ namespace RenraZo.Satis
 
         private async System.Threading.Tasks.Task VeritabaniTemizle()
         {
-            var sontrd = await App.Database.VerileriGetirAsync();
-            var trs = await App.Database.IDileGetirAsync(sontrd.First().ID);
-            trs.CariAdi = "";
-            trs.CariKodu = "";
-            trs.CariBakiye = "";
-            trs.CariTelefon = "";
-            trs.StokAdi = "";
-            trs.StokKodu = "";
-            trs.Birim = "";
-            trs.BirimFiyati = "";
-            trs.SorM_Adi = "";
-            trs.SorM_Kodu = "";
-            trs.Personel_Adi = "";
-            trs.Personel_Kodu = "";
-            trs.Barkodu = "";
-            trs.Vergi = 0;
-            trs.depoID = 1;
-            trs.depoAdi = "";
-            trs.Irsaliyemi = "";
+            var liste = await App.Database.VerileriGetirAsync();
+            var ayar = await App.Database.IDileGetirAsync(liste.First().ID);
+            ayar.CariAdi = "";
+            ayar.CariKodu = "";
+            ayar.CariBakiye = "";
+            ayar.CariTelefon = "";
+            ayar.StokAdi = "";
+            ayar.StokKodu = "";
+            ayar.Birim = "";
+            ayar.BirimFiyati = "";
+            ayar.SorM_Adi = "";
+            ayar.SorM_Kodu = "";
+            ayar.Personel_Adi = "";
+            ayar.Personel_Kodu = "";
+            ayar.Barkodu = "";
+            ayar.Vergi = 0;
+            ayar.depoID = 1;
+            ayar.depoAdi = "";
+            ayar.Irsaliyemi = "";
 
 
-            await App.Database.KaydetAsync(trs);
+            await App.Database.KaydetAsync(ayar);
         }
 
         private async void Kontrol()
