@@ -247,26 +247,26 @@ namespace RenraZo.Satis.Iade
 		private async void VeritabaniTemizle()
 		{
 			List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-			var deneme = await App.Database.IDileGetirAsync(liste.First().ID);
+			var ayar = await App.Database.IDileGetirAsync(liste.First().ID);
 
-			deneme.CariAdi = "";
-			deneme.CariKodu = "";
-			deneme.CariBakiye = "";
-			deneme.CariTelefon = "";
-			deneme.StokAdi = "";
-			deneme.StokKodu = "";
-			deneme.Birim = "";
-			deneme.BirimFiyati = "";
-			deneme.SorM_Adi = "";
-			deneme.SorM_Kodu = "";
-			deneme.Personel_Adi = "";
-			deneme.Personel_Kodu = "";
-			deneme.Barkodu = "";
-			deneme.Vergi = 0;
-			deneme.depoID = 1;
-			deneme.depoAdi = "";
-			deneme.Irsaliyemi = "";
-			await App.Database.KaydetAsync(deneme);
+			ayar.CariAdi = "";
+			ayar.CariKodu = "";
+			ayar.CariBakiye = "";
+			ayar.CariTelefon = "";
+			ayar.StokAdi = "";
+			ayar.StokKodu = "";
+			ayar.Birim = "";
+			ayar.BirimFiyati = "";
+			ayar.SorM_Adi = "";
+			ayar.SorM_Kodu = "";
+			ayar.Personel_Adi = "";
+			ayar.Personel_Kodu = "";
+			ayar.Barkodu = "";
+			ayar.Vergi = 0;
+			ayar.depoID = 1;
+			ayar.depoAdi = "";
+			ayar.Irsaliyemi = "";
+			await App.Database.KaydetAsync(ayar);
 		}
 		private void Entry_Iskonto_TextChanged(object sender, TextChangedEventArgs e)
 		{
