@@ -41,8 +41,7 @@ namespace RenraZo.SatinAlma
         async void TapGestureRecognizer_Tapped_PlansizMalKabul(object sender, EventArgs e)
         {
             await VeritabaniTemizle();
-            // This literal equals sayfa_adi, so keep the two in step if the page name changes.
-            await Navigation.PushAsync(new SatinAlma.PlansizMalKabul.PlansizMalKabul1("SatinAlmaMenu"));
+            await Navigation.PushAsync(new SatinAlma.PlansizMalKabul.PlansizMalKabul1(sayfa_adi));
 
         }
         async void TapGestureRecognizer_Tapped_VerilenSiparis(object sender, EventArgs e)
@@ -54,8 +53,7 @@ namespace RenraZo.SatinAlma
         async void TapGestureRecognizer_Tapped_Iade(object sender, EventArgs e)
         {
             await VeritabaniTemizle();
-            // Same literal as sayfa_adi.
-            await Navigation.PushAsync(new SatinAlma.Iade.SatinIade1("SatinAlmaMenu"));
+            await Navigation.PushAsync(new SatinAlma.Iade.SatinIade1(sayfa_adi));
             
         }
 
