@@ -64,28 +64,28 @@ namespace RenraZo.SatinAlma
         /// </summary>
         async System.Threading.Tasks.Task VeritabaniTemizle()
         {
-            List<Modull.Ayar2> Bilgi = await App.Database.VerileriGetirAsync();
-            Modull.Ayar2 x = await App.Database.IDileGetirAsync(Bilgi.First().ID);
-            x.CariAdi = "";
-            x.CariKodu = "";
-            x.CariBakiye = "";
-            x.CariTelefon = "";
-            x.StokAdi = "";
-            x.StokKodu = "";
-            x.Birim = "";
-            x.BirimFiyati = "";
-            x.SorM_Adi = "";
-            x.SorM_Kodu = "";
-            x.Personel_Adi = "";
-            x.Personel_Kodu = "";
+            List<Modull.Ayar2> liste = await App.Database.VerileriGetirAsync();
+            Modull.Ayar2 ayar = await App.Database.IDileGetirAsync(liste.First().ID);
+            ayar.CariAdi = "";
+            ayar.CariKodu = "";
+            ayar.CariBakiye = "";
+            ayar.CariTelefon = "";
+            ayar.StokAdi = "";
+            ayar.StokKodu = "";
+            ayar.Birim = "";
+            ayar.BirimFiyati = "";
+            ayar.SorM_Adi = "";
+            ayar.SorM_Kodu = "";
+            ayar.Personel_Adi = "";
+            ayar.Personel_Kodu = "";
             
-            x.Barkodu = "";
-            x.Vergi = 0;
+            ayar.Barkodu = "";
+            ayar.Vergi = 0;
             // Depot goes back to ID 1 instead of being blanked like the other fields.
-            x.depoID = 1;
-            x.depoAdi = "";
-            x.Irsaliyemi = "";
-            await App.Database.KaydetAsync(x);
+            ayar.depoID = 1;
+            ayar.depoAdi = "";
+            ayar.Irsaliyemi = "";
+            await App.Database.KaydetAsync(ayar);
 
         }
     }
