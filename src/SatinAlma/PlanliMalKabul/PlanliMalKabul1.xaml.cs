@@ -154,7 +154,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                     var uri = "http://mobil.example/api/DoraFonksiyon/VerilenSiparisListesiSayisi/?veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
                     var content = await client.GetStringAsync(uri);
-                    string icerik = content.ToString().Replace('"', ' ');
+                    string icerik = content.Replace('"', ' ');
 
                     int _toplamsayi = int.Parse(icerik);
                     int yenisira = 0;
@@ -166,14 +166,14 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
 
                         var content2 = await client.GetStringAsync("http://mobil.example/api/DoraFonksiyon/VerilenSiparisListesiGetir/?yenisira=" + yenisira.ToString() + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
                         List<PlanliClass> deserialized = JsonConvert.DeserializeObject<List<PlanliClass>>(content2);
-                        List<PlanliClass> lstqq = new List<PlanliClass>();
+                        List<PlanliClass> siparisler = new List<PlanliClass>();
                         if (EntryCari.Text == null)
                             EntryCari.Text = "";
                         if (EntryDepo.Text == null)
                             EntryDepo.Text = "";
                         if (EntryDepo.Text != "" && EntryCari.Text == "")
                         {
-                            lstqq = (from x in deserialized
+                            siparisler = (from x in deserialized
                                      where x.DepoAdi.ToUpper().Contains(EntryDepo.Text.Trim().ToUpper())
 
                                      select new PlanliClass()
@@ -201,7 +201,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
 
                         else if (EntryCari.Text != "" && EntryDepo.Text == "")
                         {
-                            lstqq = (from x in deserialized
+                            siparisler = (from x in deserialized
 
                                      where x.CariAdi.ToUpper().Trim().Contains(EntryCari.Text.Trim().ToUpper())
                                      select new PlanliClass()
@@ -225,7 +225,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                         }
                         else if (EntryCari.Text != "" && EntryDepo.Text != "")
                         {
-                            lstqq = (from x in deserialized
+                            siparisler = (from x in deserialized
 
                                      where x.CariAdi.ToUpper().Contains(EntryCari.Text.Trim().ToUpper()) && x.DepoAdi.ToUpper().Contains(EntryDepo.Text.Trim().ToUpper())
                                      select new PlanliClass()
@@ -249,7 +249,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                         }
                         else if (EntryCari.Text == "" && EntryDepo.Text == "")
                         {
-                            lstqq = (from x in deserialized
+                            siparisler = (from x in deserialized
 
                                      select new PlanliClass()
                                      {
@@ -274,7 +274,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
 
 
 
-                        foreach (var satir in lstqq)
+                        foreach (var satir in siparisler)
                         {
 
                             SprModell ekle = new SprModell();
