@@ -75,7 +75,6 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                         s.birimfiyat = double.Parse(Entry_Brm_Fiyat.Text.Trim());
                         s.tamamlananmiktar = s.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
                         s.Tutar = double.Parse(Entry_Brm_Fiyat.Text )* s.tamamlananmiktar;
-                        s.planlananmiktar = s.planlananmiktar;
                         s.kalanmiktar = s.planlananmiktar - s.tamamlananmiktar;
                         // vergi is the stock's VAT code (1-4): its rate applies to the line total, as PlanliMalKabul4 posts it.
                         string oran = vergi == "2" ? "1" : vergi == "3" ? "8" : vergi == "4" ? "18" : "0";
@@ -167,17 +166,17 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
 		}
 		void Tarih()
 		{
-            string dosya2 = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            string dosya2 = DateTime.Now.ToShortDateString().Split(' ')[0];
             string deger2 = "";
             if (dosya2.Contains("/"))
             {
-                deger2 = dosya2.ToString().Replace("/", "-");
+                deger2 = dosya2.Replace("/", "-");
                 string[] trhti = deger2.Split('-');
                 trh = "17-07-2019";
             }
             else
             {
-                deger2 = dosya2.ToString().Replace(".", "-");
+                deger2 = dosya2.Replace(".", "-");
                 string[] trhti = deger2.Split('-');
                 trh = trhti[2] + "-" + trhti[1] + "-" + trhti[0];
             }
@@ -349,8 +348,8 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     stok.ad = item.STOKADI;
                     stok.kod = item.STOKKOD;
                     stok.birimfiyat = Convert.ToDouble(item.BIRIMFIYAT, System.Globalization.CultureInfo.InvariantCulture);
-                    stok.planlananmiktar = double.Parse(item.MIKTAR.ToString());
-                    stok.tamamlananmiktar = double.Parse(0.ToString());
+                    stok.planlananmiktar = item.MIKTAR;
+                    stok.tamamlananmiktar = 0;
                     stok.kalanmiktar = stok.planlananmiktar - stok.tamamlananmiktar;
                     stok.Tutar = stok.birimfiyat * stok.tamamlananmiktar;
                     stok.Guid = item.SIPARISGUID.ToString();
