@@ -166,17 +166,17 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
 		}
 		void Tarih()
 		{
-            string dosya2 = DateTime.Now.ToShortDateString().Split(' ')[0];
+            string bugun = DateTime.Now.ToShortDateString().Split(' ')[0];
             string deger2 = "";
-            if (dosya2.Contains("/"))
+            if (bugun.Contains("/"))
             {
-                deger2 = dosya2.Replace("/", "-");
+                deger2 = bugun.Replace("/", "-");
                 string[] trhti = deger2.Split('-');
                 trh = "17-07-2019";
             }
             else
             {
-                deger2 = dosya2.Replace(".", "-");
+                deger2 = bugun.Replace(".", "-");
                 string[] trhti = deger2.Split('-');
                 trh = trhti[2] + "-" + trhti[1] + "-" + trhti[0];
             }
