@@ -15,13 +15,13 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
     {
         public static string Iskontor;
         public decimal? gnlToplam = 0;
-        public List<Stoklar> _veriler2 = new List<Stoklar>();
+        public List<Stoklar> _veriler = new List<Stoklar>();
 
         public PlanliMalKabul4(List<Stoklar> list)
         {
             InitializeComponent();
             Kontrol();
-            _veriler2 = list;
+            _veriler = list;
             Hesaplama_Plansiz(list);
 
             BtnOnay.Clicked += BtnOnay_Clicked;
@@ -96,19 +96,19 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
             string fat_uuid = "";
             Iskontor = string.IsNullOrWhiteSpace(Entry_Iskonto.Text) ? "0" : Entry_Iskonto.Text.Trim();
 
-            HttpClient client3 = new HttpClient();
-            client3.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            HttpClient client = new HttpClient();
+            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
             try
             {
                 SprModell baslik = PlanliMalKabul2.sayfa_bilgileri.Cast<SprModell>().First();
                 // Only the lines received now; each also raises the delivered quantity of its order line (SiparisGuid).
-                var alinanlar = _veriler2.Where(x => x.tamamlananmiktar != 0).ToList();
+                var alinanlar = _veriler.Where(x => x.tamamlananmiktar != 0).ToList();
                 if (faturami)
                 {
                     foreach (var item in alinanlar)
                     {
-                        string vergi_bul = await client3.GetStringAsync("http://mobil.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.kod + baglanti);
+                        string vergi_bul = await client.GetStringAsync("http://mobil.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.kod + baglanti);
                         vergi_bul = vergi_bul.Replace("\\", " ").Replace('"', ' ').Trim();
                         if (vergi_bul == "2")
                         {
@@ -125,18 +125,18 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     }
 
                     string adres = "http://mobil.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=0&evraknoSeri=" + baslik.EvrakSeri + baglanti;
-                    int evrakno = Int32.Parse((await client3.GetStringAsync(adres)).Replace('"', ' '));
+                    int evrakno = Int32.Parse((await client.GetStringAsync(adres)).Replace('"', ' '));
 
                     string cari_hareketi = "http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + liste.First().CariKodu + "&Tarih=" + baslik.Tarih + "&Evraktip=0" + "&Meblag=" + Entry_Ara_Toplam.Text + "&DovizKur=1" + "&Aciklama=" + "&EvrakNoSeri=" + baslik.EvrakSeri + "&EvrakNoSira=" + evrakno + "&CariCinsi=6" + "&CariTip=1" +
                                            "&BelgeTarihi=" + baslik.Tarih + "&plasiyer_kodu=" + liste.First().Personel_Kodu + "&SorumlulukMerkezi=" + liste.First().SorM_Kodu +
                                            "&ChaDCins=0" + "&ChaKarsiDCinsi=0" + "&Cha_Vergi1=" + cha_vergi1 + "&Cha_Vergi2=" + cha_vergi2 + "&Cha_Vergi3=" + cha_vergi3 + "&Cha_Vergi4=" + cha_vergi4 +
                                            "&NormalIade=0" + "&HareketGuid=" + baglanti;
-                    fat_uuid = (await client3.GetStringAsync(cari_hareketi)).Replace('"', ' ').Trim();
+                    fat_uuid = (await client.GetStringAsync(cari_hareketi)).Replace('"', ' ').Trim();
                 }
                 else
                 {
                     string irsaliye = "http://mobil.example/api/DoraFonksiyon/EIrsaliyeDetayEkle/?" + "&evrakTip=13" + "&evrakNoSeri=" + baslik.EvrakSeri + "&evrakNoSira=" + baslik.EvrakSira + baglanti;
-                    await client3.GetStringAsync(irsaliye);
+                    await client.GetStringAsync(irsaliye);
                 }
 
                 foreach (var item in alinanlar)
@@ -151,7 +151,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                         "&BelgeNo=" + (baslik.BelgeNo ?? "") + "&OdemeOP=0" + "&DepoNo=" + liste.First().depoID + "&SrmMerkezi=" + liste.First().SorM_Kodu + "&GirisDepoId=" + liste.First().depoID + "&CikisDepoId=" + liste.First().depoID +
                         "&Tutar=" + item.Tutar + "&siparistipi=planli" + "&Iskonto=" + Iskontor + "&HareketGuid=" + "&sth_evraknoSira=" + baslik.EvrakSira + "&fat_uuid=" + fat_uuid +
                         "&SiparisGuid=" + item.Guid + "&PlasiyerKodu=" + liste.First().Personel_Kodu + baglanti;
-                    await client3.GetStringAsync(url);
+                    await client.GetStringAsync(url);
                 }
 
                 try
@@ -159,16 +159,16 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     string aciklama1 = EntryAciklama1.Text ?? "";
                     string aciklama2 = EntryAciklama2.Text ?? "";
                     string aciklama3 = EntryAciklama3.Text ?? "";
-                    string evrak_sira = await client3.GetStringAsync("http://mobil.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + baslik.EvrakSeri + baglanti);
+                    string evrak_sira = await client.GetStringAsync("http://mobil.example/api/DoraFonksiyon/EvrakAciklamaEvrakNo/?evrakseri=" + baslik.EvrakSeri + baglanti);
                     var aciklama = "http://mobil.example/api/DoraFonksiyon/EvrakAciklamaEklemePro/?evraktip=" + evrakTip + "&evrakseri=" + baslik.EvrakSeri + "&evraksira=" + evrak_sira.Replace('"', ' ').Trim() + "&acik1=" + Uri.EscapeDataString(aciklama1) + "&acik2=" + Uri.EscapeDataString(aciklama2) + "&acik3=" + Uri.EscapeDataString(aciklama3) + baglanti;
-                    await client3.GetStringAsync(aciklama);
+                    await client.GetStringAsync(aciklama);
                 }
                 catch (Exception)
                 {
                 }
 
                 await DisplayAlert("Uyarı", "Kaydedildi", "TAMAM");
-                _veriler2.Clear();
+                _veriler.Clear();
                 PlanliMalKabul2.sayfa_bilgileri.Clear();
                 PlanliMalKabul3.stok_bilgileri.Clear();
                 PlanliMalKabul3.toplamvergi = 0;
@@ -190,7 +190,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
         {
             if (await DisplayAlert("UYARI", "Çıkış Yapmak İstiyor musunuz!", "EVET", "HAYIR"))
             {
-                _veriler2.Clear();
+                _veriler.Clear();
                 VeritabaniTemizle();
                 await Navigation.PopToRootAsync();
             }
