@@ -199,25 +199,25 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
         async void VeritabaniTemizle()
         {
             var liste = await App.Database.VerileriGetirAsync();
-            var item = await App.Database.IDileGetirAsync(liste.First().ID);
-            item.CariAdi = "";
-            item.CariKodu = "";
-            item.CariBakiye = "";
-            item.CariTelefon = "";
-            item.StokAdi = "";
-            item.StokKodu = "";
-            item.Birim = "";
-            item.BirimFiyati = "";
-            item.SorM_Adi = "";
-            item.SorM_Kodu = "";
-            item.Personel_Adi = "";
-            item.Personel_Kodu = "";
-            item.Barkodu = "";
-            item.Vergi = 0;
-            item.depoID = 1;
-            item.depoAdi = "";
-            item.Irsaliyemi = "";
-            await App.Database.KaydetAsync(item);
+            var ayar = await App.Database.IDileGetirAsync(liste.First().ID);
+            ayar.CariAdi = "";
+            ayar.CariKodu = "";
+            ayar.CariBakiye = "";
+            ayar.CariTelefon = "";
+            ayar.StokAdi = "";
+            ayar.StokKodu = "";
+            ayar.Birim = "";
+            ayar.BirimFiyati = "";
+            ayar.SorM_Adi = "";
+            ayar.SorM_Kodu = "";
+            ayar.Personel_Adi = "";
+            ayar.Personel_Kodu = "";
+            ayar.Barkodu = "";
+            ayar.Vergi = 0;
+            ayar.depoID = 1;
+            ayar.depoAdi = "";
+            ayar.Irsaliyemi = "";
+            await App.Database.KaydetAsync(ayar);
         }
 
         private void Hesaplama_Plansiz(List<Stoklar> list)
