@@ -299,23 +299,21 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                         }
 
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
-                        var hata = ex;
                         Entry_kodu.Text = result;
                         await StokEklemeKisim();
 
                     }
-                    var veri = await App.Database.VerileriGetirStoklarAsync();
+                    await App.Database.VerileriGetirStoklarAsync();
                     if (result == null)
                     {
                         Entry_kodu.Text = "";
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var hata = ex;
                 await DisplayAlert("Barkod", "Okunmadı", "TAMAM");
             }
         }
@@ -405,9 +403,8 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                     }
                 }
             }
-            catch (Exception ex)
+            catch (Exception)
             {
-                var hata = ex;
                 await StokEklemeKisim();
             }
 
@@ -446,7 +443,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
             string db = "";
             if (dt.Contains("/"))
             {
-                db = dt.ToString().Replace("/", "-");
+                db = dt.Replace("/", "-");
                 string[] parcala = db.Split('-');
                 if (parcala.Length == 2)
                 {
@@ -461,7 +458,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
             }
             else
             {
-                db = dt.ToString().Replace(".", "-");
+                db = dt.Replace(".", "-");
                 string[] parcala = db.Split('-');
                 trh = parcala[2] + "-" + parcala[1] + "-" + parcala[0];
             }
@@ -480,7 +477,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
 
                 var birimfiyat = (veriler.FirstOrDefault().BirimFiyati ?? "");
-                Entry_kodu.Text = (veriler.FirstOrDefault().StokKodu ?? "").ToString();
+                Entry_kodu.Text = veriler.FirstOrDefault().StokKodu ?? "";
                 Entry_Miktar.Text = "";
                 if (birimfiyat == "")
                 {
@@ -490,7 +487,6 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                 {
                     Entry_Brm_Fiyat.Text = string.Format("{0:N}", (birimfiyat));
                 }
-                var brm = veriler.FirstOrDefault().Birim == "";
                 HttpClient client = new HttpClient();
                 client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
@@ -521,7 +517,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
                 Entry_Miktar.Text = "";
                 Liste_stoklar.ItemsSource = stok_bilgileri;
-                stok_ad = (veriler.FirstOrDefault().StokAdi ?? "").ToString();
+                stok_ad = veriler.FirstOrDefault().StokAdi ?? "";
                 EntryStokAdi.Text = stok_ad;
             }
             catch { }
