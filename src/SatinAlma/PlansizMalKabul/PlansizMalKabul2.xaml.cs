@@ -528,13 +528,13 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
             var veriler = await App.Database.VerileriGetirAsync();
 
-            var anketi = await App.Database.IDileGetirAsync(veriler.First().ID);
+            var ayar = await App.Database.IDileGetirAsync(veriler.First().ID);
 
-            anketi.StokAdi = "";
-            anketi.StokKodu = "";
-            anketi.Birim = "";
-            anketi.BirimFiyati = "";
-            await App.Database.KaydetAsync(anketi);
+            ayar.StokAdi = "";
+            ayar.StokKodu = "";
+            ayar.Birim = "";
+            ayar.BirimFiyati = "";
+            await App.Database.KaydetAsync(ayar);
 
         }
 
