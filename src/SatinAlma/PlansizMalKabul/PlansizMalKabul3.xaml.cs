@@ -81,7 +81,6 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
             string sonevrakserino = "";
             string soncarievrak = "";
             List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-            var agirlik = liste.First().WebService;
 
             double cha_vergi1 = 0;
             double cha_vergi2 = 0;
@@ -154,9 +153,9 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
                         var url3 = "http://mobile-api.example/api/DoraFonksiyon/CariHesapSonEvrakNo/?evrakTip=0&evraknoSeri=" + data.EvrakSeri + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 
-                        int sonid = Convert.ToInt32((await clientk.GetStringAsync(url3)).ToString().Replace('"', ' '));
+                        int sonid = Convert.ToInt32((await clientk.GetStringAsync(url3)).Replace('"', ' '));
 
-                        string url = "http://mobile-api.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + liste.First().CariKodu + "&Tarih=" + data.Tarih.ToString() + "&Evraktip=" + evraktip + "&Meblag=" + Entry_Ara_Toplam.Text + "&DovizKur=" + 1 + "&Aciklama=" + "" + "&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + sonid + "&CariCinsi=" + 6 + "&CariTip=" + 1 + "&BelgeTarihi=" + data.Tarih + "&ChaDCins=" + 0 + "&ChaKarsiDCinsi="+0+"&Cha_Vergi1=" + cha_vergi1 + "&Cha_Vergi2=" + cha_vergi2 + "&Cha_Vergi3=" + cha_vergi3 + "&Cha_Vergi4=" + cha_vergi4 + "&NormalIade=" + 0 + "&HareketGuid=" + "" + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                        string url = "http://mobile-api.example/api/DoraFonksiyon/CariHesapHareketleriKayit/?CariKod=" + liste.First().CariKodu + "&Tarih=" + data.Tarih + "&Evraktip=" + evraktip + "&Meblag=" + Entry_Ara_Toplam.Text + "&DovizKur=" + 1 + "&Aciklama=" + "" + "&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + sonid + "&CariCinsi=" + 6 + "&CariTip=" + 1 + "&BelgeTarihi=" + data.Tarih + "&ChaDCins=" + 0 + "&ChaKarsiDCinsi="+0+"&Cha_Vergi1=" + cha_vergi1 + "&Cha_Vergi2=" + cha_vergi2 + "&Cha_Vergi3=" + cha_vergi3 + "&Cha_Vergi4=" + cha_vergi4 + "&NormalIade=" + 0 + "&HareketGuid=" + "" + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
                         fat_uuid = await client3.GetStringAsync(url);
                         break;
@@ -195,7 +194,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                     {
                         string x = "";
 
-                        var url1 = "http://mobile-api.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0" + "&Tarih=" + data.Tarih.ToString() + "&DBCno=0" + "&StokKod=" + item.StokKodu + "&Evraktip=" + evrak_tiip + "&Miktar=" + item.Miktar + "&NormalIade=0" + "&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + sonevrakserino + "&Cins=0" + "&Tip=0" + "&CariKodu=" + data.CariKod + "&BelgeNo=" + data.BelgeNo + "&OdemeOP=0" + "&DepoNo=" + depoidd + "&SrmMerkezi=" + data.SorumluMerkezi + "&GirisDepoId=" + depoidd + "&CikisDepoId=" + depoidd + "&Tutar=" + item.Tutar + "&siparistipi=" + "plansiz" + "&HareketGuid=" + x + "&sth_evraknoSira=" + evraktip + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                        var url1 = "http://mobile-api.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0" + "&Tarih=" + data.Tarih + "&DBCno=0" + "&StokKod=" + item.StokKodu + "&Evraktip=" + evrak_tiip + "&Miktar=" + item.Miktar + "&NormalIade=0" + "&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + sonevrakserino + "&Cins=0" + "&Tip=0" + "&CariKodu=" + data.CariKod + "&BelgeNo=" + data.BelgeNo + "&OdemeOP=0" + "&DepoNo=" + depoidd + "&SrmMerkezi=" + data.SorumluMerkezi + "&GirisDepoId=" + depoidd + "&CikisDepoId=" + depoidd + "&Tutar=" + item.Tutar + "&siparistipi=" + "plansiz" + "&HareketGuid=" + x + "&sth_evraknoSira=" + evraktip + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 
                         x = await client3.GetStringAsync(url1);
                     }
