@@ -94,9 +94,9 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
             try
             {
-                foreach (object Sut in PlansizMalKabul1.sayfa_bilgileri)
+                foreach (object satir in PlansizMalKabul1.sayfa_bilgileri)
                 {
-                    SprModell data = Sut as SprModell;
+                    SprModell data = satir as SprModell;
 
                     if(((await App.Database.VerileriGetirAsync()).First().Irsaliyemi == "false"))
                     {
@@ -116,7 +116,7 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                 soncarievrak = soncarievrak.Replace('"', ' ').Trim();
                 sonevrakserino = sonevrakserino.Replace('"', ' ').Trim(); 
                 string evraktip = "";
-                string id;
+                string vergi_bul;
                 
 
                 if (((await App.Database.VerileriGetirAsync()).First().Irsaliyemi == "false"))
@@ -124,30 +124,30 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                     foreach (Siparis_Model item in _veriler)
                     {
                         HttpClient client = new HttpClient() { DefaultRequestHeaders = { { "User-Agent", "Mozilla" } } };
-                        id = await client.GetStringAsync("http://mobile-api.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.StokKodu + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
-                        id = id.Replace("\\", " ");
-                        id = id.Replace('"', ' ').Trim();
-                        if (id == "1")
+                        vergi_bul = await client.GetStringAsync("http://mobile-api.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + item.StokKodu + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre);
+                        vergi_bul = vergi_bul.Replace("\\", " ");
+                        vergi_bul = vergi_bul.Replace('"', ' ').Trim();
+                        if (vergi_bul == "1")
                         {
                             cha_vergi1 = cha_vergi1 + (((item.Tutar * 0) / 100));
                         }
-                        else if (id == "2")
+                        else if (vergi_bul == "2")
                         {
                             cha_vergi2 = cha_vergi2 + (((item.Tutar * 1) / 100));
                         }
-                        else if (id == "3")
+                        else if (vergi_bul == "3")
                         {
                             cha_vergi3 = cha_vergi3 + (((item.Tutar * 8) / 100));
                         }
-                        else if (id == "4")
+                        else if (vergi_bul == "4")
                         {
                             cha_vergi4 = cha_vergi4 + (((item.Tutar * 18) / 100));
                         }
                     }
                     evraktip = "0";
-                    foreach (object Sut in PlansizMalKabul1.sayfa_bilgileri)
+                    foreach (object satir in PlansizMalKabul1.sayfa_bilgileri)
                     {
-                        SprModell data = Sut as SprModell;
+                        SprModell data = satir as SprModell;
                         HttpClient clientk = new HttpClient();
                         clientk.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
@@ -171,9 +171,9 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
                     }
                 }
                 
-                foreach (var lst in PlansizMalKabul1.sayfa_bilgileri)
+                foreach (var satir in PlansizMalKabul1.sayfa_bilgileri)
                 {
-                    SprModell data = lst as SprModell;
+                    SprModell data = satir as SprModell;
 
                     int evrak_SiraNo = data.EvrakSira;
                     evraktip = evrak_SiraNo.ToString();
@@ -192,11 +192,11 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
 
                     foreach (Siparis_Model item in _veriler)
                     {
-                        string x = "";
+                        string hareketGuid = "";
 
-                        var url1 = "http://mobile-api.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0" + "&Tarih=" + data.Tarih + "&DBCno=0" + "&StokKod=" + item.StokKodu + "&Evraktip=" + evrak_tiip + "&Miktar=" + item.Miktar + "&NormalIade=0" + "&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + sonevrakserino + "&Cins=0" + "&Tip=0" + "&CariKodu=" + data.CariKod + "&BelgeNo=" + data.BelgeNo + "&OdemeOP=0" + "&DepoNo=" + depoidd + "&SrmMerkezi=" + data.SorumluMerkezi + "&GirisDepoId=" + depoidd + "&CikisDepoId=" + depoidd + "&Tutar=" + item.Tutar + "&siparistipi=" + "plansiz" + "&HareketGuid=" + x + "&sth_evraknoSira=" + evraktip + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                        var url1 = "http://mobile-api.example/api/DoraFonksiyon/StokHareketKaydet/?DBCno=0" + "&Tarih=" + data.Tarih + "&DBCno=0" + "&StokKod=" + item.StokKodu + "&Evraktip=" + evrak_tiip + "&Miktar=" + item.Miktar + "&NormalIade=0" + "&EvrakNoSeri=" + data.EvrakSeri + "&EvrakNoSira=" + sonevrakserino + "&Cins=0" + "&Tip=0" + "&CariKodu=" + data.CariKod + "&BelgeNo=" + data.BelgeNo + "&OdemeOP=0" + "&DepoNo=" + depoidd + "&SrmMerkezi=" + data.SorumluMerkezi + "&GirisDepoId=" + depoidd + "&CikisDepoId=" + depoidd + "&Tutar=" + item.Tutar + "&siparistipi=" + "plansiz" + "&HareketGuid=" + hareketGuid + "&sth_evraknoSira=" + evraktip + "&fat_uuid=" + fat_uuid + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
 
-                        x = await client3.GetStringAsync(url1);
+                        hareketGuid = await client3.GetStringAsync(url1);
                     }
                     try
                     {
@@ -299,9 +299,9 @@ namespace RenraZo.SatinAlma.PlansizMalKabul
             {
                 if (Entry_Iskonto.Text != "0" && Entry_Iskonto.Text != "")
                 {
-                    decimal yuz = (Convert.ToDecimal(Entry_Iskonto.Text)) / 100;
+                    decimal iskontooran = (Convert.ToDecimal(Entry_Iskonto.Text)) / 100;
 
-                    decimal hes = ((decimal.Parse(Entry_Ara_Toplam.Text) + decimal.Parse(Entry_KDV.Text)) * yuz);
+                    decimal hes = ((decimal.Parse(Entry_Ara_Toplam.Text) + decimal.Parse(Entry_KDV.Text)) * iskontooran);
 
                     Entry_Genel_Toplam.Text = string.Format("{0:N}", (gnlToplam - hes)); ;
                 }
