@@ -30,7 +30,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
 		string gelenStokKodu = "";
 		string gelenMiktar = "";
 		public double stokMiktari;
-		private string p_stokKodu = "";
+		private string p_stokAdi = "";
 		public object gelenBirimFiyat = "";
 		private string p_stokBarkod = "";
 		public string gelenEvrakNo = "";
@@ -300,7 +300,7 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
                     Entry_Miktar.Text = "0";
                     Entry_Miktar.Text = "";
                     Entry_Brm_Fiyat.Text = string.Format("{0:N}", gelenBirimFiyat.ToString());
-                    p_stokKodu = EntryStokAdi.Text;
+                    p_stokAdi = EntryStokAdi.Text;
                     Entry_kodu.Text = ayar.First().StokKodu.ToString();
                     vergi = ayar.First().Vergi.ToString();
                     gelenMiktar = stokMiktari.ToString();
