@@ -167,18 +167,18 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
 		void Tarih()
 		{
             string bugun = DateTime.Now.ToShortDateString().Split(' ')[0];
-            string deger2 = "";
+            string tarih = "";
             if (bugun.Contains("/"))
             {
-                deger2 = bugun.Replace("/", "-");
-                string[] trhti = deger2.Split('-');
+                tarih = bugun.Replace("/", "-");
+                string[] parcala = tarih.Split('-');
                 trh = "17-07-2019";
             }
             else
             {
-                deger2 = bugun.Replace(".", "-");
-                string[] trhti = deger2.Split('-');
-                trh = trhti[2] + "-" + trhti[1] + "-" + trhti[0];
+                tarih = bugun.Replace(".", "-");
+                string[] parcala = tarih.Split('-');
+                trh = parcala[2] + "-" + parcala[1] + "-" + parcala[0];
             }
 		}
 		private async void TapGestureRecognizer_Tapped(object sender, EventArgs e)
