@@ -135,10 +135,10 @@ namespace RenraZo.Sayim.Sayim
         }
         void PckrStokSay_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var xxx = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
-            var yyy = xxx.Substring(0, xxx.Length - 9);
-            string[] zzz = yyy.Split('-');
-            tarihh = zzz[2] + "-" + zzz[1] + "-" + zzz[0];
+            var secilenTarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
+            var gunAyYil = secilenTarih.Substring(0, secilenTarih.Length - 9);
+            string[] parca = gunAyYil.Split('-');
+            tarihh = parca[2] + "-" + parca[1] + "-" + parca[0];
         }
         void BtnEkle_Clicked(object sender, EventArgs e)
         {
@@ -458,20 +458,20 @@ namespace RenraZo.Sayim.Sayim
             PckrStokSay.MaximumDate = Convert.ToDateTime(dt);
             PckrStokSay.Date = DateTime.Now;
             PckrStokSay.Format = "dd/MM/yyyy";
-            string vvv = DateTime.Now.ToShortDateString().ToString().Split(' ')[0] ;
-            string ttt = "";
-            if (vvv.Contains("/"))
+            string kisaTarih = DateTime.Now.ToShortDateString().Split(' ')[0] ;
+            string tarihMetni = "";
+            if (kisaTarih.Contains("/"))
                 {
-                ttt = vvv.ToString().Replace("/", "-");
-                string[] zzz1 = ttt.Split('-');
+                tarihMetni = kisaTarih.Replace("/", "-");
+                string[] parca = tarihMetni.Split('-');
                 tarihh = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 
             }
             else
             {
-                ttt = vvv.ToString().Replace(".", "-");
-                string[] zzz = ttt.Split('-');
-                tarihh = zzz[2] + "-" + zzz[1] + "-" + zzz[0];
+                tarihMetni = kisaTarih.Replace(".", "-");
+                string[] parca = tarihMetni.Split('-');
+                tarihh = parca[2] + "-" + parca[1] + "-" + parca[0];
             }
             
            
