@@ -343,39 +343,39 @@ namespace RenraZo.Sayim.Sayim
                         var sorgula2 = "http://mobile-api.example/api/DoraFonksiyon/DoraSayimStokListesi/?code=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&veriTabaniYolu=" + 
                             liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                         var icerikk2 = await httpClien2.GetStringAsync(sorgula2);
-                        var depo_adlari = JsonConvert.DeserializeObject<SprModell>(icerikk2);
+                        var stokBilgisi = JsonConvert.DeserializeObject<SprModell>(icerikk2);
                         Urunler ekleUrun = new Urunler();
-                        if (depo_adlari != null)
+                        if (stokBilgisi != null)
                         {
                             
-                            EntryStokAdi.Text = depo_adlari.ISIM;
+                            EntryStokAdi.Text = stokBilgisi.ISIM;
 
                             double stokmiktar = Convert.ToDouble(EntryMiktar.Text);
 
-                            var sorgula2019 = "http://mobile-api.example/api/DoraFonksiyon/BarBirim/?code=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&veriTabaniYolu=" + 
+                            var sorgulaBirim = "http://mobile-api.example/api/DoraFonksiyon/BarBirim/?code=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&veriTabaniYolu=" + 
                                 liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
-                            var icerikk2019 = await httpClien2.GetStringAsync(sorgula2019);
-                            var birim2019 = JsonConvert.DeserializeObject<string>(icerikk2019);
+                            var icerikBirim = await httpClien2.GetStringAsync(sorgulaBirim);
+                            var birim = JsonConvert.DeserializeObject<string>(icerikBirim);
 
-                            int birimpntr = Convert.ToByte(birim2019);
-                            if (birimpntr == 1)
+                            int birimNo = Convert.ToByte(birim);
+                            if (birimNo == 1)
                             {
-                                double katsayi1 = depo_adlari.BIRIM1;
+                                double katsayi1 = stokBilgisi.BIRIM1;
                                 stokmiktar = stokmiktar * katsayi1;
                             }
-                            else if (birimpntr == 2)
+                            else if (birimNo == 2)
                             {
-                                double katsayi1 = depo_adlari.BIRIM2;
+                                double katsayi1 = stokBilgisi.BIRIM2;
                                 stokmiktar = stokmiktar * katsayi1 * -1;
                             }
-                            else if (birimpntr == 3)
+                            else if (birimNo == 3)
                             {
-                                double katsayi1 = depo_adlari.BIRIM3;
+                                double katsayi1 = stokBilgisi.BIRIM3;
                                 stokmiktar = stokmiktar * katsayi1 * -1;
                             }
-                            else if (birimpntr == 4)
+                            else if (birimNo == 4)
                             {
-                                double katsayi1 = depo_adlari.BIRIM4;
+                                double katsayi1 = stokBilgisi.BIRIM4;
                                 stokmiktar = stokmiktar * katsayi1 * -1;
                             }
                             if (ilkKayitMi == true)
@@ -391,15 +391,14 @@ namespace RenraZo.Sayim.Sayim
                             guidd = sayimsonuclariGuid.Replace('"', ' ');
                             guidd = guidd.Trim();
                             
-                                webadresi = "http://mobile-api.example/api/DoraFonksiyon/UrunEkle/?&Barkod=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&Birim=" + birimpntr + "&DepoAdi=" + Uri.EscapeDataString(EntryDepo.Text) + "&EvrakSeriNo=" + Uri.EscapeDataString(EntryEvrakSiraNo.Text.Trim()) + "&Miktar=" + stokmiktar + "&Tarih=" + tarihh + "&UrunAdi=" + Uri.EscapeDataString(EntryStokAdi.Text.Trim()) + "&ID=" + depo_numarasi + "&EvrakSiraNo=" + yeniEvrakSiraNo + "&SayimGuid=" + guidd +"&BedenNo=&RenkNo=&RafKodu=&KoridorKodu=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                                webadresi = "http://mobile-api.example/api/DoraFonksiyon/UrunEkle/?&Barkod=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&Birim=" + birimNo + "&DepoAdi=" + Uri.EscapeDataString(EntryDepo.Text) + "&EvrakSeriNo=" + Uri.EscapeDataString(EntryEvrakSiraNo.Text.Trim()) + "&Miktar=" + stokmiktar + "&Tarih=" + tarihh + "&UrunAdi=" + Uri.EscapeDataString(EntryStokAdi.Text.Trim()) + "&ID=" + depo_numarasi + "&EvrakSiraNo=" + yeniEvrakSiraNo + "&SayimGuid=" + guidd +"&BedenNo=&RenkNo=&RafKodu=&KoridorKodu=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                             
-                            var sorgula1 = webadresi;
-                            var icerikk1 = await httpClien2.GetStringAsync(sorgula1);
+                            var icerikk1 = await httpClien2.GetStringAsync(webadresi);
                             sayimsonuclariGuid = icerikk1;                            
                             ekleUrun.UrunAdi = EntryStokAdi.Text;
                             ekleUrun.Barkod = EntryBarkod.Text;
                             ekleUrun.Miktar = stokmiktar;
-                            ekleUrun.Birim = depo_adlari.BIRIMAD;
+                            ekleUrun.Birim = stokBilgisi.BIRIMAD;
                             ekleUrun.VtSymId = sayimsonuclariGuid;
                             if (datagrideEkle.FirstOrDefault() != null)
                             {
