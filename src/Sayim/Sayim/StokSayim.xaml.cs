@@ -184,10 +184,10 @@ namespace RenraZo.Sayim.Sayim
                 EntryBarkod.Focus();
                 BtnKaydet.IsEnabled = true;
             }
-            catch (Exception es)
+            catch (Exception ex)
             {
                 BtnKaydet.IsEnabled = true;
-                await DisplayAlert("UYARI", es.Message, "OK");
+                await DisplayAlert("UYARI", ex.Message, "OK");
             }
         }
         
@@ -279,17 +279,17 @@ namespace RenraZo.Sayim.Sayim
         }
         async void Liste_urunekle_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-           var sec2020 = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme","Sil");
-            if (sec2020 == "Sil")
+           var secim = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme","Sil");
+            if (secim == "Sil")
             {
 
                 try
                 {
-                    var liste2 = await App.Database.VerileriGetirAsync();
+                    var liste = await App.Database.VerileriGetirAsync();
                     HttpClient httpClien = new HttpClient();
                     httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                     var sorgula = "http://mobile-api.example/api/DoraFonksiyon/SayimSatirSil/?guid=" + ((Urunler)e.Item).VtSymId.Replace('"', ' ').Trim() +
-                        "&veriTabaniYolu=" + liste2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste2.First().KullanicAdi + "&sifre=" + liste2.First().Sifre + "";
+                        "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                     var icerikk = await httpClien.GetStringAsync(sorgula);
                     urunler_bilgisi.Remove(e.Item);
                     Liste_urunekle.ItemsSource = null;
@@ -489,14 +489,14 @@ namespace RenraZo.Sayim.Sayim
         async void VeritabaniTemizle()
         {
             var liste = await App.Database.VerileriGetirAsync();
-            Ayar2 users = await App.Database.IDileGetirAsync(liste.First().ID);
-            users.StokAdi = "";
-            users.StokKodu = "";
-            users.Birim = "";
-            users.BirimFiyati = "";
-            users.Barkodu = "";
-            users.Vergi = 0;
-            await App.Database.KaydetAsync(users);
+            Ayar2 ayar2 = await App.Database.IDileGetirAsync(liste.First().ID);
+            ayar2.StokAdi = "";
+            ayar2.StokKodu = "";
+            ayar2.Birim = "";
+            ayar2.BirimFiyati = "";
+            ayar2.Barkodu = "";
+            ayar2.Vergi = 0;
+            await App.Database.KaydetAsync(ayar2);
         }
     }
 }
