@@ -195,7 +195,6 @@ namespace RenraZo.Sayim.Sayim
         {
             UserDialogs.Instance.ShowLoading("Stok Bilgisi Getiriliyor...",MaskType.Gradient);
             var liste = await App.Database.VerileriGetirAsync();
-            string webser = liste.First().WebService;
             try
             {
                 HttpClient httpClien = new HttpClient();
@@ -271,7 +270,7 @@ namespace RenraZo.Sayim.Sayim
                     LblBirim.Text = Sor.BIRIMAD;
                 }
             }
-            catch (Exception dk)
+            catch (Exception)
             {
                 await DisplayAlert("UYARI", "Ürün Bulunamadı", "TAMAM");
                 EntryBarkod.Focus();
@@ -307,7 +306,7 @@ namespace RenraZo.Sayim.Sayim
             {
                 stok_list();
             }
-            catch (Exception dk)
+            catch (Exception)
             {
                 await DisplayAlert("UYARI", "Ürün Bulunamadı", "TAMAM");
             }
@@ -327,7 +326,6 @@ namespace RenraZo.Sayim.Sayim
                 {
                     var liste = await App.Database.VerileriGetirAsync();
                     int? depo_numarasi = 1;
-                    string webser = liste.First().WebService;
                     depo_numarasi = liste.First().depoID;
                     try
                     {
@@ -429,7 +427,7 @@ namespace RenraZo.Sayim.Sayim
                         BtnEkle.IsEnabled = true;
                         UserDialogs.Instance.HideLoading();
                     }
-                    catch (Exception dk)
+                    catch (Exception)
                     {
                         BtnEkle.IsEnabled = true;
                         await DisplayAlert("UYARI", "Servera Ulaşamadı!Lütfen Tekrar Ekleyin", "TAMAM");
@@ -442,7 +440,7 @@ namespace RenraZo.Sayim.Sayim
                 }
                 UserDialogs.Instance.HideLoading();
             }
-            catch (Exception ert)
+            catch (Exception)
             {
                 await DisplayAlert("UYARI", "Servera Ulaşamadı!Lütfen Ekleyin", "TAMAM");
                 UserDialogs.Instance.HideLoading();
