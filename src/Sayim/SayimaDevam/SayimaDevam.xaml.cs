@@ -64,8 +64,8 @@ namespace RenraZo.Sayim.SayimaDevam
             
             urunler.Clear();
             SayimaDevamListeYenile.ItemsSource = null;
-            var e = await App.Database.VerileriGetirAsync();
-            EntryDepoDevam.Text = e.First().depoAdi;
+            var ayar = await App.Database.VerileriGetirAsync();
+            EntryDepoDevam.Text = ayar.First().depoAdi;
         }
         private async void BtnYenileDevam_Clicked(object sender, EventArgs e)
         {
@@ -85,13 +85,13 @@ namespace RenraZo.Sayim.SayimaDevam
                     monitor.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                     string IdAdress = "http://mobil.example/api/DoraFonksiyon/UrunListesi/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
                     var gelenMonitor = await monitor.GetStringAsync(IdAdress);
-                    List<VeriModel> onlinekod = JsonConvert.DeserializeObject<List<VeriModel>>(gelenMonitor.ToString());
-                    foreach (VeriModel item in onlinekod)
+                    List<VeriModel> sayimSatirlari = JsonConvert.DeserializeObject<List<VeriModel>>(gelenMonitor);
+                    foreach (VeriModel item in sayimSatirlari)
                     {
                         item.Tarihi = DateTime.Parse(item.Tarihi.Split('T')[0], CultureInfo.InvariantCulture).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
                     }
 
-                    List<VeriModel> listedeki = onlinekod.Where(gelen => (gelen.DepoAdi == EntryDepoDevam.Text) && (TarihKontrolBuyuk(gelen.Tarihi, tarihbaslangic))
+                    List<VeriModel> listedeki = sayimSatirlari.Where(gelen => (gelen.DepoAdi == EntryDepoDevam.Text) && (TarihKontrolBuyuk(gelen.Tarihi, tarihbaslangic))
                     && (TarihKontrolBuyuk(tarihbitis, gelen.Tarihi))).ToList().GroupBy(gelen => new { gelen.Tarihi, gelen.DepoAdi, gelen.EvrakSiraNo, gelen.EvrakSeriNo })
                 .Select(tablo => new VeriModel
                 {
@@ -136,15 +136,15 @@ namespace RenraZo.Sayim.SayimaDevam
             try
             {
                 var gelenMonitor = await monitor.GetStringAsync(IdAdress);
-                List<Urunler> onlinekod = JsonConvert.DeserializeObject<List<Urunler>>(gelenMonitor.ToString());
-                foreach (Urunler liste in onlinekod)
+                List<Urunler> satirlar = JsonConvert.DeserializeObject<List<Urunler>>(gelenMonitor);
+                foreach (Urunler satir in satirlar)
                 {
-                    var urun2 = new Urunler();
-                    urun2.UrunAdi = liste.ISIM;
-                    urun2.Barkod = liste.Barkod;
-                    urun2.Miktar = Convert.ToDouble(liste.Miktar);
-                    urun2.VtSymId = liste.VtSymId;
-                    urunler.Add(urun2);
+                    var yeniUrun = new Urunler();
+                    yeniUrun.UrunAdi = satir.ISIM;
+                    yeniUrun.Barkod = satir.Barkod;
+                    yeniUrun.Miktar = satir.Miktar;
+                    yeniUrun.VtSymId = satir.VtSymId;
+                    urunler.Add(yeniUrun);
                     StokSayim.ilkKayitMi = false;
                     StokSayim.yeniEvrakSiraNo = Convert.ToInt32(evrak_no);
                 }
