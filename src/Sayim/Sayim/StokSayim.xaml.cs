@@ -452,7 +452,7 @@ namespace RenraZo.Sayim.Sayim
         {
             DateTime dt = DateTime.Now.AddDays(200);
             PckrStokSay.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrStokSay.MaximumDate = Convert.ToDateTime(dt);
+            PckrStokSay.MaximumDate = dt;
             PckrStokSay.Date = DateTime.Now;
             PckrStokSay.Format = "dd/MM/yyyy";
             string kisaTarih = DateTime.Now.ToShortDateString().Split(' ')[0] ;

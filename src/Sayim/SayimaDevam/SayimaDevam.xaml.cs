@@ -70,7 +70,6 @@ namespace RenraZo.Sayim.SayimaDevam
         private async void BtnYenileDevam_Clicked(object sender, EventArgs e)
         {
             var ayar = await App.Database.VerileriGetirAsync();
-            var webresource = ayar.First().WebService;
             if (EntryDepoDevam.Text == "" || EntryDepoDevam.Text == null)
             {
                 await DisplayAlert("UYARI", "Depo Seçiniz!", "Tamam");
@@ -98,7 +97,7 @@ namespace RenraZo.Sayim.SayimaDevam
                     Tarihi = tablo.Key.Tarihi,
                     DepoAd = tablo.Key.DepoAdi,
                     EvrakSiraNo = tablo.Key.EvrakSiraNo,
-                    EvrakSeriNo = tablo.Key.EvrakSeriNo.ToString().Split('-')[0],
+                    EvrakSeriNo = tablo.Key.EvrakSeriNo.Split('-')[0],
                 })
                 .Distinct()
                 .OrderBy(x => x.EvrakSiraNo)
@@ -124,7 +123,6 @@ namespace RenraZo.Sayim.SayimaDevam
         private async void SayimaDevamListeYenile_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             var ayar = await App.Database.VerileriGetirAsync();
-            var webresource = ayar.First().WebService;
             VeriModel urun = e.Item as VeriModel;
             depo_ad = urun.DepoAd;
             var evrak_no = urun.EvrakSiraNo.ToString();
@@ -163,25 +161,25 @@ namespace RenraZo.Sayim.SayimaDevam
 
 
             PckrIlkDevam.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrIlkDevam.MaximumDate = Convert.ToDateTime(ekle);
+            PckrIlkDevam.MaximumDate = ekle;
 
 
             PckrIlkDevam.Date = DateTime.Now;
             PckrIlkDevam.Format = "dd/MM/yyyy";
-            var date_as_string = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            var date_as_string = DateTime.Now.ToShortDateString().Split(' ')[0];
             string bilgi = "";
             if (date_as_string.Contains("/"))
             {
-                bilgi = date_as_string.ToString().Replace("/", "-");
+                bilgi = date_as_string.Replace("/", "-");
                 var tarih = bilgi.Split('-');
                 tarihbaslangic = DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
                 return;
             }
             else
             {
-                bilgi = date_as_string.ToString().Replace(".", "-");
+                bilgi = date_as_string.Replace(".", "-");
                 var tarih = bilgi.Split('-');
-                tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2]; ;
+                tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
                 return;
             }
 
@@ -192,38 +190,38 @@ namespace RenraZo.Sayim.SayimaDevam
 
 
             PckrSonDevam.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrSonDevam.MaximumDate = Convert.ToDateTime(ekle);
+            PckrSonDevam.MaximumDate = ekle;
 
 
             PckrSonDevam.Date = DateTime.Now;
             PckrSonDevam.Format = "dd/MM/yyyy";
-            var date_as_string = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            var date_as_string = DateTime.Now.ToShortDateString().Split(' ')[0];
             string bilgi = "";
             if (date_as_string.Contains("/"))
             {
-                bilgi = date_as_string.ToString().Replace("/", "-");
+                bilgi = date_as_string.Replace("/", "-");
                 var tarih = bilgi.Split('-');
                 tarihbitis = DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
                 return;
             }
             else
             {
-                bilgi = date_as_string.ToString().Replace(".", "-");
+                bilgi = date_as_string.Replace(".", "-");
                 var tarih = bilgi.Split('-');
-                tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2]; ;
+                tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
                 return;
             }
         }
 
         private void PckrSonDevam_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
+            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Split(' ')[0].Replace(".", "-").Split('-');
             tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
         }
 
         private void PckrIlkDevam_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
+            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Split(' ')[0].Replace(".", "-").Split('-');
             tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
         }
 
