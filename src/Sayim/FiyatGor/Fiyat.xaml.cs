@@ -137,7 +137,6 @@ namespace RenraZo.Sayim.FiyatGor
         {
             UserDialogs.Instance.ShowLoading("Stok Bilgisi Getiriliyor...", MaskType.Gradient);
             List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-            String WebServis = liste.First().WebService;
             try
             {
                 var client = new HttpClient();
@@ -156,12 +155,11 @@ namespace RenraZo.Sayim.FiyatGor
 
 
                     client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    var url4 = "http://mobil.stokservis.example/api/DoraFonksiyon/StokAdetFiyati/?stokKodu=" + Kodla(EntryStokKodu.Text) + "" + "&veriTabaniYolu=" + Kodla(liste.First().VeriTabaniYolu) + "&databaseAdi=" + Kodla(MainPage.veritabaniAdi) + "&user=" + Kodla(liste.First().KullanicAdi) + "&sifre=" + Kodla(liste.First().Sifre);
-                    string data1 = await client.GetStringAsync(url4);
-                    String doz = data1.Replace('"', ' ');
-                    String doz2 = doz.Replace('"', ' ');
+                    var fiyatUrl = "http://mobil.stokservis.example/api/DoraFonksiyon/StokAdetFiyati/?stokKodu=" + Kodla(EntryStokKodu.Text) + "&veriTabaniYolu=" + Kodla(liste.First().VeriTabaniYolu) + "&databaseAdi=" + Kodla(MainPage.veritabaniAdi) + "&user=" + Kodla(liste.First().KullanicAdi) + "&sifre=" + Kodla(liste.First().Sifre);
+                    string fiyatData = await client.GetStringAsync(fiyatUrl);
+                    String fiyat = fiyatData.Replace('"', ' ');
 
-                    EntryadetFiyat.Text = string.Format("{0:N}",decimal.Parse(doz2.ToString(), new CultureInfo("tr-TR")));
+                    EntryadetFiyat.Text = string.Format("{0:N}",decimal.Parse(fiyat, new CultureInfo("tr-TR")));
                     KalanStokGetirmeDepo();
                     UserDialogs.Instance.HideLoading();
                 }
