@@ -80,11 +80,11 @@ namespace RenraZo.Sayim.SayimaDevam
                 try
                 {
                     SayimaDevamListeYenile.ItemsSource = null;
-                    HttpClient monitor = new HttpClient();
-                    monitor.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    string IdAdress = "http://mobil.example/api/DoraFonksiyon/UrunListesi/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
-                    var gelenMonitor = await monitor.GetStringAsync(IdAdress);
-                    List<VeriModel> sayimSatirlari = JsonConvert.DeserializeObject<List<VeriModel>>(gelenMonitor);
+                    HttpClient client = new HttpClient();
+                    client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    string url = "http://mobil.example/api/DoraFonksiyon/UrunListesi/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                    var data = await client.GetStringAsync(url);
+                    List<VeriModel> sayimSatirlari = JsonConvert.DeserializeObject<List<VeriModel>>(data);
                     foreach (VeriModel item in sayimSatirlari)
                     {
                         item.Tarihi = DateTime.Parse(item.Tarihi.Split('T')[0], CultureInfo.InvariantCulture).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
@@ -126,15 +126,15 @@ namespace RenraZo.Sayim.SayimaDevam
             VeriModel urun = e.Item as VeriModel;
             depo_ad = urun.DepoAd;
             var evrak_no = urun.EvrakSiraNo.ToString();
-            HttpClient monitor = new HttpClient();
-            monitor.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            HttpClient client = new HttpClient();
+            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
 
-            string IdAdress = "http://mobil.example/api/DoraFonksiyon/UrunGetirID/?evrakno=" + evrak_no + "&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+            string url = "http://mobil.example/api/DoraFonksiyon/UrunGetirID/?evrakno=" + evrak_no + "&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
             try
             {
-                var gelenMonitor = await monitor.GetStringAsync(IdAdress);
-                List<Urunler> satirlar = JsonConvert.DeserializeObject<List<Urunler>>(gelenMonitor);
+                var data = await client.GetStringAsync(url);
+                List<Urunler> satirlar = JsonConvert.DeserializeObject<List<Urunler>>(data);
                 foreach (Urunler satir in satirlar)
                 {
                     var yeniUrun = new Urunler();
