@@ -135,10 +135,10 @@ namespace RenraZo.Sayim.Sayim
         }
         void PckrStokSay_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var xxx = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
-            var yyy = xxx.Substring(0, xxx.Length - 9);
-            string[] zzz = yyy.Split('-');
-            tarihh = zzz[2] + "-" + zzz[1] + "-" + zzz[0];
+            var secilenTarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Replace(".", "-");
+            var gunAyYil = secilenTarih.Substring(0, secilenTarih.Length - 9);
+            string[] parca = gunAyYil.Split('-');
+            tarihh = parca[2] + "-" + parca[1] + "-" + parca[0];
         }
         void BtnEkle_Clicked(object sender, EventArgs e)
         {
@@ -184,10 +184,10 @@ namespace RenraZo.Sayim.Sayim
                 EntryBarkod.Focus();
                 BtnKaydet.IsEnabled = true;
             }
-            catch (Exception es)
+            catch (Exception ex)
             {
                 BtnKaydet.IsEnabled = true;
-                await DisplayAlert("UYARI", es.Message, "OK");
+                await DisplayAlert("UYARI", ex.Message, "OK");
             }
         }
         
@@ -195,7 +195,6 @@ namespace RenraZo.Sayim.Sayim
         {
             UserDialogs.Instance.ShowLoading("Stok Bilgisi Getiriliyor...",MaskType.Gradient);
             var liste = await App.Database.VerileriGetirAsync();
-            string webser = liste.First().WebService;
             try
             {
                 HttpClient httpClien = new HttpClient();
@@ -271,7 +270,7 @@ namespace RenraZo.Sayim.Sayim
                     LblBirim.Text = Sor.BIRIMAD;
                 }
             }
-            catch (Exception dk)
+            catch (Exception)
             {
                 await DisplayAlert("UYARI", "Ürün Bulunamadı", "TAMAM");
                 EntryBarkod.Focus();
@@ -279,17 +278,17 @@ namespace RenraZo.Sayim.Sayim
         }
         async void Liste_urunekle_ItemTapped(object sender, ItemTappedEventArgs e)
         {
-           var sec2020 = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme","Sil");
-            if (sec2020 == "Sil")
+           var secim = await DisplayActionSheet("Detaylar", "Kapat", null, "Silme","Sil");
+            if (secim == "Sil")
             {
 
                 try
                 {
-                    var liste2 = await App.Database.VerileriGetirAsync();
+                    var liste = await App.Database.VerileriGetirAsync();
                     HttpClient httpClien = new HttpClient();
                     httpClien.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                     var sorgula = "http://mobile-api.example/api/DoraFonksiyon/SayimSatirSil/?guid=" + ((Urunler)e.Item).VtSymId.Replace('"', ' ').Trim() +
-                        "&veriTabaniYolu=" + liste2.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste2.First().KullanicAdi + "&sifre=" + liste2.First().Sifre + "";
+                        "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                     var icerikk = await httpClien.GetStringAsync(sorgula);
                     urunler_bilgisi.Remove(e.Item);
                     Liste_urunekle.ItemsSource = null;
@@ -307,7 +306,7 @@ namespace RenraZo.Sayim.Sayim
             {
                 stok_list();
             }
-            catch (Exception dk)
+            catch (Exception)
             {
                 await DisplayAlert("UYARI", "Ürün Bulunamadı", "TAMAM");
             }
@@ -327,7 +326,6 @@ namespace RenraZo.Sayim.Sayim
                 {
                     var liste = await App.Database.VerileriGetirAsync();
                     int? depo_numarasi = 1;
-                    string webser = liste.First().WebService;
                     depo_numarasi = liste.First().depoID;
                     try
                     {
@@ -343,39 +341,39 @@ namespace RenraZo.Sayim.Sayim
                         var sorgula2 = "http://mobile-api.example/api/DoraFonksiyon/DoraSayimStokListesi/?code=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&veriTabaniYolu=" + 
                             liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                         var icerikk2 = await httpClien2.GetStringAsync(sorgula2);
-                        var depo_adlari = JsonConvert.DeserializeObject<SprModell>(icerikk2);
+                        var stokBilgisi = JsonConvert.DeserializeObject<SprModell>(icerikk2);
                         Urunler ekleUrun = new Urunler();
-                        if (depo_adlari != null)
+                        if (stokBilgisi != null)
                         {
                             
-                            EntryStokAdi.Text = depo_adlari.ISIM;
+                            EntryStokAdi.Text = stokBilgisi.ISIM;
 
                             double stokmiktar = Convert.ToDouble(EntryMiktar.Text);
 
-                            var sorgula2019 = "http://mobile-api.example/api/DoraFonksiyon/BarBirim/?code=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&veriTabaniYolu=" + 
+                            var sorgulaBirim = "http://mobile-api.example/api/DoraFonksiyon/BarBirim/?code=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&veriTabaniYolu=" + 
                                 liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
-                            var icerikk2019 = await httpClien2.GetStringAsync(sorgula2019);
-                            var birim2019 = JsonConvert.DeserializeObject<string>(icerikk2019);
+                            var icerikBirim = await httpClien2.GetStringAsync(sorgulaBirim);
+                            var birim = JsonConvert.DeserializeObject<string>(icerikBirim);
 
-                            int birimpntr = Convert.ToByte(birim2019);
-                            if (birimpntr == 1)
+                            int birimNo = Convert.ToByte(birim);
+                            if (birimNo == 1)
                             {
-                                double katsayi1 = depo_adlari.BIRIM1;
+                                double katsayi1 = stokBilgisi.BIRIM1;
                                 stokmiktar = stokmiktar * katsayi1;
                             }
-                            else if (birimpntr == 2)
+                            else if (birimNo == 2)
                             {
-                                double katsayi1 = depo_adlari.BIRIM2;
+                                double katsayi1 = stokBilgisi.BIRIM2;
                                 stokmiktar = stokmiktar * katsayi1 * -1;
                             }
-                            else if (birimpntr == 3)
+                            else if (birimNo == 3)
                             {
-                                double katsayi1 = depo_adlari.BIRIM3;
+                                double katsayi1 = stokBilgisi.BIRIM3;
                                 stokmiktar = stokmiktar * katsayi1 * -1;
                             }
-                            else if (birimpntr == 4)
+                            else if (birimNo == 4)
                             {
-                                double katsayi1 = depo_adlari.BIRIM4;
+                                double katsayi1 = stokBilgisi.BIRIM4;
                                 stokmiktar = stokmiktar * katsayi1 * -1;
                             }
                             if (ilkKayitMi == true)
@@ -391,15 +389,14 @@ namespace RenraZo.Sayim.Sayim
                             guidd = sayimsonuclariGuid.Replace('"', ' ');
                             guidd = guidd.Trim();
                             
-                                webadresi = "http://mobile-api.example/api/DoraFonksiyon/UrunEkle/?&Barkod=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&Birim=" + birimpntr + "&DepoAdi=" + Uri.EscapeDataString(EntryDepo.Text) + "&EvrakSeriNo=" + Uri.EscapeDataString(EntryEvrakSiraNo.Text.Trim()) + "&Miktar=" + stokmiktar + "&Tarih=" + tarihh + "&UrunAdi=" + Uri.EscapeDataString(EntryStokAdi.Text.Trim()) + "&ID=" + depo_numarasi + "&EvrakSiraNo=" + yeniEvrakSiraNo + "&SayimGuid=" + guidd +"&BedenNo=&RenkNo=&RafKodu=&KoridorKodu=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
+                                webadresi = "http://mobile-api.example/api/DoraFonksiyon/UrunEkle/?&Barkod=" + Uri.EscapeDataString(EntryBarkod.Text ?? "") + "&Birim=" + birimNo + "&DepoAdi=" + Uri.EscapeDataString(EntryDepo.Text) + "&EvrakSeriNo=" + Uri.EscapeDataString(EntryEvrakSiraNo.Text.Trim()) + "&Miktar=" + stokmiktar + "&Tarih=" + tarihh + "&UrunAdi=" + Uri.EscapeDataString(EntryStokAdi.Text.Trim()) + "&ID=" + depo_numarasi + "&EvrakSiraNo=" + yeniEvrakSiraNo + "&SayimGuid=" + guidd +"&BedenNo=&RenkNo=&RafKodu=&KoridorKodu=&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
                             
-                            var sorgula1 = webadresi;
-                            var icerikk1 = await httpClien2.GetStringAsync(sorgula1);
+                            var icerikk1 = await httpClien2.GetStringAsync(webadresi);
                             sayimsonuclariGuid = icerikk1;                            
                             ekleUrun.UrunAdi = EntryStokAdi.Text;
                             ekleUrun.Barkod = EntryBarkod.Text;
                             ekleUrun.Miktar = stokmiktar;
-                            ekleUrun.Birim = depo_adlari.BIRIMAD;
+                            ekleUrun.Birim = stokBilgisi.BIRIMAD;
                             ekleUrun.VtSymId = sayimsonuclariGuid;
                             if (datagrideEkle.FirstOrDefault() != null)
                             {
@@ -430,7 +427,7 @@ namespace RenraZo.Sayim.Sayim
                         BtnEkle.IsEnabled = true;
                         UserDialogs.Instance.HideLoading();
                     }
-                    catch (Exception dk)
+                    catch (Exception)
                     {
                         BtnEkle.IsEnabled = true;
                         await DisplayAlert("UYARI", "Servera Ulaşamadı!Lütfen Tekrar Ekleyin", "TAMAM");
@@ -443,7 +440,7 @@ namespace RenraZo.Sayim.Sayim
                 }
                 UserDialogs.Instance.HideLoading();
             }
-            catch (Exception ert)
+            catch (Exception)
             {
                 await DisplayAlert("UYARI", "Servera Ulaşamadı!Lütfen Ekleyin", "TAMAM");
                 UserDialogs.Instance.HideLoading();
@@ -455,23 +452,23 @@ namespace RenraZo.Sayim.Sayim
         {
             DateTime dt = DateTime.Now.AddDays(200);
             PckrStokSay.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrStokSay.MaximumDate = Convert.ToDateTime(dt);
+            PckrStokSay.MaximumDate = dt;
             PckrStokSay.Date = DateTime.Now;
             PckrStokSay.Format = "dd/MM/yyyy";
-            string vvv = DateTime.Now.ToShortDateString().ToString().Split(' ')[0] ;
-            string ttt = "";
-            if (vvv.Contains("/"))
+            string kisaTarih = DateTime.Now.ToShortDateString().Split(' ')[0] ;
+            string tarihMetni = "";
+            if (kisaTarih.Contains("/"))
                 {
-                ttt = vvv.ToString().Replace("/", "-");
-                string[] zzz1 = ttt.Split('-');
+                tarihMetni = kisaTarih.Replace("/", "-");
+                string[] parca = tarihMetni.Split('-');
                 tarihh = DateTime.Now.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
 
             }
             else
             {
-                ttt = vvv.ToString().Replace(".", "-");
-                string[] zzz = ttt.Split('-');
-                tarihh = zzz[2] + "-" + zzz[1] + "-" + zzz[0];
+                tarihMetni = kisaTarih.Replace(".", "-");
+                string[] parca = tarihMetni.Split('-');
+                tarihh = parca[2] + "-" + parca[1] + "-" + parca[0];
             }
             
            
@@ -490,14 +487,14 @@ namespace RenraZo.Sayim.Sayim
         async void VeritabaniTemizle()
         {
             var liste = await App.Database.VerileriGetirAsync();
-            Ayar2 users = await App.Database.IDileGetirAsync(liste.First().ID);
-            users.StokAdi = "";
-            users.StokKodu = "";
-            users.Birim = "";
-            users.BirimFiyati = "";
-            users.Barkodu = "";
-            users.Vergi = 0;
-            await App.Database.KaydetAsync(users);
+            Ayar2 ayar2 = await App.Database.IDileGetirAsync(liste.First().ID);
+            ayar2.StokAdi = "";
+            ayar2.StokKodu = "";
+            ayar2.Birim = "";
+            ayar2.BirimFiyati = "";
+            ayar2.Barkodu = "";
+            ayar2.Vergi = 0;
+            await App.Database.KaydetAsync(ayar2);
         }
     }
 }

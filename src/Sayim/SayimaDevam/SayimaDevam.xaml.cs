@@ -64,13 +64,12 @@ namespace RenraZo.Sayim.SayimaDevam
             
             urunler.Clear();
             SayimaDevamListeYenile.ItemsSource = null;
-            var e = await App.Database.VerileriGetirAsync();
-            EntryDepoDevam.Text = e.First().depoAdi;
+            var ayar = await App.Database.VerileriGetirAsync();
+            EntryDepoDevam.Text = ayar.First().depoAdi;
         }
         private async void BtnYenileDevam_Clicked(object sender, EventArgs e)
         {
             var ayar = await App.Database.VerileriGetirAsync();
-            var webresource = ayar.First().WebService;
             if (EntryDepoDevam.Text == "" || EntryDepoDevam.Text == null)
             {
                 await DisplayAlert("UYARI", "Depo Seçiniz!", "Tamam");
@@ -81,24 +80,24 @@ namespace RenraZo.Sayim.SayimaDevam
                 try
                 {
                     SayimaDevamListeYenile.ItemsSource = null;
-                    HttpClient monitor = new HttpClient();
-                    monitor.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    string IdAdress = "http://mobil.example/api/DoraFonksiyon/UrunListesi/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
-                    var gelenMonitor = await monitor.GetStringAsync(IdAdress);
-                    List<VeriModel> onlinekod = JsonConvert.DeserializeObject<List<VeriModel>>(gelenMonitor.ToString());
-                    foreach (VeriModel item in onlinekod)
+                    HttpClient client = new HttpClient();
+                    client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    string url = "http://mobil.example/api/DoraFonksiyon/UrunListesi/?veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+                    var data = await client.GetStringAsync(url);
+                    List<VeriModel> sayimSatirlari = JsonConvert.DeserializeObject<List<VeriModel>>(data);
+                    foreach (VeriModel item in sayimSatirlari)
                     {
                         item.Tarihi = DateTime.Parse(item.Tarihi.Split('T')[0], CultureInfo.InvariantCulture).ToString("dd.MM.yyyy", CultureInfo.InvariantCulture);
                     }
 
-                    List<VeriModel> listedeki = onlinekod.Where(gelen => (gelen.DepoAdi == EntryDepoDevam.Text) && (TarihKontrolBuyuk(gelen.Tarihi, tarihbaslangic))
+                    List<VeriModel> listedeki = sayimSatirlari.Where(gelen => (gelen.DepoAdi == EntryDepoDevam.Text) && (TarihKontrolBuyuk(gelen.Tarihi, tarihbaslangic))
                     && (TarihKontrolBuyuk(tarihbitis, gelen.Tarihi))).ToList().GroupBy(gelen => new { gelen.Tarihi, gelen.DepoAdi, gelen.EvrakSiraNo, gelen.EvrakSeriNo })
                 .Select(tablo => new VeriModel
                 {
                     Tarihi = tablo.Key.Tarihi,
                     DepoAd = tablo.Key.DepoAdi,
                     EvrakSiraNo = tablo.Key.EvrakSiraNo,
-                    EvrakSeriNo = tablo.Key.EvrakSeriNo.ToString().Split('-')[0],
+                    EvrakSeriNo = tablo.Key.EvrakSeriNo.Split('-')[0],
                 })
                 .Distinct()
                 .OrderBy(x => x.EvrakSiraNo)
@@ -124,27 +123,26 @@ namespace RenraZo.Sayim.SayimaDevam
         private async void SayimaDevamListeYenile_ItemTapped(object sender, ItemTappedEventArgs e)
         {
             var ayar = await App.Database.VerileriGetirAsync();
-            var webresource = ayar.First().WebService;
             VeriModel urun = e.Item as VeriModel;
             depo_ad = urun.DepoAd;
             var evrak_no = urun.EvrakSiraNo.ToString();
-            HttpClient monitor = new HttpClient();
-            monitor.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+            HttpClient client = new HttpClient();
+            client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
 
-            string IdAdress = "http://mobil.example/api/DoraFonksiyon/UrunGetirID/?evrakno=" + evrak_no + "&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
+            string url = "http://mobil.example/api/DoraFonksiyon/UrunGetirID/?evrakno=" + evrak_no + "&veriTabaniYolu=" + ayar.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + ayar.First().KullanicAdi + "&sifre=" + ayar.First().Sifre;
             try
             {
-                var gelenMonitor = await monitor.GetStringAsync(IdAdress);
-                List<Urunler> onlinekod = JsonConvert.DeserializeObject<List<Urunler>>(gelenMonitor.ToString());
-                foreach (Urunler liste in onlinekod)
+                var data = await client.GetStringAsync(url);
+                List<Urunler> satirlar = JsonConvert.DeserializeObject<List<Urunler>>(data);
+                foreach (Urunler satir in satirlar)
                 {
-                    var urun2 = new Urunler();
-                    urun2.UrunAdi = liste.ISIM;
-                    urun2.Barkod = liste.Barkod;
-                    urun2.Miktar = Convert.ToDouble(liste.Miktar);
-                    urun2.VtSymId = liste.VtSymId;
-                    urunler.Add(urun2);
+                    var yeniUrun = new Urunler();
+                    yeniUrun.UrunAdi = satir.ISIM;
+                    yeniUrun.Barkod = satir.Barkod;
+                    yeniUrun.Miktar = satir.Miktar;
+                    yeniUrun.VtSymId = satir.VtSymId;
+                    urunler.Add(yeniUrun);
                     StokSayim.ilkKayitMi = false;
                     StokSayim.yeniEvrakSiraNo = Convert.ToInt32(evrak_no);
                 }
@@ -163,25 +161,25 @@ namespace RenraZo.Sayim.SayimaDevam
 
 
             PckrIlkDevam.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrIlkDevam.MaximumDate = Convert.ToDateTime(ekle);
+            PckrIlkDevam.MaximumDate = ekle;
 
 
             PckrIlkDevam.Date = DateTime.Now;
             PckrIlkDevam.Format = "dd/MM/yyyy";
-            var date_as_string = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            var date_as_string = DateTime.Now.ToShortDateString().Split(' ')[0];
             string bilgi = "";
             if (date_as_string.Contains("/"))
             {
-                bilgi = date_as_string.ToString().Replace("/", "-");
+                bilgi = date_as_string.Replace("/", "-");
                 var tarih = bilgi.Split('-');
                 tarihbaslangic = DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
                 return;
             }
             else
             {
-                bilgi = date_as_string.ToString().Replace(".", "-");
+                bilgi = date_as_string.Replace(".", "-");
                 var tarih = bilgi.Split('-');
-                tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2]; ;
+                tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
                 return;
             }
 
@@ -192,38 +190,38 @@ namespace RenraZo.Sayim.SayimaDevam
 
 
             PckrSonDevam.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrSonDevam.MaximumDate = Convert.ToDateTime(ekle);
+            PckrSonDevam.MaximumDate = ekle;
 
 
             PckrSonDevam.Date = DateTime.Now;
             PckrSonDevam.Format = "dd/MM/yyyy";
-            var date_as_string = DateTime.Now.ToShortDateString().ToString().Split(' ')[0];
+            var date_as_string = DateTime.Now.ToShortDateString().Split(' ')[0];
             string bilgi = "";
             if (date_as_string.Contains("/"))
             {
-                bilgi = date_as_string.ToString().Replace("/", "-");
+                bilgi = date_as_string.Replace("/", "-");
                 var tarih = bilgi.Split('-');
                 tarihbitis = DateTime.Now.ToString("dd-MM-yyyy", CultureInfo.InvariantCulture);
                 return;
             }
             else
             {
-                bilgi = date_as_string.ToString().Replace(".", "-");
+                bilgi = date_as_string.Replace(".", "-");
                 var tarih = bilgi.Split('-');
-                tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2]; ;
+                tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
                 return;
             }
         }
 
         private void PckrSonDevam_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
+            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Split(' ')[0].Replace(".", "-").Split('-');
             tarihbitis = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
         }
 
         private void PckrIlkDevam_DateSelected(object sender, DateChangedEventArgs e)
         {
-            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).ToString().Split(' ')[0].ToString().Replace(".", "-").Split('-');
+            var tarih = e.NewDate.ToString("dd.MM.yyyy HH:mm:ss", CultureInfo.InvariantCulture).Split(' ')[0].Replace(".", "-").Split('-');
             tarihbaslangic = tarih[0] + "-" + tarih[1] + "-" + tarih[2];
         }
 
