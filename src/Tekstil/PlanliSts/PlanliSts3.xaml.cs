@@ -87,18 +87,18 @@ namespace RenraZo.Tekstil.PlanliSts
             {
 
 
-                var token2 = new HttpClient();
-                token2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url3 =
+                var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var renkUrl =
                     $"http://service.example/api/PritevioFonksiyon/RenkIsimleri/?veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response3 = await token2.GetStringAsync(url3);
+                var renkCevabi = await client.GetStringAsync(renkUrl);
 
-                var sonuc3 = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response3);
+                var renkler = JsonConvert.DeserializeObject<List<Modull.SprModell>>(renkCevabi);
                 PickerRenk.Items.Clear();
-                foreach (var yaz in sonuc3)
+                foreach (var yaz in renkler)
                 {
 
                     if (yaz.Adi.Trim() != "")
@@ -108,16 +108,16 @@ namespace RenraZo.Tekstil.PlanliSts
                 }
                 PickerRenk.SelectedIndex = 0;
            
-                var url4 =
+                var bedenUrl =
                    $"http://service.example/api/PritevioFonksiyon/BedenIsimleri/?veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response4 = await token2.GetStringAsync(url4);
+                var bedenCevabi = await client.GetStringAsync(bedenUrl);
 
-                var sonuc4 = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response4);
+                var bedenler = JsonConvert.DeserializeObject<List<Modull.SprModell>>(bedenCevabi);
                 PickerBeden.Items.Clear();
-                foreach (var yaz2 in sonuc4)
+                foreach (var yaz2 in bedenler)
                 {
                     if (yaz2.Adi.Trim() != "")
                     {
@@ -161,29 +161,29 @@ namespace RenraZo.Tekstil.PlanliSts
             try
             {
 
-                   var token2 = new HttpClient();
-                token2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url3 =
+                   var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var renkUrl =
                     $"http://service.example/api/PritevioFonksiyon/BarkodRenkNoGetir/?barkod="+barkodd +"&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response3 = await token2.GetStringAsync(url3);
+                var renkCevabi = await client.GetStringAsync(renkUrl);
 
 
 
-               var renkno = response3;
+               var renkno = renkCevabi;
                 renkno =   renkno.Replace('"', ' ');
               
 
-                var url4 =
+                var bedenUrl =
                    $"http://service.example/api/PritevioFonksiyon/BarkodBedenNoGetir/?barkod=" + barkodd + "&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response4 = await token2.GetStringAsync(url4);
+                var bedenCevabi = await client.GetStringAsync(bedenUrl);
 
-                var bedenosr = response4;
+                var bedenosr = bedenCevabi;
                 bedenosr = bedenosr.Replace('"', ' ');
 
                 PickerRenk.SelectedIndex = int.Parse(renkno) - 1;
@@ -196,16 +196,16 @@ namespace RenraZo.Tekstil.PlanliSts
 
             try
             {
-                var token = new HttpClient();
+                var client = new HttpClient();
 
-                token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
                 var url =
                     $"http://service.example/api/PritevioFonksiyon/BedenNoGetir/?renk=" + (PickerRenk.SelectedIndex + 1) + "&beden=" + (PickerBeden.SelectedIndex + 1) + "&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response = await token.GetStringAsync(url);
+                var response = await client.GetStringAsync(url);
 
 
 
@@ -232,7 +232,7 @@ namespace RenraZo.Tekstil.PlanliSts
                 bedenno.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (bedenno.tamamlananmiktar);
                 bedenno.planlananmiktar = bedenno.planlananmiktar;
                 bedenno.kalanmiktar = bedenno.planlananmiktar - bedenno.tamamlananmiktar;
-                vergi = (await token.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + bedenno.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
+                vergi = (await client.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + bedenno.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
                 Vergi_Top();
             
                 Liste_stoklar.ItemsSource = null;
@@ -328,9 +328,9 @@ namespace RenraZo.Tekstil.PlanliSts
             try
             {
 
-                var token = new HttpClient();
+                var client = new HttpClient();
 
-                token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 var url =
                     $"http://service.example/api/PritevioFonksiyon/SK_StokListesiRenkBeden/?tip=" + tipp + "&cins=" + cinss + "&evrakseri=" + gelenEvrakSeri + "&evraksira=" + gelenEvrakNo + "&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
@@ -338,7 +338,7 @@ namespace RenraZo.Tekstil.PlanliSts
 
           
 
-                var response = await token.GetStringAsync(url);
+                var response = await client.GetStringAsync(url);
 
                 var sonuc = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response);
                 foreach (var yaz2 in sonuc)
