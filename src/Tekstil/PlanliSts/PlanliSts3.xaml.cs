@@ -64,8 +64,8 @@ namespace RenraZo.Tekstil.PlanliSts
         {
             base.OnAppearing();
             Tarih();
-            Entry_kodu.Text = (Depolar.Sevk_StokListesi.stok_kodu ?? "").ToString();
-            EntryStokAdi.Text = (Depolar.Sevk_StokListesi.stok_adi ?? "").ToString();
+            Entry_kodu.Text = Depolar.Sevk_StokListesi.stok_kodu ?? "";
+            EntryStokAdi.Text = Depolar.Sevk_StokListesi.stok_adi ?? "";
 
             Stok_Listesi();
 
@@ -215,24 +215,24 @@ namespace RenraZo.Tekstil.PlanliSts
 
 
 
-                var bedenno = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && (x.Barkod==barkodd || x.kod==barkodd));
+                var stok = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && (x.Barkod==barkodd || x.kod==barkodd));
 
-                if (bedenno == null)
+                if (stok == null)
                 {
                     await DisplayAlert("UYARI", "Stok listesinde olmayan bir ürün eklenemez.", "TAMAM");
                     return;
                 }
-                if (bedenno.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
+                if (stok.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
                     {
                         await DisplayAlert("UYARI", "Miktar kalan miktardan fazla olamaz.", "TAMAM");
                         return;
                     }
-                bedenno.birimfiyat =  (double.Parse(Entry_Brm_Fiyat.Text.Trim()));
-                bedenno.tamamlananmiktar = bedenno.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
-                bedenno.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (bedenno.tamamlananmiktar);
-                bedenno.planlananmiktar = bedenno.planlananmiktar;
-                bedenno.kalanmiktar = bedenno.planlananmiktar - bedenno.tamamlananmiktar;
-                vergi = (await client.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + bedenno.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
+                stok.birimfiyat =  (double.Parse(Entry_Brm_Fiyat.Text.Trim()));
+                stok.tamamlananmiktar = stok.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
+                stok.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (stok.tamamlananmiktar);
+                stok.planlananmiktar = stok.planlananmiktar;
+                stok.kalanmiktar = stok.planlananmiktar - stok.tamamlananmiktar;
+                vergi = (await client.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + stok.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
                 Vergi_Top();
             
                 Liste_stoklar.ItemsSource = null;
@@ -264,9 +264,9 @@ namespace RenraZo.Tekstil.PlanliSts
        
         private void Tarih()
         {
-            string[] x1 = DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture).Split(' ').First().ToString().Replace(".", "-").Split('-');
+            string[] ayir = DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture).Split(' ').First().Replace(".", "-").Split('-');
 
-            trh = x1[2] + "-" + x1[1] + "-" + x1[0];
+            trh = ayir[2] + "-" + ayir[1] + "-" + ayir[0];
         }
         
 
@@ -349,8 +349,8 @@ namespace RenraZo.Tekstil.PlanliSts
                    
                
                     stokBilgileri.birimfiyat =Convert.ToDouble((yaz2.BIRIMFIYAT.Replace('.', ',')));
-                    stokBilgileri.planlananmiktar = (double.Parse(yaz2.MIKTAR.ToString()));
-                    stokBilgileri.tamamlananmiktar = (double.Parse(0.ToString()));
+                    stokBilgileri.planlananmiktar = yaz2.MIKTAR;
+                    stokBilgileri.tamamlananmiktar = 0;
                     stokBilgileri.kalanmiktar = (stokBilgileri.planlananmiktar - stokBilgileri.tamamlananmiktar);
                     stokBilgileri.Tutar = stokBilgileri.birimfiyat * stokBilgileri.tamamlananmiktar;
                     stokBilgileri.Guid = yaz2.SIPARISGUID.ToString();
@@ -386,13 +386,13 @@ namespace RenraZo.Tekstil.PlanliSts
             {
 
 
-                EntryStokAdi.Text = (Depolar.SevkStok_Renk.stok_adi ?? "").ToString();
-                Entry_kodu.Text = (Depolar.SevkStok_Renk.stok_kodu ?? "").ToString();
+                EntryStokAdi.Text = Depolar.SevkStok_Renk.stok_adi ?? "";
+                Entry_kodu.Text = Depolar.SevkStok_Renk.stok_kodu ?? "";
                 gelenBirimFiyat = (Depolar.SevkStok_Renk.birim_fiyat ?? "");
                 Entry_Miktar.Text = "";
                 Entry_Brm_Fiyat.Text = string.Format("{0:N}", gelenBirimFiyat.ToString());
 
-                p_stokKodu = (Depolar.SevkStok_Renk.stok_kodu ?? "").ToString();
+                p_stokKodu = Depolar.SevkStok_Renk.stok_kodu ?? "";
                 gelenMiktar = stokMiktari.ToString();
             }
             catch (Exception ex)
