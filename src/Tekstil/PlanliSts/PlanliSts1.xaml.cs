@@ -67,10 +67,6 @@ namespace RenraZo.Tekstil.PlanliSts
 		        try
 		        {
 		         
-		            if (Depos.depoId != null && Depos.depoId != "")
-		            {
-		                String depoid = Depos.depoId;
-		            }
 
 		            Liste_Cariler.ItemsSource = null;
 
@@ -84,7 +80,7 @@ namespace RenraZo.Tekstil.PlanliSts
 		                liste.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK" + "&user=" +
 		                liste.First().KullanicAdi + "&sifre=" +
 		                liste.First().Sifre);
-		            int yeniliste_sayisi = int.Parse(sayi.ToString().Replace('"',' '));
+		            int yeniliste_sayisi = int.Parse(sayi.Replace('"',' '));
 		            int yenisira = 0;
 		            int sayac = 1;
 		            for (int i = 0; i < yeniliste_sayisi; i = i + 10)
@@ -235,8 +231,8 @@ namespace RenraZo.Tekstil.PlanliSts
 		{
 			base.OnAppearing();
 			var ayar = (await App.Database.VerileriGetirAsync()).First();
-			EntryCari.Text = (ayar.CariAdi != null ? ayar.CariAdi : "").ToString();
-			EntryDepo.Text = (Depos.depo_adi != null ? Depos.depo_adi : "").ToString();
+			EntryCari.Text = ayar.CariAdi != null ? ayar.CariAdi : "";
+			EntryDepo.Text = Depos.depo_adi != null ? Depos.depo_adi : "";
 		}
 
 		void PickerPlanlisatis_SelectedIndexChanged (object sender, EventArgs e)
@@ -255,19 +251,19 @@ namespace RenraZo.Tekstil.PlanliSts
 
 		async void Liste_Cariler_ItemTapped (object sender, Xamarin.Forms.ItemTappedEventArgs e)
 		{
-			SprModell y = e.Item as SprModell;
+			SprModell seciliItem = e.Item as SprModell;
 			var liste = await App.Database.VerileriGetirAsync();
 			var ayar = await App.Database.IDileGetirAsync(liste.First().ID);
-			ayar.CariKodu = y.CariKod;
-			ayar.depoID = int.Parse(y.DepoId);
-			ayar.depoAdi = y.DepoAdi;
+			ayar.CariKodu = seciliItem.CariKod;
+			ayar.depoID = int.Parse(seciliItem.DepoId);
+			ayar.depoAdi = seciliItem.DepoAdi;
 			await App.Database.KaydetAsync(ayar);
 
-			secilen_cari = y.CariUnvan;
-			secilen_cari_kod = y.CariKod;
-			depoo = y.DepoAdi;
-			evrakSeri = y.EvrakSeri;
-			evrakNo = y.EvrakSira.ToString();
+			secilen_cari = seciliItem.CariUnvan;
+			secilen_cari_kod = seciliItem.CariKod;
+			depoo = seciliItem.DepoAdi;
+			evrakSeri = seciliItem.EvrakSeri;
+			evrakNo = seciliItem.EvrakSira.ToString();
 
 			Navigation.PushAsync (new PlanliSts2());
 		}
