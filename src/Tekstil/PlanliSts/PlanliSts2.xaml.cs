@@ -66,7 +66,7 @@ namespace RenraZo.Tekstil.PlanliSts
                     "&evraknoSeri=DBTW&evraknoSira=" + "&veriTabaniYolu=" + config.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" +
                     config.First().KullanicAdi + "&sifre=" + config.First().Sifre;
                 var content = await hC.GetStringAsync(adres);
-                string KayitNo = content.ToString().Replace('"', ' ');
+                string KayitNo = content.Replace('"', ' ');
                 EntryNo.Text = KayitNo;
 
                 EntryCariKodu.Text = PlanliSts1.secilen_cari_kod == null ? "" : PlanliSts1.secilen_cari_kod;
@@ -113,7 +113,7 @@ namespace RenraZo.Tekstil.PlanliSts
                     var content = await hC.GetStringAsync("http://mobil.example/api/DoraFonksiyon/StokHareketleriYapilirmi/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evrakTip +
                           "&evraknoSeri=DBTW&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + config.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" +
                           config.First().KullanicAdi + "&sifre=" + config.First().Sifre);
-                    string sonuc = content.ToString().Replace('"', ' ').Trim();
+                    string sonuc = content.Replace('"', ' ').Trim();
                     if (sonuc == "1")
                     {
                         await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
@@ -130,7 +130,7 @@ namespace RenraZo.Tekstil.PlanliSts
                     var content = await hC.GetStringAsync("http://mobil.example/api/DoraFonksiyon/CariHesapHareketleriYapilirMi/?tip=" + tip + "&cins=" + cins + "&evrakTip=" + evrakTip +
                           "&evraknoSeri=DBTW&evrakNosira=" + EntryNo.Text + "&veriTabaniYolu=" + config.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" +
                           config.First().KullanicAdi + "&sifre=" + config.First().Sifre);
-                    string sonuc = content.ToString().Replace('"', ' ').Trim();
+                    string sonuc = content.Replace('"', ' ').Trim();
                     if (sonuc == "1")
                     {
                         await DisplayAlert("UYARI", "Bu evrak numarasına ait kayıt vardır. Başka evrak numarası giriniz.", "TAMAM");
@@ -203,10 +203,10 @@ namespace RenraZo.Tekstil.PlanliSts
         {
             var myDate = DateTime.Now.AddDays(20);
             PckrTarih.MinimumDate = Convert.ToDateTime("2017-01-01");
-            PckrTarih.MaximumDate = Convert.ToDateTime(myDate);
+            PckrTarih.MaximumDate = myDate;
             PckrTarih.Date = DateTime.Now;
             PckrTarih.Format = "dd/MM/yyyy";
-            string tarih = DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0].ToString().Replace(".", "-");
+            string tarih = DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture).Split(' ')[0].Replace(".", "-");
             string[] ayir = tarih.Split('-');
             tarihh = ayir[2] + "-" + ayir[1] + "-" + ayir[0];
         }
