@@ -43,15 +43,15 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
 
         private async void BtnOnay_Clicked(object sender, EventArgs e)
         {
-            var dbtest2 = await App.Database.VerileriGetirAsync();
-            var web_servis_yolum = dbtest2.First().WebService;
+            var liste = await App.Database.VerileriGetirAsync();
+            var web_servis_yolum = liste.First().WebService;
             if (Entry_Ara_Toplam.Text == string.Format("{0:N}", 0))
             {
                await DisplayAlert("UYARI", "Lütfen Stok Ekleyin", "TAMAM");
             }
             else
             {
-                Iskontor = Entry_Iskonto.Text != null ? Entry_Iskonto.Text.Trim() : "0".ToString();
+                Iskontor = Entry_Iskonto.Text != null ? Entry_Iskonto.Text.Trim() : "0";
 
                 var EvrakSira = 0;
 
@@ -64,9 +64,9 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
                 try
                 {
 
-                    HttpClient http1 = new HttpClient();
-                    http1.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                    var sonEvrakNo = JsonConvert.SerializeObject(await http1.GetStringAsync("http://mobil.example/api/DoraFonksiyon/sonEvrakNo" + "/" + "?evrakNo=DBTW&siparisTipi=" + siparis_tipi + "&veriTabaniYolu=" + dbtest2.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" + dbtest2.First().KullanicAdi + "&sifre=" + dbtest2.First().Sifre)).Replace('"', ' ').Replace("\\", " ");
+                    HttpClient client = new HttpClient();
+                    client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                    var sonEvrakNo = JsonConvert.SerializeObject(await client.GetStringAsync("http://mobil.example/api/DoraFonksiyon/sonEvrakNo" + "/" + "?evrakNo=DBTW&siparisTipi=" + siparis_tipi + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Replace("\\", " ");
                     EvrakSira = Int32.Parse(sonEvrakNo) + 1;
 
                     var structure_guid = "";
@@ -81,10 +81,8 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
 
                     foreach (Siparis_Model item in _veriler)
                     {
-                        HttpClient httpox = new HttpClient();
-                        httpox.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                        var httpgetos = "http://mobil.example/api/DoraFonksiyon/UrunListEkle/" + "?SiparisGuid=" + structure_guid + "&BirimFiyat=" + item.BirimFiyati + "&KullaniciAdi=" + item.KullaniciAdi + "&Tutar=" + item.listedeki_satir_sayisi_toplam_tutar + "&MusteriKod=" + item.MusteriKod + "&StokKodu=" + item.StokKodu + "&KayitTarihi=" + item.KayitTarihi + "&Tarih=" + item.Tarih + "&Birim=" + item.Birim + "&UrunAdi=" + item.StokAdi + "&Miktar=" + item.Miktar + "&Fiyat=23&BirimAdi=" + item.BirimAdi + "&VergiOrani=" + item.VergiOrani + "&EvrakSeri=DBTW&Iskonto=" + Iskontor + "&EvrakSira=" + EvrakSira + "&BelgeNo=25&SatirNo=" + SatirNo + "&PlasiyerKodu=" + plasiyer_kod + "&SiparisTutar=35&DepoNumarasi=" + dbtest2.First().depoID + "&SiparisTipi=" + siparis_tipi + "&Barkod=23&ID=35&veriTabaniYolu=" + dbtest2.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" + dbtest2.First().KullanicAdi + "&sifre=" + dbtest2.First().Sifre;
-                        structure_guid = await http1.GetStringAsync(httpgetos);
+                        var url = "http://mobil.example/api/DoraFonksiyon/UrunListEkle/" + "?SiparisGuid=" + structure_guid + "&BirimFiyat=" + item.BirimFiyati + "&KullaniciAdi=" + item.KullaniciAdi + "&Tutar=" + item.listedeki_satir_sayisi_toplam_tutar + "&MusteriKod=" + item.MusteriKod + "&StokKodu=" + item.StokKodu + "&KayitTarihi=" + item.KayitTarihi + "&Tarih=" + item.Tarih + "&Birim=" + item.Birim + "&UrunAdi=" + item.StokAdi + "&Miktar=" + item.Miktar + "&Fiyat=23&BirimAdi=" + item.BirimAdi + "&VergiOrani=" + item.VergiOrani + "&EvrakSeri=DBTW&Iskonto=" + Iskontor + "&EvrakSira=" + EvrakSira + "&BelgeNo=25&SatirNo=" + SatirNo + "&PlasiyerKodu=" + plasiyer_kod + "&SiparisTutar=35&DepoNumarasi=" + liste.First().depoID + "&SiparisTipi=" + siparis_tipi + "&Barkod=23&ID=35&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=MikroDB_V16_MYSTOK&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                        structure_guid = await client.GetStringAsync(url);
                         SatirNo = SatirNo + 1;
                     }
                     urunListesi.Clear();
@@ -152,7 +150,6 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
             decimal? toplam = 0;
             foreach (Siparis_Model item in TekstilUrunEkle.stok_bilgileri)
             {
-                var stokadi = item.StokAdi;
                 decimal? urunlerim = decimal.Parse(item.listedeki_satir_sayisi_toplam_tutar);
 
 
