@@ -57,20 +57,20 @@ namespace RenraZo.Tekstil.Stoktekstil
         }
         private async void Stoklar_Listesi()
         {
-            var secilen = await App.Database.VerileriGetirAsync();
-            var web_service = secilen.First().WebService;
+            var liste = await App.Database.VerileriGetirAsync();
+            var web_service = liste.First().WebService;
             gelen_sayfa_adi = TekstilUrunEkle.sayfa_adiii ?? "";
                 using (HttpClient istemci = new HttpClient { DefaultRequestHeaders = { { "User-Agent", "Mozilla" } } })
                 {
                     try
                     {
-                        var sonuc = await istemci.GetStringAsync($"http://mobil.service.example/api/DoraFonksiyon/PerakendeUrunListesi/?stokKodu=&veriTabaniYolu={Uri.EscapeDataString(secilen.First().VeriTabaniYolu ?? "")}&databaseAdi=MikroDB_V16_MYSTOK&user={Uri.EscapeDataString(secilen.First().KullanicAdi ?? "")}&sifre={Uri.EscapeDataString(secilen.First().Sifre ?? "")}");
+                        var sonuc = await istemci.GetStringAsync($"http://mobil.service.example/api/DoraFonksiyon/PerakendeUrunListesi/?stokKodu=&veriTabaniYolu={Uri.EscapeDataString(liste.First().VeriTabaniYolu ?? "")}&databaseAdi=MikroDB_V16_MYSTOK&user={Uri.EscapeDataString(liste.First().KullanicAdi ?? "")}&sifre={Uri.EscapeDataString(liste.First().Sifre ?? "")}");
                         veriler = JsonConvert.DeserializeObject<List<VeriModel>>(sonuc);
                         Listeye_gelen_Stok.ItemsSource = veriler;
                     }
-                    catch (Exception a)
+                    catch (Exception ex)
                     {
-                        await DisplayAlert("UYARI", a.Message, "TAMAM");
+                        await DisplayAlert("UYARI", ex.Message, "TAMAM");
                     }
                 }
         
