@@ -72,13 +72,13 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
             try
             {
                 var liste = await App.Database.VerileriGetirAsync();
-                var token2 = new HttpClient();
-                token2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
-                var url3 = "http://service.example/api/PritevioFonksiyon/RenkIsimleri/?veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                var sonuc3 = JsonConvert.DeserializeObject<List<SprModell>>(await token2.GetStringAsync(url3));
+                var renkUrl = "http://service.example/api/PritevioFonksiyon/RenkIsimleri/?veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                var renkler = JsonConvert.DeserializeObject<List<SprModell>>(await client.GetStringAsync(renkUrl));
                 PickerRenk.Items.Clear();
-                foreach (var yaz in sonuc3)
+                foreach (var yaz in renkler)
                 {
                     if ((yaz.Adi ?? "").Trim() != "")
                     {
@@ -87,10 +87,10 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
                 }
                 PickerRenk.SelectedIndex = PickerRenk.Items.Count > 0 ? 0 : -1;
 
-                var url4 = "http://service.example/api/PritevioFonksiyon/BedenIsimleri/?veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
-                var sonuc4 = JsonConvert.DeserializeObject<List<SprModell>>(await token2.GetStringAsync(url4));
+                var bedenUrl = "http://service.example/api/PritevioFonksiyon/BedenIsimleri/?veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre;
+                var bedenler = JsonConvert.DeserializeObject<List<SprModell>>(await client.GetStringAsync(bedenUrl));
                 PickerBeden.Items.Clear();
-                foreach (var yaz2 in sonuc4)
+                foreach (var yaz2 in bedenler)
                 {
                     if ((yaz2.Adi ?? "").Trim() != "")
                     {
