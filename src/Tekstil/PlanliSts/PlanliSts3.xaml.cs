@@ -64,8 +64,8 @@ namespace RenraZo.Tekstil.PlanliSts
         {
             base.OnAppearing();
             Tarih();
-            Entry_kodu.Text = (Depolar.Sevk_StokListesi.stok_kodu ?? "").ToString();
-            EntryStokAdi.Text = (Depolar.Sevk_StokListesi.stok_adi ?? "").ToString();
+            Entry_kodu.Text = Depolar.Sevk_StokListesi.stok_kodu ?? "";
+            EntryStokAdi.Text = Depolar.Sevk_StokListesi.stok_adi ?? "";
 
             Stok_Listesi();
 
@@ -87,18 +87,18 @@ namespace RenraZo.Tekstil.PlanliSts
             {
 
 
-                var token2 = new HttpClient();
-                token2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url3 =
+                var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var renkUrl =
                     $"http://service.example/api/PritevioFonksiyon/RenkIsimleri/?veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response3 = await token2.GetStringAsync(url3);
+                var renkCevabi = await client.GetStringAsync(renkUrl);
 
-                var sonuc3 = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response3);
+                var renkler = JsonConvert.DeserializeObject<List<Modull.SprModell>>(renkCevabi);
                 PickerRenk.Items.Clear();
-                foreach (var yaz in sonuc3)
+                foreach (var yaz in renkler)
                 {
 
                     if (yaz.Adi.Trim() != "")
@@ -108,16 +108,16 @@ namespace RenraZo.Tekstil.PlanliSts
                 }
                 PickerRenk.SelectedIndex = 0;
            
-                var url4 =
+                var bedenUrl =
                    $"http://service.example/api/PritevioFonksiyon/BedenIsimleri/?veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response4 = await token2.GetStringAsync(url4);
+                var bedenCevabi = await client.GetStringAsync(bedenUrl);
 
-                var sonuc4 = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response4);
+                var bedenler = JsonConvert.DeserializeObject<List<Modull.SprModell>>(bedenCevabi);
                 PickerBeden.Items.Clear();
-                foreach (var yaz2 in sonuc4)
+                foreach (var yaz2 in bedenler)
                 {
                     if (yaz2.Adi.Trim() != "")
                     {
@@ -161,29 +161,29 @@ namespace RenraZo.Tekstil.PlanliSts
             try
             {
 
-                   var token2 = new HttpClient();
-                token2.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
-                var url3 =
+                   var client = new HttpClient();
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                var renkUrl =
                     $"http://service.example/api/PritevioFonksiyon/BarkodRenkNoGetir/?barkod="+barkodd +"&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response3 = await token2.GetStringAsync(url3);
+                var renkCevabi = await client.GetStringAsync(renkUrl);
 
 
 
-               var renkno = response3;
+               var renkno = renkCevabi;
                 renkno =   renkno.Replace('"', ' ');
               
 
-                var url4 =
+                var bedenUrl =
                    $"http://service.example/api/PritevioFonksiyon/BarkodBedenNoGetir/?barkod=" + barkodd + "&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response4 = await token2.GetStringAsync(url4);
+                var bedenCevabi = await client.GetStringAsync(bedenUrl);
 
-                var bedenosr = response4;
+                var bedenosr = bedenCevabi;
                 bedenosr = bedenosr.Replace('"', ' ');
 
                 PickerRenk.SelectedIndex = int.Parse(renkno) - 1;
@@ -196,16 +196,16 @@ namespace RenraZo.Tekstil.PlanliSts
 
             try
             {
-                var token = new HttpClient();
+                var client = new HttpClient();
 
-                token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
 
                 var url =
                     $"http://service.example/api/PritevioFonksiyon/BedenNoGetir/?renk=" + (PickerRenk.SelectedIndex + 1) + "&beden=" + (PickerBeden.SelectedIndex + 1) + "&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
                     "MikroDB_V16_MYSTOK" + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre + "";
 
-                var response = await token.GetStringAsync(url);
+                var response = await client.GetStringAsync(url);
 
 
 
@@ -215,24 +215,24 @@ namespace RenraZo.Tekstil.PlanliSts
 
 
 
-                var bedenno = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && (x.Barkod==barkodd || x.kod==barkodd));
+                var stok = stokList.FirstOrDefault(x => x.BedenNumarasi == (bedenosrg) && (x.Barkod==barkodd || x.kod==barkodd));
 
-                if (bedenno == null)
+                if (stok == null)
                 {
                     await DisplayAlert("UYARI", "Stok listesinde olmayan bir ürün eklenemez.", "TAMAM");
                     return;
                 }
-                if (bedenno.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
+                if (stok.kalanmiktar < double.Parse(Entry_Miktar.Text.Trim()))
                     {
                         await DisplayAlert("UYARI", "Miktar kalan miktardan fazla olamaz.", "TAMAM");
                         return;
                     }
-                bedenno.birimfiyat =  (double.Parse(Entry_Brm_Fiyat.Text.Trim()));
-                bedenno.tamamlananmiktar = bedenno.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
-                bedenno.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (bedenno.tamamlananmiktar);
-                bedenno.planlananmiktar = bedenno.planlananmiktar;
-                bedenno.kalanmiktar = bedenno.planlananmiktar - bedenno.tamamlananmiktar;
-                vergi = (await token.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + bedenno.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
+                stok.birimfiyat =  (double.Parse(Entry_Brm_Fiyat.Text.Trim()));
+                stok.tamamlananmiktar = stok.tamamlananmiktar + double.Parse(Entry_Miktar.Text.Trim());
+                stok.Tutar = (double.Parse(Entry_Brm_Fiyat.Text)) * (stok.tamamlananmiktar);
+                stok.planlananmiktar = stok.planlananmiktar;
+                stok.kalanmiktar = stok.planlananmiktar - stok.tamamlananmiktar;
+                vergi = (await client.GetStringAsync("http://service.example/api/DoraFonksiyon/ToptanVergi/?stokKodu=" + stok.kod + "&veriTabaniYolu=" + liste.First().VeriTabaniYolu + "&databaseAdi=" + MainPage.veritabaniAdi + "&user=" + liste.First().KullanicAdi + "&sifre=" + liste.First().Sifre)).Replace('"', ' ').Trim();
                 Vergi_Top();
             
                 Liste_stoklar.ItemsSource = null;
@@ -264,9 +264,9 @@ namespace RenraZo.Tekstil.PlanliSts
        
         private void Tarih()
         {
-            string[] x1 = DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture).Split(' ').First().ToString().Replace(".", "-").Split('-');
+            string[] ayir = DateTime.Now.ToString("d.MM.yyyy", CultureInfo.InvariantCulture).Split(' ').First().Replace(".", "-").Split('-');
 
-            trh = x1[2] + "-" + x1[1] + "-" + x1[0];
+            trh = ayir[2] + "-" + ayir[1] + "-" + ayir[0];
         }
         
 
@@ -328,9 +328,9 @@ namespace RenraZo.Tekstil.PlanliSts
             try
             {
 
-                var token = new HttpClient();
+                var client = new HttpClient();
 
-                token.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
+                client.DefaultRequestHeaders.Add("User-Agent", "Mozilla");
                 var url =
                     $"http://service.example/api/PritevioFonksiyon/SK_StokListesiRenkBeden/?tip=" + tipp + "&cins=" + cinss + "&evrakseri=" + gelenEvrakSeri + "&evraksira=" + gelenEvrakNo + "&veriTabaniYolu=" +
                     liste.First().VeriTabaniYolu + "&databaseAdi=" +
@@ -338,7 +338,7 @@ namespace RenraZo.Tekstil.PlanliSts
 
           
 
-                var response = await token.GetStringAsync(url);
+                var response = await client.GetStringAsync(url);
 
                 var sonuc = JsonConvert.DeserializeObject<List<Modull.SprModell>>(response);
                 foreach (var yaz2 in sonuc)
@@ -349,8 +349,8 @@ namespace RenraZo.Tekstil.PlanliSts
                    
                
                     stokBilgileri.birimfiyat =Convert.ToDouble((yaz2.BIRIMFIYAT.Replace('.', ',')));
-                    stokBilgileri.planlananmiktar = (double.Parse(yaz2.MIKTAR.ToString()));
-                    stokBilgileri.tamamlananmiktar = (double.Parse(0.ToString()));
+                    stokBilgileri.planlananmiktar = yaz2.MIKTAR;
+                    stokBilgileri.tamamlananmiktar = 0;
                     stokBilgileri.kalanmiktar = (stokBilgileri.planlananmiktar - stokBilgileri.tamamlananmiktar);
                     stokBilgileri.Tutar = stokBilgileri.birimfiyat * stokBilgileri.tamamlananmiktar;
                     stokBilgileri.Guid = yaz2.SIPARISGUID.ToString();
@@ -386,13 +386,13 @@ namespace RenraZo.Tekstil.PlanliSts
             {
 
 
-                EntryStokAdi.Text = (Depolar.SevkStok_Renk.stok_adi ?? "").ToString();
-                Entry_kodu.Text = (Depolar.SevkStok_Renk.stok_kodu ?? "").ToString();
+                EntryStokAdi.Text = Depolar.SevkStok_Renk.stok_adi ?? "";
+                Entry_kodu.Text = Depolar.SevkStok_Renk.stok_kodu ?? "";
                 gelenBirimFiyat = (Depolar.SevkStok_Renk.birim_fiyat ?? "");
                 Entry_Miktar.Text = "";
                 Entry_Brm_Fiyat.Text = string.Format("{0:N}", gelenBirimFiyat.ToString());
 
-                p_stokKodu = (Depolar.SevkStok_Renk.stok_kodu ?? "").ToString();
+                p_stokKodu = Depolar.SevkStok_Renk.stok_kodu ?? "";
                 gelenMiktar = stokMiktari.ToString();
             }
             catch (Exception ex)
