@@ -44,7 +44,6 @@ namespace RenraZo.Tekstil.AlinanSiparisTekstil
         private async void BtnOnay_Clicked(object sender, EventArgs e)
         {
             var liste = await App.Database.VerileriGetirAsync();
-            var web_servis_yolum = liste.First().WebService;
             if (Entry_Ara_Toplam.Text == string.Format("{0:N}", 0))
             {
                await DisplayAlert("UYARI", "Lütfen Stok Ekleyin", "TAMAM");

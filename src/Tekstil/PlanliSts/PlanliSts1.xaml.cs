@@ -56,7 +56,6 @@ namespace RenraZo.Tekstil.PlanliSts
 		private async void  Listele()
 		{
 		    List<Ayar2> liste = await App.Database.VerileriGetirAsync();
-		    String weservisAdresi = liste.First().WebService;
 
 		    if (PickerPlanlisatis.SelectedIndex == 0)
 

@@ -42,7 +42,6 @@ namespace RenraZo.Tekstil.PlanliSts
         private async void Gelen_Degerler()
         {
             List<Ayar2> config = await App.Database.VerileriGetirAsync();
-            string base_adress = config.First().WebService;
             try
             {
                 string tip = "1";
@@ -100,7 +99,6 @@ namespace RenraZo.Tekstil.PlanliSts
         private async void Btnileri_Clicked(object sender, EventArgs e)
         {
             List<Ayar2> config = await App.Database.VerileriGetirAsync();
-            string base_adress = config.First().WebService;
             try
             {
                 if (PckrPlansizsatis.SelectedIndex == 0)

@@ -79,7 +79,6 @@ namespace RenraZo.Tekstil.PlanliSts
 
 
             var liste = await App.Database.VerileriGetirAsync();
-            var webser = liste.First().WebService;
 
 
 
@@ -148,7 +147,6 @@ namespace RenraZo.Tekstil.PlanliSts
         {
 
             var liste = await App.Database.VerileriGetirAsync();
-            var webser = liste.First().WebService;
 
 
             if (Entry_Miktar.Text.Trim() == "" || Entry_Miktar.Text.Trim() == "0")
@@ -318,7 +316,6 @@ namespace RenraZo.Tekstil.PlanliSts
         private async void Secilen_Stoklar()
         {
             var liste = await App.Database.VerileriGetirAsync();
-            var webser = liste.First().WebService;
             string tipp = "0";
             string cinss = "0";
 

@@ -58,7 +58,6 @@ namespace RenraZo.Tekstil.Stoktekstil
         private async void Stoklar_Listesi()
         {
             var liste = await App.Database.VerileriGetirAsync();
-            var web_service = liste.First().WebService;
             gelen_sayfa_adi = TekstilUrunEkle.sayfa_adiii ?? "";
                 using (HttpClient istemci = new HttpClient { DefaultRequestHeaders = { { "User-Agent", "Mozilla" } } })
                 {
