@@ -58,7 +58,6 @@ namespace RenraZo.SatinAlma.Iade
             BtnOnay.IsEnabled = false;
             Acr.UserDialogs.UserDialogs.Instance.ShowLoading("İade işleminiz gerçekleştiriliyor...", Acr.UserDialogs.MaskType.Clear);
             var listem_yeni = await App.Database.VerileriGetirAsync();
-            string web = listem_yeni.First().WebService;
             string sonevrakserino = "";
             Double cha_vergi1 = 0;
             Double cha_vergi2 = 0;

@@ -328,7 +328,6 @@ namespace RenraZo.SatinAlma.PlanliMalKabul
         async void Secilen_Stoklar()
         {
             List<Ayar2> ayar = await App.Database.VerileriGetirAsync();
-            string webService = ayar.First().WebService;
             string tip = "1";
             string cins = "0"; 
             gelenEvrakNo = PlanliMalKabul1.evrakNo;
