@@ -96,7 +96,6 @@ namespace RenraZo.Finans
         {
             List<Ayar2> dbayarlar = await App.Database.VerileriGetirAsync();
 
-            string WebService = dbayarlar.First().WebService;
 
             try
             {
