@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Newtonsoft.Json;
 using RenraZo.Modull;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
